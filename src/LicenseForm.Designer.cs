@@ -1,0 +1,5 @@
+using DeployLX.Licensing.v3;
+
+partial class LicenseForm
+{
+}

@@ -1,0 +1,76 @@
+using System;
+using System.Collections;
+
+internal sealed class TextNodeCollection : DeployLX.Licensing.v3.WithEventsCollection
+{
+	public TextNodeCollection()
+	{
+	}
+
+	/// <summary>
+	/// The getter returns null for an element that isn't a TextNode.
+	/// </summary>
+	public TextNode this[int index]
+	{
+		get
+		{
+			return this.s()[index] as TextNode;
+		}
+
+		set
+		{
+			this.s()[index] = value;
+		}
+	}
+
+	/// <summary>
+	/// Returns the index reported by the underlying list's Add.
+	/// </summary>
+	public int Add2(TextNode item)
+	{
+		return this.s().Add(item);
+	}
+
+	public void AddRange(TextNode[] items)
+	{
+		// A null array adds nothing rather than throwing.
+		if (items == null)
+			return;
+		foreach (TextNode item in items)
+			this.Add2(item);
+	}
+
+	public void AddRange(TextNodeCollection items)
+	{
+		// A null collection adds nothing rather than throwing.
+		if (items == null)
+			return;
+		foreach (TextNode item in (System.Collections.IEnumerable) items)
+			this.Add2(item);
+	}
+
+	public void Insert2(int index, TextNode item)
+	{
+		this.s().Insert(index, item);
+	}
+
+	public void Remove2(TextNode item)
+	{
+		this.s().Remove(item);
+	}
+
+	public void CopyTo2(TextNode[] array, int index)
+	{
+		this.s().CopyTo(array, index);
+	}
+
+	public int IndexOf2(TextNode item)
+	{
+		return this.s().IndexOf(item);
+	}
+
+	public bool Contains2(TextNode item)
+	{
+		return this.s().Contains(item);
+	}
+}
