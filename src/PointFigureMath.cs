@@ -119,18 +119,18 @@ internal class PointFigureMath
 
     public static double BoxStepForTrend(double price, PfTrend trend)
     {
-        // Up trends count a price equal to a level as part of the band below it, and down trends
-        // as part of the band above it; down prices under 5 get a step of 0.
+        // Up trends count a price equal to a level as part of the band above it, and down trends
+        // as part of the band below it; down prices under 5 get a step of 0.
         double step = 0d;
         if (trend == PfTrend.Up)
         {
-            if (0d <= price && price <= 5d)
+            if (0d <= price && price < 5d)
+                step = 0.25;
+            else if (5d <= price && price < 20d)
                 step = 0.5;
-            else if (5d < price && price <= 20d)
+            else if (20d <= price && price < 100d)
                 step = 1d;
-            else if (20d < price && price <= 100d)
-                step = 2d;
-            else if (100d < price)
+            else if (100d <= price)
                 step = 2d;
         }
         else if (trend == PfTrend.Down)

@@ -642,7 +642,7 @@ namespace EvneRen.Controls
                             listBoxCheck.Add(b);
                         }
 
-                        boxFloor = PointFigureMath.ProjectPrice(boxFloor, boxNumber, ch);
+                        boxFloor = PointFigureMath.ProjectPrice(boxFloor, boxNumber, PfTrend.Up);
                         upPlus1 = PointFigureMath.ProjectPrice(boxFloor, 1, PfTrend.Up);
                         downPlus1 = PointFigureMath.ProjectPrice(boxFloor, reversalBoxNumber, PfTrend.Down);
                     }
