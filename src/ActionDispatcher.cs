@@ -225,7 +225,7 @@ using DeployLX.Licensing.v3;
 
 					// Offline requests never search linked, probe or embedded locations. They only
 					// report that nothing was found.
-					if (licenseContext.GetRequest().IsOffline()) {
+					if (licenseContext.GetRequest().GetOffline()) {
 						licenseContext.ReportError(StringDecoder.Decode("ᒮᓈᒷᓘᒵᓒᓌᓎᓗᓜᓎᓜᒯᓘᓞᓗᓍ"), null, null, ErrorSeverity.Normal, new object[]{LocalizedText.Format(StringDecoder.Decode("ᒶᓈᒬᓞᓛᓛᓎᓗᓝᒪᓜᓜᓎᓖᓋᓕᓢ"), new object[0])});
 					}
 					else {
@@ -295,7 +295,7 @@ using DeployLX.Licensing.v3;
 				catch (Exception ex) {
 					license = null;
 					if (licenseContext != null) {
-						licenseContext.GetValidationRecords().Clear();
+						licenseContext.GetRecords().Clear();
 						licenseContext.ReportError(StringDecoder.Decode("ᒮᓈᒾᓗᓎᓡᓙᓎᓌᓝᓎᓍᒿᓊᓕᓒᓍᓊᓝᓎ"), null, ex, ErrorSeverity.High, new object[0]);
 					}
 					else throw;
@@ -316,7 +316,7 @@ using DeployLX.Licensing.v3;
 						if (!licenseContext.IsRegistered() && licenseContext.GetRequest().GetActivation() && licenseContext.CanRun()) {
 							try {
 								object[] args = new object[]{licenseContext.GetRequest().GetAllowGrace(), licenseContext.GetRequest().GetLicenseKey()};
-								licenseContext.ShowValidationDialog(StringDecoder.Decode("ᒌᒾᒲᓈᒵᓒᓌᓎᓗᓜᓎᒷᓘᓝᒯᓘᓞᓗᓍᒽᓒᓝᓕᓎ"), StringDecoder.Decode("ᒌᒾᒲᓈᒵᓒᓌᓎᓗᓜᓎᒷᓘᓝᒯᓘᓞᓗᓍᒼᓞᓋᒽᓒᓝᓕᓎ"), LocalizedText.Format(StringDecoder.Decode("ᒮᓈᒷᓘᒵᓒᓌᓎᓗᓜᓎ"), args), licenseContext.GetValidationRecords());
+								licenseContext.ShowValidationDialog(StringDecoder.Decode("ᒌᒾᒲᓈᒵᓒᓌᓎᓗᓜᓎᒷᓘᓝᒯᓘᓞᓗᓍᒽᓒᓝᓕᓎ"), StringDecoder.Decode("ᒌᒾᒲᓈᒵᓒᓌᓎᓗᓜᓎᒷᓘᓝᒯᓘᓞᓗᓍᒼᓞᓋᒽᓒᓝᓕᓎ"), LocalizedText.Format(StringDecoder.Decode("ᒮᓈᒷᓘᒵᓒᓌᓎᓗᓜᓎ"), args), licenseContext.GetRecords());
 							}
 							catch {}
 						}
@@ -460,7 +460,7 @@ using DeployLX.Licensing.v3;
 				AddProbePath(paths, path.Trim());
 			}
 		}
-		AddProbePath(paths, ProxySettings.GetProbePath());
+		AddProbePath(paths, ProxySettings.FileConfigFilePath);
 		return paths;
 	}
 	private static void AddProbePath(StringCollection paths, string probePath) {
@@ -540,16 +540,16 @@ using DeployLX.Licensing.v3;
 		// Every resolution on the same context raises its status code. The sixth call throws, so
 		// at most five resolutions are allowed per context.
 		if (licenseContext.GetStatusCode() > 5) throw new SecureLicenseException(StringDecoder.Decode("ᒮᓈᒻᓎᓝᓛᓒᓎᓍᒽᓘᓘᒶᓊᓗᓢᒽᓒᓖᓎᓜ"));
-		licenseContext.GetItems().Remove(StringDecoder.Decode("ᒽᓛᓒᓎᓍᒵᓒᓌᓎᓗᓜᓎᒯᓒᓕᓎᓜ"));
+		licenseContext.GetValues().Remove(StringDecoder.Decode("ᒽᓛᓒᓎᓍᒵᓒᓌᓎᓗᓜᓎᒯᓒᓕᓎᓜ"));
 		// A bound license takes precedence over a bound file. With neither set, validation falls
 		// back to the licensed type.
-		if (licenseContext.boundLicense == null && licenseContext.boundLicenseFile == null) {
+		if (licenseContext.boundLicense == null && licenseContext.licenseFile == null) {
 			return ValidateForType(licenseContext.GetLicensedType(), licenseContext);
 		}
 		if (licenseContext.boundLicense != null) return ValidateBound(licenseContext.boundLicense, licenseContext);
 		ArrayList licenseExceptionAttributes = new ArrayList();
 		SecureLicense secureLicense;
-		LicenseFile file = licenseContext.boundLicenseFile;
+		LicenseFile file = licenseContext.licenseFile;
 		secureLicense = FindValidLicense(licenseContext, file.Licenses, false, licenseExceptionAttributes);
 		if (secureLicense == null) secureLicense = FindValidLicense(licenseContext, licenseExceptionAttributes, true, null);
 		// The file is marked used only when one of its licenses validated.

@@ -125,8 +125,8 @@ internal partial class ActivationLimitPanel : SidebarLicensePanel
 		actProductNameLabel.Size = new System.Drawing.Size(86, 15);
 		actProductNameLabel.TabIndex = 0;
 		actProductNameLabel.Text = StringDecoder.Decode("ᒌᒾᒲᓈᒪᓌᓝᓒᓟᓊᓝᓎᒽᓒᓝᓕᓎ");
-		actProductNameLabel.SetTheme(null);
-		actProductNameLabel.Shadowed = false;
+		actProductNameLabel.LocalizationID = null;
+		actProductNameLabel.UseMediumFont = false;
 		
 		// actOnlineButton
 
@@ -169,8 +169,8 @@ internal partial class ActivationLimitPanel : SidebarLicensePanel
 		actDescriptionLabel.Name = StringDecoder.Decode("ᓈᓗᓘᓝᓒᓌᓎ");
 		actDescriptionLabel.Size = new System.Drawing.Size(482, 61);
 		actDescriptionLabel.TabIndex = 0;
-		actDescriptionLabel.SetTheme(null);
-		actDescriptionLabel.Shadowed = true;
+		actDescriptionLabel.LocalizationID = null;
+		actDescriptionLabel.UseMediumFont = true;
 		
 		// snagLearnMoreLabel
 
@@ -182,15 +182,15 @@ internal partial class ActivationLimitPanel : SidebarLicensePanel
 		snagLearnMoreLabel.TabIndex = 13;
 		snagLearnMoreLabel.Text = StringDecoder.Decode("ᒌᒾᒲᓈᒪᓌᓝᓒᓟᓊᓝᓒᓘᓗᒶᓊᓌᓑᓒᓗᓎᓀᓊᓛᓗᓒᓗᓐ");
 		snagLearnMoreLabel.TextAlign = System.Drawing.ContentAlignment.BottomLeft;
-		snagLearnMoreLabel.SetTheme(null);
-		snagLearnMoreLabel.Shadowed = false;
+		snagLearnMoreLabel.LocalizationID = null;
+		snagLearnMoreLabel.UseMediumFont = false;
 
 		// snagPictureBox
 
 		snagPictureBox.BackColor = System.Drawing.Color.Transparent;
 		snagPictureBox.Location = new System.Drawing.Point(16, 294);
 		snagPictureBox.Name = StringDecoder.Decode("ᓈᓛᓎᓚᓞᓒᓛᓎᓍᒲᓌᓘᓗ");
-		snagPictureBox.ScaleImage = false;
+		snagPictureBox.SetOffsetBackgroundImage(false);
 		snagPictureBox.Size = new System.Drawing.Size(16, 16);
 		snagPictureBox.TabIndex = 16;
 		snagPictureBox.TabStop = false;
@@ -203,8 +203,8 @@ internal partial class ActivationLimitPanel : SidebarLicensePanel
 		snagLabel.Name = StringDecoder.Decode("ᓈᓛᓎᓚᓞᓒᓛᓎᓍᒼᓞᓖᓖᓊᓛᓢ");
 		snagLabel.Size = new System.Drawing.Size(460, 52);
 		snagLabel.TabIndex = 15;
-		snagLabel.SetTheme(null);
-		snagLabel.Shadowed = false;
+		snagLabel.LocalizationID = null;
+		snagLabel.UseMediumFont = false;
 
 		// ActivationLimitPanel
 
@@ -224,7 +224,7 @@ internal partial class ActivationLimitPanel : SidebarLicensePanel
 		ActivationLimit actLimit = ((LicensePanelBase)this).GetLimit() as ActivationLimit;
 		if(actLimit.Logo != null)
 		{
-			this.SetBannerImage(ValueConverter.ToImage(actLimit.Logo));
+			this.SetBannerImage(ValueConverter.LoadImageFromPath(actLimit.Logo));
 		}
 
 		this.actDescriptionLabel.Text = LocalizedText.Format(StringDecoder.Decode("ᒾᒲᓈᒪᓌᓝᓒᓟᓊᓝᓒᓘᓗᒷᓘᓝᓒᓌᓎ"), new object[] { ((LicensePanelBase)this).GetSkinHost().Context.License.ProductName });
@@ -291,12 +291,12 @@ internal partial class ActivationLimitPanel : SidebarLicensePanel
 					if(summaries.Length < 4)
 					{
 						txt.Height = 40;
-						txt.Shadowed = true;
+						txt.UseMediumFont = true;
 					}
 					else
 					{
 						txt.Height = 30;
-						txt.Shadowed = false;
+						txt.UseMediumFont = false;
 					}
 					
 					txt.TextAlign = System.Drawing.ContentAlignment.BottomLeft;
@@ -353,7 +353,7 @@ internal partial class ActivationLimitPanel : SidebarLicensePanel
 	{
 		ActivationLimit actLimit = ((LicensePanelBase)this).GetLimit() as ActivationLimit;
 
-		System.Windows.Forms.Button b = ((LicensePanelBase)this).CreateDefaultButton(StringDecoder.Decode("ᒌᒾᒲᓈᒬᓊᓗᓌᓎᓕ"));
+		System.Windows.Forms.Button b = this.CreateDefaultButton(StringDecoder.Decode("ᒌᒾᒲᓈᒬᓊᓗᓌᓎᓕ"));
 		b.Click += new System.EventHandler(this.OnClose);
 		SkinHost.CancelButton = b;
 
@@ -422,7 +422,7 @@ internal partial class ActivationLimitPanel : SidebarLicensePanel
 		// the button state being consulted.
 		if(actLimit.CanPostpone(SkinHost.Context))
 		{
-			base.ClosePanel(PanelResult.Postpone);
+			base.RunCommand(PanelCommand.Postpone);
 		}
 	}
 	
@@ -504,7 +504,7 @@ internal partial class ActivationLimitPanel : SidebarLicensePanel
 	}
 	private void OnClose(object sender, System.EventArgs e)
 	{                              
-		base.ClosePanel(PanelResult.Cancel);
+		base.RunCommand(PanelCommand.Cancel);
 	}
 	private void OnExtend(object sender, System.EventArgs e)
 	{
@@ -531,9 +531,9 @@ internal partial class ActivationLimitPanel : SidebarLicensePanel
 	{
 		base.UpdateFromTheme();
 	
-		this.actOnlineButton.Font = ((LicensePanelBase)this).GetSkinHost().ThemeFont;
-		this.actManuallyButton.Font = ((LicensePanelBase)this).GetSkinHost().ThemeFont;
-		this.actLaterButton.Font = ((LicensePanelBase)this).GetSkinHost().ThemeFont;
+		this.actOnlineButton.Font = ((LicensePanelBase)this).GetSkinHost().TitleFont;
+		this.actManuallyButton.Font = ((LicensePanelBase)this).GetSkinHost().TitleFont;
+		this.actLaterButton.Font = ((LicensePanelBase)this).GetSkinHost().TitleFont;
 		this.actProductNameLabel.Font = new Font(this.Font.FontFamily, this.Font.Size + 5, System.Drawing.FontStyle.Bold);
 	}
 

@@ -41,6 +41,6 @@ internal class AxisCapConverter : TypeConverter
 /// For internal use only
 /// </summary>
 [TypeConverter(typeof(AxisCapConverter))]
-internal sealed class InternalAxisCap : AxisCap
+internal sealed class DefaultAxisCap : AxisCap
 {
 }

@@ -35,9 +35,9 @@ internal class AxisConverter : ExpandableObjectConverter
 				Axis axis = (Axis)value;
 				object[] arguments = new object[]
 				{
-					axis.a(),
-					axis.b(),
-					axis.c()
+					axis.IsVertical,
+					axis.DrawInfoUnderAxis,
+					axis.IsSecondaryAxis
 				};
 				System.Type[] argumentTypes = new System.Type[]
 				{
@@ -45,8 +45,8 @@ internal class AxisConverter : ExpandableObjectConverter
 					typeof(bool),
 					typeof(bool)
 				};
-				// The three values from a, b and c are passed to the constructor that takes three
-				// bools, in that order.
+				// IsVertical, DrawInfoUnderAxis and IsSecondaryAxis are passed to the constructor
+				// that takes three bools, in that order.
 				System.Reflection.ConstructorInfo constructor = typeof(Axis).GetConstructor(argumentTypes);
 				// The description is marked incomplete, so the designer also writes the remaining
 				// properties after construction.

@@ -40,15 +40,14 @@ internal class ShapePointConverter : ExpandableObjectConverter {
             }
             if (!((destinationType != typeof(string)))) {
                 ShapePoint pt = (ShapePoint)value;
-                // Produces "date, x; y", which ConvertFrom does not read back, because it splits
-                // the date from the values on '|'.
+                // Produces "date | x; y" in the given culture, the form ConvertFrom reads back.
                 return string.Concat(new object[]
 				{
-					pt.XDate.ToString(),
-					", ",
-					pt.XValue.ToString(),
+					pt.XDate.ToString(culture),
+					" | ",
+					pt.XValue.ToString(culture),
 					"; ",
-					pt.YValue
+					pt.YValue.ToString(culture)
 				});
             }
         }
@@ -133,6 +132,6 @@ internal class LegendEntryConverter : ExpandableObjectConverter {
 [ToolboxItem(false)]
 internal class PointCollectionEditor : ColorListBoxBase {
     public PointCollectionEditor() {
-        this.ColorItems().AddRange(ColorCatalog.GetSystemColors());
+        this.ColorItems.AddRange(ColorCatalog.GetSystemColors());
     }
 }

@@ -12,12 +12,16 @@ internal class ChartLayout : IDisposable
 	private bool disposed = false;
 	private EvneRen.Controls.ChartControl mChartPanel;
 	private ChartElement mCapturedTracker = null;
+	private LayoutPaintManager mPaintManager;
+	private ZOrderManager mZOrderManager;
 
 	public ChartLayout(EvneRen.Controls.ChartControl control)
 	{
 		mTrackers = new ElementCollection();
 	
 		mChartPanel = control;
+		mPaintManager = new LayoutPaintManager(control);
+		mZOrderManager = new ZOrderManager(this, control);
 		control.MouseDown += new MouseEventHandler(MouseDown);
 		control.MouseUp += new MouseEventHandler(MouseUp);
 		control.MouseMove += new MouseEventHandler(MouseMove);
@@ -37,6 +41,22 @@ internal class ChartLayout : IDisposable
 	public void SetElements(ElementCollection value)
 	{
 		mTrackers = value;
+	}
+
+	/// <summary>
+	/// Gets the manager that repaints the control when an element's look or order changes.
+	/// </summary>
+	public LayoutPaintManager GetPaintManager()
+	{
+		return mPaintManager;
+	}
+
+	/// <summary>
+	/// Gets the manager that keeps the elements in z-order.
+	/// </summary>
+	public ZOrderManager GetZOrderManager()
+	{
+		return mZOrderManager;
 	}
 
 	private void MouseDown(object sender, MouseEventArgs e)

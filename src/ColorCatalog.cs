@@ -27,6 +27,17 @@ internal class ColorCatalog
         return (System.Object[])namedColorsArrayList.ToArray(typeof(System.Object));
     }
 
+    /// <summary>
+    /// Returns a new array of the palette's colours. The web palette holds the named colours of
+    /// System.Drawing.Color, sorted by alpha, hue, saturation and brightness.
+    /// </summary>
+    public static System.Object[] GetColors(ColorItem palette)
+    {
+        ArrayList colors = (ArrayList)colorArrayList.Clone();
+        colors.Sort(new HsbColorComparer());
+        return colors.ToArray();
+    }
+
     private static ArrayList GetColors()
     {
         Type systemColortype = typeof(System.Drawing.Color);

@@ -764,7 +764,7 @@ internal sealed class ColorCodec
 					{
 						// Blur acts as an alpha scale for the whole shadow; 255 leaves it
 						// unchanged.
-						cm[3, 3] = shadow.Blur / 255f;
+						cm[3, 3] = shadow.Opacity / 255f;
 						ia.ClearColorMatrix();
 						ia.SetColorMatrix(cm, ColorMatrixFlag.Default, ColorAdjustType.Bitmap);
 
@@ -1148,7 +1148,7 @@ internal sealed class ColorCodec
 
 						using (ImageAttributes attributes = new ImageAttributes())
 						{
-							martix[3, 3] = shadow.Blur / 255f;
+							martix[3, 3] = shadow.Opacity / 255f;
 							attributes.ClearColorMatrix();
 							attributes.SetColorMatrix(martix, ColorMatrixFlag.Default, ColorAdjustType.Bitmap);
 

@@ -31,8 +31,8 @@ internal class ColorEditorControl : UserControl
 		InitializeComponent();
 		this.editorService = editorService;
 		customPanel.ColorSelected += new ColorSelectedHandler(OnColorSelected);
-		webPanel.AddColorSelected(new ColorSelectedHandler(OnColorSelected));
-		systemPanel.AddColorSelected(new ColorSelectedHandler(OnColorSelected));
+		webPanel.ColorSelected += new ColorSelectedHandler(OnColorSelected);
+		systemPanel.ColorSelected += new ColorSelectedHandler(OnColorSelected);
 	}
 
 	public void SelectColor(Color colorValue)
@@ -62,7 +62,7 @@ internal class ColorEditorControl : UserControl
 
 	public ColorItem GetSelectedNamedColor()
 	{
-		return webPanel.OwnerDrawStyle;
+		return webPanel.Palette;
 	}
 
 	public void SetSelectedNamedColor(ColorItem palette)
@@ -80,8 +80,8 @@ internal class ColorEditorControl : UserControl
 			// Removing a new delegate instance works because delegate equality compares the target
 			// and the method.
 			customPanel.ColorSelected -= new ColorSelectedHandler(OnColorSelected);
-			webPanel.RemoveColorSelected(new ColorSelectedHandler(OnColorSelected));
-			systemPanel.RemoveColorSelected(new ColorSelectedHandler(OnColorSelected));
+			webPanel.ColorSelected -= new ColorSelectedHandler(OnColorSelected);
+			systemPanel.ColorSelected -= new ColorSelectedHandler(OnColorSelected);
 
 			if (components != null)
 			{

@@ -530,7 +530,7 @@ internal partial class ChartDesigner : ControlDesigner
 		if (iChartControl == null)
 			return null;
 
-		return iChartControl.GetLayoutManager().GetElementAt(point.X, point.Y);
+		return iChartControl.GetLayoutManager().HitTest(point.X, point.Y);
 	}
 		
 	/// <summary>

@@ -39,7 +39,7 @@ partial class ExtendOnlinePanel : LicensePanelBase
             this.progressTimer.Tick += new EventHandler(this.OnTimerTick);
         }
 
-        this.errorPicture.Image = ImageResources.GetPicture01();
+        this.errorPicture.Image = ImageResources.GetPicture06();
         
         this.limits = limits;
     }
@@ -76,7 +76,7 @@ partial class ExtendOnlinePanel : LicensePanelBase
         this.statusLabel.Name = StringDecoder.a("ᓈᓎᓡᓝᓎᓗᓍᓒᓗᓐᒷᓘᓝᓒᓌᓎ");
         this.statusLabel.Size = new System.Drawing.Size(4, 17);
         this.statusLabel.TabIndex = 1;
-        this.statusLabel.h(true);
+        this.statusLabel.UseMediumFont = true;
         // 
         // errorPanel
         // 
@@ -115,7 +115,7 @@ partial class ExtendOnlinePanel : LicensePanelBase
         this.errorLabel.Size = new System.Drawing.Size(341, 72);
         this.errorLabel.TabIndex = 2;
         this.errorLabel.Text = StringDecoder.a("ᒌᒾᒲᓈᒮᓡᓝᓎᓗᓜᓒᓘᓗᒸᓗᓕᓒᓗᓎᒮᓛᓛᓘᓛᓜ");
-        this.errorLabel.h(true);
+        this.errorLabel.UseMediumFont = true;
         // 
         // resultLabel
         // 
@@ -126,7 +126,7 @@ partial class ExtendOnlinePanel : LicensePanelBase
         this.resultLabel.Size = new System.Drawing.Size(122, 17);
         this.resultLabel.TabIndex = 4;
         this.resultLabel.Text = StringDecoder.a("ᒌᒾᒲᓈᒮᓡᓝᓎᓗᓜᓒᓘᓗᒼᓞᓌᓌᓎᓜᓜ");
-        this.resultLabel.h(true);
+        this.resultLabel.UseMediumFont = true;
         this.resultLabel.Visible = false;
         // 
         // ExtendOnlinePanel
@@ -152,7 +152,7 @@ partial class ExtendOnlinePanel : LicensePanelBase
             for (int i = 0; i < requests.Length; i++)
             {
                 ServerExtendRequest request = requests[i];
-                if (request.Handle != null && !request.Handle.a())
+                if (request.Handle != null && !request.Handle.IsCompleted)
                     request.Handle.Cancel();
             }
         }
@@ -213,7 +213,7 @@ partial class ExtendOnlinePanel : LicensePanelBase
     }
     private void OnOkClick(object sender, EventArgs e)
     {
-        this.RunCommand((bX)0x80001);
+        this.RunCommand((PanelCommand)0x80001);
     }
     private void OnCancelClick(object sender, EventArgs e)
     {
@@ -225,12 +225,12 @@ partial class ExtendOnlinePanel : LicensePanelBase
         for (int i = 0; i < this.requests.Length; i++)
         {
             ServerExtendRequest request = this.requests[i];
-            flag &= request.Handle.a();
+            flag &= request.Handle.IsCompleted;
         }
         
         if (flag)
         {
-            this.RunCommand((bX)0x80002);
+            this.RunCommand((PanelCommand)0x80002);
         }
         else
         {
@@ -259,7 +259,7 @@ partial class ExtendOnlinePanel : LicensePanelBase
         for (int i = 0; i < this.requests.Length; i++)
         {
             ServerExtendRequest request = this.requests[i];
-            if (request.Handle != null && !request.Handle.a())
+            if (request.Handle != null && !request.Handle.IsCompleted)
             {
                 return;
             }
@@ -270,7 +270,7 @@ partial class ExtendOnlinePanel : LicensePanelBase
     }
     private void OnBackClick(object sender, EventArgs e)
     {
-        this.RunCommand((bX)3);
+        this.RunCommand((PanelCommand)3);
     }
     private void OnRetryClick(object sender, EventArgs e)
     {
@@ -292,7 +292,7 @@ partial class ExtendOnlinePanel : LicensePanelBase
     private void OnDetailsClick(object sender, EventArgs e)
     {
         ValidationRecordCollection records = new ValidationRecordCollection(new ValidationRecord[]{
-            this.GetSkinHost().b().a()
+            this.GetSkinHost().Context.GetLastRecord()
         });
         
         this.NavigateToPanel(new LicenseValidationDialog(null, null, LocalizedText.a(StringDecoder.a("ᒾᒲᓈᒮᓛᓛᓘᓛᓜᒬᓘᓗᓗᓎᓌᓝᓒᓗᓐᒽᓘᒼᓎᓛᓟᓎᓛ")), records, true), null);

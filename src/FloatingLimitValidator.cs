@@ -27,9 +27,9 @@ internal sealed partial class FloatingLicenseClient : IDisposable
         _stopEvent = new ManualResetEvent(false);
         _stoppedEvent = new ManualResetEvent(false);
         _limit = limit;
-        _localEndPoint = new IPEndPoint(IPAddress.Any, limit.d());
-        _broadcastEndPoint = new IPEndPoint(IPAddress.Broadcast, limit.d());
-        _multicastEndPoint = new IPEndPoint(new IPAddress(0xE0E0E0E0L), limit.d());
+        _localEndPoint = new IPEndPoint(IPAddress.Any, limit.Port);
+        _broadcastEndPoint = new IPEndPoint(IPAddress.Broadcast, limit.Port);
+        _multicastEndPoint = new IPEndPoint(new IPAddress(0xE0E0E0E0L), limit.Port);
     }
 
     private void Dispose(bool disposing)
@@ -87,12 +87,12 @@ internal sealed partial class FloatingLicenseClient : IDisposable
 
     private static bool VerifySignature(NetworkMessage message)
     {
-        byte[] signature = message.j();
-        message.k(null);
+        byte[] signature = message.Signature;
+        message.Signature = null;
 
         using (RSACryptoServiceProvider rsa = CreateVerifier())
         {
-            return rsa.VerifyData(message.m(null), new SHA1Managed(), signature);
+            return rsa.VerifyData(message.ToBytes(), new SHA1Managed(), signature);
         }
     }
 
@@ -192,18 +192,18 @@ internal sealed partial class FloatingLicenseClient : IDisposable
             return OnValidation(aK.NoMachinesFound, aJ.NotValidated);
 
         NetworkMessage msg = new NetworkMessage(NetworkMessageType.Validate);
-        msg.g()[StringDecoder.a("ᒵᓒᓌᓎᓗᓜᓎᒲᓍ")] = _limit.License.B();
-        msg.g()[StringDecoder.a("ᒵᓒᓖᓒᓝᒲᓍ")] = _limit.e();
+        msg.Values[StringDecoder.a("ᒵᓒᓌᓎᓗᓜᓎᒲᓍ")] = _limit.License.LicenseId;
+        msg.Values[StringDecoder.a("ᒵᓒᓖᓒᓝᒲᓍ")] = _limit.Id;
 
         using (MemoryStream ms = new MemoryStream())
         {
-            _limit.License.w().T(ms, false);
-            msg.i(ms.ToArray());
+            _limit.License.LicenseFile.WriteTo(ms, false);
+            msg.Payload = ms.ToArray();
         }
 
         NetworkMessage reply;
 
-        return a(msg, timeout, out reply);
+        return SendAndReceive(msg, timeout, out reply);
     }
 
     public aJ Query(int timeout)
@@ -212,7 +212,7 @@ internal sealed partial class FloatingLicenseClient : IDisposable
 
         NetworkMessage reply;
 
-        return a(msg, timeout, out reply);
+        return SendAndReceive(msg, timeout, out reply);
     }
 
     private aJ OnValidation(aK status, aJ type)
@@ -230,7 +230,7 @@ internal sealed partial class FloatingLicenseClient : IDisposable
     {
         SecurityChecks.IsCallerAssignableTo(typeof(FloatingLimit));
 
-        lock (ActionDispatcher.art)
+        lock (ActionDispatcher.SyncRoot)
         {
             if (_thread == null)
             {
@@ -244,7 +244,7 @@ internal sealed partial class FloatingLicenseClient : IDisposable
 
     private void Run()
     {
-        int wait = Math.Max(1000, _limit.l() * 500);
+        int wait = Math.Max(1000, _limit.RenewInterval * 500);
 
         while (!_stopEvent.WaitOne(wait, true))
         {
@@ -252,19 +252,19 @@ internal sealed partial class FloatingLicenseClient : IDisposable
 
             NetworkMessage message = new NetworkMessage(NetworkMessageType.Renew);
 
-            while (!time.Expired && !cfc(message))
+            while (!time.Expired && !Renew(message))
             {
                 Thread.Sleep(1000);
             }
 
             if (time.Expired)
             {
-                ActionDispatcher.a(null, new bc(_limit.License, null, null));
+                ActionDispatcher.RaiseValidated(null, new ValidationEventArgs(_limit.License, null, null));
                 break;
             }
         }
 
-        lock (ActionDispatcher.art)
+        lock (ActionDispatcher.SyncRoot)
             _thread = null;
 
         _stoppedEvent.Set();

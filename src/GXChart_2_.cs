@@ -53,6 +53,25 @@ internal sealed class ProxySettings
         }
     }
 
+    /// <summary>
+    /// The user's own folder for licensing data: the cache of license files that could not be
+    /// saved where they were, under the local application data folder.
+    /// </summary>
+    public static string GetUserSettingsPath() {
+        return Path.Combine( Environment.GetFolderPath( Environment.SpecialFolder.LocalApplicationData ), StringDecoder.a( "ᓁᒱᒮᒸᒉᒲᒷᒬᓅᒼᓑᓊᓛᓎᓍᒵᓒᓌᓎᓗᓜᓎᓜ" ) );
+    }
+
+    /// <summary>
+    /// The folder a license file imported by the user is copied to: the shared license folder
+    /// (FileConfigFilePath), which the license search probes. It is created when missing.
+    /// </summary>
+    public static string GetUserStore() {
+        string path = FileConfigFilePath;
+        if( !Directory.Exists( path ) )
+            Directory.CreateDirectory( path );
+        return path;
+    }
+
     public static string FileConfigFilePath {
         get {
             if( configFilePath == null ) {
@@ -81,7 +100,7 @@ internal sealed class ProxySettings
                         if( fullPath == null )
                             fullPath = Path.Combine( Environment.GetFolderPath( Environment.SpecialFolder.CommonApplicationData ), StringDecoder.a( "ᓁᒱᒮᒸᒉᒲᒷᒬᓅᒼᓑᓊᓛᓎᓍᒵᓒᓌᓎᓗᓜᓎᓜ" ) );
 
-                        fullPath = ValueConverter.cgi( fullPath );
+                        fullPath = ValueConverter.GetConfigFilePath( fullPath );
                         configFilePath = fullPath;
                     }
                 } finally {
@@ -115,11 +134,11 @@ internal sealed class ProxySettings
                                     string autoConfigUrl = key.GetValue( StringDecoder.a( "ᒹᓛᓘᓡᓢᒹᓊᓜᓜᓠᓘᓛᓍ" ) ) as string;
                                     string ignoreAddrstr = key.GetValue( StringDecoder.a( "ᒹᓛᓘᓡᓢᒪᓍᓍᓛᓎᓜᓜ" ) ) as string;
 
-                                    ValueConverter.a( mode, out mode, out proxy );
+                                    ValueConverter.SplitCredentials( mode, out mode, out proxy );
                                     // This path returns the registry-built proxy directly without
                                     // storing it in defaultWebProxy, so the registry is reread on
                                     // every call while the configuration has no proxy.
-                                    return ValueConverter.a( ignoreAddrstr, mode, autoConfigUrl, proxy );
+                                    return ValueConverter.CreateCredentialedProxy( ignoreAddrstr, mode, autoConfigUrl, proxy );
                                 }
                             } finally {
                                 if( key != null )
@@ -278,10 +297,10 @@ internal sealed class ProxyConfigSectionHandler : IConfigurationSectionHandler
                     // The proxy address is parsed from the mode string only when none is given
                     // explicitly.
                     if( proxyAddr == null && mode != null )
-                        ValueConverter.a( mode, out mode, out proxyAddr );
+                        ValueConverter.SplitCredentials( mode, out mode, out proxyAddr );
 
                     // A later proxy element replaces an earlier one.
-                    parentSettings.Proxy = ValueConverter.a( ignoreAddr, mode, scriptLoc, proxyAddr );
+                    parentSettings.Proxy = ValueConverter.CreateCredentialedProxy( ignoreAddr, mode, scriptLoc, proxyAddr );
                     continue;
                 }
 
@@ -325,7 +344,7 @@ internal sealed class ProxyConfigSectionHandler : IConfigurationSectionHandler
 
                     try {
                         if( keyName != null ) {
-                            RegistryKey key = ValueConverter.a( keyName, false );
+                            RegistryKey key = ValueConverter.OpenRegistryKey( keyName, false );
                             try {
                                 if( key != null ) {
                                     foreach( string prop in key.GetValueNames() ) {
@@ -353,7 +372,7 @@ internal sealed class ProxyConfigSectionHandler : IConfigurationSectionHandler
                                     key.Close();
                             }
                         } else if( value.StartsWith( StringDecoder.a( "ᓛᓎᓐᓒᓜᓝᓛᓢᒣ" ) ) ) {
-                            RegistryKey key = ValueConverter.a( value, false );
+                            RegistryKey key = ValueConverter.OpenRegistryKey( value, false );
                             try {
                                 if( key != null )
                                     value = key.GetValue( null ) as string;
@@ -506,11 +525,11 @@ internal sealed class LicensedResourceHandler : ProtocolBase {
         // Falls back to the ambient context; null is returned when no context or licence is
         // available, so callers must handle a null stream.
         if( ctx == null )
-            ctx = LicenseContext.a();
-        if( ctx == null || ctx.a() == null )
+            ctx = LicenseContext.GetCurrent();
+        if( ctx == null || ctx.GetLicense() == null )
             return null;
 
-        SecureLicense lic = ctx.a();
+        SecureLicense lic = ctx.GetLicense();
 
         byte[] data;
         int stReal = 0;
@@ -520,9 +539,9 @@ internal sealed class LicensedResourceHandler : ProtocolBase {
         string resour = uri.LocalPath.Substring( stReal );
 
         if( String.Compare( uri.Host, StringDecoder.a( "ᓕᓒᓌᓎᓗᓜᓎ" ), true ) == 0 ) {
-            data = lic.J().c( resour );
-        } else if( lic.w() != null && String.Compare( uri.Host, StringDecoder.a( "ᓕᓒᓌᓎᓗᓜᓎᓏᓒᓕᓎ" ), true ) == 0 ) {
-            data = lic.w().B().c( resour );
+            data = lic.Resources.GetData( resour );
+        } else if( lic.LicenseFile != null && String.Compare( uri.Host, StringDecoder.a( "ᓕᓒᓌᓎᓗᓜᓎᓏᓒᓕᓎ" ), true ) == 0 ) {
+            data = lic.LicenseFile.Resources.GetData( resour );
         } else {
             return null;
         }
@@ -535,6 +554,6 @@ internal sealed class LicensedResourceHandler : ProtocolBase {
 
     public Stream GetResourceStream( Uri uri ) {
         // Resolves the context itself each time rather than accepting one from the caller.
-        return GetLicensedStream( uri, ActionDispatcher.a() );
+        return GetLicensedStream( uri, ActionDispatcher.GetCurrentContext() );
     }
 }

@@ -126,7 +126,7 @@ internal sealed partial class LicenseContext : System.ComponentModel.LicenseCont
 		ProductAttribute aTag = (ProductAttribute)Attribute.GetCustomAttribute(this.licensedType.Assembly, typeof(ProductAttribute));
 		byte[] data;
 		if (aTag != null)
-			data = BrowserLauncher.cfw(BrowserLauncher.a(aTag.a, "xp1ŕ\"ŽĘˇ\u012CżìŤĂ/­ĺöőĹ,Ű÷Ŕßž¨#7ś\u0151ů\u0360G@b&\u034A$¨Î??н><ĽÎҤ 4Ě\u0358\u0374îŘ7,ĆżŚarŕyAqŰ:¤­ľŔ$ÍȰAżˇP÷<ʸſG\u0377\u0363<ÁŞTô3Ψźµ3Ă؆9ăťbű¤|6@@;Ťě0Ĺßâůť-ćĺü\u0364aźg÷ÚÖ_ô \u034Cţ!Ţű\u034DÂźýĘ\u0358\u036C8\u0363[őţýŮüťoâ?ÍÖçƞγ˘9\u0370Ę@ĆÍ\u034Cű1ľ§ ×z«\u031Açăüaű'\u0377÷¨>{\u0356{Êňë3ÜFÉ×\u035Căxź;\u036Fý)ýŰúĺĆ߶ŤÚ\u031Cř<˩\u0356cŐ@ř\u031C{\u0364@ßgmŞ aîO[.ŹŚďÇ<\u0372\u035Cę?×µ®3À¤\"Ř?\u0350®\u035006ߋ´U{̺ߤ\u0376\u0365}ĘXÁýř°]\u033A}"));
+			data = BrowserLauncher.Inflate(BrowserLauncher.Unscramble(aTag.a, "xp1ŕ\"ŽĘˇ\u012CżìŤĂ/­ĺöőĹ,Ű÷Ŕßž¨#7ś\u0151ů\u0360G@b&\u034A$¨Î??н><ĽÎҤ 4Ě\u0358\u0374îŘ7,ĆżŚarŕyAqŰ:¤­ľŔ$ÍȰAżˇP÷<ʸſG\u0377\u0363<ÁŞTô3Ψźµ3Ă؆9ăťbű¤|6@@;Ťě0Ĺßâůť-ćĺü\u0364aźg÷ÚÖ_ô \u034Cţ!Ţű\u034DÂźýĘ\u0358\u036C8\u0363[őţýŮüťoâ?ÍÖçƞγ˘9\u0370Ę@ĆÍ\u034Cű1ľ§ ×z«\u031Açăüaű'\u0377÷¨>{\u0356{Êňë3ÜFÉ×\u035Căxź;\u036Fý)ýŰúĺĆ߶ŤÚ\u031Cř<˩\u0356cŐ@ř\u031C{\u0364@ßgmŞ aîO[.ŹŚďÇ<\u0372\u035Cę?×µ®3À¤\"Ř?\u0350®\u035006ߋ´U{̺ߤ\u0376\u0365}ĘXÁýř°]\u033A}"));
 		else
 			throw new SecureLicenseException("003-Unable to retrieve embedded licensing bundleB", (Exception)null, ErrorSeverity.Critical, new object[] { licensedType.Assembly });
 		int index = 0;
@@ -306,7 +306,7 @@ internal sealed partial class LicenseContext : System.ComponentModel.LicenseCont
 				if (secureLicense != this.primaryLicense)
 					((IDisposable)secureLicense).Dispose();
 			}
-			else if (any is LicenseFile file && (this.primaryLicense == null || this.primaryLicense.w() != file))
+			else if (any is LicenseFile file && (this.primaryLicense == null || this.primaryLicense.LicenseFile != file))
 				((IDisposable)file).Dispose();
 		}
 	}
@@ -575,7 +575,7 @@ internal sealed partial class LicenseContext : System.ComponentModel.LicenseCont
 		}
 	}
 
-	public bool RegisterPageHandlers(string content, string contentType, Control control, aY status, bool showOnce)
+	public bool RegisterPageHandlers(string content, string contentType, Control control, PanelPlacement status, bool showOnce)
 	{
 		if (this.pageHandlers == null)
 			this.pageHandlers = new Hashtable();
@@ -686,7 +686,7 @@ internal sealed partial class LicenseContext : System.ComponentModel.LicenseCont
 
 	internal void BindLicense(SecureLicense license)
 	{
-		if (!SecurityChecks.IsCalledFromCallingAssembly() || license != null && license.ac())
+		if (!SecurityChecks.IsCalledFromCallingAssembly() || license != null && license.IsRejected)
 		{
 			this.primaryLicense = (SecureLicense)null;
 			this.license = (SecureLicense)null;
@@ -700,7 +700,7 @@ internal sealed partial class LicenseContext : System.ComponentModel.LicenseCont
 
 	internal void ActivateLicense(SecureLicense license)
 	{
-		if (!SecurityChecks.IsCalledFromCallingAssembly() || license != null && license.ac())
+		if (!SecurityChecks.IsCalledFromCallingAssembly() || license != null && license.IsRejected)
 		{
 			this.license = (SecureLicense)null;
 		}
@@ -713,11 +713,11 @@ internal sealed partial class LicenseContext : System.ComponentModel.LicenseCont
 
 			if (license != null)
 			{
-				this.licenses.f(license);
+				this.licenses.AddUnique(license);
 				this.LoadLicenseData((object)license);
 				((IChangeNotifier)license).MakeReadOnly();
 				if (this.theme == null)
-					this.theme = license.w().Theme();
+					this.theme = license.LicenseFile.Theme;
 			}
 		}
 	}
@@ -748,16 +748,16 @@ internal sealed partial class LicenseContext : System.ComponentModel.LicenseCont
 	{
 		if (!this.CanRun())
 			return PanelCommand.Cancel;
-		this.theme = ((Limit)(object)source).License.w().Theme();
+		this.theme = ((Limit)(object)source).License.LicenseFile.Theme;
 		LicenseForm licenseForm = this.GetForm();
 		lock (this)
 		{
-			licenseForm.a(this.theme);
+			licenseForm.Theme = this.theme;
 			licenseForm.ShowPanelById(source, panelId);
 		}
 		if (!licenseForm.Visible)
 			licenseForm.ShowDialog();
-		return licenseForm.CurrentResult();
+		return licenseForm.CurrentResult;
 	}
 
 	private LicenseForm GetForm()
@@ -781,7 +781,7 @@ internal sealed partial class LicenseContext : System.ComponentModel.LicenseCont
 		LicenseForm licenseForm = this.GetForm();
 		try
 		{
-			licenseForm.a(this.theme);
+			licenseForm.Theme = this.theme;
 			licenseForm.ShowPanelWithPush((LicensePanelBase)new LicenseValidationDialog(title, message, details, recordList), false);
 			licenseForm.ShowDialog();
 		}
@@ -810,7 +810,7 @@ internal sealed partial class LicenseContext : System.ComponentModel.LicenseCont
 		if (!this.CanRun())
 			return PanelCommand.Cancel;
 		LicenseForm licenseForm = this.GetForm();
-		licenseForm.a(this.theme);
+		licenseForm.Theme = this.theme;
 		licenseForm.ShowPanelWithPush(panel, true);
 		if (!licenseForm.Visible)
 			licenseForm.ShowDialog();
@@ -840,9 +840,9 @@ internal sealed partial class LicenseContext : System.ComponentModel.LicenseCont
 		this.validating = true;
 		this.EnsureContextRecord(record);
 		if (this.contextRecord == null)
-			this.records.c(record);
+			this.records.Add(record);
 		else
-			this.contextRecord.i().c(record);
+			this.contextRecord.Records.Add(record);
 		this.lastRecord = record;
 		return ValidationResult.Invalid;
 	}
@@ -851,13 +851,13 @@ internal sealed partial class LicenseContext : System.ComponentModel.LicenseCont
 	{
 		if (this.contextRecord != null)
 			return;
-		SecureLicense obj = this.license == null ? record.c() as SecureLicense : this.license;
-		if (obj == null && record.c() is Limit)
-			obj = ((Limit)record.c()).License;
+		SecureLicense obj = this.license == null ? record.Source as SecureLicense : this.license;
+		if (obj == null && record.Source is Limit)
+			obj = ((Limit)record.Source).License;
 		if (obj == null)
 			return;
-		string assemblyName1 = obj.w().Location();
-		if (obj.af())
+		string assemblyName1 = obj.LicenseFile.Location;
+		if (obj.IsEmbedded)
 			assemblyName1 = this.licensedType.Assembly.GetName().Name;
 		string assemblyName2 = assemblyName1;
 		if (obj._isCached && !this.HasDelayedLimits())
@@ -872,7 +872,7 @@ internal sealed partial class LicenseContext : System.ComponentModel.LicenseCont
 	(object) obj,
 	(object) assemblyName2
 			});
-		this.records.c(this.contextRecord);
+		this.records.Add(this.contextRecord);
 	}
 
 	public static ValidationResult ReportStaticError(string message, object source, Exception error, ErrorSeverity severity, bool checkRequest, params object[] args)
@@ -902,7 +902,7 @@ internal sealed partial class LicenseContext : System.ComponentModel.LicenseCont
 
 	internal void StartBackgroundThread()
 	{
-		if (this.GetLicense().e() == null)
+		if (this.GetLicense().ReportUrl == null)
 			return;
 		this.backgroundThread = new Thread(new ThreadStart(this.RunBackgroundReport));
 		this.backgroundThread.Start();
@@ -916,7 +916,7 @@ internal sealed partial class LicenseContext : System.ComponentModel.LicenseCont
 			LicenseValuesDictionary valuesDictionary = new LicenseValuesDictionary();
 			valuesDictionary["Hash"] = (object)str;
 			valuesDictionary["Mode"] = (object)"0///0/";
-			this.a("Hash", this.GetLicense().e(), (Limit)null, (SecureLicense)null, valuesDictionary, true);
+			this.ValidationManager.Send("Hash", this.GetLicense().ReportUrl, (Limit)null, (SecureLicense)null, valuesDictionary, true);
 		}
 		catch
 		{
@@ -932,7 +932,7 @@ internal sealed partial class LicenseContext : System.ComponentModel.LicenseCont
 		SecurityChecks.ThrowIfNull((object)limit, "limit");
 		if (this.delayedLimits == null)
 			this.delayedLimits = new Hashtable();
-		ei worker = this.delayedLimits[(object)limit.e()] as ei;
+		ei worker = this.delayedLimits[(object)limit.Id] as ei;
 		if (worker != null)
 			throw new SecureLicenseException("003-Limit state is invalid");
 		worker = new ei();
@@ -941,7 +941,7 @@ internal sealed partial class LicenseContext : System.ComponentModel.LicenseCont
 		worker.thread = new Thread(new ThreadStart(worker.a));
 		worker.thread.IsBackground = true;
 		worker.thread.SetApartmentState(ApartmentState.STA);
-		this.delayedLimits.Add((object)limit.e(), (object)worker);
+		this.delayedLimits.Add((object)limit.Id, (object)worker);
 		if (limit.License._pendingContexts == null)
 			limit.License._pendingContexts = new ArrayList();
 		lock (ActionDispatcher.SyncRoot)
@@ -1011,12 +1011,12 @@ internal sealed partial class LicenseContext : System.ComponentModel.LicenseCont
 
 	internal void RemoveObserver(ValidationWorker worker) => this.observers.Remove((object)worker);
 
-	internal bool ContainsLicense(SecureLicense license) => this.licenses.o(license);
+	internal bool ContainsLicense(SecureLicense license) => this.licenses.Contains(license);
 
 	internal void ApplyNoLicense(NoLicenseException error)
 	{
-		error.c().h(this.licenses);
-		error.c().MakeReadOnly();
+		error.Licenses.AddRange(this.licenses);
+		error.Licenses.MakeReadOnly();
 	}
 
 	[EditorBrowsable(EditorBrowsableState.Never)]
@@ -1027,19 +1027,19 @@ internal sealed partial class LicenseContext : System.ComponentModel.LicenseCont
 		try
 		{
 			SecureLicense secureLicense = value as SecureLicense;
-			if (secureLicense == null || secureLicense.q() == null || secureLicense.q().Length == 0)
+			if (secureLicense == null || secureLicense.Signature == null || secureLicense.Signature.Length == 0)
 				return aX.Invalid;
-			if (!secureLicense.q().EndsWith(Convert.ToBase64String(this.signatureSuffix)))
+			if (!secureLicense.Signature.EndsWith(Convert.ToBase64String(this.signatureSuffix)))
 				return aX.ForeignKey;
 			byte[] numArray1 = this.SerializeLicense((object)secureLicense);
-			byte[] rgbSignature = Convert.FromBase64String(secureLicense.q().Substring(0, secureLicense.q().Length - 24));
+			byte[] rgbSignature = Convert.FromBase64String(secureLicense.Signature.Substring(0, secureLicense.Signature.Length - 24));
 			SHA1Managed oHash = new SHA1Managed();
 			using (RSACryptoServiceProvider cryptoServiceProvider = this.CreateRsaProvider(this.publicKeyModulus, true))
 				return cryptoServiceProvider.VerifyData(numArray1, (object)oHash, rgbSignature) ? aX.Valid : aX.Invalid;
 		}
 		catch (Exception ex)
 		{
-			if (this.request.GetAllowCopy())
+			if (this.GetRequest().GetAllowCopy())
 				this.ReportError("385-Unable to display a dialog", (object)this, ex, ErrorSeverity.High);
 			return aX.Invalid;
 		}
@@ -1071,7 +1071,7 @@ internal sealed partial class LicenseContext : System.ComponentModel.LicenseCont
 			}
 			catch (Exception ex)
 			{
-				if (this.request.GetAllowCopy())
+				if (this.GetRequest().GetAllowCopy())
 					this.ReportError("385-Unable to display a dialog", (object)this, ex, ErrorSeverity.High);
 				try
 				{
@@ -1080,7 +1080,7 @@ internal sealed partial class LicenseContext : System.ComponentModel.LicenseCont
 				}
 				catch (Exception ex2)
 				{
-					if (this.request.GetAllowCopy())
+					if (this.GetRequest().GetAllowCopy())
 						this.ReportError("385-Unable to display a dialog", (object)this, ex2, ErrorSeverity.High);
 					throw;
 				}
@@ -1125,7 +1125,7 @@ internal sealed partial class LicenseContext : System.ComponentModel.LicenseCont
 					rijndaelManaged.Key = this.sessionKey;
 					destinationArray = rijndaelManaged.CreateDecryptor().TransformFinalBlock(this.serializationKey, 0, this.serializationKey.Length);
 				}
-				secureLicense.aA(xmlTextWriter, 2, destinationArray);
+				secureLicense.WriteSignedXml(xmlTextWriter, 2, destinationArray);
 			}
 			finally
 			{
@@ -1145,7 +1145,7 @@ internal sealed partial class LicenseContext : System.ComponentModel.LicenseCont
 			return false;
 		try
 		{
-			if (SecurityChecks.IsCalledFromCallingAssembly() && secureLicense2.ab())
+			if (SecurityChecks.IsCalledFromCallingAssembly() && secureLicense2.IsSealed)
 			{
 				byte[] destinationArray = (byte[])null;
 				try
@@ -1156,7 +1156,7 @@ internal sealed partial class LicenseContext : System.ComponentModel.LicenseCont
 						rijndaelManaged.Key = this.sessionKey;
 						destinationArray = rijndaelManaged.CreateDecryptor().TransformFinalBlock(this.serializationKey, 0, this.serializationKey.Length);
 					}
-					secureLicense2.az(destinationArray);
+					secureLicense2.Unseal(destinationArray);
 				}
 				finally
 				{
@@ -1164,7 +1164,7 @@ internal sealed partial class LicenseContext : System.ComponentModel.LicenseCont
 						Array.Clear((Array)destinationArray, 0, destinationArray.Length);
 				}
 			}
-			return !secureLicense2.ab();
+			return !secureLicense2.IsSealed;
 		}
 		catch (Exception ex)
 		{
@@ -1178,7 +1178,7 @@ internal sealed partial class LicenseContext : System.ComponentModel.LicenseCont
 	{
 		if (!(value is SecureLicense secureLicense))
 			return;
-		if (SecurityChecks.IsCalledFromCallingAssembly() && !secureLicense.ab())
+		if (SecurityChecks.IsCalledFromCallingAssembly() && !secureLicense.IsSealed)
 		{
 			byte[] destinationArray = (byte[])null;
 			try
@@ -1189,7 +1189,7 @@ internal sealed partial class LicenseContext : System.ComponentModel.LicenseCont
 					rijndaelManaged.Key = this.sessionKey;
 					destinationArray = rijndaelManaged.CreateDecryptor().TransformFinalBlock(this.serializationKey, 0, this.serializationKey.Length);
 				}
-				secureLicense.aC(destinationArray);
+				secureLicense.Seal(destinationArray);
 			}
 			finally
 			{
@@ -1221,7 +1221,7 @@ internal sealed partial class LicenseContext : System.ComponentModel.LicenseCont
 	public bool TryValidate(string limitId, ExtendableLimit2 limit, out int usageValue)
 	{
 		DateTime resetDate;
-		if (!this.a(limitId, limit, out usageValue, out resetDate))
+		if (!this.DecodeExtensionCode(limitId, limit, out usageValue, out resetDate))
 		{
 			LicenseContext.ReportStaticError("367-The usage attempt exceeded the limit", (object)limit, false, new object[0]);
 			return false;
@@ -1243,13 +1243,13 @@ internal sealed partial class LicenseContext : System.ComponentModel.LicenseCont
 		bytes[1] ^= num;
 		bytes[2] ^= num;
 		bytes[3] ^= num;
-		return BrowserLauncher.a(bytes, limit.License.U().t());
+		return BrowserLauncher.EncodeBytes(bytes, limit.License.U().t());
 	}
 
 	public string BuildActivationKey(ActivationLimit limit)
 	{
 		SecurityChecks.ThrowIfNull((object)limit, "limit");
-		int length = BrowserLauncher.b(limit.License.V());
+		int length = BrowserLauncher.ShortHash(limit.License.V());
 		long ticks = this.activationTicks;
 		if (ticks == 0L)
 		{
@@ -1257,8 +1257,8 @@ internal sealed partial class LicenseContext : System.ComponentModel.LicenseCont
 			ticks = this.activationTicks;
 		}
 		int num = -1;
-		if (limit.E() != null)
-			num = BrowserLauncher.b(limit.E().m());
+		if (limit.MachineProfile != null)
+			num = BrowserLauncher.ShortHash(limit.MachineProfile);
 		byte[] numArray1 = new byte[12];
 		Array.Copy((Array)BitConverter.GetBytes(length), 0, (Array)numArray1, 0, 2);
 		Array.Copy((Array)BitConverter.GetBytes(num), 0, (Array)numArray1, 2, 2);
@@ -1278,7 +1278,7 @@ internal sealed partial class LicenseContext : System.ComponentModel.LicenseCont
 		destinationArray[0] = (byte)63;
 		Array.Copy((Array)numArray1, 0, (Array)destinationArray, 1, numArray1.Length);
 		Array.Copy((Array)numArray1, 0, (Array)destinationArray, 17, 1);
-		StringBuilder stringBuilder = new StringBuilder(BrowserLauncher.a(destinationArray, limit.License.U().t(), -1, 0, destinationArray.Length, true));
+		StringBuilder stringBuilder = new StringBuilder(BrowserLauncher.EncodeBytes(destinationArray, limit.License.U().t(), -1, 0, destinationArray.Length, true));
 		for (int index = 5; index < stringBuilder.Length; index += 6)
 			stringBuilder.Insert(index, '-');
 		if (limit.License.U().f() != null && limit.License.U().f().IndexOf('-') == -1)
@@ -1303,7 +1303,7 @@ internal sealed partial class LicenseContext : System.ComponentModel.LicenseCont
 			}
 			catch (Exception ex)
 			{
-				ErrorReporter.a(ex);
+				ErrorReporter.Report(ex);
 			}
 		}
 		return false;
@@ -1314,10 +1314,10 @@ internal sealed partial class LicenseContext : System.ComponentModel.LicenseCont
 		SecurityChecks.ThrowIfNull((object)file, "file");
 		this.ReportError("6709-License file was used to license the product", (object)this.license, (Exception)null, ErrorSeverity.Low);
 		this.licenseFile = file;
-		this.boundLicense = licenseId == null ? (SecureLicense)null : file.Licenses().d(licenseId);
+		this.boundLicense = licenseId == null ? (SecureLicense)null : file.Licenses[licenseId];
 		if (this.boundLicense != null)
-			this.licenses.j(this.boundLicense);
-		this.licenseFile.ai(this, false);
+			this.licenses.Add(this.boundLicense);
+		this.licenseFile.MarkUsed(this, false);
 		return ValidationResult.Valid;
 	}
 
@@ -1435,7 +1435,7 @@ internal sealed partial class LicenseContext : System.ComponentModel.LicenseCont
 	private sealed partial class eh
 	{
 		public Control control;
-		public aY status;
+		public PanelPlacement status;
 		public string message;
 		public string pageKey;
 		public SecureLicense pageLicense;

@@ -80,7 +80,7 @@ partial class LicenseExtensionPanel : SidebarLicensePanel
         this.extensionPanel.Controls.Add(this.codesPanel);
         this.extensionPanel.Location = new System.Drawing.Point(13, 176);
         this.extensionPanel.Name = StringDecoder.a("ᓈᓎᓡᓝᓎᓗᓜᓒᓘᓗᓜᒹᓊᓗᓎᓕ");
-        this.extensionPanel.d(true);
+        this.extensionPanel.SetOffsetBackgroundImage(true);
         this.extensionPanel.Size = new System.Drawing.Size(491, 226);
         this.extensionPanel.TabIndex = 1;
         // 
@@ -93,8 +93,8 @@ partial class LicenseExtensionPanel : SidebarLicensePanel
         this.serialCaptionLabel.Size = new System.Drawing.Size(300, 20);
         this.serialCaptionLabel.TabIndex = 3;
         this.serialCaptionLabel.Text = StringDecoder.a("ᒌᒾᒲᓈᒼᓎᓛᓒᓊᓕᒷᓞᓖᓋᓎᓛ");
-        this.serialCaptionLabel.n(null);
-        this.serialCaptionLabel.h(false);
+        this.serialCaptionLabel.LocalizationID = null;
+        this.serialCaptionLabel.UseMediumFont = false;
         // 
         // serialNumberLabel
         // 
@@ -106,9 +106,9 @@ partial class LicenseExtensionPanel : SidebarLicensePanel
         this.serialNumberLabel.Size = new System.Drawing.Size(438, 19);
         this.serialNumberLabel.TabIndex = 2;
         this.serialNumberLabel.Text = StringDecoder.a("ᓁᓁᓁᓁᓁᒖᓁᓁᓁᓁᓁᒖᓁᓁᓁᓁᓁᒖ");
-        this.serialNumberLabel.f(new string[] { StringDecoder.a("ᒰᓕᓊᓜᓜᒹᓊᓗᓎᓕᒱᓒᓐᓑᓕᓒᓐᓑᓝᒽᓎᓡᓝ"), StringDecoder.a("ᒰᓕᓊᓜᓜᒹᓊᓗᓎᓕᒽᓎᓡᓝ") });
-        this.serialNumberLabel.n(null);
-        this.serialNumberLabel.h(false);
+        this.serialNumberLabel.ThemeColor = new string[] { StringDecoder.a("ᒰᓕᓊᓜᓜᒹᓊᓗᓎᓕᒱᓒᓐᓑᓕᓒᓐᓑᓝᒽᓎᓡᓝ"), StringDecoder.a("ᒰᓕᓊᓜᓜᒹᓊᓗᓎᓕᒽᓎᓡᓝ") };
+        this.serialNumberLabel.LocalizationID = null;
+        this.serialNumberLabel.UseMediumFont = false;
         // 
         // codesPanel
         // 
@@ -127,8 +127,8 @@ partial class LicenseExtensionPanel : SidebarLicensePanel
         this.instructionsLabel.Name = StringDecoder.a("ᓈᓎᓡᓝᓎᓗᓜᓒᓘᓗᒷᓘᓝᓒᓌᓎ");
         this.instructionsLabel.Size = new System.Drawing.Size(482, 58);
         this.instructionsLabel.TabIndex = 15;
-        this.instructionsLabel.n(null);
-        this.instructionsLabel.h(true);
+        this.instructionsLabel.LocalizationID = null;
+        this.instructionsLabel.UseMediumFont = true;
         // 
         // titleLabel
         // 
@@ -139,8 +139,8 @@ partial class LicenseExtensionPanel : SidebarLicensePanel
         this.titleLabel.Name = StringDecoder.a("ᓈᓎᓡᓝᓎᓗᓜᓒᓘᓗᒽᓒᓝᓕᓎ");
         this.titleLabel.Size = new System.Drawing.Size(0, 13);
         this.titleLabel.TabIndex = 14;
-        this.titleLabel.n(null);
-        this.titleLabel.h(false);
+        this.titleLabel.LocalizationID = null;
+        this.titleLabel.UseMediumFont = false;
         // 
         // expiredLabel
         // 
@@ -150,8 +150,8 @@ partial class LicenseExtensionPanel : SidebarLicensePanel
         this.expiredLabel.Name = StringDecoder.a("ᓈᓎᓡᓙᓒᓛᓎᓍᒷᓘᓝᓒᓌᓎ");
         this.expiredLabel.Size = new System.Drawing.Size(482, 61);
         this.expiredLabel.TabIndex = 15;
-        this.expiredLabel.n(null);
-        this.expiredLabel.h(true);
+        this.expiredLabel.LocalizationID = null;
+        this.expiredLabel.UseMediumFont = true;
         // 
         // purchaseButton
         // 
@@ -208,7 +208,7 @@ partial class LicenseExtensionPanel : SidebarLicensePanel
                     // A rejected code, or any exception for that box (including a Tag that is not
                     // an ExtendableLimit2), marks the whole attempt failed. The remaining boxes
                     // are still tried.
-                    if (!limit.ExtendByCode(SkinHost.b(), textBox.Text))
+                    if (!limit.ExtendByCode(SkinHost.Context, textBox.Text))
                         success = false;
                 }
                 catch
@@ -224,7 +224,7 @@ partial class LicenseExtensionPanel : SidebarLicensePanel
         {
             if (codeProvided)
             {
-                this.RunCommand((bX)1);
+                this.RunCommand((PanelCommand)1);
                 return;
             }
         }
@@ -257,13 +257,13 @@ partial class LicenseExtensionPanel : SidebarLicensePanel
                 codeInputAllowed = true;
             
             if (purchaseUrl == null && limit.PurchaseUrl != null)
-                purchaseUrl = ValueConverter.a(limit.PurchaseUrl, this.SkinHost.b()).ToString();
+                purchaseUrl = ValueConverter.ResolveUri(limit.PurchaseUrl, this.SkinHost.Context).ToString();
         }
         
         if (isSubscription)
         {
             this.titleLabel.Text = LocalizedText.a(StringDecoder.a("ᒾᒲᓈᒼᓞᓋᓜᓌᓛᓒᓙᓝᓒᓘᓗᒽᓒᓝᓕᓎ"));
-            expiredLabel.Text = LocalizedText.a(StringDecoder.a("ᒾᒲᓈᒼᓞᓋᓜᓌᓛᓒᓙᓝᓒᓘᓗᒮᓡᓙᓒᓛᓎᓍ"), (object)this.SkinHost.b().a().f());
+            expiredLabel.Text = LocalizedText.a(StringDecoder.a("ᒾᒲᓈᒼᓞᓋᓜᓌᓛᓒᓙᓝᓒᓘᓗᒮᓡᓙᓒᓛᓎᓍ"), (object)this.SkinHost.Context.License.ProductName);
             if (online && codeInputAllowed)
                 this.instructionsLabel.Text = LocalizedText.a(StringDecoder.a("ᒾᒲᓈᒼᓞᓋᓜᓌᓛᓒᓙᓝᓒᓘᓗᒹᓛᓘᓖᓙᓝ"));
             else if (online)
@@ -274,7 +274,7 @@ partial class LicenseExtensionPanel : SidebarLicensePanel
         else
         {
             this.titleLabel.Text = LocalizedText.a(StringDecoder.a("ᒾᒲᓈᒮᓡᓝᓎᓗᓍᒽᓒᓝᓕᓎ"));
-            expiredLabel.Text = LocalizedText.a(StringDecoder.a("ᒾᒲᓈᒮᓡᓝᓎᓗᓜᓒᓘᓗᒮᓡᓙᓒᓛᓎᓍ"), (object)this.SkinHost.b().a().f());
+            expiredLabel.Text = LocalizedText.a(StringDecoder.a("ᒾᒲᓈᒮᓡᓝᓎᓗᓜᓒᓘᓗᒮᓡᓙᓒᓛᓎᓍ"), (object)this.SkinHost.Context.License.ProductName);
             if (online && codeInputAllowed)
                 this.instructionsLabel.Text = LocalizedText.a(StringDecoder.a("ᒾᒲᓈᒮᓡᓝᓎᓗᓜᓒᓘᓗᒹᓛᓘᓖᓙᓝ"));
             else if (online)
@@ -296,7 +296,7 @@ partial class LicenseExtensionPanel : SidebarLicensePanel
         
         if (codeInputAllowed)
         {
-            Button b = ((LicensePanelBase)this).CreateDefaultButton(StringDecoder.a("ᒌᒾᒲᓈᒮᓡᓝᓎᓗᓍ"));
+            Button b = this.CreateDefaultButton(StringDecoder.a("ᒌᒾᒲᓈᒮᓡᓝᓎᓗᓍ"));
             b.Click += new System.EventHandler(this.OnExtendClick);
             this.SkinHost.AcceptButton = b;
         }
@@ -311,7 +311,7 @@ partial class LicenseExtensionPanel : SidebarLicensePanel
         // was opened without an automatic extension request.
         if (!this.expiredLabel.Visible)
         {
-            Button b = ((LicensePanelBase)this).CreateDefaultButton(StringDecoder.a("ᒌᒾᒲᓈᒰᓘᒫᓊᓌᓔ"));
+            Button b = this.CreateDefaultButton(StringDecoder.a("ᒌᒾᒲᓈᒰᓘᒫᓊᓌᓔ"));
             b.Click += new System.EventHandler(this.OnCancelClick);
             this.SkinHost.CancelButton = b;
         }
@@ -322,10 +322,10 @@ partial class LicenseExtensionPanel : SidebarLicensePanel
             ExtendableLimit2 limit = (ExtendableLimit2)(object)genericLimit;
             
             ShadowLabel predescription = new ShadowLabel();
-            predescription.f(new string[] { StringDecoder.a("ᒰᓕᓊᓜᓜᒹᓊᓗᓎᓕᒱᓒᓐᓑᓕᓒᓐᓑᓝᒽᓎᓡᓝ"), StringDecoder.a("ᒰᓕᓊᓜᓜᒹᓊᓗᓎᓕᒽᓎᓡᓝ"), StringDecoder.a("ᒽᓎᓡᓝ") });
+            predescription.ThemeColor = new string[] { StringDecoder.a("ᒰᓕᓊᓜᓜᒹᓊᓗᓎᓕᒱᓒᓐᓑᓕᓒᓐᓑᓝᒽᓎᓡᓝ"), StringDecoder.a("ᒰᓕᓊᓜᓜᒹᓊᓗᓎᓕᒽᓎᓡᓝ"), StringDecoder.a("ᒽᓎᓡᓝ") };
             predescription.AutoSize = true;
             predescription.Font = this.serialNumberLabel.Font;
-            predescription.Text = this.SkinHost.b().a(limit);
+            predescription.Text = this.SkinHost.Context.ComputeKey(limit);
             codesPanel.Controls.Add(predescription);
             // Each description is right-aligned in the codes area. The label for it is placed 8 px
             // to its left, and the caption sits at the left edge, all on the same row.
@@ -340,7 +340,7 @@ partial class LicenseExtensionPanel : SidebarLicensePanel
             predescription.Anchor = System.Windows.Forms.AnchorStyles.Right | System.Windows.Forms.AnchorStyles.Top;
 
             ShadowLabel predescriptionSpacer = new ShadowLabel();
-            predescriptionSpacer.Text = String.Format(StringDecoder.a("ᓤᒙᓦᒉᓤᒚᓦᒉᒑᓤᒛᓦᒒ"), isSubscription ? LocalizedText.a(StringDecoder.a("ᒾᒲᓈᒻᓎᓗᓎᓠᒵᓊᓋᓎᓕ")) : LocalizedText.a(StringDecoder.a("ᒾᒲᓈᒮᓡᓝᓎᓗᓍᒵᓊᓋᓎᓕ")), ((Limit)limit).Name, limit.GetUseDescription(this.SkinHost.b()));
+            predescriptionSpacer.Text = String.Format(StringDecoder.a("ᓤᒙᓦᒉᓤᒚᓦᒉᒑᓤᒛᓦᒒ"), isSubscription ? LocalizedText.a(StringDecoder.a("ᒾᒲᓈᒻᓎᓗᓎᓠᒵᓊᓋᓎᓕ")) : LocalizedText.a(StringDecoder.a("ᒾᒲᓈᒮᓡᓝᓎᓗᓍᒵᓊᓋᓎᓕ")), ((Limit)limit).Name, limit.GetUseDescription(this.SkinHost.Context));
             predescriptionSpacer.Location = new Point(0, y + 3);
             predescriptionSpacer.AutoSize = true;
             codesPanel.Controls.Add(predescriptionSpacer);
@@ -353,11 +353,11 @@ partial class LicenseExtensionPanel : SidebarLicensePanel
             // Masks of 41 characters or more get a 12 pt font instead of 14 pt, so the longer code
             // fits the box width.
             codeInput.Font = (limit.CodeMask == null || limit.CodeMask.Length < 41) ? new Font(StringDecoder.a("ᒵᓞᓌᓒᓍᓊᒉᒬᓘᓗᓜᓘᓕᓎ"), 14, FontStyle.Regular) : new Font(StringDecoder.a("ᒵᓞᓌᓒᓍᓊᒉᒬᓘᓗᓜᓘᓕᓎ"), 12, FontStyle.Regular);
-            codeInput.x(limit.CodeMask);
-            codeInput.G(true);
+            codeInput.SetMask(limit.CodeMask);
+            codeInput.SetHideMaskOnLeave(true);
             codeInput.Tag = limit;
             codeInput.BackColor = Color.Transparent;
-            codeInput.b(limit.License.U().t());
+            codeInput.CharacterSet = limit.License.U().t();
             codeInput.SetBounds(0, y, this.codesPanel.Width, codeInput.Height);
             codeInput.BackColor = SystemColors.Window;
             codeInput.Anchor = System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right;
@@ -396,7 +396,7 @@ partial class LicenseExtensionPanel : SidebarLicensePanel
     
     private void OnCancelClick(object sender, EventArgs e)
     {
-        this.RunCommand((bX)3);
+        this.RunCommand((PanelCommand)3);
     }
     
     protected internal override void UpdateFromTheme()

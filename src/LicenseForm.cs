@@ -201,7 +201,7 @@ internal sealed partial class LicenseForm : Form
 		InitializeComponent();
 		this.BackColor = SuperFormTheme.DefaultBaseColor;
 		this.BackgroundImageLayout = ImageLayout.None;
-		this.Icon = ImageResources.GetPicture01();
+		this.Icon = ImageResources.GetIcon14();
 		transitionPicture = new BlurOverlay();
 		transitionPicture.SetBounds(0, 0, m_panelContainer.Width, m_panelContainer.Height);
 		transitionPicture.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left;
@@ -467,7 +467,7 @@ internal sealed partial class LicenseForm : Form
 			return;
 		}
 		m_pendingPanel = null;
-		using (ValueConverter.SetPriority(ThreadPriority.Highest))
+		using (ValueConverter.SetThreadPriorityScope(ThreadPriority.Highest))
 		{
 			Thread.CurrentThread.Priority = ThreadPriority.Highest;
 			Bitmap newPicture = null;
@@ -599,14 +599,14 @@ internal sealed partial class LicenseForm : Form
 	/// </summary>
 	Bitmap CapturePanel()
 	{
-		using (ValueConverter.SetPriority (ThreadPriority.Highest))
+		using (ValueConverter.SetThreadPriorityScope(ThreadPriority.Highest))
 		{
-			Bitmap formPicture = ValueConverter.CaptureControl(mainContentPanel);
+			Bitmap formPicture = ValueConverter.CaptureControlBitmap(mainContentPanel);
 			if (formPicture == null)
 				return null;
 			if (gradientPanel1.Visible)
 			{
-				using (Bitmap footerPicture = ValueConverter.CaptureControl(gradientPanel1))
+				using (Bitmap footerPicture = ValueConverter.CaptureControlBitmap(gradientPanel1))
 				{
 					using (Graphics g = Graphics.FromImage(formPicture))
 						g.DrawImage(footerPicture, gradientPanel1.Location);
@@ -708,8 +708,8 @@ internal sealed partial class LicenseForm : Form
 		}
 		else
 			messagePanel.Visible = (title != null);
-		m_titleLabel.Text = LocalizedText.Format (title);
-		m_messageLabel.Text = LocalizedText.Format (message);
+		m_titleLabel.Text = LocalizedText.Format (title, new object[0]);
+		m_messageLabel.Text = LocalizedText.Format (message, new object[0]);
 
 		// With a message, the title shrinks to 18 pixels to make room for the message line. With
 		// no message, the title uses the full 30 pixels.
@@ -815,12 +815,12 @@ internal sealed partial class LicenseForm : Form
 		Thread.Sleep(10);
 		Application.DoEvents();
 
-		using (ValueConverter.SetPriority (ThreadPriority.Highest))
+		using (ValueConverter.SetThreadPriorityScope(ThreadPriority.Highest))
 		{
 			Bitmap oldFormPicture = CapturePanel();
-			// The backdrop is a grayscale copy of the form with the theme BorderColor laid over it
+			// The backdrop is a blurred copy of the form with the theme BorderColor laid over it
 			// at alpha 64 (about 25%).
-			Bitmap newFormPicture = ColorCodec.MakeGrayscale(oldFormPicture, ColorCodec.GetIntensity(6f));
+			Bitmap newFormPicture = ColorCodec.ConvolveBitmap(oldFormPicture, ColorCodec.GetKernel(6f));
 			using (Graphics g = Graphics.FromImage(newFormPicture))
 			{
 				using (SolidBrush br = new SolidBrush(Color.FromArgb(64, this.Theme.GetColors().GetColor("BorderColor"))))
@@ -865,7 +865,7 @@ internal sealed partial class LicenseForm : Form
 		if (context.LicenseSettings.InvalidMessage != null)
 		{
 			ShadowLabel heading2 = new ShadowLabel();
-			heading2.Text = LocalizedText.Format("LicenseProblem");
+			heading2.Text = LocalizedText.Format("LicenseProblem", new object[0]);
 			heading2.Url = string.Format("{0}", context.LicenseSettings.InvalidMessage);
 			AddBanner(heading2, context.LicenseSettings.InvalidMessage, 0);
 			banners = true;
@@ -875,7 +875,7 @@ internal sealed partial class LicenseForm : Form
 		{
 			ShadowLabel heading = new ShadowLabel();
 			string message = context.LicenseSettings.SerialMessage;
-			heading.Text = LocalizedText.Format("SerialNumberLabel");
+			heading.Text = LocalizedText.Format("SerialNumberLabel", new object[0]);
 			heading.Url = message;
 			string m = message;
 			// Drops the 7-character "Error: " prefix from the shown details. The link keeps the
@@ -935,8 +935,8 @@ internal sealed partial class LicenseForm : Form
 		ShadowLabel sl = banner as Label as ShadowLabel;
 		if (sl != null)
 		{
-			sl.AddUrlClicked(new EventHandler(OnBannerClick));
-			sl.Shadow.Opacity = 32;
+			sl.LinkClicked += new EventHandler(OnBannerClick);
+			sl.DropShadow.Opacity = 32;
 		}
 
 		if (details != null)
@@ -1049,7 +1049,7 @@ internal sealed partial class LicenseForm : Form
 				ShadowLabel shadowLabel = control as ShadowLabel;
 				// Labels that have their own ColorKey keep their colour. Labels with a URL use the
 				// footer message colour.
-				if (shadowLabel == null || shadowLabel.ColorKey == null)
+				if (shadowLabel == null || shadowLabel.ThemeColor == null)
 				{
 					if (shadowLabel == null || shadowLabel.Url == null)
 						control.ForeColor = colors.FindColor ("FooterTextColor", new string[] { "DefaultTextColor" });
@@ -1090,8 +1090,8 @@ internal sealed partial class LicenseForm : Form
 		m_topLeftPicture.Image = m_theme.GetImages().GetImage("PictureImage");
 		if (m_topLeftPicture.Image != null)
 		{
-			if (m_theme.GetProperties().GetValue ("PictureUrl") != null)
-				m_topLeftPicture.Tag = ValueConverter.ToUri(m_theme.GetProperties().GetValue ("PictureUrl"), context);
+			if (m_theme.GetProperties().GetProperty("PictureUrl") != null)
+				m_topLeftPicture.Tag = ValueConverter.ResolveUri(m_theme.GetProperties().GetProperty("PictureUrl"), context);
 			else
 				m_topLeftPicture.Tag = null;
 			// when a new image is chosen, we must resize and center it
@@ -1152,7 +1152,7 @@ internal sealed partial class LicenseForm : Form
 	void OnBackButtonClick(object sender, EventArgs e)
 	{
 		if (m_panel != null)
-			ActionDispatcher.Dispatch(new PanelAction(m_panel));
+			ActionDispatcher.RaiseDiagnostics(new PanelAction(m_panel));
 	}
 
 	private delegate void DisposeCallback(bool disposing);

@@ -341,11 +341,11 @@ internal abstract partial class LicensePanelBase : UserControl
 				ShadowLabel slabel = control as ShadowLabel;
 				if(slabel != null)
 				{
-					if(slabel.UseTitleFont)
+					if(slabel.UseMediumFont)
 						control.Font= SkinHost.TitleFont;
 
-					if(slabel.Colors != null)
-						slabel.ForeColor = this.GetThemeColor(c, slabel.Colors[0], slabel.Colors);
+					if(slabel.ThemeColor != null)
+						slabel.ForeColor = this.GetThemeColor(c, slabel.ThemeColor[0], slabel.ThemeColor);
 				}
 			}
 			else if(control is System.Windows.Forms.RadioButton)
@@ -357,7 +357,7 @@ internal abstract partial class LicensePanelBase : UserControl
 				control.ForeColor = c;
 			}
 			else if(control is SkinnedButton)
-				((SkinnedButton) control).SkinMap = SkinHost.Theme.GetButtonSkin();
+				((SkinnedButton) control).Skin = SkinHost.Theme.GetButtonSkin();
 			else if(control is System.Windows.Forms.Panel)
 			{
 				UpdateControls(control.Controls, control, merge);
@@ -407,8 +407,8 @@ internal abstract partial class LicensePanelBase : UserControl
 							return;
 					}
 
-					license.Save(path, false, 0, false);
-					this.SkinHost.Context.SetLicenseFile(license, null);
+					license.SaveInternal(path, false, 0, false);
+					this.SkinHost.Context.ApplyLicenseFile(license, null);
 
 					this.RunCommand(PanelCommand.Success);
 				}
@@ -422,7 +422,7 @@ internal abstract partial class LicensePanelBase : UserControl
 
 	protected virtual void HandleEula()
 	{
-		LicensePanelBase info = new EulaPanel(ValueConverter.Resolve(this.GetLimit().License.AgreementUrl, SkinHost.Context).ToString(), null);
+		LicensePanelBase info = new EulaPanel(ValueConverter.ResolveUri(this.GetLimit().License.AgreementUrl, SkinHost.Context).ToString(), null);
 		this.NavigateToPanel(info, null);
 	}
 
@@ -430,6 +430,6 @@ internal abstract partial class LicensePanelBase : UserControl
 	{
 		// Limits that are not purchasable silently do nothing.
 		if(this.GetLimit() is IPurchasable)
-			BrowserLauncher.StartDotNetBrowser(ValueConverter.Resolve(((IPurchasable) this.GetLimit()).PurchaseUrl, SkinHost.Context).ToString(), true);
+			BrowserLauncher.StartDotNetBrowser(ValueConverter.ResolveUri(((IPurchasable) this.GetLimit()).PurchaseUrl, SkinHost.Context).ToString(), true);
 	}
 }

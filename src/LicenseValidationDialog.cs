@@ -125,8 +125,8 @@ internal class LicenseValidationDialog : SidebarLicensePanel
 		this.m_Subject.Size = new System.Drawing.Size(482, 71);
 		this.m_Subject.TabIndex = 11;
 		this.m_Subject.Text = "Subject";
-		this.m_Subject.ThemeFont = null;
-		this.m_Subject.Mouse = true;
+		this.m_Subject.LocalizationID = null;
+		this.m_Subject.UseMediumFont = true;
 		// 
 		// m_RecordDetails
 		// 
@@ -243,7 +243,7 @@ internal class LicenseValidationDialog : SidebarLicensePanel
 		this.m_AboutPanel.Controls.Add(this.m_License);
 		this.m_AboutPanel.Location = new System.Drawing.Point(65, 124);
 		this.m_AboutPanel.Name = "m_AboutPanel";
-		this.m_AboutPanel.DesignMode = true;
+		this.m_AboutPanel.SetOffsetBackgroundImage(true);
 		this.m_AboutPanel.Size = new System.Drawing.Size(379, 86);
 		this.m_AboutPanel.TabIndex = 17;
 		// 
@@ -258,8 +258,8 @@ internal class LicenseValidationDialog : SidebarLicensePanel
 		this.m_Resources.Size = new System.Drawing.Size(361, 26);
 		this.m_Resources.TabIndex = 22;
 		this.m_Resources.Text = "Mike Cutler for design assistance with this template.";
-		this.m_Resources.ThemeFont = StringDecoder.Decode("ᒌ");
-		this.m_Resources.Mouse = true;
+		this.m_Resources.LocalizationID = StringDecoder.Decode("ᒌ");
+		this.m_Resources.UseMediumFont = true;
 		this.m_Resources.Click += new System.EventHandler(this.Email);
 		// 
 		// m_Runtime
@@ -273,8 +273,8 @@ internal class LicenseValidationDialog : SidebarLicensePanel
 		this.m_Runtime.Size = new System.Drawing.Size(361, 26);
 		this.m_Runtime.TabIndex = 20;
 		this.m_Runtime.Text = "License Framework by DeployLX, LLC.";
-		this.m_Runtime.ThemeFont = StringDecoder.Decode("ᒌ");
-		this.m_Runtime.Mouse = true;
+		this.m_Runtime.LocalizationID = StringDecoder.Decode("ᒌ");
+		this.m_Runtime.UseMediumFont = true;
 		this.m_Runtime.Click += new System.EventHandler(this.CopyClient);
 		// 
 		// m_License
@@ -288,12 +288,12 @@ internal class LicenseValidationDialog : SidebarLicensePanel
 		this.m_License.Size = new System.Drawing.Size(376, 24);
 		this.m_License.TabIndex = 16;
 		this.m_License.Text = "License!";
-		this.m_License.ThemeFont = null;
-		this.m_License.Mouse = true;
+		this.m_License.LocalizationID = null;
+		this.m_License.UseMediumFont = true;
 		// 
 		// LicenseErrorDialog
 		// 
-		this.CreateDefaultButton(StringDecoder.Decode("ᒭᓎᓏᓊᓞᓕᓝᓀᓊᓛᓗᓒᓗᓐᒲᓌᓘᓗᒕᒭᓎᓏᓊᓞᓕᓝᒲᓌᓘᓗ"));
+		this.SetImageKey(StringDecoder.Decode("ᒭᓎᓏᓊᓞᓕᓝᓀᓊᓛᓗᓒᓗᓐᒲᓌᓘᓗᒕᒭᓎᓏᓊᓞᓕᓝᒲᓌᓘᓗ"));
 		this.Name = "LicenseErrorDialog";
 		this.ContentArea.ResumeLayout(false);
 		this.m_RecordDetail.ResumeLayout(false);
@@ -410,12 +410,12 @@ internal class LicenseValidationDialog : SidebarLicensePanel
 			// now fill the content area.
 			this.Sidebar.Controls.Add(this.m_AboutPanel);
 			this.m_AboutPanel.SetBounds(0, 135, 160, 250);
-			this.m_AboutPanel.DesignMode = false;
+			this.m_AboutPanel.SetOffsetBackgroundImage(false);
 			this.m_Runtime.Font = null;
 			this.m_Resources.Font = null;
 			this.m_License.Left += 10;
-			this.m_Runtime.Mouse = false;
-			this.m_Resources.Mouse = false;
+			this.m_Runtime.UseMediumFont = false;
+			this.m_Resources.UseMediumFont = false;
 			this.m_DetailsLoaded = true;
 			this.m_RecordDetail.Visible = true;
 			// m_Details is null when details are disabled, because the button is then never
@@ -433,28 +433,28 @@ internal class LicenseValidationDialog : SidebarLicensePanel
 		{
 			TextNode content = new TextNode();
 
-			content.SetText(record.Message);
+			content.Text = record.Message;
 			// Only top-level records start expanded, and Low severity ones stay collapsed even
 			// there; the recursion below passes false for every nested level.
-			content.SetEnabled(expanded && ( record.Severity != DeployLX.Licensing.v3.ErrorSeverity.Low ));
+			content.Enabled = expanded && ( record.Severity != DeployLX.Licensing.v3.ErrorSeverity.Low );
 			provider.Add2(content);	
 	
 			switch (record.Severity)
 			{
 				case DeployLX.Licensing.v3.ErrorSeverity.High:
-					content.SetIcon(ErrorIcon);
+					content.Icon = ErrorIcon;
 					break;
 				case DeployLX.Licensing.v3.ErrorSeverity.Normal:
-					content.SetIcon(WarningIcon);
+					content.Icon = WarningIcon;
 					break;
 				case DeployLX.Licensing.v3.ErrorSeverity.NotSet:
 				case DeployLX.Licensing.v3.ErrorSeverity.Low:
-					content.SetIcon(InfoIcon);
+					content.Icon = InfoIcon;
 					break;
 			}
 							
 			// Nested records become child nodes, one recursion level per nesting depth.
-			this.AddRecords(record.Records, content.GetChildren(), false);
+			this.AddRecords(record.Records, content.Children, false);
 		}
 	}
 
@@ -462,7 +462,7 @@ internal class LicenseValidationDialog : SidebarLicensePanel
 	{
 		// Close acts as both the accept and cancel button, so Enter and Escape each end the
 		// wizard.
-		Button next = ((LicensePanelBase)this).CreateDefaultButton("C&lose");
+		Button next = this.CreateDefaultButton("C&lose");
 		next.Click += new EventHandler(this.Cancel);
 		next.Focus();
 		this.SkinHost.AcceptButton = next;
@@ -470,7 +470,7 @@ internal class LicenseValidationDialog : SidebarLicensePanel
 
 		if ( this.GetSkinHost().Wizard.Options.DetailsVisible )
 		{
-			this.m_Details = ((LicensePanelBase)this).CreateDefaultButton("Show Details >>");
+			this.m_Details = this.CreateDefaultButton("Show Details >>");
 			this.m_Details.Click += new EventHandler(this.ShowDetails);
 		}
 		else
@@ -504,7 +504,7 @@ internal class LicenseValidationDialog : SidebarLicensePanel
 	private void Cancel(object sender, EventArgs args)
 	{
 		// The wizard ends with result 1 whichever way the dialog is closed.
-		this.ExitWizard(1);
+		this.RunCommand(PanelCommand.Success);
 	}
 
 	private void ShowDetails(object sender, EventArgs args)

@@ -9,7 +9,7 @@ using System.Windows.Forms;
 /// Lets the designer or property grid turn typed text into a Label. Other source types go to the
 /// base converter.
 /// </summary>
-internal	class LabelTypeConverter : TypeConverter
+internal	class LabelConverter : TypeConverter
 {
 	public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType)
 	{
@@ -36,7 +36,7 @@ internal	class LabelTypeConverter : TypeConverter
 	}
 }
 
-[TypeConverter(typeof(LabelTypeConverter))]
+[TypeConverter(typeof(LabelConverter))]
 internal sealed class TextLabel : EvneRen.Controls.Label
 {
 	public TextLabel ()

@@ -47,16 +47,16 @@ internal abstract class SidebarLicensePanel : LicensePanelBase
 		// 
 		// Sidebar
 		//
-		this.Sidebar.GradientColor = System.Drawing.Color.FromArgb(((System.Byte)(91)), ((System.Byte)(151)), ((System.Byte)(226)));
+		this.Sidebar.BackColor2 = System.Drawing.Color.FromArgb(((System.Byte)(91)), ((System.Byte)(151)), ((System.Byte)(226)));
 		this.Sidebar.Controls.Add(this.picAnimated);
 		this.Sidebar.Controls.Add(this.picStatic);
 		this.Sidebar.Controls.Add(this.gradientPanel2);
 		this.Sidebar.Dock = System.Windows.Forms.DockStyle.Left;
-		this.Sidebar.EndColor = new System.Drawing.Point(0, 30);
+		this.Sidebar.GradientEnd = new System.Drawing.Point(0, 30);
 		this.Sidebar.GradientScale = new System.Drawing.Point(200, 75);
-		this.Sidebar.GradientMode = DeployLX.Licensing.v3.GradientPanel.Mode.RepeatingRhombus;
+		this.Sidebar.GradientStyle = DeployLX.Licensing.v3.GradientStyle.RepeatingRhombus;
 		this.Sidebar.OverlayImage = null;
-		this.Sidebar.StartColor = new System.Drawing.Point(15, 45);
+		this.Sidebar.GradientStart = new System.Drawing.Point(15, 45);
 		this.Sidebar.Location = new System.Drawing.Point(8, 8);
 		this.Sidebar.Name = StringDecoder.Decode("ᒼᓒᓍᓎᒹᓊᓗᓎᓕ");
 		this.Sidebar.Size = new System.Drawing.Size(170, 405);
@@ -67,7 +67,7 @@ internal abstract class SidebarLicensePanel : LicensePanelBase
 		this.picAnimated.BackColor = System.Drawing.Color.Transparent;
 		this.picAnimated.Location = new System.Drawing.Point(20, 20);
 		this.picAnimated.Name = StringDecoder.Decode("ᓈᓕᓘᓐᓘ");
-		this.picAnimated.DisplayDesignMode = false;
+		this.picAnimated.SetOffsetBackgroundImage(false);
 		this.picAnimated.Size = new System.Drawing.Size(130, 115);
 		this.picAnimated.SizeMode = System.Windows.Forms.PictureBoxSizeMode.CenterImage;
 		this.picAnimated.TabIndex = 3;
@@ -87,14 +87,14 @@ internal abstract class SidebarLicensePanel : LicensePanelBase
 		// 
 		// gradientPanel2
 		//
-		this.gradientPanel2.GradientColor = System.Drawing.Color.FromArgb(((System.Byte)(233)), ((System.Byte)(253)), ((System.Byte)(255)));
+		this.gradientPanel2.BackColor2 = System.Drawing.Color.FromArgb(((System.Byte)(233)), ((System.Byte)(253)), ((System.Byte)(255)));
 		this.gradientPanel2.Dock = System.Windows.Forms.DockStyle.Right;
-		this.gradientPanel2.Angle = 90F;
-		this.gradientPanel2.EndColor = new System.Drawing.Point(0, 25);
+		this.gradientPanel2.GradientAngle = 90F;
+		this.gradientPanel2.GradientEnd = new System.Drawing.Point(0, 25);
 		this.gradientPanel2.GradientScale = new System.Drawing.Point(100, 75);
-		this.gradientPanel2.GradientMode = DeployLX.Licensing.v3.GradientPanel.Mode.Linear;
+		this.gradientPanel2.GradientStyle = DeployLX.Licensing.v3.GradientStyle.Linear;
 		this.gradientPanel2.OverlayImage = null;
-		this.gradientPanel2.StartColor = new System.Drawing.Point(0, 0);
+		this.gradientPanel2.GradientStart = new System.Drawing.Point(0, 0);
 		this.gradientPanel2.Location = new System.Drawing.Point(169, 0);
 		this.gradientPanel2.Name = StringDecoder.Decode("ᓈᓜᓒᓍᓎᒼᓙᓕᓒᓝᓝᓎᓛ");
 		this.gradientPanel2.Size = new System.Drawing.Size(1, 405);
@@ -230,8 +230,8 @@ internal abstract class SidebarLicensePanel : LicensePanelBase
 		base.UpdateFromTheme();
 
 		this.Sidebar.BackColor = SkinHost.Theme.GetColors().FindColor(StringDecoder.Decode("ᒼᓒᓍᓎᒹᓊᓗᓎᓕ"), new string[] { StringDecoder.Decode("ᒹᓊᓗᓎᓕ"), StringDecoder.Decode("ᒫᓊᓜᓎ") });
-		this.Sidebar.GradientColor = SkinHost.Theme.GetColors().FindColor(StringDecoder.Decode("ᒼᓒᓍᓎᒯᓊᓍᓎ"), new string[] { StringDecoder.Decode("ᒫᓊᓜᓎᒱᓒᓐᓑᒱᓒᓐᓑ") });
-		this.gradientPanel2.GradientColor = SkinHost.Theme.GetColors().FindColor(StringDecoder.Decode("ᒼᓒᓍᓎᒼᓙᓕᓒᓝᓝᓎᓛ"), new string[] { StringDecoder.Decode("ᒫᓊᓜᓎᒱᓒᓐᓑᓕᓒᓐᓑᓝ") });
+		this.Sidebar.BackColor2 = SkinHost.Theme.GetColors().FindColor(StringDecoder.Decode("ᒼᓒᓍᓎᒯᓊᓍᓎ"), new string[] { StringDecoder.Decode("ᒫᓊᓜᓎᒱᓒᓐᓑᒱᓒᓐᓑ") });
+		this.gradientPanel2.BackColor2 = SkinHost.Theme.GetColors().FindColor(StringDecoder.Decode("ᒼᓒᓍᓎᒼᓙᓕᓒᓝᓝᓎᓛ"), new string[] { StringDecoder.Decode("ᒫᓊᓜᓎᒱᓒᓐᓑᓕᓒᓐᓑᓝ") });
 		this.gradientPanel2.BackColor = SkinHost.Theme.GetColors().FindColor(StringDecoder.Decode("ᒼᓒᓍᓎᒼᓙᓕᓒᓝᓝᓎᓛᒯᓊᓍᓎ"), new string[] { StringDecoder.Decode("ᒼᓒᓍᓎᒹᓊᓗᓎᓕ"), StringDecoder.Decode("ᒹᓊᓗᓎᓕ"), StringDecoder.Decode("ᒫᓊᓜᓎ") });
 
 		Bitmap sideImage = SkinHost.Theme.GetImages().GetImage(StringDecoder.Decode("ᒼᓒᓍᓎ"));

@@ -139,24 +139,24 @@ internal class TickMarker : IChartDrawable, ICloneable, IXmlSerializable
 		if (tickSettings==null)
 			return;
 
-		// An empty label text means the formatted value is shown. LabelString is only set for this
+		// An empty label text means the formatted value is shown. The text is only set for this
 		// one draw and is put back at the end.
 		string sLabel= tickSettings.Label.Text;
 		if (sLabel==string.Empty) 
-			tickSettings.Label.LabelString=this.FormatValue();
+			tickSettings.Label.SetText(this.FormatValue());
 
-		SizeF sizeF=tickSettings.Label.GetSize(paintManager);
+		SizeF sizeF=tickSettings.Label.MeasureSize(paintManager);
 
 		// When the scroll tool is visible, the tick moves outward by its height so the line and
 		// label clear the scroll bar.
 		int iDockSize=0;
-		if(this.axis.ScrollTool.Visible())
+		if(this.axis.ScrollTool.IsVisible())
 			iDockSize=this.axis.ScrollTool.Height;
 
 
-		// Here the tick sits on a horizontal line at the plot's Y, and the converted coordinate is
-		// used as X.
-		if (this.axis.IsHorizontal()==false)
+		// Here the tick sits on a horizontal line at the axis tail point Y, and the converted
+		// coordinate is used as X.
+		if (this.axis.IsVertical==false)
 		{
 			int iYCoordinate=0;
 			if (this.axis.AxisScale==AxisScale.Numeric)
@@ -168,16 +168,16 @@ internal class TickMarker : IChartDrawable, ICloneable, IXmlSerializable
 				iYCoordinate=this.axis.CoordinateConverter.FromDateToScreen(dt); 
 			}
 			
-			// Reverse flips the side the tick grows toward. For example, with a plot Y of 100, a
-			// length of 5 and a dock of 0, the line runs from 100 to 95, or from 100 to 105 when
-			// Reverse is true.
-			PointF pointFStart=new PointF(iYCoordinate,(float)(this.axis.Reverse()?this.axis._Plot.Point.Y+iDockSize :this.axis._Plot.Point.Y-iDockSize));
-			PointF pointFEnd=new PointF(iYCoordinate,this.axis.Reverse()?this.axis._Plot.Point.Y+(float)tickSettings.Length+iDockSize:this.axis._Plot.Point.Y-(float)tickSettings.Length-iDockSize);		
+			// DrawInfoUnderAxis flips the side the tick grows toward. For example, with a tail
+			// point Y of 100, a length of 5 and a dock of 0, the line runs from 100 to 95, or from
+			// 100 to 105 when DrawInfoUnderAxis is true.
+			PointF pointFStart=new PointF(iYCoordinate,(float)(this.axis.DrawInfoUnderAxis?this.axis.TailPoint.Y+iDockSize :this.axis.TailPoint.Y-iDockSize));
+			PointF pointFEnd=new PointF(iYCoordinate,this.axis.DrawInfoUnderAxis?this.axis.TailPoint.Y+(float)tickSettings.Length+iDockSize:this.axis.TailPoint.Y-(float)tickSettings.Length-iDockSize);		
 			paintManager.DrawLine(pointFStart,pointFEnd,tickSettings.LineStyle,null);	
 
 		
 			//Draw the label
-			PointF pointFLabel=new PointF(pointFEnd.X-sizeF.Width/2,this.axis.Reverse()?pointFEnd.Y+2:pointFEnd.Y-sizeF.Height-2);
+			PointF pointFLabel=new PointF(pointFEnd.X-sizeF.Width/2,this.axis.DrawInfoUnderAxis?pointFEnd.Y+2:pointFEnd.Y-sizeF.Height-2);
 			// The label has one shared location, so it is saved, moved for this draw and restored.
 			// The same label can then serve every tick.
 			PointF pointFLocation=tickSettings.Label.Location;
@@ -188,7 +188,7 @@ internal class TickMarker : IChartDrawable, ICloneable, IXmlSerializable
 		else
 		{
 			// Here the converted coordinate is used as Y and the tick grows along X from the
-			// plot's X.
+			// tail point X.
 			int iXCoordinate=0;
 			if (this.axis.AxisScale==AxisScale.Numeric)
 			{
@@ -200,19 +200,19 @@ internal class TickMarker : IChartDrawable, ICloneable, IXmlSerializable
 			}
 			PointF pointFStart=default(PointF);
 			PointF pointFEnd=default(PointF);
-			pointFStart=new PointF((!this.axis.Reverse())?this.axis._Plot.Point.X-iDockSize:this.axis._Plot.Point.X+iDockSize,iXCoordinate);
-			pointFEnd=new PointF((!this.axis.Reverse())?this.axis._Plot.Point.X-(float)tickSettings.Length-iDockSize:this.axis._Plot.Point.X+(float)tickSettings.Length+iDockSize,iXCoordinate);
+			pointFStart=new PointF((!this.axis.DrawInfoUnderAxis)?this.axis.TailPoint.X-iDockSize:this.axis.TailPoint.X+iDockSize,iXCoordinate);
+			pointFEnd=new PointF((!this.axis.DrawInfoUnderAxis)?this.axis.TailPoint.X-(float)tickSettings.Length-iDockSize:this.axis.TailPoint.X+(float)tickSettings.Length+iDockSize,iXCoordinate);
 			paintManager.DrawLine(pointFStart,pointFEnd,tickSettings.LineStyle,null);
 
 			//Draw the label
-			PointF pointFLabel=new PointF(this.axis.Reverse()?pointFEnd.X+2:pointFEnd.X-sizeF.Width-2,pointFEnd.Y-sizeF.Height/2);
+			PointF pointFLabel=new PointF(this.axis.DrawInfoUnderAxis?pointFEnd.X+2:pointFEnd.X-sizeF.Width-2,pointFEnd.Y-sizeF.Height/2);
 			PointF pointFLocation=tickSettings.Label.Location;
 			tickSettings.Label.Location=pointFLabel;
 			tickSettings.Label.Draw(paintManager);
 			tickSettings.Label.Location=pointFLocation;
 		}
 		// This restores the label text changed above so that the next tick formats its own value.
-		tickSettings.Label.LabelString=sLabel;
+		tickSettings.Label.SetText(sLabel);
 	}
 
 	/// <summary>

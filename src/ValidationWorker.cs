@@ -21,7 +21,7 @@ internal sealed class ValidationWorker
 	{
 		// Registration happens before the thread starts so the context sees the worker while it
 		// runs.
-		context.RegisterAsyncLimitValidation(this);
+		context.AddObserver(this);
 		_onCompleted = completedHandler;
 		_context = context;
 		_reportError = reportError;
@@ -67,12 +67,12 @@ internal sealed class ValidationWorker
 				{
 					if(!_aborted)
 					{
-						_context.AddNote("Validation aborted", null, ex, ErrorSeverity.Low);
+						_context.ReportError("Validation aborted", null, ex, ErrorSeverity.Low);
 					}
 				}
 				else
 				{
-					_context.AddNote("There was an error communicating with the server.", null, ex, ErrorSeverity.High);
+					_context.ReportError("There was an error communicating with the server.", null, ex, ErrorSeverity.High);
 				}
 			}
 
@@ -88,7 +88,7 @@ internal sealed class ValidationWorker
 			// The completion handler runs on the worker thread for success, failure or abort,
 			// before unregistering.
 			if(this._onCompleted != null) this._onCompleted(this, System.EventArgs.Empty);
-			_context.UnregisterAsyncLimitValidation(this);
+			_context.RemoveObserver(this);
 		}
 	}
 
@@ -111,7 +111,7 @@ internal sealed class ValidationWorker
 		{
 			if(_reportError)
 			{
-				_context.AddNote("There was an error communicating with the server.", null, ex, ErrorSeverity.High);
+				_context.ReportError("There was an error communicating with the server.", null, ex, ErrorSeverity.High);
 			}
 		}
 	}

@@ -1317,4 +1317,103 @@ internal sealed class ValueConverter
     /// Lets CaptureControlBitmap marshal itself onto the control's thread.
     /// </summary>
     private delegate Bitmap CaptureBitmapDelegate(System.Windows.Forms.Control ctrl);
+
+    #region Helpers for the limits and the license forms
+
+    /// <summary>
+    /// Reads the allowed hosts of a service limit: flag names separated by commas.
+    /// </summary>
+    public static AccessFlags ToAccessFlags(string value)
+    {
+        SecurityChecks.ThrowIfNull(value, "value");
+        return (AccessFlags)Enum.Parse(typeof(AccessFlags), value, true);
+    }
+
+    /// <summary>
+    /// True while a debugger is attached; the license form then skips its animations.
+    /// </summary>
+    public static bool IsDebugging()
+    {
+        return System.Diagnostics.Debugger.IsAttached;
+    }
+
+    /// <summary>
+    /// The support report of a context (see BuildSupportReport); its records are left out when
+    /// the form settings hide the details.
+    /// </summary>
+    public static string BuildReport(string sKeyName, LicenseFormSettings settings, LicenseContext context)
+    {
+        ValidationRecordCollection records = null;
+        if (context != null && (settings == null || settings.DetailsVisible))
+            records = context.GetRecords();
+        return BuildSupportReport(sKeyName, records, context);
+    }
+
+    /// <summary>
+    /// True when a text is an address to show rather than text (see IsUrlLike).
+    /// </summary>
+    public static bool ContainsMask(string value)
+    {
+        return value != null && IsUrlLike(value);
+    }
+
+    /// <summary>
+    /// The address a text stands for, with the context's factors filled in (see ResolveUri).
+    /// </summary>
+    public static Uri GetUnmaskedString(string value, LicenseContext context)
+    {
+        return ResolveUri(value, context);
+    }
+
+    /// <summary>
+    /// The errors recorded by the current request, each with its inner errors, separated by a
+    /// blank line.
+    /// </summary>
+    public static string GetExceptionList()
+    {
+        LicenseContext context = ActionDispatcher.GetCurrentContext();
+        StringBuilder sb = new StringBuilder();
+        if (context != null)
+            AppendExceptions(sb, context.GetRecords(), context);
+        return sb.ToString();
+    }
+
+    private static void AppendExceptions(StringBuilder sb, ValidationRecordCollection records, LicenseContext context)
+    {
+        foreach (ValidationRecord record in records)
+        {
+            if (record.Exception != null)
+            {
+                if (sb.Length > 0)
+                {
+                    sb.Append(Environment.NewLine);
+                    sb.Append(Environment.NewLine);
+                }
+                sb.Append(ValidationRecord.GetExceptionData(record.Exception, context));
+            }
+            AppendExceptions(sb, record.Records, context);
+        }
+    }
+
+    /// <summary>
+    /// A validation record as text to copy or mail: the subject, the records and, when the form
+    /// shows support details, the system report.
+    /// </summary>
+    public static string ConvertToText(string subject, ValidationRecordCollection records, Wizard wizard)
+    {
+        StringBuilder sb = new StringBuilder();
+        sb.Append(subject);
+        sb.Append(Environment.NewLine);
+        sb.Append(Environment.NewLine);
+        if (records != null)
+            sb.Append(records.ToString());
+        if (wizard != null && wizard.Options != null && wizard.Options.SupportVisible)
+        {
+            sb.Append(Environment.NewLine);
+            sb.Append(BuildSystemReport());
+        }
+        return sb.ToString();
+    }
+
+    #endregion
 }

@@ -7,11 +7,11 @@ using EvneRen.Controls;
 using System.Runtime;
 
 /// <summary>
-/// Type converter for XPFAxis.
+/// Type converter for the Point &amp; Figure axes (XPFAxis and YPFAxis).
 /// </summary>
-internal class XPFAxisConverter : ExpandableObjectConverter 
+internal class AxisConverter2 : ExpandableObjectConverter 
 {
-	public XPFAxisConverter() 
+	public AxisConverter2() 
 	{
 	}
 
@@ -68,31 +68,31 @@ internal class XPFAxisConverter : ExpandableObjectConverter
 	/// </returns>
 	public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType) 
 	{
-		// Only XPFAxis values are handled here. Everything else goes to the base converter.
-		if (value is XPFAxis) 
+		// Only PFAxis values are handled here. Everything else goes to the base converter.
+		if (value is PFAxis) 
 		{
 			
 			if (destinationType == typeof(InstanceDescriptor)) 
 			{
-				XPFAxis axis = (XPFAxis)value;
-				// The order of these arguments has to match the (bool, bool, bool) constructor
-				// looked up below.
-				object[] pams = new object[]{axis.Visible, axis.Reverse, axis.AutoScale};
+				PFAxis axis = (PFAxis)value;
+				// The order of these arguments has to match the (isVertical, drawInfoUnderAxis,
+				// isSecondaryAxis) constructor looked up below.
+				object[] pams = new object[]{axis.IsVertical, axis.DrawInfoUnderAxis, axis.IsSecondaryAxis};
 
 				Type[] paramTypes = new Type[]
 					{typeof(bool), typeof(bool), typeof(bool)
 					};
 
-				// Returns null if XPFAxis has no public constructor taking three bools, and the
+				// Returns null if the axis type has no public constructor taking three bools, and the
 				// InstanceDescriptor is then built with a null member.
-				ConstructorInfo ci = typeof(XPFAxis).GetConstructor(paramTypes);
+				ConstructorInfo ci = value.GetType().GetConstructor(paramTypes);
 				// false marks this descriptor as incomplete, so the designer serializer also
 				// writes out the remaining properties.
 				return new InstanceDescriptor(ci, pams, false);
 			}
 			else if (destinationType == typeof(string))
 			{
-                XPFAxis axis = (XPFAxis)value;
+                PFAxis axis = (PFAxis)value;
 				// The grid text is "None" when the axis is hidden and "Left" in every other case.
 				if (axis.Visible == false)
 				{

@@ -252,6 +252,55 @@ namespace EvneRen.Controls {
 		}
 
 		/// <summary>
+		/// The origin point of the axis line (<see cref="TailPoint"></see>).
+		/// </summary>
+		internal	Point GetLocation() {
+			return tailPoint;
+		}
+
+		/// <summary>
+		/// The length of the axis line (<see cref="AxisLength"></see>).
+		/// </summary>
+		internal	int GetSize() {
+			return axisLength;
+		}
+
+		/// <summary>
+		/// The drawing point of a tick (<see cref="TickToScreenPoint"></see>).
+		/// </summary>
+		internal	PointF GetScreenCoordinatef (TickMarker tick) {
+			return TickToScreenPoint (tick);
+		}
+
+		/// <summary>
+		/// The major ticks, at which the major grid lines are drawn (<see cref="AutoMajorTicks"></see>).
+		/// </summary>
+		internal	TickCollection GridLines {
+			get {
+				return autoMajorTicks;
+			}
+		}
+
+		/// <summary>
+		/// The minor ticks, at which the minor grid lines are drawn (<see cref="AutoMinorTicks"></see>).
+		/// </summary>
+		internal	TickCollection MinorGridLines {
+			get {
+				return autoMinorTicks;
+			}
+		}
+
+		/// <summary>
+		/// The axis whose scale this axis follows, or null when it is not synchronized
+		/// (<see cref="AxisForSyncScaling"></see>).
+		/// </summary>
+		internal	Axis Scroll {
+			get {
+				return axisForSyncScaling;
+			}
+		}
+
+		/// <summary>
 		/// A property indicating the line style being used in drawing.
 		/// </summary>
 		[DefaultValue (typeof (LineStyleConverter), "<InitString><item Name='Color' Value='Black'></item><item Name='DashCap' Value='Flat'></item><item Name='Width' Value='1'></item><item Name='DashStyle' Value='Solid'></item><item Name='LineJoin' Value='Bevel'></item></InitString>"), Description ("Indicated the line style being used in drawing.")]

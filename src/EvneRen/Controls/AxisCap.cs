@@ -17,13 +17,13 @@ namespace EvneRen.Controls
 	/// <summary>
 	/// Represents the cap drawn at the end of a chart axis.
 	/// </summary>
-	[TypeConverter(typeof(f))]
+	[TypeConverter(typeof(AxisCapConverter))]
 	public class AxisCap : ICloneable,EvneRen.Serialization.IXmlSerializable
 	{
 		/// <summary>
 		/// Caps are 20 pixels long along the axis and 10 across it unless Size is set.
 		/// </summary>
-		private static readonly System.Drawing.Size DefaultSize = TextValueConverters.ConvertToSize("20px,10px");
+		private static readonly System.Drawing.Size DefaultSize = TextValueConverters.ConvertToSize("20,10");
 		/// <summary>
 		/// Shared template that is never handed out directly; each cap clones it so edits on one
 		/// cap do not reach the others.

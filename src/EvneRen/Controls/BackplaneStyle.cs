@@ -14,6 +14,11 @@ namespace EvneRen.Controls
 	[TypeConverterAttribute(typeof(BackplaneStyleConverter))]
 	public class BackplaneStyle : ICloneable, IXmlSerializable
 	{
+		/// <summary>
+		/// The name of the element a backplane style is written into by its owner.
+		/// </summary>
+		internal const string strBackplane = "BackplaneStyle";
+
 		private static FillStyle defaultFillStyle;
 		private static ShadowStyle defaultShadowStyle;
 		private static LineStyle defaultBorderStyle;

@@ -12,6 +12,7 @@ namespace EvneRen.Controls
     using System.Windows.Forms.Design;
     using System.Text.RegularExpressions;
     using EvneRen.Serialization;
+    using EvneRen.Csv;
 
     /// <summary>
     /// Loads a series' values from a DataTable, DataView, DataSet, IEnumerable or a .csv/.xml file,
@@ -249,21 +250,21 @@ namespace EvneRen.Controls
             if (testIfIEnumerable)
                 return;
 
-			// If the requested sort key is not mapped, fall back to Yvalue, then Xdate. For
-			// example, SortByDate with only 'Yvalue=Close' mapped sorts by value.
+			// If the requested sort key is not mapped, fall back to YValue, then XDate. For
+			// example, SortByDate with only 'YValue=Close' mapped sorts by value.
 			SortingMode sortMode = this.sortingModeProp;
 			bool setMode = false;
 			bool setByDate = false;
 			bool setByValue = false;
 			foreach (string formats in strArray)
 			{
-				// Case-sensitive substring test on the property name, so "XDate" or "YValue" would
-				// not match.
-				if (formats.IndexOf("Xdate") != -1)
+				// Case-sensitive substring test on the property name, which the series accepts
+				// as "XDate" and "YValue".
+				if (formats.IndexOf("XDate") != -1)
 				{
 					setByDate = true;
 				}
-				if (formats.IndexOf("Yvalue") != -1)
+				if (formats.IndexOf("YValue") != -1)
 				{
 					setByValue = true;
 				}
@@ -288,7 +289,7 @@ namespace EvneRen.Controls
 			}
 
 			// An XIndependentSeries is sorted even without a mapped key; any other series must map
-			// Yvalue or Xdate.
+			// YValue or XDate.
 			if (setMode || this.parent is XIndependentSeries)
 				this.parent.Sort(sortMode);
 			else

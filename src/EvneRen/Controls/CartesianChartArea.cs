@@ -143,8 +143,8 @@ namespace EvneRen.Controls
 
 			m_primaryXAxis.CaptionLabel.Text = "Primary X Axis";
 			m_primaryYAxis.CaptionLabel.Text = "Primary Y Axis";
-			m_secondaryYAxis.CaptionLabel.Text = "Primary Y Axis";
-			m_secondaryXAxis.CaptionLabel.Text = "Primary X Axis";
+			m_secondaryYAxis.CaptionLabel.Text = "Secondary Y Axis";
+			m_secondaryXAxis.CaptionLabel.Text = "Secondary X Axis";
 
 			m_primaryYAxis.ScrollTool.ForeStyle.FillStyle.GradientStyle = GradientStyle.Horizontal;
 			m_primaryYAxis.ScrollTool.HighlightedStyle.FillStyle.GradientStyle = GradientStyle.Horizontal;
@@ -278,7 +278,7 @@ namespace EvneRen.Controls
 		/// Returns the minimum values for the zoom area.
 		/// </summary>
 		/// <returns></returns>
-		internal new AxisStep[] IsSelected()
+		internal AxisStep[] MinIntervals()
 		{
 			// Returns the live array, so callers see later updates made by UpdateScaleSteps.
 			return m_minValues;
@@ -806,8 +806,8 @@ namespace EvneRen.Controls
 			XYSeries xys = series as XYSeries;
 			// The series is cast to XYSeries without a null check, so every stored series is
 			// expected to carry axis types.
-			AxisStep hMinValues = (xys.XAxisType == XAxisType.Primary)? this.m_minValues[0] : this.m_minValues[1];
-			AxisStep vMinValues = (xys.YAxisType == YAxisType.Primary)? this.m_minValues[2] : this.m_minValues[3];
+			AxisStep hMinValues = (xys.XAxisType == AxisType.Primary)? this.m_minValues[0] : this.m_minValues[1];
+			AxisStep vMinValues = (xys.YAxisType == AxisType.Primary)? this.m_minValues[2] : this.m_minValues[3];
 			if(dpa != null)
 			{
 				// Index 0 of the series result holds the horizontal step and index 1 the vertical
@@ -1192,36 +1192,36 @@ namespace EvneRen.Controls
 
 				if(kSeries != null)
 				{
-					Axis hAxis = (kSeries.XAxisType == XAxisType.Primary)? m_primaryXAxis : m_secondaryXAxis;
+					Axis hAxis = (kSeries.XAxisType == AxisType.Primary)? m_primaryXAxis : m_secondaryXAxis;
 					AxisState hClass = (AxisState)cDictionary[hAxis];
-					Axis vAxis = (kSeries.YAxisType == YAxisType.Primary)? m_primaryYAxis : m_secondaryYAxis;
+					Axis vAxis = (kSeries.YAxisType == AxisType.Primary)? m_primaryYAxis : m_secondaryYAxis;
 					AxisState vClass = (AxisState)cDictionary[vAxis];
 
 					ScalePrimary(kSeries, hClass, vClass);
 				}
 				else if(lSeries != null)
 				{
-					Axis hAxis = (lSeries.XAxisType == XAxisType.Primary)? m_primaryXAxis : m_secondaryXAxis;
+					Axis hAxis = (lSeries.XAxisType == AxisType.Primary)? m_primaryXAxis : m_secondaryXAxis;
 					AxisState hClass = (AxisState)cDictionary[hAxis];
-					Axis vAxis = (lSeries.YAxisType == YAxisType.Primary)? m_primaryYAxis : m_secondaryYAxis;
+					Axis vAxis = (lSeries.YAxisType == AxisType.Primary)? m_primaryYAxis : m_secondaryYAxis;
 					AxisState vClass = (AxisState)cDictionary[vAxis];
 
 					ScalePrimary(lSeries, hClass, vClass);
 				}
 				else if(sSeries != null)
 				{
-					Axis hAxis = (sSeries.XAxisType == XAxisType.Primary)? m_primaryXAxis : m_secondaryXAxis;
+					Axis hAxis = (sSeries.XAxisType == AxisType.Primary)? m_primaryXAxis : m_secondaryXAxis;
 					AxisState hClass = (AxisState)cDictionary[hAxis];
-					Axis vAxis = (sSeries.YAxisType == YAxisType.Primary)? m_primaryYAxis : m_secondaryYAxis;
+					Axis vAxis = (sSeries.YAxisType == AxisType.Primary)? m_primaryYAxis : m_secondaryYAxis;
 					AxisState vClass = (AxisState)cDictionary[vAxis];
 
 					ScalePrimary(sSeries, hClass, vClass);
 				}
 				else if(tlbSeries != null)
 				{
-					Axis hAxis = (tlbSeries.XAxisType == XAxisType.Primary)? m_primaryXAxis : m_secondaryXAxis;
+					Axis hAxis = (tlbSeries.XAxisType == AxisType.Primary)? m_primaryXAxis : m_secondaryXAxis;
 					AxisState hClass = (AxisState)cDictionary[hAxis];
-					Axis vAxis = (tlbSeries.YAxisType == YAxisType.Primary)? m_primaryYAxis : m_secondaryYAxis;
+					Axis vAxis = (tlbSeries.YAxisType == AxisType.Primary)? m_primaryYAxis : m_secondaryYAxis;
 					AxisState vClass = (AxisState)cDictionary[vAxis];
 
 					ScalePrimary(tlbSeries, hClass, vClass);

@@ -25,6 +25,42 @@ namespace EvneRen.Controls
 
         #endregion
 
+        #region XML and data names
+
+        /// <summary>
+        /// Attribute holding a chart area's name.
+        /// </summary>
+        internal const string strChartAreaName = "ChartAreaName";
+
+        /// <summary>
+        /// Attribute holding the full type name of a serialized chart area or series; Deserialize
+        /// creates the object from it.
+        /// </summary>
+        internal const string strChartAreaType = "type";
+
+        /// <summary>
+        /// Attribute holding an element's z-order.
+        /// </summary>
+        internal const string strZOrder = "ZOrder";
+
+        /// <summary>
+        /// Source-data name of the X value, as the data grid names its column.
+        /// </summary>
+        internal const string XValueIdentifier = "XValue";
+
+        /// <summary>
+        /// Source-data name of the X date, as the data grid names its column.
+        /// </summary>
+        internal const string XDateIdentifier = "XDate";
+
+        /// <summary>
+        /// Source-data name of the Y value of an X-independent series, as the data grid names its
+        /// column (the series' "Price" data).
+        /// </summary>
+        internal const string YValueIdentifier = "Price";
+
+        #endregion
+
         #region Private/Internal fields
 
         private BackplaneStyle _backplaneStyle;
@@ -56,7 +92,7 @@ namespace EvneRen.Controls
 			_paintManager = new GraphicsPaintManager();
             try
             {
-                license = ActionDispatcher.Validate(this, null, null);
+                license = ActionDispatcher.RequestLicense(this, null, null);
             }
             catch
             {
@@ -156,6 +192,15 @@ namespace EvneRen.Controls
         #region ChartAreaLayoutEngine
 
         internal ChartLayout GetLayoutManager()
+        {
+            return _layoutEngine;
+        }
+
+        /// <summary>
+        /// Gets the layout that tracks the active (mouse-capturing) element; the same object as
+        /// GetLayoutManager returns.
+        /// </summary>
+        internal ChartLayout GetSelectionService()
         {
             return _layoutEngine;
         }

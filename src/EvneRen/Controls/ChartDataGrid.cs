@@ -189,16 +189,16 @@ namespace EvneRen.Controls
 					string[] columnName = this.GetColumnNames();
 
 					DataRow dr;
-					for(int i = 0; i < pfs.FigureList.Count; i++)
+					for(int i = 0; i < pfs.BoxCollection.Count; i++)
 					{
 						dr = table.NewRow();
 
 						// Columns are set by position and must follow the order in
 						// CreateEmptyPFSeriesDataTable.
-						dr[0] = pfs.FigureList[i].BoxValue;
-						dr[1] = pfs.FigureList[i].YBox;
-						dr[2] = Enum.GetName(typeof(PfTrend), pfs.FigureList[i].Trend);
-						dr[3] = pfs.FigureList[i].XDateTime;
+						dr[0] = pfs.BoxCollection[i].BoxValue;
+						dr[1] = pfs.BoxCollection[i].YBox;
+						dr[2] = Enum.GetName(typeof(PfTrend), pfs.BoxCollection[i].Trend);
+						dr[3] = pfs.BoxCollection[i].XDateTime;
 
 						table.Rows.Add(dr);
 					}
@@ -542,9 +542,9 @@ namespace EvneRen.Controls
 					if (pf != null)
 					{
 						if(mXIndependentSeriesMode == XIndependentSeriesMode.DisplaySourceData)
-							pf.SelectSourceDataPoint(drs);
+							pf.SelectDataPoints(drs);
 						else
-							pf.SelectPFDataPoint(this.CurrentRowIndex);
+							pf.SelectBox(this.CurrentRowIndex);
 					}
 				}
 			} 

@@ -30,6 +30,17 @@ namespace EvneRen.Controls
 		/// </summary>
 		protected const string endPrice = "EndPrice";
 
+		// XML names of the series element, its type attribute, the nested XIndependentSeries
+		// element and the Kagi properties.
+		private const string XML_SERIES = "KagiSeries";
+		private const string XML_TYPE = "type";
+		private const string XMLSeries = "XYSeries";
+		private const string XMLPropDoubleReversalAmount = "ReversalAmount";
+		private const string XMLPropThickLineStyle = "ThickLineStyle";
+		private const string XMLPropThinLineStyle = "ThinLineStyle";
+		private const string XMLPropSelectedThinLineStyle = "SelectedThinLineStyle";
+		private const string XMLPropSelectedThickLineStyle = "SelectedThickLineStyle";
+
 		private const string s_init_string_thick_line_style = "<InitString><item Name='Color' Value='Black'></item><item Name='DashCap' Value='Flat'></item><item Name='Width' Value='2'></item><item Name='DashStyle' Value='Solid'></item><item Name='LineJoin' Value='Bevel'></item></InitString>";
 		private const string s_init_string_thin_line_style = "<InitString><item Name='Color' Value='Black'></item><item Name='DashCap' Value='Flat'></item><item Name='Width' Value='1'></item><item Name='DashStyle' Value='Solid'></item><item Name='LineJoin' Value='Bevel'></item></InitString>";
 		private const string s_init_string_selected_thin_line_style = "<InitString><item Name='Color' Value='Red'></item><item Name='DashCap' Value='Flat'></item><item Name='Width' Value='1'></item><item Name='DashStyle' Value='Solid'></item><item Name='LineJoin' Value='Bevel'></item></InitString>";
@@ -72,7 +83,7 @@ namespace EvneRen.Controls
 			}
 			m_dataPoints.ItemInserted +=new EvneRen.Collections.KagiDataPointCollection.CollectionChangeHandler(OnDataPointCollectionInserted);
 			m_dataPoints.ItemRemoved += new EvneRen.Collections.KagiDataPointCollection.CollectionChangeHandler(OnDataPointCollectionRemoved);
-			m_dataPoints.collectionCleared +=new EvneRen.Collections.KagiDataPointCollection.CollectionClearHandler(OnChildPropertyChanged);
+			m_dataPoints.collectionCleared +=new EvneRen.Collections.KagiDataPointCollection.CollectionClearHandler(OnDataPointCollectionCleared);
 		}
 
 		#region XIndependentSeries Members
@@ -231,19 +242,19 @@ namespace EvneRen.Controls
 				KagiDataPoint dataPoint = m_dataPoints[i];
 				switch (seriesName) 
 				{
-					case StartDate:
+					case startDate:
 						obj[i] = dataPoint.StartDate;
 						res = true;
 						break;
-					case EndDate:
+					case endDate:
 						obj[i] = dataPoint.EndDate;
 						res = true;
 						break;
-					case StartValue:
+					case startValue:
 						obj[i] = dataPoint.StartValue;
 						res = true;
 						break;
-					case EndValue:
+					case endValue:
 						obj[i] = dataPoint.EndValue;
 						res = true;
 						break;
@@ -333,11 +344,11 @@ namespace EvneRen.Controls
 			double yValue = 0;
 			foreach (Series.DataPointPair hd in pointData)
 			{
-				if (hd.Key == ChartControl.XValueIdentifier)
+				if (hd.Key == XIndependentSeries.xValue)
 					xValue = (double )hd.Value;
-				else if (hd.Key == ChartControl.XDateIdentifier)
+				else if (hd.Key == XIndependentSeries.xDate)
 					dateTime = (DateTime )hd.Value;
-				else if (hd.Key == ChartControl.YValueIdentifier)
+				else if (hd.Key == XIndependentSeries.price)
 					yValue = (double )hd.Value;
 			}
 			SortingMode sf = SortingMode.SortByValue;
@@ -372,7 +383,7 @@ namespace EvneRen.Controls
 
 		internal override string[] GetDataPointPropNames()
 		{
-			return new string[]{StartDate, EndDate, StartValue, EndValue, beginPrice, endPrice};
+			return new string[]{startDate, endDate, startValue, endValue, beginPrice, endPrice};
 		}
 
 		/// <summary>
@@ -390,7 +401,7 @@ namespace EvneRen.Controls
 			bool down = m_firstDown;
 			int startIndex;
 			int endIndex;
-			GetXRangeParams(baseAxisX, m_dataPoints, out startIndex, out endIndex);
+			GetXRangeParams(GetNextIndex(), m_dataPoints, out startIndex, out endIndex);
 			if(startIndex == -1 || endIndex == -1)
 				return;
 			bool selected = (startIndex == 0)? true: false;
@@ -400,8 +411,8 @@ namespace EvneRen.Controls
 			bool isDoingForFirstPoint = false;
 			// These markers are set by Calculate when no x data was supplied; in that case no x
 			// labels are drawn.
-			if( (baseAxisX.AxisScale == AxisScale.Double && m_dataPoints[0].StartValue == -1) 
-				|| (baseAxisX.AxisScale == AxisScale.DateTime && m_dataPoints[0].StartDate == DateTime.MinValue)
+			if( (GetNextIndex().AxisScale == AxisScale.Numeric && m_dataPoints[0].StartValue == -1) 
+				|| (GetNextIndex().AxisScale == AxisScale.DateTime && m_dataPoints[0].StartDate == DateTime.MinValue)
 				)
 				isDoingForFirstPoint = true;
 			if(!isDoingForFirstPoint)
@@ -427,13 +438,13 @@ namespace EvneRen.Controls
 			{
 				if(hd.Value != null) 
 				{
-					if(hd.Key == KagiSeries.StartDate)
+					if(hd.Key == KagiSeries.startDate)
 						dp.StartDate = (DateTime)hd.Value;
-					else if(hd.Key == KagiSeries.EndDate)
+					else if(hd.Key == KagiSeries.endDate)
 						dp.EndDate = (DateTime) hd.Value;
-					if(hd.Key == KagiSeries.StartValue)
+					if(hd.Key == KagiSeries.startValue)
 						dp.StartValue = (double) hd.Value;
-					else if(hd.Key == KagiSeries.EndValue)
+					else if(hd.Key == KagiSeries.endValue)
 						dp.EndValue = (double) hd.Value;
 					else if(hd.Key == KagiSeries.beginPrice)
 						dp.BeginPrice = (double) hd.Value;
@@ -453,8 +464,8 @@ namespace EvneRen.Controls
 		{
 			int prevDateVal = 0;
 			int currentDateVal;
-			Axis xAxis = baseAxisX;
-			Axis yAxis = baseAxisSeriesY;
+			Axis xAxis = GetNextIndex();
+			Axis yAxis = GetValidDataNames();
 			if(firstPoint)
 			{
 				currentDateLabel.Timestamp = firstDate;
@@ -564,7 +575,7 @@ namespace EvneRen.Controls
 			int count = collection.Count;
 			double val = 0;
 			int temp = 0;
-			if(axisScale == AxisScale.Double)
+			if(axisScale == AxisScale.Numeric)
 			{
 				minVal = xAxis.CoordinateConverter.FromDoubleToScreen(xAxis.NumericScale.MinValue);
 				maxVal = xAxis.CoordinateConverter.FromDoubleToScreen(xAxis.NumericScale.MaxValue);
@@ -674,12 +685,12 @@ namespace EvneRen.Controls
 		private void DrawKagiXLabel(TimestampedValue currentLabel, TimestampedValue nextLabel, KagiDataPoint dp, bool isFirst, EvneRen.Common.PaintManager paintManager, bool isSelected)
 		{
 			TickMarker tick = new TickMarker();
-			tick.Settings(defaultTick);
-			if(XLabelsType == XLabelsType.EveryPoint)
+			tick.Settings = defaultTick;
+			if(XLabelsType != XLabelsType.AtSignificantPoints)
 			{
 				if(isFirst)
 				{
-					if(baseAxisX.AxisScale == AxisScale.DateTime)
+					if(GetNextIndex().AxisScale == AxisScale.DateTime)
 						nextLabel.Timestamp = dp.StartDate;
 					else
 						nextLabel.Weight = dp.StartValue;
@@ -687,10 +698,10 @@ namespace EvneRen.Controls
 			}
 			else
 			{
-				if(baseAxisX.AxisScale == AxisScale.DateTime)
-					tick.DateValue(dp.EndDate);
+				if(GetNextIndex().AxisScale == AxisScale.DateTime)
+					tick.DateValue = dp.EndDate;
 				else
-					tick.NumericValue(dp.EndValue);
+					tick.NumericValue = dp.EndValue;
 			}
 			if(XLabelsType == XLabelsType.AtSignificantPoints)
 				DrawTicks(tick, currentLabel, paintManager, isSelected);
@@ -701,12 +712,12 @@ namespace EvneRen.Controls
 				// never ends.
 				if(CheckDate(dp, nextLabel))
 				{
-					tick.DateValue(nextLabel.Timestamp);
-					tick.NumericValue(nextLabel.Weight);
+					tick.DateValue = nextLabel.Timestamp;
+					tick.NumericValue = nextLabel.Weight;
 					DrawTicks(tick, currentLabel, paintManager, isSelected);
 					while(CheckDate(dp, nextLabel))
 					{
-						if(baseAxisX.AxisScale == AxisScale.DateTime)
+						if(GetNextIndex().AxisScale == AxisScale.DateTime)
 							nextLabel.Timestamp +=timePeriod;
 						else
 							nextLabel.Weight +=doublePeriod;
@@ -719,15 +730,15 @@ namespace EvneRen.Controls
 		{
 			if(!selected)
 				return;
-			tick.ParentAxis(baseAxisX);
-			tick.GetSettings().Label.Text = tick.FormatValue();
-			if(baseAxisX.AxisScale == AxisScale.DateTime)
+			tick.ParentAxis = GetNextIndex();
+			tick.Settings.Label.Text = tick.FormatValue();
+			if(GetNextIndex().AxisScale == AxisScale.DateTime)
 			{
-				tick.DateValue(xTickLabel.Timestamp);
+				tick.DateValue = xTickLabel.Timestamp;
 			}
 			else
 			{
-				tick.NumericValue(xTickLabel.Weight);
+				tick.NumericValue = xTickLabel.Weight;
 			}
 			Graphics gr= ((paintManager as GraphicsPaintManager).GetGraphics());
 			Region clip = gr.Clip;
@@ -744,7 +755,7 @@ namespace EvneRen.Controls
 		private bool CheckDate(XIndependentDataPoint kagiDataPoint, TimestampedValue xTickLabel)
 		{
 			bool result = false;
-			if(baseAxisX.AxisScale == AxisScale.DateTime)
+			if(GetNextIndex().AxisScale == AxisScale.DateTime)
 				result = (xTickLabel.Timestamp >= kagiDataPoint.StartDate && xTickLabel.Timestamp <= kagiDataPoint.EndDate);
 			else
 				result = (xTickLabel.Weight >= kagiDataPoint.StartValue && xTickLabel.Weight <= kagiDataPoint.EndValue);
@@ -757,11 +768,11 @@ namespace EvneRen.Controls
 		public override void Calculate() 
 		{
 			base.Calculate();
+			m_dataPoints.Clear();
 			if(prices.Length < 2)
 				return;
 			bool isUp = false;
 			KagiDataPoint kagiDataPoint = null;
-			m_dataPoints.Clear();
 			double price = prices[0];
 			double temp = 0;
 			for(int i = 1; i < prices.Length; i++)
@@ -887,6 +898,11 @@ namespace EvneRen.Controls
 			OnPropertyChanged();
 		}
 		
+		private void OnDataPointCollectionCleared()
+		{
+			OnPropertyChanged();
+		}
+
 		private void OnDataPointCollectionInserted(int index, KagiDataPoint value)
 		{
 			OnPropertyChanged();

@@ -11,10 +11,6 @@ namespace EvneRen.Controls
 	using EvneRen.Serialization;
 	using EvneRen.Collections;
 	using EvneRen.Common;
-	using EvneRen.Design;
-	using EvneRen.Design.ComponentModel;
-	using EvneRen.Data;
-	using EvneRen.Globalization;
 	
 	/// <summary>
 	/// <para>Represents an object that displays a legend.</para>
@@ -249,6 +245,7 @@ namespace EvneRen.Controls
 			this.dockCorner		= DockCorner.RightRightTop;
 			this.showHeader		= true;
 			this.headerText		= "Legend";
+			this.legendMode		= LegendMode.DisplaySeries;
 			this.entryFormat	= "String";
 			this.columnNames	= "Column1";
 			this.headerCaptionTextStyle = (TextStyle)LEGEND_CAPTION_TEXT_STYLE_DEFAULT.Clone();
@@ -1316,7 +1313,7 @@ namespace EvneRen.Controls
 							drawedPoint.Y = startedPoint.Y + BiggestLegendEntrySize.Height/2 + currRow * (BiggestLegendEntrySize.Height + rowSpace);
 							drawedPoint.X = startedPoint.X + iconRectangle.Width/2;
 
-							if(legendEntry.Marker != null && legendEntry.Marker.MarkerType != MarkerType.NONE)
+							if(legendEntry.Marker != null && legendEntry.Marker.MarkerType != MarkerType.None)
 							{
 								// A marker is drawn only if it lies wholly inside the right and
 								// bottom edges of workingArea.

@@ -737,7 +737,7 @@ namespace EvneRen.Controls
 				transformedPoints[i - minIndex] = GetTransformedPoint(dataPoints[i], hAxis, vAxis);
 
 				LineDataPoint p = dataPoints[i];
-				if (p.IsSelected())
+				if (p.GetSelected())
 					selectedMarker.Draw(transformedPoints[i - minIndex] , paintManager, true);
 				else if (p.IsDefaultMarker)
 					marker.Draw(transformedPoints[i - minIndex] , paintManager, true);
@@ -758,7 +758,7 @@ namespace EvneRen.Controls
 				transformedPoints[i - minIndex] = GetTransformedPoint(dataPoints[i], hAxis, vAxis);
 
 				LineDataPoint p = dataPoints[i];
-				if (p.IsSelected())
+				if (p.GetSelected())
 					selectedMarker.Draw(transformedPoints[i - minIndex] , paintManager, true);
 				else if (p.IsDefaultMarker)
 					marker.Draw(transformedPoints[i - minIndex] , paintManager, false);
@@ -931,7 +931,7 @@ namespace EvneRen.Controls
 			tw.WriteStartElement("LineSeries");
 			
 			// type
-			tw.WriteAttributeString("Type", this.GetType().ToString());
+			tw.WriteAttributeString("type", this.GetType().ToString());
 
 			// default marker
 
@@ -1023,8 +1023,8 @@ namespace EvneRen.Controls
 				tr.Read();
 				if (tr.NodeType == XmlNodeType.Element)
 				{
-					// reading of series
-					if (tr.Name == "Series")
+					// reading of series (the base writes its members as a nested XYSeries element)
+					if (tr.Name == "XYSeries")
 					{
 						base.Deserialize(tr, culture);
 					}

@@ -684,12 +684,12 @@ internal class MarkerConverter : TypeConverter
 }
 
 /// <summary>
-/// RuntimeMarker uses the string converter, while Marker itself uses MarkerDesignConverter.
+/// DefaultMarker uses the string converter, while Marker itself uses MarkerDesignConverter.
 /// </summary>
 [TypeConverter(typeof(MarkerConverter))]
-internal sealed class RuntimeMarker : Marker
+internal sealed class DefaultMarker : Marker
 {
-	public RuntimeMarker ()
+	public DefaultMarker ()
 	{
 	}
 }

@@ -807,12 +807,12 @@ namespace EvneRen.Controls
 		/// </summary>
 		public override void SetScaleToDefault()
 		{
-			if (pfSeries.GetNextIndex().Count == 0)
+			if (pfSeries.BoxCollection.Count == 0)
 				return;
 
-			double dMinArea = pfSeries.GetNextIndex()[0].YBox;
-			double dMaxArea = pfSeries.GetNextIndex()[0].YBox;
-			foreach (PfBox b in pfSeries.GetNextIndex())
+			double dMinArea = pfSeries.BoxCollection[0].YBox;
+			double dMaxArea = pfSeries.BoxCollection[0].YBox;
+			foreach (PfBox b in pfSeries.BoxCollection)
 			{
 				if (b.YBox < dMinArea)
 					dMinArea = b.YBox;
@@ -820,7 +820,7 @@ namespace EvneRen.Controls
 					dMaxArea = b.YBox;
 			}
 
-			PfBox lastBox = pfSeries.GetNextIndex()[pfSeries.GetNextIndex().Count - 1];
+			PfBox lastBox = pfSeries.BoxCollection[pfSeries.BoxCollection.Count - 1];
 			int firstColumn = lastBox.XColumn + 1;
 			// The inner integer division gives pixels per column, and the outer one gives how many
 			// such columns fit into the plot height. Example: x axis width 600, last box in column
@@ -830,7 +830,7 @@ namespace EvneRen.Controls
 			int columsInView = this.primaryYAxis.Width / (this.xAxis.Width / firstColumn);
 			double dAdd;
 
-			if (pfSeries.ScaleMode == PFScaleMode.PercentageBased)
+			if (pfSeries.ScaleMode == PFScaleMode.CustomBoxSize)
 				dAdd = dMinArea + (pfSeries.BoxSize * columsInView);
 			else
 				dAdd = PointFigureMath.ProjectPrice(dMinArea, columsInView, PfTrend.Up);
@@ -890,6 +890,17 @@ namespace EvneRen.Controls
 		}
 
 		/// <summary>
+		/// Fits the area to a series just assigned to it: the zoom history kept for the previous
+		/// series is dropped and the scale is set to the new series' boxes (an empty series keeps
+		/// the current scale).
+		/// </summary>
+		internal void InitializeSeries()
+		{
+			ClearZoomHistory();
+			SetScaleToDefault();
+		}
+
+		/// <summary>
 		/// Rebuilds yGridValues, the ascending price level of every row from the bottom of the
 		/// plot, for the primary axis range. It does nothing when the axis or the series is null,
 		/// and then the previous levels are kept.
@@ -904,7 +915,7 @@ namespace EvneRen.Controls
 			double maxY = 0;
 			int count = 0;
 
-			if (pfSeries.ScaleMode == PFScaleMode.PercentageBased)
+			if (pfSeries.ScaleMode == PFScaleMode.CustomBoxSize)
 			{
 				// Rounding to 5 decimals strips floating point noise, so levels compare and print
 				// as exact multiples of the box size.
@@ -928,7 +939,7 @@ namespace EvneRen.Controls
 
 			this.yGridValues = new double[count];
 
-			if (pfSeries.ScaleMode == PFScaleMode.PercentageBased)
+			if (pfSeries.ScaleMode == PFScaleMode.CustomBoxSize)
 			{
 				yGridValues[0] = minY ;
 				// Each level is computed from minY rather than from the previous level, so
@@ -1471,7 +1482,7 @@ namespace EvneRen.Controls
 				if (yGridValues[0] == 0 && i1 < 0)
 					return; 
 
-				if (pfSeries.ScaleMode == PFScaleMode.PercentageBased)
+				if (pfSeries.ScaleMode == PFScaleMode.CustomBoxSize)
 				{
 					// The added h/6 keeps the new minimum inside the intended box, so the flooring
 					// in RecalculateBoxLevels returns that level and not the one below. Example: h
@@ -1534,7 +1545,7 @@ namespace EvneRen.Controls
 			double currentMin = primaryYAxis.MinValue;
 			double currentMax = primaryYAxis.MaxValue;
 
-			if (pfSeries.ScaleMode == PFScaleMode.PercentageBased)
+			if (pfSeries.ScaleMode == PFScaleMode.CustomBoxSize)
 			{
 				double h = this.pfSeries.BoxSize;
 				// The h/6 nudge plays the same role as in PanByY. It keeps each bound inside its

@@ -6,7 +6,6 @@ using System.Xml;
 using System.ComponentModel;
 
 using EvneRen.Common;
-using EvneRen.Core;
 using EvneRen.Collections;
 
 namespace EvneRen.Controls
@@ -466,7 +465,7 @@ namespace EvneRen.Controls
             PFChartArea chartArea = parent as PFChartArea;
             double[] rangePrices = chartArea.GetBoxLevels();
             double[] rangeDates = chartArea.GetRowPositions();
-            double[] xCoords = chartArea.XAxis.coordinatesArray;
+            double[] xCoords = chartArea.IsSelected();
             // Without row positions or column coordinates there is nowhere to place the figures.
             if (rangeDates == null || xCoords == null)
                 return;
@@ -673,7 +672,7 @@ namespace EvneRen.Controls
             PFChartArea chartArea = parent as PFChartArea;
             if (chartArea != null)
             {
-                chartArea.XAxis.SetLabels((TimedPosition[])labels.ToArray(typeof(TimedPosition)));
+                chartArea.XAxis.SetTicks((TimedPosition[])labels.ToArray(typeof(TimedPosition)));
             }
 
             // for every column sorting the boxes by YBox
@@ -890,7 +889,7 @@ namespace EvneRen.Controls
             string strName = "BoxSize";
             string val = tr.GetAttribute(strName);
             if (val != null)
-                m_boxSize = (float)Convert.ToSingle(val, culture);
+                m_boxSize = Convert.ToDouble(val, culture);
 
             strName = "ReversalAmount";
             val = tr.GetAttribute(strName);
@@ -916,7 +915,8 @@ namespace EvneRen.Controls
                 if (tr.NodeType == XmlNodeType.Element)
                 {
 
-                    if (tr.Name == Identifier)
+                    // the element Series.Serialize writes
+                    if (tr.Name == "Series")
                         base.Deserialize(tr, culture);
 
                     else if (tr.Name == "DownTextStyle")

@@ -181,11 +181,20 @@ namespace EvneRen.Controls
 			return visible; 
 		}
 
+		/// <summary>
+		/// Whether the scroll bar is shown (<see cref="GetVisible"/>).
+		/// </summary>
+		internal bool IsVisible()
+		{
+			return GetVisible();
+		}
+
 		internal void SetVisible(bool value)
 		{ 
-			// When the axis has a Plot, a request to show is ignored unless AlwaysVisible is on.
+			// When the axis is synchronized with another, a request to show is ignored unless
+			// AlwaysVisible is on.
 			// Hiding is always honoured.
-			if(axis!=null && axis.Plot!=null)
+			if(axis!=null && axis.AxisForSyncScaling!=null)
 			{
 				if(value==true && alwaysvisible==false)
 					return;
@@ -307,17 +316,18 @@ namespace EvneRen.Controls
 		{
 			axis=value;
 			
-			// A horizontal axis gets the Up/Down button types and a vertical one Left/Right. The
-			// button types follow IsVertical exactly as written here.
+			// The arrows point the way the buttons sit (see UpdateLayout): on a horizontal axis the
+			// first button is at the left end and the second at the right, on a vertical axis the
+			// first is at the bottom and the second at the top.
 			if(axis.IsVertical==false)
 			{
-				firstbutton.SetState(ScrollToolButtonType.Up);
-				secondbutton.SetState(ScrollToolButtonType.Down);
+				firstbutton.SetState(ButtonState.Left);
+				secondbutton.SetState(ButtonState.Right);
 			}
 			else
 			{
-				firstbutton.SetState(ScrollToolButtonType.Left);
-				secondbutton.SetState(ScrollToolButtonType.Right);
+				firstbutton.SetState(ButtonState.Down);
+				secondbutton.SetState(ButtonState.Up);
 			}
 
 			// From here on every scale change of the axis recomputes the layout and the thumb.
@@ -404,11 +414,11 @@ namespace EvneRen.Controls
             // 12 give a track of 198 and a button step of 19.8.
             if (!axis.IsVertical)
             {
-                if (!axis.IsPrimary)
+                if (axis.IsSecondaryAxis)
                 {
                     // Non-primary horizontal: the band starts at the axis Y and extends downward.
-                    scrollrect = new RectangleF(axis.Position.X, (float)axis.Position.Y, (float)axis.Offset, (float)height);
-                    firstbutton.SetBounds(new RectangleF((axis.Position), new SizeF(height, height)));
+                    scrollrect = new RectangleF(axis.TailPoint.X, (float)axis.TailPoint.Y, (float)axis.AxisLength, (float)height);
+                    firstbutton.SetBounds(new RectangleF((axis.TailPoint), new SizeF(height, height)));
                     secondbutton.SetBounds(new RectangleF(scrollrect.Right - height, (float)scrollrect.Top, (float)height, (float)height));
                     scrollbarrect = new RectangleF(firstbutton.GetBounds().Right + 1, scrollrect.Y, scrollrect.Width - height * 2 - 2, (float)height);
                     buttonstep = scrollbarrect.Width / 10f;
@@ -416,8 +426,8 @@ namespace EvneRen.Controls
                 else
                 {
                     // Primary horizontal: the band sits directly above the axis Y.
-                    scrollrect = new RectangleF(axis.Position.X, (float)(axis.Position.Y - height), (float)axis.Offset, height);
-                    firstbutton.SetBounds(new RectangleF(axis.Position.X, axis.Position.Y - height, height, height));
+                    scrollrect = new RectangleF(axis.TailPoint.X, (float)(axis.TailPoint.Y - height), (float)axis.AxisLength, height);
+                    firstbutton.SetBounds(new RectangleF(axis.TailPoint.X, axis.TailPoint.Y - height, height, height));
                     secondbutton.SetBounds(new RectangleF(scrollrect.Right - height, scrollrect.Top, height, height));
                     scrollbarrect = new RectangleF(firstbutton.GetBounds().Right + 1, scrollrect.Y, scrollrect.Width - height * 2 - 2, height);
                     buttonstep = scrollbarrect.Width / 10f;
@@ -425,13 +435,13 @@ namespace EvneRen.Controls
             }
             else
             {
-                if (!axis.IsPrimary)
+                if (axis.IsSecondaryAxis)
                 {
                     // Non-primary vertical: the band lies left of the axis X. The first button is
                     // at the bottom and the second at the top, so the track starts below the
                     // second button.
-                    scrollrect = new RectangleF(axis.Position.X - height, axis.Position.Y - axis.Offset, height, axis.Offset);
-                    firstbutton.SetBounds(new RectangleF(scrollrect.Location.X, axis.Position.Y - height, height, height));
+                    scrollrect = new RectangleF(axis.TailPoint.X - height, axis.TailPoint.Y - axis.AxisLength, height, axis.AxisLength);
+                    firstbutton.SetBounds(new RectangleF(scrollrect.Location.X, axis.TailPoint.Y - height, height, height));
                     secondbutton.SetBounds(new RectangleF(scrollrect.Location, new SizeF(height, height)));
                     scrollbarrect = new RectangleF(scrollrect.X, scrollrect.Y + secondbutton.GetBounds().Height + 1, height, scrollrect.Height - height * 2 - 2);
                     buttonstep = scrollbarrect.Height / 10f;
@@ -439,8 +449,8 @@ namespace EvneRen.Controls
                 else
                 {
                     // Primary vertical: same as above, but the band lies right of the axis X.
-                    scrollrect = new RectangleF(axis.Position.X, axis.Position.Y - axis.Offset, height, axis.Offset);
-                    firstbutton.SetBounds(new RectangleF(scrollrect.Location.X, axis.Position.Y - height, height, height));
+                    scrollrect = new RectangleF(axis.TailPoint.X, axis.TailPoint.Y - axis.AxisLength, height, axis.AxisLength);
+                    firstbutton.SetBounds(new RectangleF(scrollrect.Location.X, axis.TailPoint.Y - height, height, height));
                     secondbutton.SetBounds(new RectangleF(scrollrect.Location, new SizeF(height, height)));
                     scrollbarrect = new RectangleF(scrollrect.X, scrollrect.Y + secondbutton.GetBounds().Height + 1, height, scrollrect.Height - height * 2 - 2);
                     buttonstep = scrollbarrect.Height / 10f;
@@ -563,7 +573,7 @@ namespace EvneRen.Controls
 				return;
 			
 			// The primary axis never reacts to mouse moves here.
-			if(visible==false || axis.IsPrimary)
+			if(visible==false || !axis.IsSecondaryAxis)
 				return;
 
 			// While the thumb is pressed, moves outside the bar still drive it, so a drag is not
@@ -849,6 +859,14 @@ namespace EvneRen.Controls
 				MoveThumb(-buttonstep);
 		}
 		
+		/// <summary>
+		/// Shows the whole scroll range again (<see cref="ResetScrollLimits"/>).
+		/// </summary>
+		internal void Reset()
+		{
+			ResetScrollLimits();
+		}
+
 		/// <summary>
 		/// Widens the visible range to the full scroll limits. Applying the scale raises
 		/// ScaleChanged, which relays the thumb.

@@ -1173,7 +1173,7 @@ namespace EvneRen.Controls
 
 		[
 
-			DefaultValue( typeof(StockBarStyleEditable),"<InitString><item Name='Color' Value='Black'></item><item Name='DashCap' Value='Flat'></item><item Name='Width' Value='2'></item><item Name='DashStyle' Value='Solid'></item><item Name='LineJoin' Value='Bevel'></item><item Name='ChartType' Value='Regular'></item></InitString>"),
+			DefaultValue( typeof(StockBarStyleItem),"<InitString><item Name='Color' Value='Black'></item><item Name='DashCap' Value='Flat'></item><item Name='Width' Value='2'></item><item Name='DashStyle' Value='Solid'></item><item Name='LineJoin' Value='Bevel'></item><item Name='ChartType' Value='Regular'></item></InitString>"),
 
 			Description("Indicates a Stock Bar style.")
 

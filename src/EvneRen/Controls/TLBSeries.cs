@@ -25,6 +25,10 @@ namespace EvneRen.Controls
     {
         #region Variables
 
+        // Names of the block prices in GetData and the data point pairs.
+        private const string BeginPriceText = "BeginPrice" ;
+        private const string EndPriceText = "EndPrice" ;
+
         private static LineStyle					stripeBorderDefaultStyle			= null ;
         private LineStyle							stripeBorderStyle					= null;
 
@@ -281,22 +285,22 @@ namespace EvneRen.Controls
                 TLBDataPoint point = this.points[i] ;
                 switch ( seriesName )
                 {
-                    case XStartDateText:
+                    case startDate:
                         data[i] = point.StartDate ;
                         isFound = true ;
                         break ;
 
-                    case XEndDateText:
+                    case endDate:
                         data[i] = point.EndDate ;
                         isFound = true ;
                         break ;
 
-                    case XStartValueText:
+                    case startValue:
                         data[i] = point.StartValue ;
                         isFound = true ;
                         break ;
 
-                    case XEndValueText:
+                    case endValue:
                         data[i] = point.EndValue ;
                         isFound = true ;
                         break ;
@@ -333,13 +337,13 @@ namespace EvneRen.Controls
                 return ;
 
             TimestampedValue curPoint = new TimestampedValue() ;
-            // scale is only changed by the label method, which in AtSignificantPoints mode seeds
+            // scale is only changed by the label method, which in periodic mode seeds
             // it from the first block's StartDate or StartValue.
             TimestampedValue scale = new TimestampedValue() ;
             int startIndex, endIndex ;
             // startIndex and endIndex bound the blocks whose grid slots overlap the visible x
             // range. A -1 in either means nothing is drawn.
-            CalculateDataPoints( this.XScaleAxis, this.points, out startIndex, out endIndex ) ;
+            CalculateDataPoints( this.GetNextIndex(), this.points, out startIndex, out endIndex ) ;
             if ( startIndex == -1 || endIndex == -1 )
                 return ;
 
@@ -351,8 +355,8 @@ namespace EvneRen.Controls
             bool isOutOfAxis = false ;
             // Calculate stores -1 or DateTime(0) in the first block when it had no x values or
             // dates. In that case no labels are drawn for any block.
-            if ( ( this.XScaleAxis.AxisScale == AxisScale.Numeric && this.points[0].StartValue == -1 ) ||
-                ( this.XScaleAxis.AxisScale == AxisScale.DateTime && this.points[0].StartDate == new DateTime( 0 ) ) )
+            if ( ( this.GetNextIndex().AxisScale == AxisScale.Numeric && this.points[0].StartValue == -1 ) ||
+                ( this.GetNextIndex().AxisScale == AxisScale.DateTime && this.points[0].StartDate == new DateTime( 0 ) ) )
                 isOutOfAxis = true ;
             if ( !isOutOfAxis )
                 DrawXLabelAtPoint( curPoint, scale, this.points[0], true, paintManager, isFirstBar ) ;
@@ -463,16 +467,16 @@ namespace EvneRen.Controls
 
             DateTime date = new DateTime() ;
             double price = 0 ;
-            // Unboxing needs the exact type: the XValueText entry must be a boxed double and the
-            // XDateText entry a boxed DateTime, or the cast throws. Keys left out keep 0 or
+            // Unboxing needs the exact type: the XValue entry must be a boxed double and the
+            // XDate entry a boxed DateTime, or the cast throws. Keys left out keep 0 or
             // default(DateTime).
             foreach ( Series.DataPointPair data in pointData )
             {
-                if ( data.Key == XValueText )
+                if ( data.Key == XIndependentSeries.xValue )
                     price = ( double ) data.Value ;
-                else if ( data.Key == XDateText )
+                else if ( data.Key == XIndependentSeries.xDate )
                     date = ( DateTime ) data.Value ;
-                else if ( data.Key == ClosePriceText )
+                else if ( data.Key == XIndependentSeries.price )
                 {
                     double closePrice = ( double ) data.Value ;
                 }
@@ -518,10 +522,10 @@ namespace EvneRen.Controls
         {
             string[] retVal ;
             string[] propStrings = new string[] { 
-                                 XStartDateText, 
-                                 XEndDateText,
-                                 XStartValueText, 
-                                 XEndValueText,
+                                 startDate, 
+                                 endDate,
+                                 startValue, 
+                                 endValue,
                                  BeginPriceText, 
                                  EndPriceText,                                  
                              } ;
@@ -544,15 +548,15 @@ namespace EvneRen.Controls
             {
                 if ( d.Value != null )
                 {
-                    if ( d.Key == XStartDateText )
+                    if ( d.Key == startDate )
                         retVal.StartDate = ( DateTime ) d.Value ;
                     else
-                        if ( d.Key == XEndDateText )
+                        if ( d.Key == endDate )
                         retVal.EndDate = ( DateTime ) d.Value ;
 
-                    if ( d.Key == XStartValueText )
+                    if ( d.Key == startValue )
                         retVal.StartValue = ( double ) d.Value ;
-                    else if ( d.Key == XEndValueText )
+                    else if ( d.Key == endValue )
                         retVal.EndValue = ( double ) d.Value ;
                     else if ( d.Key == BeginPriceText )
                         retVal.BeginPrice = ( double ) d.Value ;
@@ -706,8 +710,8 @@ namespace EvneRen.Controls
         {
             int curX = 0 ;
             float width = 0 ;
-            Axis clAxis = XScaleAxis;
-            Axis scaleAxis = this.YScaleAxis ;
+            Axis clAxis = this.GetNextIndex();
+            Axis scaleAxis = this.GetValidDataNames() ;
 
             // Blocks sit on a uniform grid, not at their own dates or values. Block n starts at
             // firstDate + n·dateStep, or firstDouble + n·doubleStep. With the defaults, block 2
@@ -765,14 +769,15 @@ namespace EvneRen.Controls
         private void DrawXLabelAtPoint( TimestampedValue point, TimestampedValue scalePoint, TLBDataPoint dataPoint, bool first, PaintManager paintManager, bool isFirstBar )
         {
             TickMarker xLabelAtPoint = new TickMarker() ;
-            xLabelAtPoint.Settings( defaultTick ) ;
-            // In AtSignificantPoints mode the tick value is not set here. scalePoint is only
-            // seeded from the first block, and the overload below positions the label.
-            if ( this.XLabelsType == XLabelsType.AtSignificantPoints )
+            xLabelAtPoint.Settings = defaultTick ;
+            // In periodic mode the tick value is not set here: scalePoint is only seeded from
+            // the first block, and the periodic branch below sets the value. In AtSignificantPoints
+            // mode the tick shows the block's end.
+            if ( this.XLabelsType != XLabelsType.AtSignificantPoints )
             {
                 if ( first )
                 {
-                    if ( this.XScaleAxis.AxisScale == AxisScale.DateTime )
+                    if ( this.GetNextIndex().AxisScale == AxisScale.DateTime )
                         scalePoint.Timestamp = dataPoint.StartDate ;
                     else
                         scalePoint.Weight = dataPoint.StartValue ;
@@ -780,10 +785,10 @@ namespace EvneRen.Controls
             }
             else
             {
-                if ( this.XScaleAxis.AxisScale == AxisScale.DateTime )
-                    xLabelAtPoint.DateValue( dataPoint.EndDate ) ;
+                if ( this.GetNextIndex().AxisScale == AxisScale.DateTime )
+                    xLabelAtPoint.DateValue = dataPoint.EndDate ;
                 else
-                    xLabelAtPoint.NumericValue( dataPoint.EndValue ) ;
+                    xLabelAtPoint.NumericValue = dataPoint.EndValue ;
             }
 
             if ( XLabelsType == XLabelsType.AtSignificantPoints )
@@ -797,14 +802,14 @@ namespace EvneRen.Controls
                 // or EndValue, so the next block carries on from there.
                 if ( IsDomainPoint( dataPoint, scalePoint ) )
                 {
-                    xLabelAtPoint.DateValue( scalePoint.Timestamp ) ;
-                    xLabelAtPoint.NumericValue( scalePoint.Weight ) ;
+                    xLabelAtPoint.DateValue = scalePoint.Timestamp ;
+                    xLabelAtPoint.NumericValue = scalePoint.Weight ;
                     DrawXLabelAtPoint( xLabelAtPoint, point, paintManager, isFirstBar ) ;
                     // timePeriod and doublePeriod must be positive, or this loop never leaves the
                     // block.
                     while ( IsDomainPoint( dataPoint, scalePoint ) )
                     {
-                        if ( this.XScaleAxis.AxisScale == AxisScale.DateTime )
+                        if ( this.GetNextIndex().AxisScale == AxisScale.DateTime )
                             scalePoint.Timestamp += this.timePeriod ;
                         else
                             scalePoint.Weight += this.doublePeriod ;
@@ -819,15 +824,15 @@ namespace EvneRen.Controls
             if ( !isFirstBar )
                 return ;
 
-            xLabelAtPoint.ParentAxis( this.XScaleAxis ) ;
+            xLabelAtPoint.ParentAxis = this.GetNextIndex() ;
             // The text is formatted before the tick moves to the block centre. The text therefore
             // shows the value the caller set, while the position is half a step further on.
             // Example: Weight 1 with doubleStep 0.5 is drawn at 1.25.
-            xLabelAtPoint.XAxis.Label.Text = xLabelAtPoint.FormatValue() ;
-            if ( this.XScaleAxis.AxisScale == AxisScale.DateTime )
-                xLabelAtPoint.DateValue( point.Timestamp + new TimeSpan( dateStep.Ticks / 2 ) ) ;
+            xLabelAtPoint.Settings.Label.Text = xLabelAtPoint.FormatValue() ;
+            if ( this.GetNextIndex().AxisScale == AxisScale.DateTime )
+                xLabelAtPoint.DateValue = point.Timestamp + new TimeSpan( dateStep.Ticks / 2 ) ;
             else
-                xLabelAtPoint.NumericValue( point.Weight + doubleStep / 2 ) ;
+                xLabelAtPoint.NumericValue = point.Weight + doubleStep / 2 ;
 
             // Requires a GraphicsPaintManager and a CartesianChartArea parent. The clip spans the
             // plot area's width but the whole chart's height, so labels below the plot area are
@@ -847,7 +852,7 @@ namespace EvneRen.Controls
         {
             bool retVal = false ;
             // Both bounds are inclusive.
-            if ( this.XScaleAxis.AxisScale == AxisScale.DateTime )
+            if ( this.GetNextIndex().AxisScale == AxisScale.DateTime )
                 retVal = xPoint.Timestamp >= dataPoint.StartDate && xPoint.Timestamp <= dataPoint.EndDate ;
             else
                 retVal = xPoint.Weight >= dataPoint.StartValue && xPoint.Weight <= dataPoint.EndValue ;
@@ -860,15 +865,14 @@ namespace EvneRen.Controls
         public override void Calculate()
         {
             base.Calculate() ;
-            // With fewer than two prices there is nothing to compare. This returns before
-            // points.Clear, so blocks from an earlier calculation stay in place.
+            // Blocks are rebuilt from scratch on every call. Clear raises collectionCleared, which
+            // repaints the chart area.
+            points.Clear() ;
+            // With fewer than two prices there is nothing to compare, and no block is made.
             if ( this.prices.Length < 2 )
                 return ;
             TLBDataPoint newPoint = null ;
             TLBDataPoint otherPoint = null ;
-            // Blocks are rebuilt from scratch on every call. Clear raises collectionCleared, which
-            // repaints the chart area.
-            points.Clear() ;
             double ybase = this.prices[0] ;
             double change = 0 ;
             int direction = 0 ;
@@ -989,7 +993,9 @@ namespace EvneRen.Controls
                         // Any price outside the last block's range opens a block from the crossed
                         // edge to the price. Prices inside the range are ignored. Example: for a
                         // last block from 10 to 12, a price of 9 adds a block from 10 to 9, and a
-                        // price of 11 adds nothing.
+                        // price of 11 adds nothing. direction counts the blocks of the current
+                        // run (negative when falling), so the three-block test applies from the
+                        // third block of a run on.
                         otherPoint = ( TLBDataPoint ) points[points.Count - 1] ;
                         double otherYmin = Math.Min( otherPoint.BeginPrice, otherPoint.EndPrice ), otherYmax = Math.Max( otherPoint.BeginPrice, otherPoint.EndPrice ) ;
                         if ( change < 0 )
@@ -1003,6 +1009,7 @@ namespace EvneRen.Controls
                                 newPoint.EndPrice = ybase ;
                                 points.Add( newPoint ) ;
                                 UpdateDataPoint( newPoint, i, true ) ;
+                                direction = direction < 0 ? direction - 1 : -1 ;
                             }
                         }
                         else
@@ -1016,6 +1023,7 @@ namespace EvneRen.Controls
                                 newPoint.EndPrice = ybase ;
                                 points.Add( newPoint ) ;
                                 UpdateDataPoint( newPoint, i, true ) ;
+                                direction = direction > 0 ? direction + 1 : 1 ;
                             }
                         }
                     }

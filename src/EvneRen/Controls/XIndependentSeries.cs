@@ -77,7 +77,7 @@ namespace EvneRen.Controls
 		/// <summary>
 		/// Gets or sets a real date time length for labels period on X date axis.
 		/// </summary>
-		[Category("Location"), DefaultValue(typeof(TimeSpan), "864000000000"),
+		[Category("Location"), DefaultValue(typeof(TimeSpan), "1.00:00:00"),
 		Description("Indicates a period the ticks are drawn on the X date axis.")]
 		public TimeSpan TimePeriod
 		{
@@ -110,7 +110,7 @@ namespace EvneRen.Controls
 		/// <summary>
 		/// Gets or sets a time length of an interval between neighbour points.
 		/// </summary>
-		[Category("Location"), DefaultValue(typeof(TimeSpan), "864000000000"),
+		[Category("Location"), DefaultValue(typeof(TimeSpan), "1.00:00:00"),
 		Description("Indicated a time interval between data points.")]
 		public TimeSpan DateStep
 		{
@@ -420,7 +420,7 @@ namespace EvneRen.Controls
 			if(axis != null)
 			{
 				// Only a date-scaled axis sorts by date; every other scale sorts by value.
-				sortingMode = axis.AxisScale == AxisScale.Date ? SortingMode.SortByDate : SortingMode.SortByValue;
+				sortingMode = axis.AxisScale == AxisScale.DateTime ? SortingMode.SortByDate : SortingMode.SortByValue;
 				specified = true;
 			}
 			
@@ -506,7 +506,7 @@ namespace EvneRen.Controls
 			DateTimeConverter dateConverter = new DateTimeConverter();
 
 			tw.WriteStartElement("XYSeries");
-			tw.WriteAttributeString("Type", this.GetType().ToString());
+			tw.WriteAttributeString("type", this.GetType().ToString());
 			// Each attribute follows the same rule. With no dictionary or no list it is always
 			// written. In include mode it is written only if listed, and in exclude mode only if
 			// not listed. A property added here must repeat this condition and get a matching read
@@ -548,8 +548,8 @@ namespace EvneRen.Controls
 				tw.WriteEndElement();
 			}
 
-			// The base class writes its own content here, inside this XYSeries element.
-			// Deserialize expects that content as a "YPoints" child and hands it back to the base.
+			// The base class writes its own content here, as a nested XYSeries element inside this
+			// one. Deserialize hands that child back to the base.
 			base.Serialize(tw, propsDictionary, serializeSelected, culture);
 
 			// The three array elements are written even when their array is null, leaving an empty
@@ -719,8 +719,13 @@ namespace EvneRen.Controls
 								prices = (double[])localPrices.ToArray(typeof(double));
 							}
 						}
-						else if(tr.Name == "YPoints")
+						else if(tr.Name == "XYSeries")
+						{
+							// The base stops on the nested element's own end tag, which must not
+							// end this loop.
 							base.Deserialize(tr, culture);
+							continue;
+						}
 					}
 
 					// The loop stops at this element's end tag, leaving the reader positioned for
@@ -743,10 +748,10 @@ namespace EvneRen.Controls
 
 		/// <summary>
 		/// 864000000000 ticks is one day: 86,400 seconds times 10,000,000 ticks per second. The
-		/// same strings appear in the DefaultValue attributes, so the field defaults and the
+		/// DefaultValue attributes give the same day as "1.00:00:00", so the field defaults and the
 		/// designer defaults agree and a day-long period or step is not written to designer code.
 		/// </summary>
-		private static TimeSpan defaultTimeSpan = TextValueConverters.ConvertToTimeSpan("864000000000");
+		private static TimeSpan defaultTimeSpan = new TimeSpan(864000000000);
 		private static DateTime defaultFirstDate = TextValueConverters.ConvertToDateTime("1,1,1");
 		/// <summary>
 		/// Specifies name of xDate data.

@@ -12,7 +12,7 @@ namespace EvneRen.Controls
     /// Axis for the horizontal date scale; draws a tick and a date label per TimedPosition and adds
     /// a DateFormat attribute to the base axis XML.
     /// </summary>
-    [System.ComponentModel.TypeConverter(typeof(XPFAxisConverter))]
+    [System.ComponentModel.TypeConverter(typeof(AxisConverter2))]
     public  class XPFAxis : PFAxis
     {
         /// <summary>
@@ -63,7 +63,7 @@ namespace EvneRen.Controls
                 return;
             float x0 = this.location.X;
             // Pixel width of one column; a tick position in columns is multiplied by it.
-            double edge = parent.getWordStep();
+            double edge = parent.GetPixelsPerBox();
             int y0 = this.location.Y;
             int XPos = 0;
             if (para != null)
@@ -74,7 +74,7 @@ namespace EvneRen.Controls
                     // The label object is shared, so its text and location are reset for every
                     // tick before it is drawn.
                     label.Text = para[i].Timestamp.ToString(dateFormat);
-                    SizeF  labelTextSize = label.GetSize(paintManager);
+                    SizeF  labelTextSize = label.MeasureSize(paintManager);
 
                     // Column index plus the chart's first column offset, scaled to pixels, minus
                     // half a column so the tick sits at the column centre. With x0 = 10, edge = 8,
@@ -87,7 +87,7 @@ namespace EvneRen.Controls
                         paintManager.DrawLine(new PointF(XPos, y0), new PointF(XPos, y0 + this.tickLength), this.tickLineStyle, null);// draw a ruler line seg
                         // The label is centred on the tick and placed 2 pixels under its lower
                         // end.
-                        label.SetUpperLeftLocation(new PointF(XPos - labelTextSize.Width / 2, y0 + this.tickLength + 2)); // draw a guid text
+                        label.SetLocation(new PointF(XPos - labelTextSize.Width / 2, y0 + this.tickLength + 2)); // draw a guid text
                         label.Draw(paintManager);
                     }
                 }

@@ -98,7 +98,7 @@ namespace EvneRen.Controls
 
 		/// <summary>
 		/// Hides the base method and returns the Y axis in use, but only when that axis has a
-		/// decimal scale. Otherwise it returns null.
+		/// numeric scale. Otherwise it returns null.
 		/// </summary>
 		internal new Axis GetValidDataNames()
 		{
@@ -111,7 +111,7 @@ namespace EvneRen.Controls
 				throw new Exception("XAxis Type can only be used for Cartesian Chart areas");
 			
 			Axis axis=YAxisType==AxisType.Primary? ch.PrimaryYAxis:ch.SecondaryYAxis;
-			if(axis.AxisScale!=AxisScale.Decimal)
+			if(axis.AxisScale!=AxisScale.Numeric)
 				return null;
 			return axis;
 		}

@@ -122,11 +122,11 @@ namespace EvneRen.Controls {
 		/// Increment for each index; with null or empty data only the base axis is drawn.
 		/// </summary>
 		public override void Draw(EvneRen.Common.PaintManager paintManager) {
-			if(this.parent.Data != null) {
-				if(this.parent.Data.Length > 0) {
-					double[] data = this.parent.Data;
+			if(this.parent.GetBoxLevels() != null) {
+				if(this.parent.GetBoxLevels().Length > 0) {
+					double[] data = this.parent.GetBoxLevels();
 					float bottomBorder = this.location.Y;
-					double incrementY = this.parent.Increment;
+					double incrementY = this.parent.GetPixelsPerBox();
 					int y = 0;
 
 					int seconaryLabelX = 0;
@@ -146,7 +146,7 @@ namespace EvneRen.Controls {
 						
 						this.label.Text = this.GetTextValue(data[i]);
 
-						SizeF textSize = this.label.Measure(paintManager);
+						SizeF textSize = this.label.MeasureSize(paintManager);
 
 						// Example: with bottom 400 and increment 20, index 3 gets its tick at y
 						// 340.

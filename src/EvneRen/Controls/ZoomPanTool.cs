@@ -350,7 +350,7 @@ namespace EvneRen.Controls
         internal void ShiftAxis(float xValue, float yValue, Axis axis)
         {
             CartesianChartArea caa = _parent as CartesianChartArea;
-            if (caa == null || axis.Grip != null) return;
+            if (caa == null || axis.AxisForSyncScaling != null) return;
 
             double maxValue = axis.NumericScale.MaxValue;
             double minValue = axis.NumericScale.MinValue;
@@ -363,12 +363,12 @@ namespace EvneRen.Controls
             Rectangle bounds = ResourceImages.ToRectangle(caa.GetPlotArea());
 
 
-            float pixels = axis.IsYAxis ? yValue : xValue;
+            float pixels = axis.IsVertical ? yValue : xValue;
             if (axis.AxisScale == AxisScale.Numeric)
             {
                 // Axis units per screen pixel. For example, a range of 0..100 drawn over 200 px
                 // gives 0.5, so a 10 px drag shifts the range by 5.
-                double singlePixel = (maxValue - minValue) / (axis.IsYAxis ? bounds.Height : bounds.Width);
+                double singlePixel = (maxValue - minValue) / (axis.IsVertical ? bounds.Height : bounds.Width);
 
                 NumericScale numericScale = axis.NumericScale;
                 double scrollByValues = pixels * singlePixel;
@@ -411,7 +411,7 @@ namespace EvneRen.Controls
 
             // Same conversion done in DateTime ticks. The product is truncated to whole ticks when
             // it is cast to long.
-            double singlePixelDate = (double)(maxDate.Ticks - minDate.Ticks)/ (axis.IsYAxis ? bounds.Height : bounds.Width);
+            double singlePixelDate = (double)(maxDate.Ticks - minDate.Ticks)/ (axis.IsVertical ? bounds.Height : bounds.Width);
             DateTimeScale dateTimeScale = axis.DateTimeScale;
             long scrollByTime = (long)(pixels * singlePixelDate);
             var leftDateTimeBeyond = false;
@@ -484,7 +484,7 @@ namespace EvneRen.Controls
         /// </summary>
         private void ZoomOnAxis(Axis axis, int rolledBy)
         {
-            if (axis != null && axis.Grip != null) return;
+            if (axis != null && axis.AxisForSyncScaling != null) return;
             double yVal = axis.NumericScale.MaxValue - axis.NumericScale.MinValue;
             yVal = yVal*_zoomPercent/100d;
 
@@ -739,21 +739,21 @@ namespace EvneRen.Controls
         /// </summary>
         private void CalculateZoomOnVisibleAxes()
         {
-            if (_primaryXAxis != null && _primaryXAxis.Visible && (IsZoomedOnAxis(_primaryXAxis) && _primaryXAxis.Grip == null))
+            if (_primaryXAxis != null && _primaryXAxis.Visible && (IsZoomedOnAxis(_primaryXAxis) && _primaryXAxis.AxisForSyncScaling == null))
             {
                 SetMinMaxZoomValForAxis(_primaryXAxis, _zoomRectangle.Left, _zoomRectangle.Right);
             }
-            if (_secondaryXAxis != null && _secondaryXAxis.Visible && (IsZoomedOnAxis(_secondaryXAxis) && _secondaryXAxis.Grip == null))
+            if (_secondaryXAxis != null && _secondaryXAxis.Visible && (IsZoomedOnAxis(_secondaryXAxis) && _secondaryXAxis.AxisForSyncScaling == null))
             {
                 SetMinMaxZoomValForAxis(_secondaryXAxis, _zoomRectangle.Left, _zoomRectangle.Right);
             }
             // Y axes receive Bottom as the start point because screen Y grows downward, so the
             // bottom edge maps to the lower axis value.
-            if (_primaryYAxis != null && _primaryYAxis.Visible && (IsZoomedOnAxis(_primaryYAxis) && _primaryYAxis.Grip == null))
+            if (_primaryYAxis != null && _primaryYAxis.Visible && (IsZoomedOnAxis(_primaryYAxis) && _primaryYAxis.AxisForSyncScaling == null))
             {
                 SetMinMaxZoomValForAxis(_primaryYAxis, _zoomRectangle.Bottom, _zoomRectangle.Top);
             }
-            if (_secondaryYAxis != null && _secondaryYAxis.Visible && (IsZoomedOnAxis(_secondaryYAxis) && _secondaryYAxis.Grip == null))
+            if (_secondaryYAxis != null && _secondaryYAxis.Visible && (IsZoomedOnAxis(_secondaryYAxis) && _secondaryYAxis.AxisForSyncScaling == null))
             {
                 SetMinMaxZoomValForAxis(_secondaryYAxis, _zoomRectangle.Bottom, _zoomRectangle.Top);
             }
@@ -923,7 +923,7 @@ namespace EvneRen.Controls
                 (serializeSelected && props.Contains(prop) || !serializeSelected && !props.Contains(prop)))
                 tw.WriteAttributeString(prop, _panActive.ToString());
 
-            prop = "ZoomByWheel";
+            prop = "Enabled";
             if (propsDictionary == null || props == null || serializeTheName ||
                 (serializeSelected && props.Contains(prop) || !serializeSelected && !props.Contains(prop)))
                 tw.WriteAttributeString(prop, _enabled.ToString());
@@ -979,8 +979,8 @@ namespace EvneRen.Controls
                 _minimumAreaSize = (Size)sizeConverter.ConvertFrom(null, culture, tr.GetAttribute("MinimumAreaSize"));
             
 
-            if (tr.GetAttribute("ZoomByWheel") != null)
-                _enabled = Boolean.Parse(tr.GetAttribute("ZoomByWheel"));
+            if (tr.GetAttribute("Enabled") != null)
+                _enabled = Boolean.Parse(tr.GetAttribute("Enabled"));
 
             // A self-closing element has no children and no end element, so scanning for one would
             // read past it.

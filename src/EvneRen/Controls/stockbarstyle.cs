@@ -17,7 +17,7 @@ namespace EvneRen.Controls
 	/// <summary>
 	/// Strock bar style.
 	/// </summary>
-	[TypeConverter(typeof(StockBarStyleTypeConverter))]
+	[TypeConverter(typeof(StockBarStyleConverter))]
 	public class StockBarStyle : ICloneable, IXmlSerializable, IDisposable
 	{
 		/// <summary>
@@ -52,36 +52,13 @@ namespace EvneRen.Controls
 			// All three lines share dash cap, width 2, solid dash and bevel join, and differ only
 			// in color. The order fixes which entry is single, up and down.
 			this.lines = new LineStyle[] {
-											 new LineStyle(String.Format("<Items type=\"System.Collections.ArrayList\">{0}</Items>",
-												 String.Format("<Item type=\"EvneRen.Controls.LineStyle\" assembly=\"EvneRen.ChartControl, Version={0}, Culture=neutral, PublicKeyToken=67370b01db3a0e95\"><items type=\"System.Collections.Specialized.ListDictionary\">{0}</items></Item>",
-												 String.Format("<item key=\"Color\" type=\"System.Drawing.Color\"><items Name=\"Color\" Value=\"Black\"></items></item>{0}",
-												 String.Format("<item key=\"DashCap\" type=\"System.Drawing.Drawing2D.DashCap\"><items Name=\"Flat\" Value=\"0\"></items></item>{0}",
-												 String.Format("<item key=\"Width\" type=\"System.Int32\"><items Name=\"Width\" Value=\"2\"></items></item>{0}",
-												 String.Format("<item key=\"DashStyle\" type=\"System.Drawing.Drawing2D.DashStyle\"><items Name=\"Solid\" Value=\"0\"></items></item>{0}",
-												 String.Format("<item key=\"LineJoin\" type=\"System.Drawing.Drawing2D.LineJoin\"><items Name=\"Bevel\" Value=\"2\"></items></item>")))))))), 
-											 new LineStyle(String.Format("<Items type=\"System.Collections.ArrayList\">{0}</Items>",
-												 String.Format("<Item type=\"EvneRen.Controls.LineStyle\" assembly=\"EvneRen.ChartControl, Version={0}, Culture=neutral, PublicKeyToken=67370b01db3a0e95\"><items type=\"System.Collections.Specialized.ListDictionary\">{0}</items></Item>",
-												 String.Format("<item key=\"Color\" type=\"System.Drawing.Color\"><items Name=\"Color\" Value=\"White\"></items></item>{0}",
-												 String.Format("<item key=\"DashCap\" type=\"System.Drawing.Drawing2D.DashCap\"><items Name=\"Flat\" Value=\"0\"></items></item>{0}",
-												 String.Format("<item key=\"Width\" type=\"System.Int32\"><items Name=\"Width\" Value=\"2\"></items></item>{0}",
-												 String.Format("<item key=\"DashStyle\" type=\"System.Drawing.Drawing2D.DashStyle\"><items Name=\"Solid\" Value=\"0\"></items></item>{0}",
-												 String.Format("<item key=\"LineJoin\" type=\"System.Drawing.Drawing2D.LineJoin\"><items Name=\"Bevel\" Value=\"2\"></items></item>")))))))), 
-											 new LineStyle(String.Format("<Items type=\"System.Collections.ArrayList\">{0}</Items>",
-												 String.Format("<Item type=\"EvneRen.Controls.LineStyle\" assembly=\"EvneRen.ChartControl, Version={0}, Culture=neutral, PublicKeyToken=67370b01db3a0e95\"><items type=\"System.Collections.Specialized.ListDictionary\">{0}</items></Item>",
-												 String.Format("<item key=\"Color\" type=\"System.Drawing.Color\"><items Name=\"Color\" Value=\"Navy\"></items></item>{0}",
-												 String.Format("<item key=\"DashCap\" type=\"System.Drawing.Drawing2D.DashCap\"><items Name=\"Flat\" Value=\"0\"></items></item>{0}",
-												 String.Format("<item key=\"Width\" type=\"System.Int32\"><items Name=\"Width\" Value=\"2\"></items></item>{0}",
-												 String.Format("<item key=\"DashStyle\" type=\"System.Drawing.Drawing2D.DashStyle\"><items Name=\"Solid\" Value=\"0\"></items></item>{0}",
-												 String.Format("<item key=\"LineJoin\" type=\"System.Drawing.Drawing2D.LineJoin\"><items Name=\"Bevel\" Value=\"2\"></items></item>")))))))) 
+											 new LineStyle("<InitString><item Name='Color' Value='Black'></item><item Name='DashCap' Value='Flat'></item><item Name='Width' Value='2'></item><item Name='DashStyle' Value='Solid'></item><item Name='LineJoin' Value='Bevel'></item></InitString>"), 
+											 new LineStyle("<InitString><item Name='Color' Value='White'></item><item Name='DashCap' Value='Flat'></item><item Name='Width' Value='2'></item><item Name='DashStyle' Value='Solid'></item><item Name='LineJoin' Value='Bevel'></item></InitString>"), 
+											 new LineStyle("<InitString><item Name='Color' Value='Navy'></item><item Name='DashCap' Value='Flat'></item><item Name='Width' Value='2'></item><item Name='DashStyle' Value='Solid'></item><item Name='LineJoin' Value='Bevel'></item></InitString>") 
 			};
 
 			// The shadow is built with type None, so nothing shows until the type is changed.
-			this.stockBarShadow = new ShadowStyle(String.Format("<Items type=\"System.Collections.ArrayList\">{0}</Items>",
-				String.Format("<Item type=\"EvneRen.Controls.ShadowStyle\" assembly=\"EvneRen.ChartControl, Version={0}, Culture=neutral, PublicKeyToken=67370b01db3a0e95\"><items type=\"System.Collections.Specialized.ListDictionary\">{0}</items></Item>",
-				String.Format("<item key=\"ShadowType\" type=\"EvneRen.Controls.ShadowType\"><items Name=\"None\" Value=\"2\"></items></item>{0}",
-				String.Format("<item key=\"Scale\" type=\"System.Int32\"><items Name=\"Scale\" Value=\"100\"></items></item>{0}",
-				String.Format("<item key=\"Offset\" type=\"System.Drawing.Size\"><items Name=\"Offset\" Value=\"2,2\"></items></item>{0}",
-				String.Format("<item key=\"Color\" type=\"System.Drawing.Color\"><items Name=\"Color\" Value=\"200,100,100,100\"></items></item>")))))));
+			this.stockBarShadow = new ShadowStyle("<InitString><item Name='ShadowType' Value='None'></item><item Name='Scale' Value='100'></item><item Name='Offset' Value='2,2'></item><item Name='Color' Value='200,100,100,100'></item></InitString>");
 
 			// Forwards shadow edits to this style's own PropertyChanged. The ShadowStyle setter
 			// must move this handler when the instance is replaced.
@@ -111,7 +88,7 @@ namespace EvneRen.Controls
 		/// </summary>
 		[Description("Indicated the bar color.")]
 		[DefaultValue(typeof(Color), "Black")]
-		[Editor(typeof(ColorPickerEditor), typeof(System.Drawing.Design.UITypeEditor))]
+		[Editor(typeof(ColorEditor), typeof(System.Drawing.Design.UITypeEditor))]
 		public Color Color
 		{
 			get
@@ -646,7 +623,9 @@ namespace EvneRen.Controls
 		/// <param name="tr">XML reader with serialized object</param>
 		public void Deserialize(XmlTextReader tr, CultureInfo culture)
 		{
-			string endElementName = "StockBarStyle";
+			// The caller names the wrapping element (StockSeries writes "stockBarStyle"), so the
+			// loop below stops at the end tag of the element the reader stands on.
+			string endElementName = tr.Name;
 
 			ColorConverter colorConv = new ColorConverter();
 

@@ -19,7 +19,7 @@ namespace DeployLX.Licensing.v3
         private string _html;
         public HtmlBrandedLimit()
 		{
-            _htmlLocation = aY.Top;
+            _htmlLocation = PanelPlacement.Top;
 		}
 
         public string GetHtml()
@@ -29,13 +29,13 @@ namespace DeployLX.Licensing.v3
 
         public void SetHtml(string value)
         {
-            w();
+            CheckReadOnly();
 
             if (_html != value)
             {
                 _html = value;
 
-                base.b(StringDecoder.a("ᒱᓝᓖᓕ"));
+                base.FireChanged(StringDecoder.a("ᒱᓝᓖᓕ"));
             }
         }
 
@@ -43,7 +43,7 @@ namespace DeployLX.Licensing.v3
         public override string Name { get { return StringDecoder.a("ᒱᒽᒶᒵᒉᒫᓛᓊᓗᓍᓎᓍ"); } }
 
 		#region Validation
-        public aY GetHtmlLocation() { return _htmlLocation; }
+        public PanelPlacement GetHtmlLocation() { return _htmlLocation; }
         protected internal override string GetLimitName()
         {
             return StringDecoder.a("ᒱᓝᓖᓕᒫᓛᓊᓗᓍᓎᓍ");
@@ -51,14 +51,14 @@ namespace DeployLX.Licensing.v3
 
 		public override ValidationResult Granted(LicenseContext context)
 		{
-            if (ValueConverter.b())
+            if (ValueConverter.IsWebHostingEnvironment())
             {
-                System.Web.UI.Control c = context.cdz();
+                System.Web.UI.Control c = context.GetControl();
 
                 if (c == null)
                 {
-                    if (!context.b())
-                        return context.a(StringDecoder.a("ᒮᓈᒬᓘᓞᓕᓍᒷᓘᓝᒰᓎᓝᒹᓊᓐᓎ"), this, null, ErrorSeverity.Low, new object[0]);
+                    if (!context.IsWebService())
+                        return context.ReportError(StringDecoder.a("ᒮᓈᒬᓘᓞᓕᓍᒷᓘᓝᒰᓎᓝᒹᓊᓐᓎ"), this, null, ErrorSeverity.Low, new object[0]);
                 }
                 else if (!RenderHtml(context))
                     return ValidationResult.Denied;
@@ -69,11 +69,11 @@ namespace DeployLX.Licensing.v3
 
 		protected bool RenderHtml(LicenseContext context)
 		{
-            System.Web.UI.Control control = context.cdz();
+            System.Web.UI.Control control = context.GetControl();
 
             string html = _html;
 
-            System.Web.HttpContext hc = context.cea();
+            System.Web.HttpContext hc = context.GetHttpContext();
 
             string url = hc == null ? null : hc.Request.Url.ToString();
             int index = url.IndexOf(StringDecoder.a("ᓈᓈᓊᓌᓝᓒᓟᓊᓝᓎ"));
@@ -89,21 +89,21 @@ namespace DeployLX.Licensing.v3
             }
 
             if (url.IndexOf('?') == -1)
-                url += StringDecoder.a("ᒨᓈᓈᓊᓌᓝᓒᓟᓊᓝᓎᒦ") + e();
+                url += StringDecoder.a("ᒨᓈᓈᓊᓌᓝᓒᓟᓊᓝᓎᒦ") + Id;
             else
-                url += StringDecoder.a("ᒏᓈᓈᓊᓌᓝᓒᓟᓊᓝᓎᒦ") + e();
+                url += StringDecoder.a("ᒏᓈᓈᓊᓌᓝᓒᓟᓊᓝᓎᒦ") + Id;
 
 
             string[] templateVariableValues = BuildTemplateValues(context,url,false);
 
-			html = cC.a(html, HtmlBrandedLimit.TemplateVariables, templateVariableValues);
+			html = FillTemplate(html, HtmlBrandedLimit.TemplateVariables, templateVariableValues);
 			
-			return context.a(html, e(), control, _htmlLocation, false);
+			return context.RegisterPageHandlers(html, Id, control, _htmlLocation, false);
 		}
 
         public string[] BuildTemplateValues(LicenseContext context, string transferData, bool all)
         {
-            string redirect = all ? StringDecoder.a("ᓑᓝᓝᓙᒣᒘᒘᓠᓠᓠᒗᓌᓘᓖᓙᓊᓗᓢᒗᓌᓘᓖ") : context.a().b();
+            string redirect = all ? StringDecoder.a("ᓑᓝᓝᓙᒣᒘᒘᓠᓠᓠᒗᓌᓘᓖᓙᓊᓗᓢᒗᓌᓘᓖ") : context.GetLicense()["SupportUrl"] as string;
             string html = null;
 
             if (redirect != null)
@@ -113,29 +113,29 @@ namespace DeployLX.Licensing.v3
                 if (pos == -1)
                     redirect = StringDecoder.a("ᓑᓝᓝᓙᒣᒘᒘ") + redirect;
 
-                html = ValueConverter.a(redirect, context).ToString();
+                html = ValueConverter.ResolveUri(redirect, context).ToString();
             }
 
-            SuperFormTheme theme = License.w().D();
+            SuperFormTheme theme = License.LicenseFile.Theme;
 
             if (theme == null)
                 theme = new SuperFormTheme(SuperFormTheme.DefaultBaseColor);
 
             string[] rv = new string[] {
-                e(), License.B(), transferData, aF.a().a(),
-                all ? StringDecoder.a("ᒑᒚᒛᒜᒒᒉᒝᒞᒟᒖᒠᒡᒢᒙ") : context.a().c(),
-                all ? StringDecoder.a("ᓜᓞᓙᓙᓘᓛᓝᒩᓌᓘᓖᓙᓊᓗᓢᒗᓌᓘᓖ") : context.a().d(), html,
-                ColorCodec.a(theme.GetColors().FindColor(StringDecoder.a("ᓋᓞᓝᓝᓘᓗᓏᓊᓌᓎ"), new string[] { StringDecoder.a("ᓀᓎᓋᒹᓊᓗᓎᓕ"), StringDecoder.a("ᓀᓎᓋᒫᓊᓜᓎ"), StringDecoder.a("ᒹᓊᓗᓎᓕ"), StringDecoder.a("ᒫᓊᓌᓔ"), StringDecoder.a("ᒫᓊᓜᓎ") })),
-                ColorCodec.a(theme.GetColors().FindColor(StringDecoder.a("ᓋᓞᓝᓝᓘᓗ"), new string[] { StringDecoder.a("ᓀᓎᓋᒽᓎᓡᓝ"), StringDecoder.a("ᒽᓎᓡᓝ") })),
-                ColorCodec.a(theme.GetColors().FindColor(StringDecoder.a("ᓋᓕᓞᓎ"), new string[] { StringDecoder.a("ᓀᓎᓋᒵᓒᓗᓔᒽᓎᓡᓝ"), StringDecoder.a("ᓀᓎᓋᒽᓎᓡᓝ"), StringDecoder.a("ᒵᓒᓗᓔᒽᓎᓡᓝ"), StringDecoder.a("ᒽᓎᓡᓝ") })),
-                ColorCodec.a(theme.GetColors().FindColor(StringDecoder.a("ᓋᓞᓝᓝᓘᓗᓏᓊᓌᓎ"), new string[] { StringDecoder.a("ᓀᓎᓋᒼᓒᓍᓎ"), StringDecoder.a("ᓀᓎᓋᒹᓊᓗᓎᓕ"), StringDecoder.a("ᓀᓎᓋᒫᓊᓜᓎ"), StringDecoder.a("ᒹᓊᓗᓎᓕ"), StringDecoder.a("ᒫᓊᓌᓔ"), StringDecoder.a("ᒫᓊᓜᓎ") })),
-                ColorCodec.a(theme.GetColors().FindColor(StringDecoder.a("ᓋᓞᓝᓝᓘᓗᓏᓊᓌᓎ"), new string[] { StringDecoder.a("ᓀᓎᓋᒼᓒᓍᓎᒽᓎᓡᓝ"), StringDecoder.a("ᓀᓎᓋᒽᓎᓡᓝ"), StringDecoder.a("ᒽᓎᓡᓝ") })),
-                ColorCodec.a(theme.GetColors().FindColor(StringDecoder.a("ᓋᓞᓝᓝᓘᓗᓏᓊᓌᓎ"), new string[] { StringDecoder.a("ᓀᓎᓋᒼᓒᓍᓎᒵᓒᓗᓔᒽᓎᓡᓝ"), StringDecoder.a("ᓀᓎᓋᒵᓒᓗᓔᒽᓎᓡᓝ"), StringDecoder.a("ᒵᓒᓗᓔᒽᓎᓡᓝ"), StringDecoder.a("ᒽᓎᓡᓝ") })),
-                ColorCodec.a(theme.GetColors().FindColor(StringDecoder.a("ᓠᓑᓒᓝᓎ"), new string[] { StringDecoder.a("ᓀᓎᓋᒼᓒᓍᓎᒼᓙᓕᓒᓝᓝᓎᓛᒯᓊᓍᓎ"), StringDecoder.a("ᒼᓒᓍᓎᒼᓙᓕᓒᓝᓝᓎᓛᒯᓊᓍᓎ"), StringDecoder.a("ᒫᓊᓜᓎᒱᓒᓐᓑᓕᓒᓐᓑᓝ") })),
-                ColorCodec.a(theme.GetColors().FindColor(StringDecoder.a("ᓋᓞᓝᓝᓘᓗ"), new string[] { StringDecoder.a("ᓀᓎᓋᒼᓞᓙᓙᓘᓛᓝᒽᓒᓝᓕᓎᒽᓎᓡᓝ"), StringDecoder.a("ᒼᓞᓙᓙᓘᓛᓝᒽᓒᓝᓕᓎᒽᓎᓡᓝ"), StringDecoder.a("ᒱᓎᓊᓍᓎᓛᒽᓎᓡᓝ"), StringDecoder.a("ᒽᓎᓡᓝ") })),
-                ColorCodec.a(theme.GetColors().FindColor(StringDecoder.a("ᓋᓞᓝᓝᓘᓗ"), new string[] { StringDecoder.a("ᓀᓎᓋᒱᓎᓊᓍᓎᓛᒬᓘᓕᓘᓛ"), StringDecoder.a("ᓀᓎᓋᒹᓊᓗᓎᓕ"), StringDecoder.a("ᓀᓎᓋᒫᓊᓜᓎ"), StringDecoder.a("ᒹᓊᓗᓎᓕ"), StringDecoder.a("ᒫᓊᓌᓔ"), StringDecoder.a("ᒫᓊᓜᓎ") })),
-                ColorCodec.a(theme.GetColors().FindColor(StringDecoder.a("ᓋᓞᓝᓝᓘᓗ"), new string[] { StringDecoder.a("ᓀᓎᓋᒱᓎᓊᓍᓎᓛᒽᓎᓡᓝᒬᓘᓕᓘᓛ"), StringDecoder.a("ᓀᓎᓋᒽᓎᓡᓝ"), StringDecoder.a("ᒽᓎᓡᓝ") })),
-                cC.a(context) };
+                Id, License.LicenseId, transferData, LicenseInfoProvider.GetCurrent().GetDescription(),
+                all ? StringDecoder.a("ᒑᒚᒛᒜᒒᒉᒝᒞᒟᒖᒠᒡᒢᒙ") : context.GetLicense()["SupportPhone"] as string,
+                all ? StringDecoder.a("ᓜᓞᓙᓙᓘᓛᓝᒩᓌᓘᓖᓙᓊᓗᓢᒗᓌᓘᓖ") : context.GetLicense()["SupportEmail"] as string, html,
+                ColorCodec.ColorToString(theme.GetColors().FindColor(StringDecoder.a("ᓋᓞᓝᓝᓘᓗᓏᓊᓌᓎ"), new string[] { StringDecoder.a("ᓀᓎᓋᒹᓊᓗᓎᓕ"), StringDecoder.a("ᓀᓎᓋᒫᓊᓜᓎ"), StringDecoder.a("ᒹᓊᓗᓎᓕ"), StringDecoder.a("ᒫᓊᓌᓔ"), StringDecoder.a("ᒫᓊᓜᓎ") })),
+                ColorCodec.ColorToString(theme.GetColors().FindColor(StringDecoder.a("ᓋᓞᓝᓝᓘᓗ"), new string[] { StringDecoder.a("ᓀᓎᓋᒽᓎᓡᓝ"), StringDecoder.a("ᒽᓎᓡᓝ") })),
+                ColorCodec.ColorToString(theme.GetColors().FindColor(StringDecoder.a("ᓋᓕᓞᓎ"), new string[] { StringDecoder.a("ᓀᓎᓋᒵᓒᓗᓔᒽᓎᓡᓝ"), StringDecoder.a("ᓀᓎᓋᒽᓎᓡᓝ"), StringDecoder.a("ᒵᓒᓗᓔᒽᓎᓡᓝ"), StringDecoder.a("ᒽᓎᓡᓝ") })),
+                ColorCodec.ColorToString(theme.GetColors().FindColor(StringDecoder.a("ᓋᓞᓝᓝᓘᓗᓏᓊᓌᓎ"), new string[] { StringDecoder.a("ᓀᓎᓋᒼᓒᓍᓎ"), StringDecoder.a("ᓀᓎᓋᒹᓊᓗᓎᓕ"), StringDecoder.a("ᓀᓎᓋᒫᓊᓜᓎ"), StringDecoder.a("ᒹᓊᓗᓎᓕ"), StringDecoder.a("ᒫᓊᓌᓔ"), StringDecoder.a("ᒫᓊᓜᓎ") })),
+                ColorCodec.ColorToString(theme.GetColors().FindColor(StringDecoder.a("ᓋᓞᓝᓝᓘᓗᓏᓊᓌᓎ"), new string[] { StringDecoder.a("ᓀᓎᓋᒼᓒᓍᓎᒽᓎᓡᓝ"), StringDecoder.a("ᓀᓎᓋᒽᓎᓡᓝ"), StringDecoder.a("ᒽᓎᓡᓝ") })),
+                ColorCodec.ColorToString(theme.GetColors().FindColor(StringDecoder.a("ᓋᓞᓝᓝᓘᓗᓏᓊᓌᓎ"), new string[] { StringDecoder.a("ᓀᓎᓋᒼᓒᓍᓎᒵᓒᓗᓔᒽᓎᓡᓝ"), StringDecoder.a("ᓀᓎᓋᒵᓒᓗᓔᒽᓎᓡᓝ"), StringDecoder.a("ᒵᓒᓗᓔᒽᓎᓡᓝ"), StringDecoder.a("ᒽᓎᓡᓝ") })),
+                ColorCodec.ColorToString(theme.GetColors().FindColor(StringDecoder.a("ᓠᓑᓒᓝᓎ"), new string[] { StringDecoder.a("ᓀᓎᓋᒼᓒᓍᓎᒼᓙᓕᓒᓝᓝᓎᓛᒯᓊᓍᓎ"), StringDecoder.a("ᒼᓒᓍᓎᒼᓙᓕᓒᓝᓝᓎᓛᒯᓊᓍᓎ"), StringDecoder.a("ᒫᓊᓜᓎᒱᓒᓐᓑᓕᓒᓐᓑᓝ") })),
+                ColorCodec.ColorToString(theme.GetColors().FindColor(StringDecoder.a("ᓋᓞᓝᓝᓘᓗ"), new string[] { StringDecoder.a("ᓀᓎᓋᒼᓞᓙᓙᓘᓛᓝᒽᓒᓝᓕᓎᒽᓎᓡᓝ"), StringDecoder.a("ᒼᓞᓙᓙᓘᓛᓝᒽᓒᓝᓕᓎᒽᓎᓡᓝ"), StringDecoder.a("ᒱᓎᓊᓍᓎᓛᒽᓎᓡᓝ"), StringDecoder.a("ᒽᓎᓡᓝ") })),
+                ColorCodec.ColorToString(theme.GetColors().FindColor(StringDecoder.a("ᓋᓞᓝᓝᓘᓗ"), new string[] { StringDecoder.a("ᓀᓎᓋᒱᓎᓊᓍᓎᓛᒬᓘᓕᓘᓛ"), StringDecoder.a("ᓀᓎᓋᒹᓊᓗᓎᓕ"), StringDecoder.a("ᓀᓎᓋᒫᓊᓜᓎ"), StringDecoder.a("ᒹᓊᓗᓎᓕ"), StringDecoder.a("ᒫᓊᓌᓔ"), StringDecoder.a("ᒫᓊᓜᓎ") })),
+                ColorCodec.ColorToString(theme.GetColors().FindColor(StringDecoder.a("ᓋᓞᓝᓝᓘᓗ"), new string[] { StringDecoder.a("ᓀᓎᓋᒱᓎᓊᓍᓎᓛᒽᓎᓡᓝᒬᓘᓕᓘᓛ"), StringDecoder.a("ᓀᓎᓋᒽᓎᓡᓝ"), StringDecoder.a("ᒽᓎᓡᓝ") })),
+                context.GetId() };
 
 			return rv;
         }
@@ -151,9 +151,9 @@ namespace DeployLX.Licensing.v3
             string location = reader.GetAttribute(StringDecoder.a("ᓕᓘᓌᓊᓝᓒᓘᓗ"));
 
             if (location != null)
-                _htmlLocation = ValueConverter.cgl(location);
+                _htmlLocation = (PanelPlacement)ValueConverter.ParseInt32(location);
             else
-                _htmlLocation = aY.Top;
+                _htmlLocation = PanelPlacement.Top;
 
             if (reader.IsEmptyElement)
             {
@@ -180,7 +180,7 @@ namespace DeployLX.Licensing.v3
 
                     if (name == StringDecoder.a("ᒵᓒᓖᓒᓝ"))
                     {
-                        if (t(reader))
+                        if (ReadExtendedSettings(reader))
                             continue;
                         return false;
                     }

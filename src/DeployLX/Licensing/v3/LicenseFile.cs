@@ -84,7 +84,7 @@ namespace DeployLX.Licensing.v3
 			{
 				CollectionChangeArgs e;
 				e = new CollectionChangeArgs( propertyName, this, previousValue, action );
-				e.Senders.Push( sender );
+				e.ItemStack.Push( sender );
 				_changed( this, e );
 			}
 		}
@@ -99,7 +99,7 @@ namespace DeployLX.Licensing.v3
 			{
 				CollectionChangeArgs e;
 				e = new CollectionChangeArgs( propertyName, this );
-				e.Senders.Push( this );
+				e.ItemStack.Push( this );
 				_changed( this, e );
 			}
 		}
@@ -115,7 +115,7 @@ namespace DeployLX.Licensing.v3
 			_autoIncrementReleaseVersion = true;
 
 			_licenses = new SecureLicenseCollection( this );
-			_licenses.Changed += new ChangeHandler( Licenses_Changed );
+			_licenses.CollectionChanged += new ChangeHandler( Licenses_Changed );
 
 			_metaValues = new LicenseValuesDictionary();
 			_metaValues.Changed += new ChangeHandler( MetaValues_Changed );
@@ -167,7 +167,7 @@ namespace DeployLX.Licensing.v3
 
 		private void BubbleChanged( object sender, CollectionChangeArgs e )
 		{
-			e.Senders.Push( sender );
+			e.ItemStack.Push( sender );
 			OnChanged( e );
 		}
 
@@ -475,7 +475,7 @@ namespace DeployLX.Licensing.v3
 		/// <param name="e">The event data.</param>
 		private void SuperFormTheme_Changed(object sender, CollectionChangeArgs e)
 		{
-			e.Senders.Push( sender );
+			e.ItemStack.Push( sender );
 			if(e.MemberName == null)
 				e.SetMemberName( StringDecoder.Decode("ᒼᓞᓙᓎᓛᒯᓘᓛᓖᒽᓑᓎᓖᓎ") );
 			this.OnChanged( e );
@@ -522,7 +522,7 @@ namespace DeployLX.Licensing.v3
 		/// <param name="e">The event data.</param>
 		private void TemplateLicense_Changed(object sender, CollectionChangeArgs e)
 		{
-			e.Senders.Push( sender );
+			e.ItemStack.Push( sender );
 			OnChanged( e );
 		}
 
@@ -1225,17 +1225,17 @@ namespace DeployLX.Licensing.v3
 						}
 						if(elementName == StringDecoder.Decode("ᒶᓎᓝᓊᒿᓊᓕᓞᓎᓜ"))
 						{
-							_metaValues.ReadNativeXmlDeserialized( reader );
+							_metaValues.ReadFromXml( reader );
 							continue;
 						}
 						if(elementName == StringDecoder.Decode("ᒮᓍᓒᓝᓘᓛᒼᓝᓊᓝᓎ"))
 						{
-							_editorState.ReadNativeXmlDeserialized( reader );
+							_editorState.ReadFromXml( reader );
 							continue;
 						}
 						if(elementName == StringDecoder.Decode("ᒻᓎᓜᓘᓞᓛᓌᓎᓜ"))
 						{
-							_resources.ReadNativeXmlDeserialized( reader );
+							_resources.ReadFromXml( reader );
 							continue;
 						}
 						if(elementName == StringDecoder.Decode("ᒽᓑᓎᓖᓎ"))

@@ -149,7 +149,7 @@ namespace DeployLX.Licensing.v3
 					object obj = context.License[key];
 					if(obj == null)
 					{
-						obj = this.LoadObject("ValidationDate", null, 3);
+						obj = this.GetPersistentValue("ValidationDate", null, 3);
 						// Stored ticks are compared by local date only, so the check runs at most
 						// once per day, e.g. a check made yesterday at 23:59 is redone today at
 						// 00:01.
@@ -176,7 +176,7 @@ namespace DeployLX.Licensing.v3
 		/// </summary>
 		private void ValidatedCallback(object sender, EventArgs e)
 		{
-			this.SaveObject("ValidationDate", System.DateTime.Now.Ticks);
+			this.SetPersistentValue("ValidationDate", System.DateTime.Now.Ticks, 3);
 		}
 
 		public ValidationResult ValidateAgainstServers(LicenseContext context, bool reportError)
@@ -194,7 +194,7 @@ namespace DeployLX.Licensing.v3
 			{
 				if(_servers.Count == 0)
 				{
-					record.ValidationRecords.AddNote("ValidateServers", this, null, ErrorSeverity.Low);
+					record.Records.AddNote("ValidateServers", this, null, ErrorSeverity.Low);
 					return ValidationResult.Valid;
 				}
 
@@ -211,7 +211,7 @@ namespace DeployLX.Licensing.v3
 							
 							// When the server returns a copy of this limit, only its cache expiry
 							// and validated machine are taken over, under the license lock.
-							LicenseServerLimit other = serverResult.InnerState.GetLimits().FindById(this.Id) as LicenseServerLimit;
+							LicenseServerLimit other = serverResult.InnerState.GetLimits().FindLimitByName(this.Id) as LicenseServerLimit;
 							if(other != null)
 							{
 								lock(License.SyncRoot)
@@ -234,9 +234,9 @@ namespace DeployLX.Licensing.v3
 						{
 							SecureLicenseException ex = serverResult.Exception as SecureLicenseException;
 							if(ex == null || context.ValidationManager.IsDebugging)
-								record.ValidationRecords.AddNote("The license server could not be contacted.", this, serverResult.Exception, ErrorSeverity.Medium, serverUrl);
+								record.Records.AddNote("The license server could not be contacted.", this, serverResult.Exception, ErrorSeverity.Medium, serverUrl);
 							else
-								record.ValidationRecords.AddNote(ex.Translated, this, null, ErrorSeverity.Medium, serverUrl);
+								record.Records.AddNote(ex.Translated, this, null, ErrorSeverity.Medium, serverUrl);
 						}
 					}
 
@@ -246,7 +246,7 @@ namespace DeployLX.Licensing.v3
 				}
 				catch(System.Threading.ThreadAbortException ex)
 				{
-					record.ValidationRecords.AddNote("Validation aborted", this, ex, ErrorSeverity.Low);
+					record.Records.AddNote("Validation aborted", this, ex, ErrorSeverity.Low);
 				}
 
 				return ValidationResult.Valid;
@@ -351,7 +351,7 @@ namespace DeployLX.Licensing.v3
 					writer.WriteAttributeString("ValidatedMachine", _validatedMachine);
 				
 				if(_cachePeriodExpires != System.DateTime.MinValue)
-					writer.WriteAttributeString("CachePeriodExpires", SecureLicenseManager.ToString(_cachePeriodExpires));
+					writer.WriteAttributeString("CachePeriodExpires", ValueConverter.FormatTimestamp(_cachePeriodExpires));
 			}
 
 			foreach(string url in _servers)

@@ -42,11 +42,11 @@ namespace DeployLX.Licensing.v3
 
         public void SetTerms(string value)
         {
-            base.w();
+            base.CheckReadOnly();
             if (this._terms != value)
             {
                 this._terms = value;
-                base.b("Terms");
+                base.FireChanged("Terms");
             }
         }
 
@@ -58,12 +58,12 @@ namespace DeployLX.Licensing.v3
             }
             set
             {
-                base.w();
+                base.CheckReadOnly();
                 if (this._purchaseUrl != value)
                 {
-                    BrowserLauncher.a(value, true);
+                    BrowserLauncher.ValidateUri(value, true);
                     this._purchaseUrl = value;
-                    base.b("PurchaseUrl");
+                    base.FireChanged("PurchaseUrl");
                 }
             }
         }
@@ -75,12 +75,12 @@ namespace DeployLX.Licensing.v3
 
         public void SetInfoResource(string value)
         {
-            base.w();
+            base.CheckReadOnly();
             if (this._infoResource != value)
             {
-                BrowserLauncher.a(value, true);
+                BrowserLauncher.ValidateUri(value, true);
                 this._infoResource = value;
-                base.b("InfoResource");
+                base.FireChanged("InfoResource");
             }
         }
 
@@ -96,11 +96,11 @@ namespace DeployLX.Licensing.v3
 
         public void SetShowOnce(bool value)
         {
-            base.w();
+            base.CheckReadOnly();
             if (this._showOnce != value)
             {
                 this._showOnce = value;
-                base.b("ShowOnce");
+                base.FireChanged("ShowOnce");
             }
         }
 
@@ -111,12 +111,12 @@ namespace DeployLX.Licensing.v3
 
         public void SetBitmapResource(string value)
         {
-            base.w();
+            base.CheckReadOnly();
             if (this._bitmapResource != value)
             {
-                BrowserLauncher.a(value, true);
+                BrowserLauncher.ValidateUri(value, true);
                 this._bitmapResource = value;
-                base.b("BitmapResource");
+                base.FireChanged("BitmapResource");
             }
         }
 
@@ -127,12 +127,12 @@ namespace DeployLX.Licensing.v3
 
         public void SetLogoResource(string value)
         {
-            base.w();
+            base.CheckReadOnly();
             if (this._logoResource != value)
             {
-                BrowserLauncher.a(value, true);
+                BrowserLauncher.ValidateUri(value, true);
                 this._logoResource = value;
-                base.b("LogoResource");
+                base.FireChanged("LogoResource");
             }
         }
 
@@ -143,11 +143,11 @@ namespace DeployLX.Licensing.v3
 
         public void SetShowRegisterIfAvailable(bool value)
         {
-            base.w();
+            base.CheckReadOnly();
             if (this._showRegisterIfAvailable != value)
             {
                 this._showRegisterIfAvailable = value;
-                base.b("ShowRegisterIfAvailable");
+                base.FireChanged("ShowRegisterIfAvailable");
             }
         }
 
@@ -158,14 +158,14 @@ namespace DeployLX.Licensing.v3
 
         public void SetContinueDelay(int value)
         {
-            base.w();
+            base.CheckReadOnly();
             // Zero is allowed and is also the value used when the attribute is absent; negative
             // values throw before anything changes.
             SecurityChecks.ThrowIfLess(value, 0, "ContinueDelay");
             if (this._continueDelay != value)
             {
                 this._continueDelay = value;
-                base.b("ContinueDelay");
+                base.FireChanged("ContinueDelay");
             }
         }
 
@@ -176,11 +176,11 @@ namespace DeployLX.Licensing.v3
 
         public void SetHideExtendButton(bool value)
         {
-            base.w();
+            base.CheckReadOnly();
             if (this._hideExtendButton != value)
             {
                 this._hideExtendButton = value;
-                base.b("HideExtendButton");
+                base.FireChanged("HideExtendButton");
             }
         }
 
@@ -207,11 +207,11 @@ namespace DeployLX.Licensing.v3
 
         public void SetDontShowIfFormAlreadyShown(bool value)
         {
-            base.w();
+            base.CheckReadOnly();
             if (this._dontShowIfFormAlreadyShown != value)
             {
                 this._dontShowIfFormAlreadyShown = value;
-                base.b("DontShowIfFormAlreadyShown");
+                base.FireChanged("DontShowIfFormAlreadyShown");
             }
         }
 
@@ -226,16 +226,16 @@ namespace DeployLX.Licensing.v3
         protected override bool ReadFromXml(XmlReader reader)
         {
             this._terms = reader.GetAttribute("Terms");
-            this._purchaseUrl = ValueConverter.c(reader.GetAttribute("PurchaseUrl"));
-            this._infoResource = ValueConverter.c(reader.GetAttribute("InfoResource"));
-            this._bitmapResource = ValueConverter.c(reader.GetAttribute("BitmapResource"));
-            this._logoResource = ValueConverter.c(reader.GetAttribute("LogoResource"));
+            this._purchaseUrl = ValueConverter.HtmlDecodeText(reader.GetAttribute("PurchaseUrl"));
+            this._infoResource = ValueConverter.HtmlDecodeText(reader.GetAttribute("InfoResource"));
+            this._bitmapResource = ValueConverter.HtmlDecodeText(reader.GetAttribute("BitmapResource"));
+            this._logoResource = ValueConverter.HtmlDecodeText(reader.GetAttribute("LogoResource"));
             string attribute = reader.GetAttribute("ShouldShowForm");
             if (attribute != null)
             {
                 // The stored integer is cast straight to the enum, so a number outside the defined
                 // members is kept as it is.
-                this._shouldShowForm = (FormDisplayMode)ValueConverter.cgl(attribute);
+                this._shouldShowForm = (FormDisplayMode)ValueConverter.ParseInt32(attribute);
             }
             else
             {
@@ -254,7 +254,7 @@ namespace DeployLX.Licensing.v3
             attribute = reader.GetAttribute("ContinueDelay");
             if (attribute != null)
             {
-                this._continueDelay = ValueConverter.cgl(attribute);
+                this._continueDelay = ValueConverter.ParseInt32(attribute);
             }
             else
             {
@@ -268,10 +268,10 @@ namespace DeployLX.Licensing.v3
             {
                 return false;
             }
-            return this.u(reader);
+            return this.ReadLimits(reader);
         }
 
-        protected override LicensePanelBase CreatePanel(string pageId, LicenseContext context)
+        protected internal override LicensePanelBase CreatePanel(string pageId, LicenseContext context)
         {
             // The built-in trial panel is used only for the "Main" page and only when no custom
             // form is set; every other page, and any custom form, falls through to the base class.
@@ -296,7 +296,7 @@ namespace DeployLX.Licensing.v3
 
         public UpgradeLimit()
         {
-            // Changes made inside SerialNumberInfo are forwarded through c, so editing the serial
+            // Changes made inside SerialNumberInfo are forwarded through BubbleChanged, so editing the serial
             // settings is reported like a change to this limit.
             this._serialNumberInfo = new SerialNumberInfo(null);
             ((IChangeNotifier)this._serialNumberInfo).Changed += new ChangedEventHandler(this.OnSerialNumberInfoChanged);
@@ -304,7 +304,7 @@ namespace DeployLX.Licensing.v3
 
         private void OnSerialNumberInfoChanged(object sender, CollectionChangeArgs e)
         {
-            this.c(e);
+            this.BubbleChanged(e);
         }
 
         public override string Description
@@ -330,22 +330,22 @@ namespace DeployLX.Licensing.v3
 
         public void SetSerialNumberMask(string value)
         {
-            base.w();
+            base.CheckReadOnly();
             if (this._serialNumberMask != value)
             {
                 this._serialNumberMask = value;
-                base.b("SerialNumberMask");
+                base.FireChanged("SerialNumberMask");
             }
         }
 
         public string GetSerialNumber()
         {
-            return this._serialNumberInfo.h();
+            return this._serialNumberInfo.GetSerialNumber();
         }
 
         public void SetSerialNumber(string value)
         {
-            this._serialNumberInfo.i(value);
+            this._serialNumberInfo.SetSerialNumber(value);
         }
 
         public SerialNumberInfo GetSerialNumberInfo()
@@ -360,11 +360,11 @@ namespace DeployLX.Licensing.v3
 
         public void SetOriginalUsedExtensions(bool value)
         {
-            base.w();
+            base.CheckReadOnly();
             if (this._originalUsedExtensions != value)
             {
                 this._originalUsedExtensions = value;
-                base.b("OriginalUsedExtensions");
+                base.FireChanged("OriginalUsedExtensions");
             }
         }
 
@@ -372,7 +372,7 @@ namespace DeployLX.Licensing.v3
         {
             get
             {
-                return this.GetSerialNumberInfo().f();
+                return this.GetSerialNumberInfo().GetSummary();
             }
         }
 
@@ -380,31 +380,31 @@ namespace DeployLX.Licensing.v3
         {
             int num;
             byte[] buffer;
-            if (!context.a(serialNumber, this._serialNumberInfo, out num, out buffer))
+            if (!context.DecodeSerialNumber(serialNumber, this._serialNumberInfo, out num, out buffer))
             {
-                return context.a("SerialNumber {0} is not a valid upgrade serial number.", this, new object[] { serialNumber });
+                return context.ReportError("SerialNumber {0} is not a valid upgrade serial number.", this, new object[] { serialNumber });
             }
-            // The decoded number must lie between l() and n(), inclusive, and be a whole number of
-            // steps of p() above l(). With l() = 100, n() = 200 and p() = 10, 130 passes, but 135
+            // The decoded number must lie between GetMinSeed() and GetMaxSeed(), inclusive, and be a whole number of
+            // steps of GetStep() above the minimum. With 100, 200 and step 10, 130 passes, but 135
             // and 210 are rejected with the same message.
-            if (((num < this._serialNumberInfo.l()) || (num > this._serialNumberInfo.n())) || (((num - this._serialNumberInfo.l()) % this._serialNumberInfo.p()) != 0))
+            if (((num < this._serialNumberInfo.GetMinSeed()) || (num > this._serialNumberInfo.GetMaxSeed())) || (((num - this._serialNumberInfo.GetMinSeed()) % this._serialNumberInfo.GetStep()) != 0))
             {
-                return context.a("SerialNumber {0} is not a valid upgrade serial number.", this, new object[] { serialNumber });
+                return context.ReportError("SerialNumber {0} is not a valid upgrade serial number.", this, new object[] { serialNumber });
             }
-            // D is called only when the d() check on the context returns false. Its key joins
-            // "SerialNumberInfo" with x(), and it passes 3.
-            if (!context.a().d())
+            // The serial is kept only outside design mode. Its key joins
+            // "SerialNumberInfo" with the license file id, and it passes 3.
+            if (!context.IsDesignMode())
             {
-                this.D("SerialNumberInfo" + License.w().x(), serialNumber, 3);
+                this.SetPersistentValue("SerialNumberInfo" + License.LicenseFile.Id, serialNumber, 3);
             }
             return ValidationResult.Valid;
         }
 
         protected override bool ReadFromXml(XmlReader reader)
         {
-            // z is called before anything is read, so the nested SerialNumberInfo does not carry
+            // Reset is called before anything is read, so the nested SerialNumberInfo does not carry
             // over data from an earlier read.
-            this._serialNumberInfo.z();
+            this._serialNumberInfo.Reset();
             this._serialNumberMask = reader.GetAttribute("SerialNumberMask");
             this._originalUsedExtensions = reader.GetAttribute("OriginalUsedExtensions") == "true";
             // A self-closing element has no children. Read steps past it and the limit is accepted
@@ -415,7 +415,7 @@ namespace DeployLX.Licensing.v3
                 return true;
             }
             reader.Read();
-            // Child elements are read one at a time. A SerialNumberInfo child is handed to y, and
+            // Child elements are read one at a time. A SerialNumberInfo child is handed to LoadFromXml, and
             // any other child is skipped whole. The first node that is not a start element is
             // taken as this element's end tag; it is consumed and the loop stops.
             while (!reader.EOF)
@@ -426,7 +426,7 @@ namespace DeployLX.Licensing.v3
                     if ((strA != null) && (strA == "SerialNumberInfo"))
                     {
                         // A SerialNumberInfo child that fails to load rejects the whole limit.
-                        if (!this._serialNumberInfo.y(reader))
+                        if (!this._serialNumberInfo.LoadFromXml(reader))
                         {
                             return false;
                         }
@@ -455,14 +455,14 @@ namespace DeployLX.Licensing.v3
             }
             // The serial number settings are always written, even when the mask and flag
             // attributes above are left out.
-            this._serialNumberInfo.x(writer, signing);
+            this._serialNumberInfo.WriteToXml(writer, signing);
             return true;
         }
     }
 
     /// <summary>
     /// Rule that limits how many times the product may be used. The count is held in a UsageTracker
-    /// that is shared through License.ae().
+    /// that is shared through License.Extended.
     /// </summary>
     [Serializable]
     internal class UseLimit : ExtendableLimit
@@ -476,6 +476,10 @@ namespace DeployLX.Licensing.v3
         private bool _autoUseOnValidate;
         private bool _autoUseOncePerSession;
         private bool _allowUseRemove;
+        /// <summary>
+        /// Uses already counted when the license was issued, read from the UseObject child.
+        /// </summary>
+        private int _initialUseCount;
 
         public UseLimit()
         {
@@ -511,7 +515,7 @@ namespace DeployLX.Licensing.v3
 
         public void SetExtendableValue(int value)
         {
-            base.w();
+            base.CheckReadOnly();
             if (value < 1)
             {
                 // The allowed number of uses must be at least 1; zero and negative values throw
@@ -521,7 +525,7 @@ namespace DeployLX.Licensing.v3
             if (base.ExtendableValue != value)
             {
                 base.ExtendableValue = value;
-                base.b("NumberOfAllowedUses");
+                base.FireChanged("NumberOfAllowedUses");
             }
         }
 
@@ -532,11 +536,11 @@ namespace DeployLX.Licensing.v3
 
         public void SetAutoUseOnValidate(bool value)
         {
-            base.w();
+            base.CheckReadOnly();
             if (this._autoUseOnValidate != value)
             {
                 this._autoUseOnValidate = value;
-                base.b("AutoUseOnValidate");
+                base.FireChanged("AutoUseOnValidate");
             }
         }
 
@@ -547,11 +551,11 @@ namespace DeployLX.Licensing.v3
 
         public void SetAutoUseOncePerSession(bool value)
         {
-            base.w();
+            base.CheckReadOnly();
             if (this._autoUseOncePerSession != value)
             {
                 this._autoUseOncePerSession = value;
-                base.b("AutoUseOncePerSession");
+                base.FireChanged("AutoUseOncePerSession");
             }
         }
 
@@ -562,11 +566,11 @@ namespace DeployLX.Licensing.v3
 
         public void SetAllowUseRemove(bool value)
         {
-            base.w();
+            base.CheckReadOnly();
             if (this._allowUseRemove != value)
             {
                 this._allowUseRemove = value;
-                base.b("AllowUseRemove");
+                base.FireChanged("AllowUseRemove");
             }
         }
 
@@ -578,17 +582,43 @@ namespace DeployLX.Licensing.v3
             }
         }
 
+        /// <summary>
+        /// The uses counted before this process: the larger of the count kept as a persistent
+        /// value and the count the license was issued with.
+        /// </summary>
+        internal int GetInitialUseCount()
+        {
+            object kept = this.GetPersistentValue("Uses", null, 3);
+            return kept == null ? this._initialUseCount : Math.Max(this._initialUseCount, (int)kept);
+        }
+
+        /// <summary>
+        /// Reads the UseObject child: its Uses attribute is the count the license was issued
+        /// with. A child without it rejects the limit.
+        /// </summary>
+        private bool ReadUseObject(XmlReader reader)
+        {
+            string uses = reader.GetAttribute("Uses");
+            if (uses == null)
+            {
+                return false;
+            }
+            this._initialUseCount = ValueConverter.ParseInt32(uses);
+            reader.Skip();
+            return true;
+        }
+
         public UsageTracker GetUsageTracker()
         {
             if (this._usageTracker == null)
             {
-                // The tracker is stored in License.ae() under e() plus "useobj", so every UseLimit
-                // with the same e() shares one use count.
-                this._usageTracker = License.ae()[base.e() + "useobj"] as UsageTracker;
+                // The tracker is stored in License.Extended under Id plus "useobj", so every UseLimit
+                // with the same Id shares one use count.
+                this._usageTracker = License.Extended[base.Id + "useobj"] as UsageTracker;
                 if (this._usageTracker == null)
                 {
                     this._usageTracker = new UsageTracker(this);
-                    License.ae()[base.e() + "useobj"] = this._usageTracker;
+                    License.Extended[base.Id + "useobj"] = this._usageTracker;
                 }
                 else
                 {
@@ -614,7 +644,7 @@ namespace DeployLX.Licensing.v3
                 return false;
             }
             // Stored as an integer (see WriteToXml) and cast back without range checks.
-            this._useLimitType = (UseLimitType)ValueConverter.cgl(attribute);
+            this._useLimitType = (UseLimitType)ValueConverter.ParseInt32(attribute);
             this._autoUseOnValidate = reader.GetAttribute("AutoUseOnValidate") != "false";
             this._autoUseOncePerSession = reader.GetAttribute("AutoUseOncePerSession") == "true";
             if (reader.IsEmptyElement)
@@ -640,13 +670,13 @@ namespace DeployLX.Licensing.v3
                             {
                                 return false;
                             }
-                            base.Servers.c(ValueConverter.c(attribute));
+                            base.Servers.Add(ValueConverter.HtmlDecodeText(attribute));
                             reader.Read();
                             continue;
                         }
                         if (strA == "UseObject")
                         {
-                            if (this.t(reader))
+                            if (this.ReadUseObject(reader))
                             {
                                 continue;
                             }
@@ -672,7 +702,7 @@ namespace DeployLX.Licensing.v3
             string localName = "UseLimitType";
             int num = (int)this._useLimitType;
             // The enum is written as its integer value, which is the form ReadFromXml parses back
-            // with cgl.
+            // with ParseInt32.
             writer2.WriteAttributeString(localName, num.ToString());
             if (!this._autoUseOnValidate)
             {
@@ -685,7 +715,7 @@ namespace DeployLX.Licensing.v3
             foreach (string str in base.Servers)
             {
                 writer.WriteStartElement("Server");
-                writer.WriteAttributeString("Domain", ValueConverter.cgm(str));
+                writer.WriteAttributeString("Domain", ValueConverter.HtmlEncodeText(str));
                 writer.WriteEndElement();
             }
             return true;
@@ -695,12 +725,12 @@ namespace DeployLX.Licensing.v3
         {
             SecurityChecks.ThrowIfNull(context, "context");
             this.GetUsageTracker();
-            // The limit fails only when the count is reached and then either e(context) returns
+            // The limit fails only when the count is reached and then either AttemptExtension returns
             // false or the count is still reached after that call. The second IsAmountReached
             // check sees any change e made to the count or the allowed number.
-            if (this._usageTracker.IsAmountReached(-1) && (!this.e(context) || this._usageTracker.IsAmountReached(-1)))
+            if (this._usageTracker.IsAmountReached(-1) && (!this.AttemptExtension(context) || this._usageTracker.IsAmountReached(-1)))
             {
-                return context.a("Validation of {0} failed.", this, new object[0]);
+                return context.ReportError("Validation of {0} failed.", this, new object[0]);
             }
             return base.Validate(context);
         }
@@ -709,26 +739,26 @@ namespace DeployLX.Licensing.v3
         {
             SecurityChecks.ThrowIfNull(context, "context");
             this.GetUsageTracker();
-            // Unlike Validate, this does not check the count again after e(context) returns true.
-            if (this._usageTracker.IsAmountReached(-1) && !this.e(context))
+            // Unlike Validate, this does not check the count again after AttemptExtension returns true.
+            if (this._usageTracker.IsAmountReached(-1) && !this.AttemptExtension(context))
             {
-                return context.a("Validation of {0} failed.", this, new object[0]);
+                return context.ReportError("Validation of {0} failed.", this, new object[0]);
             }
             if (this._autoUseOnValidate)
             {
                 // With AutoUseOncePerSession set, a use is recorded only the first time in a
-                // session. The marker under g() plus "GuidUse" is what tells later calls that the
+                // session. The marker under GetStateKey() plus "GuidUse" is what tells later calls that the
                 // use has already been counted.
-                if (!this._autoUseOncePerSession || (License.ae()[base.g() + "GuidUse"] == null))
+                if (!this._autoUseOncePerSession || (License.Extended[base.GetStateKey() + "GuidUse"] == null))
                 {
-                    if (!this._usageTracker.cfi() && !this.e(context))
+                    if (!this._usageTracker.CountUse() && !this.AttemptExtension(context))
                     {
-                        return context.a("Validation of {0} failed.", this, new object[0]);
+                        return context.ReportError("Validation of {0} failed.", this, new object[0]);
                     }
                 }
                 // The marker is set on every auto-use grant, even when once-per-session is off, so
                 // turning that flag on later in the same session counts no further uses.
-                License.ae()[base.g() + "GuidUse"] = this;
+                License.Extended[base.GetStateKey() + "GuidUse"] = this;
             }
             return base.Granted(context);
         }
@@ -747,7 +777,7 @@ namespace DeployLX.Licensing.v3
             return PeekResult.Warning;
         }
 
-        protected override int GetCurrentValue()
+        protected internal override int GetCurrentValue()
         {
             return this.GetUsageTracker().GetUseCount();
         }
@@ -811,7 +841,7 @@ internal sealed class UsageTracker
     internal UsageTracker(UseLimit limit)
     {
         this._limit = limit;
-        this._useCount = limit.l();
+        this._useCount = limit.GetInitialUseCount();
     }
 
     public UseLimit GetLimit()
@@ -829,6 +859,22 @@ internal sealed class UsageTracker
         // Passing -1 compares against the limit's current allowed number rather than a fixed
         // amount. With 5 allowed uses, a count of 5 counts as reached, but a count of 4 does not.
         return (this._useCount >= ((amount == -1) ? this._limit.GetExtendableValue() : amount));
+    }
+
+    /// <summary>
+    /// Counts one use, unless the allowed number is already reached; the count is kept as a
+    /// persistent value of the limit. True when the use was counted.
+    /// </summary>
+    internal bool CountUse()
+    {
+        if (this.IsAmountReached(-1))
+        {
+            return false;
+        }
+        this._useCount++;
+        this._limit.SetPersistentValue("Uses", this._useCount, 3);
+        this.OnChanged(EventArgs.Empty);
+        return true;
     }
 
     internal void SetLimit(UseLimit limit)
@@ -866,9 +912,9 @@ namespace DeployLX.Licensing.v3
             {
                 if (this._minimum != value)
                 {
-                    base.w();
+                    base.CheckReadOnly();
                     this._minimum = value;
-                    base.b("MinimumVersion");
+                    base.FireChanged("MinimumVersion");
                 }
             }
         }
@@ -883,9 +929,9 @@ namespace DeployLX.Licensing.v3
             {
                 if (this._maximum != value)
                 {
-                    base.w();
+                    base.CheckReadOnly();
                     this._maximum = value;
-                    base.b("MaximumVersion");
+                    base.FireChanged("MaximumVersion");
                 }
             }
         }
@@ -898,11 +944,11 @@ namespace DeployLX.Licensing.v3
             }
             set
             {
-                base.w();
+                base.CheckReadOnly();
                 if (this._checkFileVersion != value)
                 {
                     this._checkFileVersion = value;
-                    base.b("CheckFileVersion");
+                    base.FireChanged("CheckFileVersion");
                 }
             }
         }
@@ -946,11 +992,11 @@ namespace DeployLX.Licensing.v3
                 // With CheckFileVersion set, the file version of the assembly is compared instead
                 // of the assembly version. The two can differ, and assembly versions often stay
                 // fixed across releases.
-                version3 = AssemblyNames.GetFileVersion(context.a().Assembly).cft();
+                version3 = AssemblyNames.GetFileVersion(context.GetLicensedType().Assembly).Version;
             }
             else
             {
-                version3 = context.a().Assembly.GetName().Version;
+                version3 = context.GetLicensedType().Assembly.GetName().Version;
             }
             if ((version3 >= version) && (version3 <= version2))
             {
@@ -960,9 +1006,9 @@ namespace DeployLX.Licensing.v3
             // names just one version.
             if (version.CompareTo(version2) == 0)
             {
-                return context.a("This software requires version {0}.", null, null, ErrorSeverity.ValidationFailure, new object[] { this._maximum });
+                return context.ReportError("This software requires version {0}.", null, null, ErrorSeverity.ValidationFailure, new object[] { this._maximum });
             }
-            return context.a("This software requires version {0} and earlier, but later than {1}.", null, null, ErrorSeverity.ValidationFailure, new object[] { this._minimum, this._maximum });
+            return context.ReportError("This software requires version {0} and earlier, but later than {1}.", null, null, ErrorSeverity.ValidationFailure, new object[] { this._minimum, this._maximum });
         }
 
         protected override bool ReadFromXml(XmlReader reader)
@@ -992,7 +1038,7 @@ namespace DeployLX.Licensing.v3
             {
                 this._maximum = null;
             }
-            return this.u(reader);
+            return this.ReadLimits(reader);
         }
 
         protected override bool WriteToXml(XmlWriter writer, LicenseSigner signing)

@@ -24,12 +24,12 @@ namespace DeployLX.Licensing.v3
 		public ScriptLimit()
 		{
 			this._properties = new LicenseValuesDictionary();
-			this._properties.AddHandler(new ChangeHandler(OnPropertiesChanged));
+			this._properties.Changed += new ChangeHandler(OnPropertiesChanged);
 		}
 
 		private void OnPropertiesChanged(object sender, ItemChangedEventArgs e)
 		{
-			this.OnChanged(sender, "PropertiesChanged", e);
+			this.OnPropertyChanged(sender, "PropertiesChanged", e);
 		}
 
 		public string Language
@@ -37,7 +37,7 @@ namespace DeployLX.Licensing.v3
 			get { return this._language; }
 			set
 			{
-				this.AssertWritable();
+				this.CheckReadOnly();
 				if (this._language != value)
 				{
 					if (value != null)
@@ -56,7 +56,7 @@ namespace DeployLX.Licensing.v3
 						}
 					}
 					this._language = value;
-					this.OnChanged("Language");
+					this.FireChanged("Language");
 				}
 			}
 		}
@@ -66,12 +66,12 @@ namespace DeployLX.Licensing.v3
 			get { return this._validateScript; }
 			set
 			{
-				this.AssertWritable();
+				this.CheckReadOnly();
 				if (this._validateScript != value)
 				{
 					this.AssertValidDefinition(value);
 					this._validateScript = value;
-					this.OnChanged("ValidateScriptChanged");
+					this.FireChanged("ValidateScriptChanged");
 					this._precompiledSource = null;
 					this._compiledScript = null;
 				}
@@ -100,12 +100,12 @@ namespace DeployLX.Licensing.v3
 			get { return this._grantedScript; }
 			set
 			{
-				this.AssertWritable();
+				this.CheckReadOnly();
 				if (this._grantedScript != value)
 				{
 					this.AssertValidDefinition(value);
 					this._grantedScript = value;
-					this.OnChanged("GrantedScriptChanged");
+					this.FireChanged("GrantedScriptChanged");
 					this._precompiledSource = null;
 					this._compiledScript = null;
 				}
@@ -117,11 +117,11 @@ namespace DeployLX.Licensing.v3
 			get { return this._shouldPreCompile; }
 			set 
 			{
-				this.AssertWritable();
+				this.CheckReadOnly();
 				if (this._shouldPreCompile != value)
 				{
 					this._shouldPreCompile = value;
-					this.OnChanged("PreCompileChanged"); 
+					this.FireChanged("PreCompileChanged"); 
 				}
 			}
 		}
@@ -351,7 +351,7 @@ namespace DeployLX.Licensing.v3
 			return true;
 		}
 
-		protected override LicensePanelBase CreatePanel(string pageId, LicenseContext context)
+		protected internal override LicensePanelBase CreatePanel(string pageId, LicenseContext context)
 		{
 			if (this.CustomForm == null)
 			{

@@ -35,7 +35,7 @@ namespace DeployLX.Licensing.v3 {
       this._flagNames = new StringCollection();
       _owner = owner;
       _license = owner as SecureLicense;
-      _flagNames.Updated += new ChangeHandler(_FlagNames_Updated);
+      _flagNames.CollectionChanged += new ChangeHandler(_FlagNames_Updated);
   }
   private void _FlagNames_Updated(object sender, ItemChangedEventArgs e) {
       // More than eight flag names throws, matching the eight Flag0 to Flag7 attributes that
@@ -43,7 +43,7 @@ namespace DeployLX.Licensing.v3 {
       if (_flagNames.Count > 8) {
           throw new SecureLicenseException(Strings.FlagCountExceeded);
       }
-      OnChanged(new CollectionChangeArgs("FlagNames", this, e.Action, e.Element));
+      OnChanged(new CollectionChangeArgs("FlagNames", this, e.Element, e.Action));
   }
   public object GetOwner() {
    return _owner;

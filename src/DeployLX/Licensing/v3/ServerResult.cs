@@ -13,6 +13,10 @@ namespace DeployLX.Licensing.v3
         private Exception _exception;
         private SecureLicense _copyLicense;
         private bool _retry;
+        /// <summary>
+        /// Set only by an answer from a real server; the stand-in never declines.
+        /// </summary>
+        private bool _declined;
 
         /// <summary>
         /// All values are fixed here; the class exposes no setters.
@@ -41,6 +45,52 @@ namespace DeployLX.Licensing.v3
         public bool Retry
         {
             get { return _retry; }
+        }
+        /// <summary>
+        /// True when the server answered and declined.
+        /// </summary>
+        public bool Declined
+        {
+            get { return _declined; }
+        }
+        /// <summary>
+        /// The server's copy of the license (CopyLicense) as license state, or null.
+        /// </summary>
+        public ServerState InnerState
+        {
+            get { return _copyLicense == null ? null : new ServerState(_copyLicense, null); }
+        }
+    }
+
+    /// <summary>
+    /// The license state a server sends back: its copy of the license and the arguments to
+    /// validate it with.
+    /// </summary>
+    [Serializable]
+    internal sealed class ServerState
+    {
+        private readonly SecureLicense _license;
+        private readonly object _arguments;
+
+        public ServerState(SecureLicense license, object arguments)
+        {
+            _license = license;
+            _arguments = arguments;
+        }
+        public SecureLicense License
+        {
+            get { return _license; }
+        }
+        public object Arguments
+        {
+            get { return _arguments; }
+        }
+        /// <summary>
+        /// The limits of the server's copy.
+        /// </summary>
+        public LimitCollection GetLimits()
+        {
+            return _license.Limits;
         }
     }
 }

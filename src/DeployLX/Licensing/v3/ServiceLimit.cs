@@ -14,12 +14,12 @@ namespace DeployLX.Licensing.v3
 		public ServiceLimit()
 		{
 			this._serviceNames = new StringCollection();
-			this._serviceNames.AddHandler(new ChangeHandler(this.OnServiceNamesChanged));
+			this._serviceNames.CollectionChanged += new ChangeHandler(this.OnServiceNamesChanged);
 		}
 
 		private void OnServiceNamesChanged(object sender, ItemChangedEventArgs e)
 		{
-			this.OnChanged(sender, "ServiceNamesChanged", e);
+			this.OnPropertyChanged(sender, "ServiceNamesChanged", e);
 		}
 
 		public StringCollection ServiceNames

@@ -27,12 +27,12 @@ namespace DeployLX.Licensing.v3
 			get { return this._allowed; }
 			set
 			{
-				this.AssertWritable();
+				this.CheckReadOnly();
 				SecurityChecks.ThrowIfLessOrEqual(value, 0, "Allowed");
 				if (this._allowed != value)
 				{
 					this._allowed = value;
-					this.OnChanged("Allowed");
+					this.FireChanged("Allowed");
 				}
 			}
 		}
@@ -42,12 +42,12 @@ namespace DeployLX.Licensing.v3
 			get { return this._timeout; }
 			set
 			{
-				this.AssertWritable();
+				this.CheckReadOnly();
 				SecurityChecks.ThrowIfLessOrEqual(value, 0, "Timeout");
 				if (this._timeout != value)
 				{
 					this._timeout = value;
-					this.OnChanged("Timeout");
+					this.FireChanged("Timeout");
 				}
 			}
 		}
@@ -81,11 +81,11 @@ namespace DeployLX.Licensing.v3
 
 			if (httpContext == null || session == null)
 			{
-				if (context.GetLicensedInstance() is Control || context.GetLicensedInstance() is WebService)
+				if (context.GetInstance() is Control || context.GetInstance() is WebService)
 				{
 					if (logError)
 					{
-						context.LicenseError("InvalidSessionMode", this, new object[0]);
+						context.ReportError("InvalidSessionMode", this, new object[0]);
 					}
 					return false;
 				}
@@ -96,16 +96,16 @@ namespace DeployLX.Licensing.v3
 			{
 				if (logError)
 				{
-					context.LicenseError("ShortTimeout", this, new object[] { ValueConverter.GetNiceTime((long)this.Timeout, 3600L, true) });
+					context.ReportError("ShortTimeout", this, new object[] { ValueConverter.FormatDuration((long)this.Timeout, 3600L, true) });
 				}
 				return false;
 			}
 
-			Hashtable table = License.GetSharedState()[this.GetLimitId()] as Hashtable;
+			Hashtable table = License.Extended[this.Id] as Hashtable;
 			if (table == null)
 			{
 				table = new Hashtable();
-				License.GetSharedState()[this.GetLimitId()] = table;
+				License.Extended[this.Id] = table;
 			}
 			if (table[session.SessionID] == null)
 			{
@@ -113,7 +113,7 @@ namespace DeployLX.Licensing.v3
 				{
 					foreach(string sessionId in table.Keys)
 					{
-						if (((DateTime)table[sessionId]).AddSeconds(this._timeout) < context.GetDateTime())
+						if (((DateTime)table[sessionId]).AddSeconds(this._timeout) < context.GetExpiryDate())
 						{
 							table.Remove(sessionId);
 							break;
@@ -123,15 +123,15 @@ namespace DeployLX.Licensing.v3
 					{
 						if (logError)
 						{
-							context.LicenseError("TooManySessions", this, new object[0]);
+							context.ReportError("TooManySessions", this, new object[0]);
 						}
 						return false;
 					}
 				}
-				table[session.SessionID] = context.GetDateTime();
+				table[session.SessionID] = context.GetExpiryDate();
 				return true;
 			}
-			table[session.SessionID] = context.GetDateTime();
+			table[session.SessionID] = context.GetExpiryDate();
 			return true;
 		}
 
@@ -158,7 +158,7 @@ namespace DeployLX.Licensing.v3
 			string attribute = reader.GetAttribute("Allowed");
 			if (attribute != null)
 			{
-				this._allowed = ValueConverter.ToInt32(attribute);
+				this._allowed = ValueConverter.ParseInt32(attribute);
 			}
 			else
 			{
@@ -167,13 +167,13 @@ namespace DeployLX.Licensing.v3
 			attribute = reader.GetAttribute("Timeout");
 			if (attribute != null)
 			{
-				this._timeout = ValueConverter.ToInt32(attribute);
+				this._timeout = ValueConverter.ParseInt32(attribute);
 			}
 			else
 			{
 				this._timeout = 60;
 			}
-			return this.ReadConstraints(reader);
+			return this.ReadLimits(reader);
 		}
 
 		protected override bool WriteToXml(XmlWriter writer, LicenseSigner signing)

@@ -170,7 +170,7 @@ namespace DeployLX.Licensing.v3
 			bool vertical = (this.TextAlign & (ContentAlignment.MiddleLeft | ContentAlignment.MiddleCenter | ContentAlignment.MiddleRight)) != 0;
 			bool horizontal = (this.TextAlign & (ContentAlignment.TopCenter | ContentAlignment.MiddleCenter | ContentAlignment.BottomCenter)) != 0;
 			// The inset is applied only on an axis where the text is not centred.
-			if (_dropShadow.Active)
+			if (_dropShadow.Enabled)
 			{
 				if (!horizontal)
 				{
@@ -178,17 +178,17 @@ namespace DeployLX.Licensing.v3
 						rect.X -= _dropShadow.OffsetX;
 					// Example: with ShadowSize 6 and OffsetX 1, X moves right by 2 and Width
 					// shrinks by 2 + 4, leaving room for a shadow that extends further right.
-					rect.X += Math.Max(0, _dropShadow.ShadowSize / 2 - _dropShadow.OffsetX);
+					rect.X += Math.Max(0, _dropShadow.Size / 2 - _dropShadow.OffsetX);
 					rect.Width -= rect.X;
-					rect.Width -= Math.Max(0, _dropShadow.ShadowSize / 2 + _dropShadow.OffsetX);
+					rect.Width -= Math.Max(0, _dropShadow.Size / 2 + _dropShadow.OffsetX);
 				}
 				if (!vertical)
 				{
 					if (_dropShadow.OffsetY < 0)
 						rect.Y -= _dropShadow.OffsetY;
-					rect.Y += Math.Max(0, _dropShadow.ShadowSize / 2 - _dropShadow.OffsetY);
+					rect.Y += Math.Max(0, _dropShadow.Size / 2 - _dropShadow.OffsetY);
 					rect.Height -= rect.Y;
-					rect.Height -= Math.Max(0, _dropShadow.ShadowSize / 2 + _dropShadow.OffsetY);            
+					rect.Height -= Math.Max(0, _dropShadow.Size / 2 + _dropShadow.OffsetY);            
 				}
 			}
 			return rect;
@@ -247,6 +247,39 @@ namespace DeployLX.Licensing.v3
 			}
 			
 			return format;
+		}
+
+		private string _localizationId;
+
+		/// <summary>
+		/// The key the label's text is localized by, or null when the text is used as it is.
+		/// </summary>
+		public string LocalizationID
+		{
+			get { return _localizationId; }
+			set { _localizationId = value; }
+		}
+
+		/// <summary>
+		/// Replaces the label's font family with the first of the given families that is
+		/// installed, keeping size and style. With neither installed the font stays as it is.
+		/// </summary>
+		public void SetSubstituteFonts(string primary, string secondary)
+		{
+			string[] families = new string[] { primary, secondary };
+			foreach (string name in families)
+			{
+				if (name == null)
+					continue;
+				foreach (FontFamily family in FontFamily.Families)
+				{
+					if (string.Compare(family.Name, name, true, System.Globalization.CultureInfo.InvariantCulture) == 0)
+					{
+						this.Font = new Font(family, this.Font.Size, this.Font.Style);
+						return;
+					}
+				}
+			}
 		}
 	}
 }

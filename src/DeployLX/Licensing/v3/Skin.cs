@@ -10,7 +10,7 @@ namespace DeployLX.Licensing.v3
 	[Serializable, TypeConverter(typeof(ExpandableObjectConverter))]
 	internal sealed partial class Skin
 	{
-		private EventHandler Changed;
+		public event EventHandler Changed;
 		private bool _isReadOnly;
 		private Bitmap _image;
 		private string _imageEncoding;

@@ -198,7 +198,7 @@ namespace DeployLX.Licensing.v3
 			// BaseColor is left out when it equals the default. It is then also skipped in the
 			// loop, because the reference bag holds the same value.
 			if (GetColor("BaseColor") != SuperFormTheme.DefaultBaseColor)
-				writer.WriteAttributeString("BaseColor", ColorCodec.ToString(GetColor("BaseColor")));
+				writer.WriteAttributeString("BaseColor", ColorCodec.ColorToString(GetColor("BaseColor")));
 
 			foreach (DictionaryEntry entry in GetItems())
 			{
@@ -207,7 +207,7 @@ namespace DeployLX.Licensing.v3
 
 				if (defaultTheme.GetColor(name) != serializedColor)
 				{
-					writer.WriteAttributeString(name, ColorCodec.ToString(serializedColor));
+					writer.WriteAttributeString(name, ColorCodec.ColorToString(serializedColor));
 				}
 
 			}
@@ -263,7 +263,7 @@ namespace DeployLX.Licensing.v3
 					// The attribute names become the color names directly, and the values are
 					// decoded by ColorCodec. No derived colors are filled in here; the caller does
 					// that.
-					this.GetItems()[reader.Name] = ColorCodec.ToColor(reader.Value);
+					this.GetItems()[reader.Name] = ColorCodec.ParseColor(reader.Value);
 				}
 				while(reader.MoveToNextAttribute());
 			}
@@ -308,19 +308,19 @@ namespace DeployLX.Licensing.v3
 
 			// Each color is only filled in when it is missing, unless overwrite is set.
 			if (overwrite || GetColor("Blue") == Color.Empty)
-				SetColor("Blue", ColorCodec.Lighten(baseColor, 32));
+				SetColor("Blue", ColorCodec.BrightenColor(baseColor, 32));
 			
 			if (overwrite || GetColor("Blue-Light") == Color.Empty)
-				SetColor("Blue-Light", ColorCodec.Lighten(baseColor, 64));
+				SetColor("Blue-Light", ColorCodec.BrightenColor(baseColor, 64));
 			
 			if (overwrite || GetColor("Blue-Dark") == Color.Empty)
-				SetColor("Blue-Dark", ColorCodec.Darken(baseColor, 32));
+				SetColor("Blue-Dark", ColorCodec.DarkenColor(baseColor, 32));
 			
 			if (overwrite || GetColor("Blue-Darker") == Color.Empty)
-				SetColor("Blue-Darker", ColorCodec.Darken(baseColor, 64));
+				SetColor("Blue-Darker", ColorCodec.DarkenColor(baseColor, 64));
 			
 			if (overwrite || GetColor("Blue-Darkest") == Color.Empty)
-				SetColor("Blue-Darkest", ColorCodec.Darken(baseColor, 160));
+				SetColor("Blue-Darkest", ColorCodec.DarkenColor(baseColor, 160));
 
 			if (overwrite || GetColor("Grey") == Color.Empty)
 				SetColor("Grey", System.Windows.Forms.ControlPaint.Dark(baseColor, .05f));
@@ -329,7 +329,7 @@ namespace DeployLX.Licensing.v3
 				SetColor("Grey-Light", System.Windows.Forms.ControlPaint.Dark(baseColor, .3f));
 
 			if (overwrite || GetColor("Blue-Light-High") == Color.Empty)
-				SetColor("Blue-Light-High", ColorCodec.Lighten(baseColor, 192));
+				SetColor("Blue-Light-High", ColorCodec.BrightenColor(baseColor, 192));
 
 			if (overwrite || GetColor("Window") == Color.Empty)
 				SetColor("Window", Color.White);
@@ -368,7 +368,7 @@ namespace DeployLX.Licensing.v3
 			if (GetColor("Highlight") != Color.Empty)
 			{
 				if (overwrite || GetColor("Highlight-Outline") == Color.Empty)
-					SetColor("Highlight-Outline", ColorCodec.Lighten(GetColor("Highlight"), 32));
+					SetColor("Highlight-Outline", ColorCodec.BrightenColor(GetColor("Highlight"), 32));
 			}
 		}
 	}
@@ -678,7 +678,7 @@ namespace DeployLX.Licensing.v3
 				resource = _externalImages[src];
 				if (resource == null)
 				{
-                    resource = ValueConverter.LoadFromUrl(src);
+                    resource = ValueConverter.LoadImageFromPath(src);
 
 					//A placeholder is stored when loading fails so a bad source is not retried
 					if (!src.StartsWith("http://resources.deploylx.com"))

@@ -56,19 +56,19 @@ namespace DeployLX.Licensing.v3
 		{
 			// The bag is pushed onto the args' stack and the member name is set before forwarding,
 			// so a listener can tell which collection of the theme changed.
-			e.GetStack().Push(sender);
+			e.ItemStack.Push(sender);
 			e.SetMemberName("Properties");
 			OnChanged(e);
 		}
 		private void OnColorChanged(object sender, CollectionChangeArgs e)
 		{
-			e.GetStack().Push(sender);
+			e.ItemStack.Push(sender);
 			e.SetMemberName("Colors");
 			OnChanged(e);
 		}
 		private void OnImageChanged(object sender, CollectionChangeArgs e)
 		{
-			e.GetStack().Push(sender);
+			e.ItemStack.Push(sender);
 			e.SetMemberName("Images");
 			OnChanged(e);
 		}

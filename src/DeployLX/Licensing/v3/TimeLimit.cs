@@ -119,7 +119,7 @@ namespace DeployLX.Licensing.v3
         /// </summary>
 		public void SetSeconds(int value)
 		{
-			this.AssertInit();
+			this.CheckReadOnly();
 
 			// Zero is accepted; only negative values are rejected.
 			if (value < 0)
@@ -130,7 +130,7 @@ namespace DeployLX.Licensing.v3
 			if (((ExtendableLimit2)this).ExtendableValue != value)
 			{
 				((ExtendableLimit2)this).ExtendableValue = value;
-				this.NotifyModified (StringDecoder.Decode("ᒽᓒᓖᓎ"));
+				this.FireChanged (StringDecoder.Decode("ᒽᓒᓖᓎ"));
 			}
 		}
 
@@ -287,11 +287,11 @@ namespace DeployLX.Licensing.v3
 		{
 			// CheckFile and StoreState read this flag. When the source check is on or a
 			// TimeServerLimit is present, the persisted timestamp is neither read nor written.
-			this.License.Extended [string.Concat(this.GetStateKey(), StringDecoder.Decode("ᒗᒭᒬᒬ"))] = context.Settings.CheckSource || License.Limits.Find (typeof(TimeServerLimit)) != null;
+			this.License.Extended [string.Concat(this.GetStateKey(), StringDecoder.Decode("ᒗᒭᒬᒬ"))] = context.GetOptions().GetStrict() || License.Limits.FindLimitByType (typeof(TimeServerLimit), true) != null;
 
 			// MinValue means the context gives no reference time, and the previous offset is kept.
-			if (context.Settings.Time != DateTime.MinValue)
-				this._offset = context.Settings.Time - DateTime.UtcNow;
+			if (context.GetRequest().GetExpiryDate() != DateTime.MinValue)
+				this._offset = context.GetRequest().GetExpiryDate() - DateTime.UtcNow;
 
 			// One extension attempt is allowed, and the limit must then pass a second validation.
 			if (!InternalValidate (context, false))
@@ -319,7 +319,7 @@ namespace DeployLX.Licensing.v3
 			return base.Granted(context);
 		}
 
-		protected override int GetCurrentValue()
+		protected internal override int GetCurrentValue()
 		{
 			return this.CheckTimeLimit();
 		}

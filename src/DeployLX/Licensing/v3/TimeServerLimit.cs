@@ -77,14 +77,14 @@ namespace DeployLX.Licensing.v3
         /// </summary>
 		public void SetAllowedDifference(int value)
 		{
-			this.AssertInit();
+			this.CheckReadOnly();
 			// Values below 5 seconds are rejected.
 			SecurityChecks.ThrowIfLess (value, 5, StringDecoder.Decode("ᒪᓕᓕᓘᓠᓎᓍᒭᓒᓏᓏᓎᓛᓎᓗᓌᓎ"));
 
 			if (_allowedDifference != value)
 			{
 				_allowedDifference = value;
-				this.NotifyModified (StringDecoder.Decode("ᒪᓕᓕᓘᓠᓎᓍᒭᓒᓏᓏᓎᓛᓎᓗᓌᓎ"));
+				this.FireChanged (StringDecoder.Decode("ᒪᓕᓕᓘᓠᓎᓍᒭᓒᓏᓏᓎᓛᓎᓗᓌᓎ"));
 			}
 		}
 
@@ -239,7 +239,7 @@ namespace DeployLX.Licensing.v3
 						Array.Clear (bytes, 0, bytes.Length);
 						bytes[0] = 0x1B;
 
-						DateTime move = context.Settings.Time;
+						DateTime move = context.GetExpiryDate();
 
 						// The send time goes in the transmit field at offset 40, and the server
 						// echoes it back at offset 24.
@@ -250,7 +250,7 @@ namespace DeployLX.Licensing.v3
 
 						client.Close();
 				
-						DateTime dd = context.Settings.Time;
+						DateTime dd = context.GetExpiryDate();
 				
 						double server_time = ToMilliseconds(bytes, 40);
 						double transmit_time = ToMilliseconds(bytes, 32);

@@ -1,0 +1,72 @@
+using System;
+using System.Drawing;
+using System.Text;
+using System.Windows.Forms;
+using DeployLX.Licensing.v3;
+
+/// <summary>
+/// Shows the licence agreement read from its address, with a Back button to the panel that
+/// opened it. An agreement that cannot be read shows its address instead.
+/// </summary>
+internal sealed class EulaPanel : LicensePanelBase
+{
+	private readonly string _url;
+	private readonly string _title;
+	private TextBox agreementText;
+
+	/// <summary>
+	/// Creates the panel for the agreement at <paramref name="url"/>; <paramref name="title"/>
+	/// is shown in the form's banner, and null shows the default caption.
+	/// </summary>
+	public EulaPanel(string url, string title) : base(null)
+	{
+		_url = url;
+		_title = title;
+		InitializeComponent();
+	}
+
+	private void InitializeComponent()
+	{
+		agreementText = new TextBox();
+		SuspendLayout();
+		agreementText.Dock = DockStyle.Fill;
+		agreementText.Multiline = true;
+		agreementText.ReadOnly = true;
+		agreementText.ScrollBars = ScrollBars.Vertical;
+		agreementText.BackColor = SystemColors.Window;
+		agreementText.Name = "agreementText";
+		agreementText.TabIndex = 0;
+		Controls.Add(agreementText);
+		Name = "EulaPanel";
+		ResumeLayout(false);
+	}
+
+	protected internal override void LoadPanel(LicenseContext context)
+	{
+		base.LoadPanel(context);
+		byte[] data = null;
+		try
+		{
+			if (_url != null)
+				data = ValueConverter.ReadAllBytes(_url);
+		}
+		catch (Exception ex)
+		{
+			ErrorReporter.Report(ex);
+		}
+		agreementText.Text = data == null ? _url : Encoding.UTF8.GetString(data);
+	}
+
+	protected internal override void InitializePanel()
+	{
+		Button back = CreateDefaultButton("Back");
+		back.Click += new EventHandler(OnBackClick);
+		SkinHost.CancelButton = back;
+		ShowText(_title == null ? "License Agreement" : _title, null);
+	}
+
+	private void OnBackClick(object sender, EventArgs e)
+	{
+		RunCommand(PanelCommand.Back);
+	}
+}

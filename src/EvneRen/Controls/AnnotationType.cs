@@ -1,0 +1,14 @@
+namespace EvneRen.Controls
+{
+	/// <summary>
+	/// The outline of an annotation.
+	/// </summary>
+	public enum AnnotationType
+	{
+		Arrow,
+		CutEdgeCallout,
+		OvalCallout,
+		RectangularCallout,
+		RoundRectCallout
+	}
+}

@@ -1,0 +1,274 @@
+using System;
+using System.Collections;
+using System.Data;
+using System.Globalization;
+using System.IO;
+using System.Text;
+using EvneRen.Controls;
+using EvneRen.Csv;
+using Xunit;
+
+namespace EvneRen.ChartControl.Tests
+{
+	public class DataBindingTests : IDisposable
+	{
+		#region Helpers
+
+		/// <summary>
+		/// A series that keeps what its binder hands it, and parses it with the series' own
+		/// culture-aware conversions.
+		/// </summary>
+		private class RecordingSeries : Series
+		{
+			public Hashtable Data = new Hashtable();
+			public Hashtable Locales = new Hashtable();
+			public bool Sorted;
+
+			public RecordingSeries()
+			{
+				validDataNames = new string[] { "XValue", "XDate", "YValue" };
+			}
+
+			public override void SetData(Array data, string seriesName, BitArray validElements, string localeString)
+			{
+				base.SetData(data, seriesName, validElements, localeString);
+				Data[seriesName] = data;
+				Locales[seriesName] = localeString;
+			}
+
+			public override Array GetData(string seriesName)
+			{
+				base.GetData(seriesName);
+				return (Array)Data[seriesName];
+			}
+
+			public double Number(string seriesName, int index)
+			{
+				return DoubleFromString((string)((Array)Data[seriesName]).GetValue(index), (string)Locales[seriesName]);
+			}
+
+			public DateTime Date(string seriesName, int index)
+			{
+				return DateTimeFromString((string)((Array)Data[seriesName]).GetValue(index), (string)Locales[seriesName]);
+			}
+
+			public override void Clear()
+			{
+				Data.Clear();
+			}
+
+			public override bool Sort(SortingMode sortingMode)
+			{
+				Sorted = true;
+				return true;
+			}
+
+			internal override AxisStep[] GetMinimumStep()
+			{
+				return null;
+			}
+
+			internal override void ClearSelection(bool supressRedraw)
+			{
+			}
+
+			internal override void SelectDataPoint(Series.DataPointPair[] pointData)
+			{
+			}
+
+			internal override void NotifyDataPointChanged(Series.DataPointPair[] oldData, Series.DataPointPair[] newData, int changedPropertyIndex)
+			{
+			}
+
+			internal override string GetDefaultName(int index)
+			{
+				return "Recording " + index;
+			}
+
+			internal override bool GetSortingMode(out SortingMode sortingMode)
+			{
+				sortingMode = SortingMode.SortByValue;
+				return false;
+			}
+		}
+
+		private readonly string folder;
+
+		public DataBindingTests()
+		{
+			folder = Path.Combine(Path.GetTempPath(), "evneren-csv-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(folder);
+		}
+
+		public void Dispose()
+		{
+			Directory.Delete(folder, true);
+		}
+
+		private string WriteFile(string name, string content)
+		{
+			string path = Path.Combine(folder, name);
+			File.WriteAllText(path, content, Encoding.UTF8);
+			return path;
+		}
+
+		private static RecordingSeries Bind(string path, char delimiter)
+		{
+			RecordingSeries series = new RecordingSeries();
+			series.Binder.FilePath = path;
+			series.Binder.CsvDelimeter = delimiter;
+			series.Binder.DataBindingFormat = "XDate=Date;YValue=Close;XValue=Volume";
+			series.Binder.DataBind();
+			return series;
+		}
+
+		#endregion
+
+		#region CSV through the binder
+
+		[Fact]
+		public void CsvFilesInTwoLocalesGiveTheSameValues()
+		{
+			string german = WriteFile("prices.de-DE.csv",
+				"Date,Close,Note,Volume\r\n" +
+				"02.01.2024,\"1,5\",\"a \"\"quoted\"\" note, with a comma\",100\r\n" +
+				"03.01.2024,\"2,25\",\"two\r\nlines\",200\r\n");
+			string american = WriteFile("prices.en-US.csv",
+				"Date;Close;Note;Volume\n" +
+				"1/2/2024;1.5;plain;100\n" +
+				"1/3/2024;2.25;\"x;y\";200\n");
+
+			RecordingSeries fromGerman = Bind(german, ',');
+			RecordingSeries fromAmerican = Bind(american, ';');
+
+			// The locale comes from the file name and goes to the series with the texts.
+			Assert.Equal("de-DE", fromGerman.Locales["YValue"]);
+			Assert.Equal("en-US", fromAmerican.Locales["YValue"]);
+			Assert.Equal(new object[] { "1,5", "2,25" }, (object[])fromGerman.Data["YValue"]);
+			foreach (RecordingSeries series in new RecordingSeries[] { fromGerman, fromAmerican })
+			{
+				Assert.Equal(2, ((Array)series.Data["YValue"]).Length);
+				Assert.Equal(1.5, series.Number("YValue", 0));
+				Assert.Equal(2.25, series.Number("YValue", 1));
+				Assert.Equal(200.0, series.Number("XValue", 1));
+				Assert.Equal(new DateTime(2024, 1, 3), series.Date("XDate", 1));
+				Assert.True(series.Sorted);
+			}
+		}
+
+		[Fact]
+		public void CsvRecordWithAMissingFieldIsReportedAsADataFormatError()
+		{
+			string path = WriteFile("short.csv",
+				"Date,Close,Note,Volume\n" +
+				"1/2/2024,1.5,plain,100\n" +
+				"1/3/2024,2.25\n");
+
+			Assert.Throws<DataFormatException>(delegate { Bind(path, ','); });
+		}
+
+		#endregion
+
+		#region CsvReader
+
+		[Fact]
+		public void CsvReaderKeepsDelimitersQuotesAndLineBreaksInQuotedFields()
+		{
+			using (CsvReader reader = new CsvReader(new StringReader("Name,Text\r\nA,\"x, \"\"y\"\"\r\nz\"\r\n\r\nB,  plain  \r\n"), true, ','))
+			{
+				Assert.Equal(2, reader.FieldCount);
+				Assert.Equal(new string[] { "Name", "Text" }, reader.ReadLine());
+				Assert.True(reader.MoveNext());
+				Assert.Equal("A", reader[0]);
+				Assert.Equal("x, \"y\"\r\nz", reader[1]);
+				Assert.True(reader.MoveNext());
+				Assert.Equal("plain", reader[1]);
+				Assert.False(reader.MoveNext());
+			}
+		}
+
+		[Fact]
+		public void CsvReaderWithoutHeadersCountsTheFirstRecord()
+		{
+			using (CsvReader reader = new CsvReader(new StringReader("1;2;3\n4;5;6"), false, ';'))
+			{
+				Assert.Equal(3, reader.FieldCount);
+				Assert.Equal(0, reader.ReadLine().Length);
+				Assert.True(reader.MoveNext());
+				Assert.Equal("1", reader[0]);
+				Assert.True(reader.MoveNext());
+				Assert.Equal("6", reader[2]);
+				Assert.False(reader.MoveNext());
+			}
+		}
+
+		[Fact]
+		public void CsvRecordWithAMissingFieldRaisesMissingFieldCsvException()
+		{
+			using (CsvReader reader = new CsvReader(new StringReader("a,b,c\n1,2\n"), true, ','))
+			{
+				MissingFieldCsvException e = Assert.Throws<MissingFieldCsvException>(delegate { reader.MoveNext(); });
+				Assert.Equal(0, e.CurrentRecordIndex);
+				Assert.Equal(2, e.CurrentFieldIndex);
+			}
+		}
+
+		[Fact]
+		public void CsvMalformedQuotesRaiseMalformedCsvException()
+		{
+			using (CsvReader reader = new CsvReader(new StringReader("a,b\n\"1\"x,2\n"), true, ','))
+			{
+				Assert.Throws<MalformedCsvException>(delegate { reader.MoveNext(); });
+			}
+			using (CsvReader reader = new CsvReader(new StringReader("a,b\n1,\"never closed\n"), true, ','))
+			{
+				Assert.Throws<MalformedCsvException>(delegate { reader.MoveNext(); });
+			}
+		}
+
+		#endregion
+
+		#region DataTable and grid
+
+		[Fact]
+		public void DataTableColumnsAreBoundThroughTheBindingFormat()
+		{
+			DataTable table = new DataTable();
+			table.Columns.Add("Day", typeof(DateTime));
+			table.Columns.Add("Close", typeof(double));
+			table.Rows.Add(new object[] { new DateTime(2024, 1, 2), 1.5 });
+			table.Rows.Add(new object[] { new DateTime(2024, 1, 3), 2.5 });
+
+			RecordingSeries series = new RecordingSeries();
+			series.Binder.DataSource = table;
+			series.Binder.DataBindingFormat = "XDate = Day; YValue = Close";
+			series.Binder.DataBind();
+
+			Assert.Equal(new object[] { new DateTime(2024, 1, 2), new DateTime(2024, 1, 3) }, (object[])series.Data["XDate"]);
+			Assert.Equal(new object[] { 1.5, 2.5 }, (object[])series.Data["YValue"]);
+			// The binder finds the XDate and YValue keys and sorts the series.
+			Assert.True(series.Sorted);
+		}
+
+		[Fact]
+		public void GridShowsTheSeriesValues()
+		{
+			RecordingSeries series = new RecordingSeries();
+			series.Data["XValue"] = new double[] { 1, 2 };
+			series.Data["YValue"] = new double[] { 1.5, 2.5 };
+
+			using (ChartDataGrid grid = new ChartDataGrid())
+			{
+				grid.Series = series;
+				DataView view = (DataView)grid.DataSource;
+
+				Assert.Equal(2, view.Count);
+				Assert.Equal(1.5, (double)view[0]["YValue"]);
+				Assert.Equal(2.5, (double)view[1]["YValue"]);
+				Assert.False(grid.ReadOnly);
+			}
+		}
+
+		#endregion
+	}
+}

@@ -1,0 +1,274 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Xml;
+using DeployLX.Licensing.v3;
+using Xunit;
+
+namespace EvneRen.ChartControl.Tests
+{
+	/// <summary>
+	/// The licensing engine through its own classes. No test makes a key, a bundle or a license
+	/// file that passes the check, and none sends anything over the network: the license request
+	/// ends without a license, and the limits are exercised one by one against a context that
+	/// holds no product keys.
+	/// </summary>
+	public class LicensingEngineTests
+	{
+		/// <summary>
+		/// The element a single limit is read from in these tests. Limit.ReadLimit reads the
+		/// element it is on whatever its name; the engine's own element names stay hidden (see
+		/// License_file_is_written_but_not_read_back_while_its_names_are_hidden).
+		/// </summary>
+		private const string LimitElement = "Limit";
+
+		/// <summary>
+		/// Reads one limit from the XML of its element and adds it to the license, if any.
+		/// </summary>
+		private static Limit ReadLimit(string xml, SecureLicense license)
+		{
+			XmlTextReader reader = new XmlTextReader(xml, XmlNodeType.Element, null);
+			reader.MoveToContent();
+			Limit limit = Limit.ReadLimit(reader, license);
+			if (limit != null && license != null) license.Limits.AddLimit(limit);
+			return limit;
+		}
+
+		private static string UseLimitXml(int allowed, int usedBefore, bool canExtendByCode)
+		{
+			return "<" + LimitElement + " Type='Use' Id='" + Guid.NewGuid().ToString("N") + "' Value='" + allowed + "' UseLimitType='0'"
+				+ (canExtendByCode ? " CanExtendByCode='true'" : "") + "><UseObject Uses='" + usedBefore + "'/></" + LimitElement + ">";
+		}
+
+		/// <summary>
+		/// A new license in a license file that has a location (records about a license name its
+		/// file).
+		/// </summary>
+		private static SecureLicense NewLicense()
+		{
+			LicenseFile file = new LicenseFile();
+			file._location = Path.Combine(Path.GetTempPath(), "licensing-engine-test.lic");
+			SecureLicense license = new SecureLicense();
+			file.Licenses.Add(license);
+			return license;
+		}
+
+		/// <summary>
+		/// A context with no product keys and no licensed type, as the license forms get.
+		/// </summary>
+		private static LicenseContext NewContext()
+		{
+			return new LicenseContext((SecureLicense)null, null);
+		}
+
+		[Fact]
+		public void ChartControl_license_request_ends_without_a_license()
+		{
+			// The chart asks for its license as ChartControl's constructor does (instance and
+			// type); without the product bundle on the assembly the request throws before any
+			// license is looked for, and ChartControl keeps no license and paints nothing.
+			SecureLicenseException error = Assert.Throws<SecureLicenseException>(delegate { ActionDispatcher.RequestLicense(null, typeof(global::EvneRen.Controls.ChartControl), null); });
+			Assert.StartsWith("003-", error.Key);
+			Assert.Equal(ErrorSeverity.Critical, error.AlertType);
+		}
+
+		[Fact]
+		public void License_file_is_written_but_not_read_back_while_its_names_are_hidden()
+		{
+			LicenseFile file = new LicenseFile();
+			SecureLicense license = new SecureLicense();
+			file.Licenses.Add(license);
+			OrLimit or = new OrLimit();
+			license.Limits.AddLimit(or);
+			UseLimit use = new UseLimit();
+			use.SetExtendableValue(7);
+			or.ChildLimits.AddLimit(use);
+
+			MemoryStream stream = new MemoryStream();
+			file.WriteTo(stream, true);
+			string text = System.Text.Encoding.UTF8.GetString(stream.ToArray());
+			Assert.Contains("Id=\"" + license.LicenseId + "\"", text);
+			Assert.Contains("Type=\"Or\"", text);
+			Assert.Contains("Type=\"Use\"", text);
+			Assert.Contains("Value=\"7\"", text);
+
+			// The element names of a license file are hidden strings; until they are decoded
+			// they are not XML names, so reading the file back stops at its first element.
+			stream.Position = 0;
+			Assert.Throws<XmlException>(delegate { new LicenseFile().ReadFrom(stream); });
+		}
+
+		[Fact]
+		public void Time_limit_cannot_be_created_without_the_hidden_base_date()
+		{
+			// TimeLimit.AbsoluteBase is parsed from a hidden string; with the string left hidden
+			// the type cannot initialise, so no time limit can be checked (past or within its end).
+			Assert.Throws<TypeInitializationException>(delegate { new TimeLimit(); });
+		}
+
+		[Fact]
+		public void Use_limit_counts_uses_up_to_its_cap()
+		{
+			SecureLicense license = NewLicense();
+			Limit limit = ReadLimit(UseLimitXml(3, 0, false), license);
+			LicenseContext context = NewContext();
+
+			Assert.Equal(ValidationResult.Valid, limit.Granted(context));
+			Assert.Equal(ValidationResult.Valid, limit.Granted(context));
+			Assert.Equal(ValidationResult.Valid, limit.Granted(context));
+			Assert.Equal(3, ((UseLimit)limit).GetUsageTracker().GetUseCount());
+			Assert.Equal(ValidationResult.Invalid, limit.Granted(context));
+			Assert.Equal(ValidationResult.Invalid, limit.Validate(context));
+			Assert.Equal(3, ((UseLimit)limit).GetUsageTracker().GetUseCount());
+
+			// The count is kept between runs (in the user's isolated storage); this test's count
+			// is removed again.
+			Assert.Equal(3, limit.GetPersistentValue("Uses", null, 2));
+			limit.SetPersistentValue("Uses", null, 3);
+			Assert.Null(limit.GetPersistentValue("Uses", null, 2));
+		}
+
+		[Fact]
+		public void Or_limit_grants_when_one_child_grants()
+		{
+			SecureLicense license = NewLicense();
+			OrLimit or = new OrLimit();
+			license.Limits.AddLimit(or);
+			or.ChildLimits.AddLimit(ReadLimit(UseLimitXml(1, 1, false), null));
+			Limit open = ReadLimit(UseLimitXml(5, 0, false), null);
+			or.ChildLimits.AddLimit(open);
+			Assert.Equal(ValidationResult.Valid, or.Granted(NewContext()));
+			Assert.Equal(1, ((UseLimit)open).GetUsageTracker().GetUseCount());
+			open.SetPersistentValue("Uses", null, 3);
+
+			SecureLicense spent = NewLicense();
+			OrLimit none = new OrLimit();
+			spent.Limits.AddLimit(none);
+			none.ChildLimits.AddLimit(ReadLimit(UseLimitXml(1, 1, false), null));
+			none.ChildLimits.AddLimit(ReadLimit(UseLimitXml(2, 2, false), null));
+			Assert.Equal(ValidationResult.Invalid, none.Granted(NewContext()));
+		}
+
+		[Fact]
+		public void Version_limit_accepts_only_its_range()
+		{
+			// A version limit compares the licensed type's assembly version. A context gets its
+			// licensed type from a license request, which needs the bundle, so it is set here.
+			LicenseContext context = NewContext();
+			typeof(LicenseContext).GetField("licensedType", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(context, typeof(LicensingEngineTests));
+			Version current = typeof(LicensingEngineTests).Assembly.GetName().Version;
+
+			VersionLimit within = new VersionLimit();
+			within.MinimumVersion = new Version(current.Major + 1, 0);
+			within.MaximumVersion = current;
+			Assert.Equal(ValidationResult.Valid, within.Validate(context));
+
+			VersionLimit above = new VersionLimit();
+			above.MinimumVersion = new Version(current.Major + 1, 0);
+			above.MaximumVersion = new Version(current.Major + 2, 0);
+			Assert.Equal(ValidationResult.Invalid, above.Validate(context));
+			Assert.Equal(ErrorSeverity.ValidationFailure, context.GetLastRecord().Severity);
+		}
+
+		[Fact]
+		public void Serial_number_follows_its_prefix_and_character_set_rules()
+		{
+			SerialNumberInfo info = new SerialNumberInfo(null);
+			info.SetPrefix("AB");
+			info.SetSerialNumber("AB12");
+			Assert.Equal("AB12", info.GetSerialNumber());
+			Assert.Throws<SecureLicenseException>(delegate { info.SetSerialNumber("XY12"); });
+			info.SetSerialNumber("AB");
+			Assert.Null(info.GetSerialNumber());
+
+			info.SetCharacterSet("AB1");
+			Assert.Equal("AB1", info.GetCharacterSet());
+			Assert.Throws<SecureLicenseException>(delegate { info.SetCharacterSet("Ab"); });
+			Assert.Throws<SecureLicenseException>(delegate { info.SetCharacterSet("AA"); });
+			Assert.Equal("AB1", info.GetCharacterSet());
+		}
+
+		[Fact]
+		public void Extension_code_is_checked_against_its_limit()
+		{
+			LicenseContext context = NewContext();
+
+			SecureLicense license = NewLicense();
+			UseLimit closed = (UseLimit)ReadLimit(UseLimitXml(2, 2, false), license);
+			Assert.False(closed.ExtendByCode(context, "BCDFG-HJKLM-NPQRS"));
+
+			// A limit that takes codes refuses one that its product's key did not make: without
+			// the key, every code is refused and the limit stays as it was.
+			UseLimit open = (UseLimit)ReadLimit(UseLimitXml(2, 2, true), license);
+			Assert.False(open.ExtendByCode(context, "BCDFG-HJKLM-NPQRS"));
+			Assert.False(open.ExtendByCode(context, ""));
+			Assert.False(open.IsExtended());
+			Assert.Equal(2, open.GetExtendableValue());
+			Assert.Equal(ValidationResult.Invalid, open.Validate(context));
+		}
+
+		[Fact]
+		public void License_server_stand_in_refuses()
+		{
+			SecureLicense license = NewLicense();
+			string xml = "<" + LimitElement + " Type='LicenseServer' Id='ls'><LicenseServer Url='" + XmlConvert.EncodeName("http://license.invalid/") + "'/></" + LimitElement + ">";
+			LicenseServerLimit limit = (LicenseServerLimit)ReadLimit(xml, license);
+			Assert.Equal(1, limit.Servers.Count);
+			LicenseContext context = NewContext();
+
+			// The limit lets a product run while no server answers, but the refusal is recorded.
+			limit.ValidateAgainstServers(context, true);
+			ValidationRecord record = context.GetLastRecord();
+			Assert.Same(limit, record.Source);
+			Assert.Single(record.Records);
+			Assert.Equal(ErrorSeverity.Medium, record.Records[0].Severity);
+			Assert.Contains("license.invalid", record.Records[0].Message);
+		}
+
+		[Fact]
+		public void Read_only_objects_refuse_changes()
+		{
+			SecureLicense license = new SecureLicense();
+			OrLimit or = new OrLimit();
+			license.Limits.AddLimit(or);
+			license.MakeReadOnly();
+			Assert.Throws<SecureLicenseException>(delegate { or.Id = "other"; });
+			Assert.Throws<SecureLicenseException>(delegate { or.SetCheckLastValidFirst(false); });
+			Assert.Throws<SecureLicenseException>(delegate { license.Limits.AddLimit(new OrLimit()); });
+
+			LicenseFile file = new LicenseFile();
+			file.MakeReadOnly();
+			Assert.Throws<SecureLicenseException>(delegate { file.ReleaseVersion = 2; });
+		}
+
+		[Fact]
+		public void Malformed_license_xml_is_refused()
+		{
+			// Limits missing what they need are rejected: a use limit without its type, a
+			// version limit without bounds, a license server without an address.
+			Assert.Null(ReadLimit("<Limit Type='Use' Value='3'/>", null));
+			Assert.Null(ReadLimit("<Limit Type='Version'/>", null));
+			Assert.Null(ReadLimit("<Limit Type='LicenseServer'><LicenseServer/></Limit>", null));
+			Assert.Null(ReadLimit("<Limit Type='NoSuchLimit'/>", null));
+
+			SecureLicense license = new SecureLicense();
+			XmlTextReader truncated = new XmlTextReader("<License Id='x'><Purposes><Purpose>a</Purpose>", XmlNodeType.Element, null);
+			truncated.MoveToContent();
+			Assert.Throws<XmlException>(delegate { license.ReadNativeXmlDeserialized(truncated, null); });
+		}
+
+		[Fact]
+		public void Tampered_or_missing_signature_is_not_valid()
+		{
+			SecureLicense tampered = new SecureLicense();
+			XmlTextReader reader = new XmlTextReader("<License Id='x' Signature='AAAAtampered'/>", XmlNodeType.Element, null);
+			reader.MoveToContent();
+			tampered.ReadNativeXmlDeserialized(reader, null);
+			Assert.Equal("AAAAtampered", tampered.Signature);
+
+			LicenseContext context = NewContext();
+			Assert.Equal(aX.Invalid, context.ComputeLicenseStatus(tampered));
+			Assert.Equal(aX.Invalid, context.ComputeLicenseStatus(new SecureLicense()));
+		}
+	}
+}
