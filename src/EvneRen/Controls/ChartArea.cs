@@ -88,10 +88,10 @@ namespace EvneRen.Controls
 		protected double additionalHorizontalLineValue3 = 0;
 
 		/// <summary>
-		/// Backplane style every new ChartArea starts from: the DefaultValue of
+		/// Init string of the backplane every new ChartArea starts from, and the DefaultValue of
 		/// <see cref="BackplaneStyle"/>.
 		/// </summary>
-		private static BackplaneStyle defaultBackplaneStyle = new BackplaneStyle(
+		private const string DEFAULT_BACKPLANE_INIT_STRING =
 		"<InitString><item Name='Visible' Value='True'></item>" + 
 		"<item Name='FillStyle'>" + 
 		"<subitem Name='BeginColor' Value='127,175,239'></subitem><subitem Name='EndColor' Value='211,226,249'></subitem>" + 
@@ -107,7 +107,12 @@ namespace EvneRen.Controls
 		"<item Name='LeftTopCorner' Value='Round; 5%'></item>" + 
 		"<item Name='RightTopCorner' Value='Round; 5%'></item>" + 
 		"<item Name='LeftBottomCorner' Value='Round; 5%'></item>" + 
-		"<item Name='RightBottomCorner' Value='Round; 5%'></item></InitString>" );
+		"<item Name='RightBottomCorner' Value='Round; 5%'></item></InitString>";
+
+		/// <summary>
+		/// Backplane style every new ChartArea starts from.
+		/// </summary>
+		private static BackplaneStyle defaultBackplaneStyle = new BackplaneStyle( DEFAULT_BACKPLANE_INIT_STRING );
 
 		#endregion
 
@@ -353,23 +358,7 @@ namespace EvneRen.Controls
 
 		Category( "Appearance" ),
 		Description( "Indicated the background settings for the given ChartArea." ),
-		DefaultValue( typeof( DefaultBackplaneStyle ), 
-		"<InitString><item Name='Visible' Value='True'></item>" + 
-		"<item Name='FillStyle'>" + 
-		"<subitem Name='BeginColor' Value='127,175,239'></subitem><subitem Name='EndColor' Value='211,226,249'></subitem>" + 
-		"<subitem Name='GradientStyle' Value='Vertical'></subitem><subitem Name='BlendFocus' Value='0'></subitem>" + 
-		"<subitem Name='BackColor' Value='Black'></subitem><subitem Name='ForeColor' Value='White'></subitem>" + 
-		"<subitem Name='HatchStyle' Value='LargeGrid'></subitem><subitem Name='ImagePosition' Value='Tile'></subitem>" + 
-		"<subitem Name='FillType' Value='Gradient'></subitem></item><item Name='ShadowStyle'>" + 
-		"<subitem Name='ShadowType' Value='None'></subitem><subitem Name='Scale' Value='100'></subitem>" + 
-		"<subitem Name='Offset' Value='2,2'></subitem><subitem Name='Color' Value='White'></subitem></item>" + 
-		"<item Name='BorderStyle'><subitem Name='Color' Value='114,129,148'></subitem><subitem Name='DashCap' Value='Flat'></subitem>" + 
-		"<subitem Name='Width' Value='1'></subitem><subitem Name='DashStyle' Value='Solid'></subitem>" + 
-		"<subitem Name='LineJoin' Value='Bevel'></subitem></item>" + 
-		"<item Name='LeftTopCorner' Value='Round; 5%'></item>" + 
-		"<item Name='RightTopCorner' Value='Round; 5%'></item>" + 
-		"<item Name='LeftBottomCorner' Value='Round; 5%'></item>" + 
-		"<item Name='RightBottomCorner' Value='Round; 5%'></item></InitString>" )
+		DefaultValue( typeof( DefaultBackplaneStyle ), DEFAULT_BACKPLANE_INIT_STRING )
 		]
 		public BackplaneStyle BackplaneStyle
 		{
