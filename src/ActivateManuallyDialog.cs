@@ -32,17 +32,9 @@ internal sealed class ActivateManuallyDialog : SidebarLicensePanel
 		codeInput = new LicenseCodeTextBox();
 		ContentArea.SuspendLayout();
 		SuspendLayout();
-		titleLabel.AutoSize = true;
-		titleLabel.BackColor = Color.Transparent;
-		titleLabel.Location = new Point(16, 16);
-		titleLabel.Name = "titleLabel";
-		titleLabel.TabIndex = 0;
+		InitializeTitleLabel(titleLabel);
 		titleLabel.Text = "Activate Manually";
-		instructionsLabel.BackColor = Color.Transparent;
-		instructionsLabel.Location = new Point(16, 56);
-		instructionsLabel.Name = "instructionsLabel";
-		instructionsLabel.Size = new Size(482, 80);
-		instructionsLabel.TabIndex = 1;
+		InitializeContentBlock(instructionsLabel, "instructionsLabel", 56, 80, 1);
 		instructionsLabel.Text = "Send the activation key below to the vendor, then enter the activation code you received.";
 		keyText.Location = new Point(16, 110);
 		keyText.Name = "keyText";
@@ -81,7 +73,7 @@ internal sealed class ActivateManuallyDialog : SidebarLicensePanel
 	protected internal override void UpdateFromTheme()
 	{
 		base.UpdateFromTheme();
-		titleLabel.Font = new Font(Font.FontFamily, Font.Size + 5, FontStyle.Bold);
+		SetTitleFont(titleLabel);
 	}
 
 	private void OnActivateClick(object sender, EventArgs e)

@@ -31,17 +31,9 @@ internal sealed class ActivateOnlineDialog : SidebarLicensePanel
 		progressBar = new ProgressBar();
 		ContentArea.SuspendLayout();
 		SuspendLayout();
-		titleLabel.AutoSize = true;
-		titleLabel.BackColor = Color.Transparent;
-		titleLabel.Location = new Point(16, 16);
-		titleLabel.Name = "titleLabel";
-		titleLabel.TabIndex = 0;
+		InitializeTitleLabel(titleLabel);
 		titleLabel.Text = "Activate Online";
-		statusLabel.BackColor = Color.Transparent;
-		statusLabel.Location = new Point(16, 56);
-		statusLabel.Name = "statusLabel";
-		statusLabel.Size = new Size(482, 120);
-		statusLabel.TabIndex = 1;
+		InitializeContentBlock(statusLabel, "statusLabel", 56, 120, 1);
 		progressBar.Location = new Point(16, 190);
 		progressBar.Name = "progressBar";
 		progressBar.Size = new Size(482, 20);
@@ -132,7 +124,7 @@ internal sealed class ActivateOnlineDialog : SidebarLicensePanel
 	protected internal override void UpdateFromTheme()
 	{
 		base.UpdateFromTheme();
-		titleLabel.Font = new Font(Font.FontFamily, Font.Size + 5, FontStyle.Bold);
+		SetTitleFont(titleLabel);
 	}
 
 	private void OnRetryClick(object sender, EventArgs e)

@@ -36,19 +36,10 @@ internal partial class ChartDesigner
 		iOffset = _point;
 
 		// The handles lie outside the element's bounds, so they are tested before the element under
-		// the pointer. They exist only where DrawSelector draws them.
+		// the pointer.
 		ResizeHandle _handle = ResizeHandle.None;
 		if (iComponentSelected != null)
-		{
-			Rectangle _rect = iComponentSelected.Bounds;
-			if (_rect.Width >= 7 && _rect.Height >= 7)
-			{
-				// Widened by one pixel, as in DrawSelector.
-				_rect.Width += 1;
-				_rect.Height += 1;
-				_handle = IsInSelection(_rect, _point);
-			}
-		}
+			_handle = HandleAt(_point);
 
 		switch (_handle)
 		{
@@ -128,14 +119,7 @@ internal partial class ChartDesigner
 		if (iComponentSelected == null)
 			return;
 
-		Rectangle _rect = iComponentSelected.Bounds;
-		ResizeHandle _handle = ResizeHandle.None;
-		if (_rect.Width >= 7 && _rect.Height >= 7)
-		{
-			_rect.Width += 1;
-			_rect.Height += 1;
-			_handle = IsInSelection(_rect, _point);
-		}
+		ResizeHandle _handle = HandleAt(_point);
 
 		DockStyle _dockstyle = DockStyle.None;
 
@@ -182,6 +166,22 @@ internal partial class ChartDesigner
 					SetCursor(Cursors.SizeAll.Handle);
 				break;
 		}
+	}
+
+	/// <summary>
+	/// Returns the grab handle of the selected element under the point, or None. The handles exist
+	/// only where DrawSelector draws them: around bounds of at least 7 by 7 pixels, widened by one
+	/// pixel.
+	/// </summary>
+	private ResizeHandle HandleAt(Point point)
+	{
+		Rectangle _rect = iComponentSelected.Bounds;
+		if (_rect.Width < 7 || _rect.Height < 7)
+			return ResizeHandle.None;
+
+		_rect.Width += 1;
+		_rect.Height += 1;
+		return IsInSelection(_rect, point);
 	}
 
 	#endregion

@@ -9,62 +9,41 @@ using EvneRen.Controls;
 /// <summary>
 /// Expandable designer converter of the DateTimeScale structure.
 /// </summary>
-internal class DateTimeScaleConverter2 : ExpandableObjectConverter
+internal class DateTimeScaleConverter2 : ExpandableDesignConverter
 {
-	public DateTimeScaleConverter2()
+	public DateTimeScaleConverter2() : base(typeof(DateTimeScale))
 	{
-	}
-
-	/// <summary>
-	/// Claims InstanceDescriptor and string targets, so the designer can write the scale as code and
-	/// show it in the property grid.
-	/// </summary>
-	public override bool CanConvertTo(ITypeDescriptorContext context, Type destinationType)
-	{
-		if (destinationType == typeof(InstanceDescriptor))
-			return true;
-		if (destinationType == typeof(string))
-			return true;
-		return base.CanConvertTo(context, destinationType);
 	}
 
 	/// <summary>
 	/// A structure has no parameterless constructor to name, so the descriptor calls the
-	/// constructor taking all six values and is complete. The text is empty, since the property
-	/// grid lists the settings beneath it.
+	/// constructor taking all six values and is complete. The text is empty, as the base gives it.
 	/// </summary>
 	public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
 	{
-		if (value is DateTimeScale)
+		if (value is DateTimeScale && destinationType == typeof(InstanceDescriptor))
 		{
-			if (destinationType == typeof(InstanceDescriptor))
+			DateTimeScale scale = (DateTimeScale)value;
+			object[] arguments = new object[]
 			{
-				DateTimeScale scale = (DateTimeScale)value;
-				object[] arguments = new object[]
-				{
-					scale.MinDate,
-					scale.MaxDate,
-					scale.Step,
-					scale.IntervalMode,
-					scale.MinScrollLimit,
-					scale.MaxScrollLimit
-				};
-				Type[] argumentTypes = new Type[]
-				{
-					typeof(DateTime),
-					typeof(DateTime),
-					typeof(TimeSpan),
-					typeof(IntervalMode),
-					typeof(DateTime),
-					typeof(DateTime)
-				};
-				ConstructorInfo ci = typeof(DateTimeScale).GetConstructor(argumentTypes);
-				return new InstanceDescriptor(ci, arguments, true);
-			}
-			if (destinationType == typeof(string))
+				scale.MinDate,
+				scale.MaxDate,
+				scale.Step,
+				scale.IntervalMode,
+				scale.MinScrollLimit,
+				scale.MaxScrollLimit
+			};
+			Type[] argumentTypes = new Type[]
 			{
-				return "";
-			}
+				typeof(DateTime),
+				typeof(DateTime),
+				typeof(TimeSpan),
+				typeof(IntervalMode),
+				typeof(DateTime),
+				typeof(DateTime)
+			};
+			ConstructorInfo ci = typeof(DateTimeScale).GetConstructor(argumentTypes);
+			return new InstanceDescriptor(ci, arguments, true);
 		}
 		return base.ConvertTo(context, culture, value, destinationType);
 	}

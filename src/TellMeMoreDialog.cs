@@ -1,5 +1,4 @@
 using System;
-using System.Drawing;
 using System.Windows.Forms;
 using DeployLX.Licensing.v3;
 
@@ -31,22 +30,10 @@ internal sealed class TellMeMoreDialog : SidebarLicensePanel
 		statusLabel = new ShadowLabel();
 		ContentArea.SuspendLayout();
 		SuspendLayout();
-		titleLabel.AutoSize = true;
-		titleLabel.BackColor = Color.Transparent;
-		titleLabel.Location = new Point(16, 16);
-		titleLabel.Name = "titleLabel";
-		titleLabel.TabIndex = 0;
+		InitializeTitleLabel(titleLabel);
 		titleLabel.Text = "Activation";
-		descriptionLabel.BackColor = Color.Transparent;
-		descriptionLabel.Location = new Point(16, 56);
-		descriptionLabel.Name = "descriptionLabel";
-		descriptionLabel.Size = new Size(482, 120);
-		descriptionLabel.TabIndex = 1;
-		statusLabel.BackColor = Color.Transparent;
-		statusLabel.Location = new Point(16, 190);
-		statusLabel.Name = "statusLabel";
-		statusLabel.Size = new Size(482, 120);
-		statusLabel.TabIndex = 2;
+		InitializeContentBlock(descriptionLabel, "descriptionLabel", 56, 120, 1);
+		InitializeContentBlock(statusLabel, "statusLabel", 190, 120, 2);
 		ContentArea.Controls.Add(statusLabel);
 		ContentArea.Controls.Add(descriptionLabel);
 		ContentArea.Controls.Add(titleLabel);
@@ -73,7 +60,7 @@ internal sealed class TellMeMoreDialog : SidebarLicensePanel
 	protected internal override void UpdateFromTheme()
 	{
 		base.UpdateFromTheme();
-		titleLabel.Font = new Font(Font.FontFamily, Font.Size + 5, FontStyle.Bold);
+		SetTitleFont(titleLabel);
 	}
 
 	private void OnButtonClick(object sender, EventArgs e)

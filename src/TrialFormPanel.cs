@@ -40,21 +40,9 @@ internal sealed class TrialFormPanel : SidebarLicensePanel
 		usagePanel = new BufferedPanel();
 		ContentArea.SuspendLayout();
 		SuspendLayout();
-		titleLabel.AutoSize = true;
-		titleLabel.BackColor = Color.Transparent;
-		titleLabel.Location = new Point(16, 16);
-		titleLabel.Name = "titleLabel";
-		titleLabel.TabIndex = 0;
-		termsLabel.BackColor = Color.Transparent;
-		termsLabel.Location = new Point(16, 56);
-		termsLabel.Name = "termsLabel";
-		termsLabel.Size = new Size(482, 150);
-		termsLabel.TabIndex = 1;
-		usagePanel.BackColor = Color.Transparent;
-		usagePanel.Location = new Point(16, 216);
-		usagePanel.Name = "usagePanel";
-		usagePanel.Size = new Size(482, 180);
-		usagePanel.TabIndex = 2;
+		InitializeTitleLabel(titleLabel);
+		InitializeContentBlock(termsLabel, "termsLabel", 56, 150, 1);
+		InitializeContentBlock(usagePanel, "usagePanel", 216, 180, 2);
 		ContentArea.Controls.Add(usagePanel);
 		ContentArea.Controls.Add(termsLabel);
 		ContentArea.Controls.Add(titleLabel);
@@ -213,6 +201,6 @@ internal sealed class TrialFormPanel : SidebarLicensePanel
 	protected internal override void UpdateFromTheme()
 	{
 		base.UpdateFromTheme();
-		titleLabel.Font = new Font(Font.FontFamily, Font.Size + 5, FontStyle.Bold);
+		SetTitleFont(titleLabel);
 	}
 }

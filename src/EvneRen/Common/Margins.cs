@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Drawing;
 using System.Globalization;
@@ -148,30 +147,17 @@ namespace EvneRen.Common
 		/// </summary>
 		public void Serialize(XmlTextWriter tw, IDictionary propsDictionary, bool serializeSelected, CultureInfo culture)
 		{
-			StringCollection selected = new StringCollection();
-			bool serializeAll = false;
-
-			if (propsDictionary != null)
-				selected = (StringCollection)propsDictionary["Margins"];
-
-			if (!serializeSelected && selected != null && selected.Contains("Margins"))
+			PropertySelection selection = new PropertySelection(propsDictionary, serializeSelected, "Margins");
+			if (selection.WritesNothing)
 				return;
-			if (serializeSelected && propsDictionary != null && selected == null)
-				return;
-			if (serializeSelected && selected != null && selected.Contains("Margins"))
-				serializeAll = true;
 
-			if (propsDictionary == null || selected == null || serializeAll ||
-				(serializeSelected && selected.Contains("LeftMargin")) || (!serializeSelected && !selected.Contains("LeftMargin")))
+			if (selection.Writes("LeftMargin"))
 				tw.WriteAttributeString("LeftMargin", this.leftMargin.ToString(culture));
-			if (propsDictionary == null || selected == null || serializeAll ||
-				(serializeSelected && selected.Contains("TopMargin")) || (!serializeSelected && !selected.Contains("TopMargin")))
+			if (selection.Writes("TopMargin"))
 				tw.WriteAttributeString("TopMargin", this.topMargin.ToString(culture));
-			if (propsDictionary == null || selected == null || serializeAll ||
-				(serializeSelected && selected.Contains("RightMargin")) || (!serializeSelected && !selected.Contains("RightMargin")))
+			if (selection.Writes("RightMargin"))
 				tw.WriteAttributeString("RightMargin", this.rightMargin.ToString(culture));
-			if (propsDictionary == null || selected == null || serializeAll ||
-				(serializeSelected && selected.Contains("BottomMargin")) || (!serializeSelected && !selected.Contains("BottomMargin")))
+			if (selection.Writes("BottomMargin"))
 				tw.WriteAttributeString("BottomMargin", this.bottomMargin.ToString(culture));
 		}
 

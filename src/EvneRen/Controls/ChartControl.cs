@@ -43,22 +43,6 @@ namespace EvneRen.Controls
         /// </summary>
         internal const string strZOrder = "ZOrder";
 
-        /// <summary>
-        /// Source-data name of the X value, as the data grid names its column.
-        /// </summary>
-        internal const string XValueIdentifier = "XValue";
-
-        /// <summary>
-        /// Source-data name of the X date, as the data grid names its column.
-        /// </summary>
-        internal const string XDateIdentifier = "XDate";
-
-        /// <summary>
-        /// Source-data name of the Y value of an X-independent series, as the data grid names its
-        /// column (the series' "Price" data).
-        /// </summary>
-        internal const string YValueIdentifier = "Price";
-
         #endregion
 
         #region Private/Internal fields

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Globalization;
 using System.Xml;
@@ -90,24 +89,13 @@ namespace EvneRen.Controls
 		/// </summary>
 		public void Serialize(XmlTextWriter tw, IDictionary propsDictionary, bool serializeSelected, CultureInfo culture)
 		{
-			StringCollection selected = new StringCollection();
-			bool serializeAll = false;
-
-			if (propsDictionary != null)
-				selected = (StringCollection)propsDictionary["Corner"];
-
-			if (!serializeSelected && selected != null && selected.Contains("Corner"))
+			PropertySelection selection = new PropertySelection(propsDictionary, serializeSelected, "Corner");
+			if (selection.WritesNothing)
 				return;
-			if (serializeSelected && propsDictionary != null && selected == null)
-				return;
-			if (serializeSelected && selected != null && selected.Contains("Corner"))
-				serializeAll = true;
 
-			if (propsDictionary == null || selected == null || serializeAll ||
-				(serializeSelected && selected.Contains("Style")) || (!serializeSelected && !selected.Contains("Style")))
+			if (selection.Writes("Style"))
 				tw.WriteAttributeString("Style", this.style.ToString());
-			if (propsDictionary == null || selected == null || serializeAll ||
-				(serializeSelected && selected.Contains("Percent")) || (!serializeSelected && !selected.Contains("Percent")))
+			if (selection.Writes("Percent"))
 				tw.WriteAttributeString("Percent", this.percent.ToString(culture));
 		}
 

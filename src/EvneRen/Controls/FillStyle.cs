@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Drawing2D;
@@ -63,7 +62,8 @@ namespace EvneRen.Controls
 		/// </param>
 		public FillStyle(string initString) : this()
 		{
-			LoadFromXml(initString);
+			// Unknown names are ignored.
+			StyleInitString.Load(initString, new StyleInitString.PropertySetter(SetProperty));
 		}
 
 		/// <summary>
@@ -322,60 +322,6 @@ namespace EvneRen.Controls
 			}
 		}
 
-		/// <summary>
-		/// Reads the properties from an init string (see the constructor); unknown names are
-		/// ignored.
-		/// </summary>
-		private void LoadFromXml(string initString)
-		{
-			XmlDocument xmlDocument = new XmlDocument();
-			// No resolver, so the string cannot make the parser load external entities.
-			xmlDocument.XmlResolver = null;
-			xmlDocument.LoadXml(initString);
-
-			XmlElement root = xmlDocument.DocumentElement;
-			foreach (XmlAttribute attribute in root.Attributes)
-			{
-				SetProperty(attribute.Name, attribute.Value);
-			}
-			foreach (XmlNode node in root.ChildNodes)
-			{
-				LoadItem(node as XmlElement);
-			}
-		}
-
-		// An element with a key attribute names the property, its first child holds the value
-		// (in Name for enum values, else in Value); an element with Name and Value is one
-		// property; an element without Name is a container whose children are read.
-		private void LoadItem(XmlElement element)
-		{
-			if (element == null)
-				return;
-			string key = element.GetAttribute("key");
-			if (key.Length > 0)
-			{
-				XmlElement valueElement = element.FirstChild as XmlElement;
-				if (valueElement == null)
-					return;
-				string name = valueElement.GetAttribute("Name");
-				if (name.Length > 0 && name != key)
-					SetProperty(key, name);
-				else
-					SetProperty(key, valueElement.GetAttribute("Value"));
-				return;
-			}
-			if (element.HasAttribute("Name"))
-			{
-				if (element.HasAttribute("Value"))
-					SetProperty(element.GetAttribute("Name"), element.GetAttribute("Value"));
-				return;
-			}
-			foreach (XmlNode node in element.ChildNodes)
-			{
-				LoadItem(node as XmlElement);
-			}
-		}
-
 		// Sets one property from its init-string text; the values are written in the invariant
 		// culture.
 		private void SetProperty(string name, string value)
@@ -383,13 +329,13 @@ namespace EvneRen.Controls
 			if (name == "FillType")
 				m_fillType = (FillType)Enum.Parse(typeof(FillType), value, true);
 			else if (name == "ForeColor")
-				m_foreColor = ParseColor(value, CultureInfo.InvariantCulture);
+				m_foreColor = StyleInitString.ParseColor(value, CultureInfo.InvariantCulture);
 			else if (name == "BackColor")
-				m_backColor = ParseColor(value, CultureInfo.InvariantCulture);
+				m_backColor = StyleInitString.ParseColor(value, CultureInfo.InvariantCulture);
 			else if (name == "BeginColor")
-				m_beginColor = ParseColor(value, CultureInfo.InvariantCulture);
+				m_beginColor = StyleInitString.ParseColor(value, CultureInfo.InvariantCulture);
 			else if (name == "EndColor")
-				m_endColor = ParseColor(value, CultureInfo.InvariantCulture);
+				m_endColor = StyleInitString.ParseColor(value, CultureInfo.InvariantCulture);
 			else if (name == "GradientStyle")
 				m_gradientStyle = (GradientStyle)Enum.Parse(typeof(GradientStyle), value, true);
 			else if (name == "BlendFocus")
@@ -398,16 +344,6 @@ namespace EvneRen.Controls
 				m_hatchStyle = (HatchStyle)Enum.Parse(typeof(HatchStyle), value, true);
 			else if (name == "ImagePosition")
 				m_imagePosition = (ImagePosition)Enum.Parse(typeof(ImagePosition), value, true);
-		}
-
-		private static Color ParseColor(string value, CultureInfo culture)
-		{
-			return (Color)new ColorConverter().ConvertFrom(null, culture, value);
-		}
-
-		private static string FormatColor(Color color, CultureInfo culture)
-		{
-			return (string)new ColorConverter().ConvertTo(null, culture, color, typeof(string));
 		}
 
 		/// <summary>
@@ -497,49 +433,30 @@ namespace EvneRen.Controls
 		/// </summary>
 		public void Serialize(XmlTextWriter tw, IDictionary propsDictionary, bool serializeSelected, CultureInfo culture)
 		{
-			StringCollection selected = new StringCollection();
-			bool serializeAll = false;
-
-			if (propsDictionary != null)
-				selected = (StringCollection)propsDictionary["FillStyle"];
-
-			if (!serializeSelected && selected != null && selected.Contains("FillStyle"))
+			PropertySelection selection = new PropertySelection(propsDictionary, serializeSelected, "FillStyle");
+			if (selection.WritesNothing)
 				return;
-			if (serializeSelected && propsDictionary != null && selected == null)
-				return;
-			if (serializeSelected && selected != null && selected.Contains("FillStyle"))
-				serializeAll = true;
 
 			// Attributes must all come before the child element.
-			if (propsDictionary == null || selected == null || serializeAll ||
-				(serializeSelected && selected.Contains("FillType")) || (!serializeSelected && !selected.Contains("FillType")))
+			if (selection.Writes("FillType"))
 				tw.WriteAttributeString("FillType", m_fillType.ToString());
-			if (propsDictionary == null || selected == null || serializeAll ||
-				(serializeSelected && selected.Contains("ForeColor")) || (!serializeSelected && !selected.Contains("ForeColor")))
-				tw.WriteAttributeString("ForeColor", FormatColor(m_foreColor, culture));
-			if (propsDictionary == null || selected == null || serializeAll ||
-				(serializeSelected && selected.Contains("BackColor")) || (!serializeSelected && !selected.Contains("BackColor")))
-				tw.WriteAttributeString("BackColor", FormatColor(m_backColor, culture));
-			if (propsDictionary == null || selected == null || serializeAll ||
-				(serializeSelected && selected.Contains("BeginColor")) || (!serializeSelected && !selected.Contains("BeginColor")))
-				tw.WriteAttributeString("BeginColor", FormatColor(m_beginColor, culture));
-			if (propsDictionary == null || selected == null || serializeAll ||
-				(serializeSelected && selected.Contains("EndColor")) || (!serializeSelected && !selected.Contains("EndColor")))
-				tw.WriteAttributeString("EndColor", FormatColor(m_endColor, culture));
-			if (propsDictionary == null || selected == null || serializeAll ||
-				(serializeSelected && selected.Contains("GradientStyle")) || (!serializeSelected && !selected.Contains("GradientStyle")))
+			if (selection.Writes("ForeColor"))
+				tw.WriteAttributeString("ForeColor", StyleInitString.FormatColor(m_foreColor, culture));
+			if (selection.Writes("BackColor"))
+				tw.WriteAttributeString("BackColor", StyleInitString.FormatColor(m_backColor, culture));
+			if (selection.Writes("BeginColor"))
+				tw.WriteAttributeString("BeginColor", StyleInitString.FormatColor(m_beginColor, culture));
+			if (selection.Writes("EndColor"))
+				tw.WriteAttributeString("EndColor", StyleInitString.FormatColor(m_endColor, culture));
+			if (selection.Writes("GradientStyle"))
 				tw.WriteAttributeString("GradientStyle", m_gradientStyle.ToString());
-			if (propsDictionary == null || selected == null || serializeAll ||
-				(serializeSelected && selected.Contains("BlendFocus")) || (!serializeSelected && !selected.Contains("BlendFocus")))
+			if (selection.Writes("BlendFocus"))
 				tw.WriteAttributeString("BlendFocus", m_blendFocus.ToString("R", culture));
-			if (propsDictionary == null || selected == null || serializeAll ||
-				(serializeSelected && selected.Contains("HatchStyle")) || (!serializeSelected && !selected.Contains("HatchStyle")))
+			if (selection.Writes("HatchStyle"))
 				tw.WriteAttributeString("HatchStyle", m_hatchStyle.ToString());
-			if (propsDictionary == null || selected == null || serializeAll ||
-				(serializeSelected && selected.Contains("ImagePosition")) || (!serializeSelected && !selected.Contains("ImagePosition")))
+			if (selection.Writes("ImagePosition"))
 				tw.WriteAttributeString("ImagePosition", m_imagePosition.ToString());
-			if (m_image != null && (propsDictionary == null || selected == null || serializeAll ||
-				(serializeSelected && selected.Contains("Image")) || (!serializeSelected && !selected.Contains("Image"))))
+			if (m_image != null && selection.Writes("Image"))
 			{
 				tw.WriteStartElement("Image");
 				TextValueConverters.WriteImageBase64(tw, m_image);
@@ -559,16 +476,16 @@ namespace EvneRen.Controls
 				m_fillType = (FillType)Enum.Parse(typeof(FillType), value);
 			value = tr.GetAttribute("ForeColor");
 			if (value != null)
-				m_foreColor = ParseColor(value, culture);
+				m_foreColor = StyleInitString.ParseColor(value, culture);
 			value = tr.GetAttribute("BackColor");
 			if (value != null)
-				m_backColor = ParseColor(value, culture);
+				m_backColor = StyleInitString.ParseColor(value, culture);
 			value = tr.GetAttribute("BeginColor");
 			if (value != null)
-				m_beginColor = ParseColor(value, culture);
+				m_beginColor = StyleInitString.ParseColor(value, culture);
 			value = tr.GetAttribute("EndColor");
 			if (value != null)
-				m_endColor = ParseColor(value, culture);
+				m_endColor = StyleInitString.ParseColor(value, culture);
 			value = tr.GetAttribute("GradientStyle");
 			if (value != null)
 				m_gradientStyle = (GradientStyle)Enum.Parse(typeof(GradientStyle), value);

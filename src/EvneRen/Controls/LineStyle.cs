@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Drawing2D;
@@ -50,7 +49,8 @@ namespace EvneRen.Controls
 		/// </param>
 		public LineStyle(string initString) : this()
 		{
-			LoadFromXml(initString);
+			// Unknown names are ignored.
+			StyleInitString.Load(initString, new StyleInitString.PropertySetter(SetProperty));
 		}
 
 		/// <summary>
@@ -149,66 +149,12 @@ namespace EvneRen.Controls
 			}
 		}
 
-		/// <summary>
-		/// Reads the properties from an init string (see the constructor); unknown names are
-		/// ignored.
-		/// </summary>
-		private void LoadFromXml(string initString)
-		{
-			XmlDocument xmlDocument = new XmlDocument();
-			// No resolver, so the string cannot make the parser load external entities.
-			xmlDocument.XmlResolver = null;
-			xmlDocument.LoadXml(initString);
-
-			XmlElement root = xmlDocument.DocumentElement;
-			foreach (XmlAttribute attribute in root.Attributes)
-			{
-				SetProperty(attribute.Name, attribute.Value);
-			}
-			foreach (XmlNode node in root.ChildNodes)
-			{
-				LoadItem(node as XmlElement);
-			}
-		}
-
-		// An element with a key attribute names the property, its first child holds the value
-		// (in Name for enum values, else in Value); an element with Name and Value is one
-		// property; an element without Name is a container whose children are read.
-		private void LoadItem(XmlElement element)
-		{
-			if (element == null)
-				return;
-			string key = element.GetAttribute("key");
-			if (key.Length > 0)
-			{
-				XmlElement valueElement = element.FirstChild as XmlElement;
-				if (valueElement == null)
-					return;
-				string name = valueElement.GetAttribute("Name");
-				if (name.Length > 0 && name != key)
-					SetProperty(key, name);
-				else
-					SetProperty(key, valueElement.GetAttribute("Value"));
-				return;
-			}
-			if (element.HasAttribute("Name"))
-			{
-				if (element.HasAttribute("Value"))
-					SetProperty(element.GetAttribute("Name"), element.GetAttribute("Value"));
-				return;
-			}
-			foreach (XmlNode node in element.ChildNodes)
-			{
-				LoadItem(node as XmlElement);
-			}
-		}
-
 		// Sets one property from its init-string text; the values are written in the invariant
 		// culture.
 		private void SetProperty(string name, string value)
 		{
 			if (name == "Color")
-				m_color = (Color)new ColorConverter().ConvertFrom(null, CultureInfo.InvariantCulture, value);
+				m_color = StyleInitString.ParseColor(value, CultureInfo.InvariantCulture);
 			else if (name == "Width")
 				m_width = int.Parse(value, CultureInfo.InvariantCulture);
 			else if (name == "DashStyle")
@@ -309,33 +255,19 @@ namespace EvneRen.Controls
 		/// </summary>
 		public void Serialize(XmlTextWriter tw, IDictionary propsDictionary, bool serializeSelected, CultureInfo culture)
 		{
-			StringCollection selected = new StringCollection();
-			bool serializeAll = false;
-
-			if (propsDictionary != null)
-				selected = (StringCollection)propsDictionary["LineStyle"];
-
-			if (!serializeSelected && selected != null && selected.Contains("LineStyle"))
+			PropertySelection selection = new PropertySelection(propsDictionary, serializeSelected, "LineStyle");
+			if (selection.WritesNothing)
 				return;
-			if (serializeSelected && propsDictionary != null && selected == null)
-				return;
-			if (serializeSelected && selected != null && selected.Contains("LineStyle"))
-				serializeAll = true;
 
-			if (propsDictionary == null || selected == null || serializeAll ||
-				(serializeSelected && selected.Contains("Color")) || (!serializeSelected && !selected.Contains("Color")))
-				tw.WriteAttributeString("Color", (string)new ColorConverter().ConvertTo(null, culture, m_color, typeof(string)));
-			if (propsDictionary == null || selected == null || serializeAll ||
-				(serializeSelected && selected.Contains("Width")) || (!serializeSelected && !selected.Contains("Width")))
+			if (selection.Writes("Color"))
+				tw.WriteAttributeString("Color", StyleInitString.FormatColor(m_color, culture));
+			if (selection.Writes("Width"))
 				tw.WriteAttributeString("Width", m_width.ToString(culture));
-			if (propsDictionary == null || selected == null || serializeAll ||
-				(serializeSelected && selected.Contains("DashStyle")) || (!serializeSelected && !selected.Contains("DashStyle")))
+			if (selection.Writes("DashStyle"))
 				tw.WriteAttributeString("DashStyle", m_dashStyle.ToString());
-			if (propsDictionary == null || selected == null || serializeAll ||
-				(serializeSelected && selected.Contains("DashCap")) || (!serializeSelected && !selected.Contains("DashCap")))
+			if (selection.Writes("DashCap"))
 				tw.WriteAttributeString("DashCap", m_dashCap.ToString());
-			if (propsDictionary == null || selected == null || serializeAll ||
-				(serializeSelected && selected.Contains("LineJoin")) || (!serializeSelected && !selected.Contains("LineJoin")))
+			if (selection.Writes("LineJoin"))
 				tw.WriteAttributeString("LineJoin", m_lineJoin.ToString());
 		}
 
@@ -348,7 +280,7 @@ namespace EvneRen.Controls
 			string value = tr.GetAttribute("Color");
 			if (value != null)
 			{
-				m_color = (Color)new ColorConverter().ConvertFrom(null, culture, value);
+				m_color = StyleInitString.ParseColor(value, culture);
 			}
 			value = tr.GetAttribute("Width");
 			if (value != null)

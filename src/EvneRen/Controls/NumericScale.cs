@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Globalization;
 using System.Xml;
@@ -121,33 +120,19 @@ namespace EvneRen.Controls
 		/// </summary>
 		public void Serialize(XmlTextWriter tw, IDictionary propsDictionary, bool serializeSelected, CultureInfo culture)
 		{
-			StringCollection selected = new StringCollection();
-			bool serializeAll = false;
-
-			if (propsDictionary != null)
-				selected = (StringCollection)propsDictionary["NumericScale"];
-
-			if (!serializeSelected && selected != null && selected.Contains("NumericScale"))
+			PropertySelection selection = new PropertySelection(propsDictionary, serializeSelected, "NumericScale");
+			if (selection.WritesNothing)
 				return;
-			if (serializeSelected && propsDictionary != null && selected == null)
-				return;
-			if (serializeSelected && selected != null && selected.Contains("NumericScale"))
-				serializeAll = true;
 
-			if (propsDictionary == null || selected == null || serializeAll ||
-				(serializeSelected && selected.Contains("MinValue")) || (!serializeSelected && !selected.Contains("MinValue")))
+			if (selection.Writes("MinValue"))
 				tw.WriteAttributeString("MinValue", m_MinValue.ToString("R", culture));
-			if (propsDictionary == null || selected == null || serializeAll ||
-				(serializeSelected && selected.Contains("MaxValue")) || (!serializeSelected && !selected.Contains("MaxValue")))
+			if (selection.Writes("MaxValue"))
 				tw.WriteAttributeString("MaxValue", m_MaxValue.ToString("R", culture));
-			if (propsDictionary == null || selected == null || serializeAll ||
-				(serializeSelected && selected.Contains("Step")) || (!serializeSelected && !selected.Contains("Step")))
+			if (selection.Writes("Step"))
 				tw.WriteAttributeString("Step", m_Step.ToString("R", culture));
-			if (propsDictionary == null || selected == null || serializeAll ||
-				(serializeSelected && selected.Contains("MinScrollLimit")) || (!serializeSelected && !selected.Contains("MinScrollLimit")))
+			if (selection.Writes("MinScrollLimit"))
 				tw.WriteAttributeString("MinScrollLimit", m_MinScrollLimit.ToString("R", culture));
-			if (propsDictionary == null || selected == null || serializeAll ||
-				(serializeSelected && selected.Contains("MaxScrollLimit")) || (!serializeSelected && !selected.Contains("MaxScrollLimit")))
+			if (selection.Writes("MaxScrollLimit"))
 				tw.WriteAttributeString("MaxScrollLimit", m_MaxScrollLimit.ToString("R", culture));
 		}
 

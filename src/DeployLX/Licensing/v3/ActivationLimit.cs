@@ -176,37 +176,23 @@ namespace DeployLX.Licensing.v3
 			_postponeDays = value == null ? 0 : ValueConverter.ParseInt32(value);
 			_logo = reader.GetAttribute("Logo");
 			_machineProfile = reader.GetAttribute("Profile");
-			if(reader.IsEmptyElement)
+			if(!XmlChildReader.Enter(reader)) return true;
+			while(XmlChildReader.MoveToNextChild(reader))
 			{
-				reader.Read();
-				return true;
-			}
-			reader.Read();
-			while(!reader.EOF)
-			{
-				reader.MoveToContent();
-				if(reader.IsStartElement())
+				if(reader.Name == "Server")
 				{
-					if(reader.Name == "Server")
-					{
-						value = reader.GetAttribute("Url");
-						if(value == null) return false;
-						_servers.AddUri(value);
-						reader.Skip();
-						continue;
-					}
-					if(reader.Name == Limit.LimitElementName)
-					{
-						if(!ReadExtendedSettings(reader)) return false;
-						continue;
-					}
+					value = reader.GetAttribute("Url");
+					if(value == null) return false;
+					_servers.AddUri(value);
 					reader.Skip();
+					continue;
 				}
-				else
+				if(reader.Name == Limit.LimitElementName)
 				{
-					reader.Read();
-					break;
+					if(!ReadExtendedSettings(reader)) return false;
+					continue;
 				}
+				reader.Skip();
 			}
 			return true;
 		}

@@ -1,22 +1,17 @@
 using System;
-using System.Collections;
 using System.ComponentModel;
-using System.Xml;
 
 namespace DeployLX.Licensing.v3
 {
 	/// <summary>
 	/// Named binary resources (images, documents) kept inside a license file or a license, served
 	/// to the license forms through LicensedResourceHandler. Names are compared without regard to
-	/// case; every change raises Changed.
+	/// case; every change raises Changed. Each is written as a Resource element holding the bytes
+	/// as base64 text.
 	/// </summary>
 	[Serializable]
-	internal sealed class LicenseResourceCollection
+	internal sealed class LicenseResourceCollection : NamedItemTable
 	{
-		private readonly Hashtable _resources = new Hashtable(StringComparer.OrdinalIgnoreCase);
-		[NonSerialized]
-		private ChangeHandler _changed;
-
 		/// <summary>
 		/// Creates an empty collection.
 		/// </summary>
@@ -25,103 +20,44 @@ namespace DeployLX.Licensing.v3
 		}
 
 		/// <summary>
-		/// Raised after a resource was added or removed.
-		/// </summary>
-		public event ChangeHandler Changed
-		{
-			add
-			{
-				lock(this)
-				{
-					_changed += value;
-				}
-			}
-			remove
-			{
-				lock(this)
-				{
-					_changed -= value;
-				}
-			}
-		}
-
-		/// <summary>
 		/// The bytes of the named resource, or null when there is none.
 		/// </summary>
 		public byte[] GetData(string name)
 		{
 			if(name == null) return null;
-			return _resources[name] as byte[];
-		}
-
-		/// <summary>
-		/// Removes every resource.
-		/// </summary>
-		public void Clear()
-		{
-			if(_resources.Count == 0) return;
-			_resources.Clear();
-			ChangeHandler handler = _changed;
-			if(handler != null) handler(this, new ItemChangedEventArgs(CollectionChangeAction.Refresh, null));
+			return this.Items[name] as byte[];
 		}
 
 		private void Add(string name, byte[] data)
 		{
-			_resources[name] = data;
-			ChangeHandler handler = _changed;
-			if(handler != null) handler(this, new ItemChangedEventArgs(CollectionChangeAction.Add, name));
+			this.Items[name] = data;
+			OnChanged(CollectionChangeAction.Add, name);
+		}
+
+#region XML
+		/// <summary>
+		/// Resource.
+		/// </summary>
+		protected override string ItemElementName
+		{
+			get { return "Resource"; }
 		}
 
 		/// <summary>
-		/// Reads the Resource children of the current element: a Name attribute and the bytes as
-		/// base64 text. The element is consumed.
+		/// Adds the resource whose bytes are the base64 text.
 		/// </summary>
-		public bool ReadFromXml(XmlReader reader)
+		protected override void ReadItem(string name, string text)
 		{
-			if(reader.IsEmptyElement)
-			{
-				reader.Read();
-				return true;
-			}
-			reader.Read();
-			while(!reader.EOF)
-			{
-				reader.MoveToContent();
-				if(reader.IsStartElement())
-				{
-					if(reader.Name == "Resource")
-					{
-						string name = reader.GetAttribute("Name");
-						if(name == null) return false;
-						Add(name, Convert.FromBase64String(reader.ReadElementString()));
-						continue;
-					}
-					reader.Skip();
-				}
-				else
-				{
-					reader.Read();
-					break;
-				}
-			}
-			return true;
+			Add(name, Convert.FromBase64String(text));
 		}
 
 		/// <summary>
-		/// Writes the resources as an element of the given name; nothing is written when empty.
+		/// The bytes as base64 text.
 		/// </summary>
-		public void WriteToXml(XmlWriter writer, string elementName)
+		protected override string FormatItem(object value)
 		{
-			if(_resources.Count == 0) return;
-			writer.WriteStartElement(elementName);
-			foreach(DictionaryEntry entry in _resources)
-			{
-				writer.WriteStartElement("Resource");
-				writer.WriteAttributeString("Name", (string)entry.Key);
-				writer.WriteString(Convert.ToBase64String((byte[])entry.Value));
-				writer.WriteEndElement();
-			}
-			writer.WriteEndElement();
+			return Convert.ToBase64String((byte[])value);
 		}
+#endregion
 	}
 }

@@ -1,21 +1,18 @@
 using System;
 using System.Collections;
 using System.ComponentModel;
-using System.Xml;
 
 namespace DeployLX.Licensing.v3
 {
 	/// <summary>
 	/// Named string values kept with a license file, a license or a request. Keys are compared
-	/// without regard to case. Every change raises Changed; once read-only, changes throw.
+	/// without regard to case. Every change raises Changed; once read-only, changes throw. Each is
+	/// written as a Value element holding the value as text.
 	/// </summary>
 	[Serializable]
-	internal sealed class LicenseValuesDictionary : IEnumerable
+	internal sealed class LicenseValuesDictionary : NamedItemTable, IEnumerable
 	{
-		private readonly Hashtable _values = new Hashtable(StringComparer.OrdinalIgnoreCase);
 		private bool _isReadOnly;
-		[NonSerialized]
-		private ChangeHandler _changed;
 
 		/// <summary>
 		/// Creates an empty dictionary.
@@ -25,44 +22,23 @@ namespace DeployLX.Licensing.v3
 		}
 
 		/// <summary>
-		/// Raised after a value was added, replaced or removed.
-		/// </summary>
-		public event ChangeHandler Changed
-		{
-			add
-			{
-				lock(this)
-				{
-					_changed += value;
-				}
-			}
-			remove
-			{
-				lock(this)
-				{
-					_changed -= value;
-				}
-			}
-		}
-
-		/// <summary>
 		/// The value under key, or null. Setting null removes it.
 		/// </summary>
 		public object this[string key]
 		{
-			get { return _values[key]; }
+			get { return this.Items[key]; }
 			set
 			{
 				CheckWritable();
 				if(value == null)
 				{
-					if(!_values.ContainsKey(key)) return;
-					object old = _values[key];
-					_values.Remove(key);
+					if(!this.Items.ContainsKey(key)) return;
+					object old = this.Items[key];
+					this.Items.Remove(key);
 					OnChanged(CollectionChangeAction.Remove, new DictionaryEntry(key, old));
 					return;
 				}
-				_values[key] = value;
+				this.Items[key] = value;
 				OnChanged(CollectionChangeAction.Add, new DictionaryEntry(key, value));
 			}
 		}
@@ -73,19 +49,17 @@ namespace DeployLX.Licensing.v3
 		public void Add(string key, string value)
 		{
 			CheckWritable();
-			_values.Add(key, value);
+			this.Items.Add(key, value);
 			OnChanged(CollectionChangeAction.Add, new DictionaryEntry(key, value));
 		}
 
 		/// <summary>
 		/// Removes every value.
 		/// </summary>
-		public void Clear()
+		public override void Clear()
 		{
 			CheckWritable();
-			if(_values.Count == 0) return;
-			_values.Clear();
-			OnChanged(CollectionChangeAction.Refresh, null);
+			base.Clear();
 		}
 
 		/// <summary>
@@ -101,7 +75,7 @@ namespace DeployLX.Licensing.v3
 		/// </summary>
 		public IEnumerator GetEnumerator()
 		{
-			return _values.GetEnumerator();
+			return this.Items.GetEnumerator();
 		}
 
 		private void CheckWritable()
@@ -110,63 +84,30 @@ namespace DeployLX.Licensing.v3
 				throw new SecureLicenseException(Strings.CannotModifyReadOnlyObject);
 		}
 
-		private void OnChanged(CollectionChangeAction action, object element)
+#region XML
+		/// <summary>
+		/// Value.
+		/// </summary>
+		protected override string ItemElementName
 		{
-			ChangeHandler handler = _changed;
-			if(handler != null) handler(this, new ItemChangedEventArgs(action, element));
+			get { return "Value"; }
 		}
 
 		/// <summary>
-		/// Reads the values of the current element, written by WriteToXml as Value children with
-		/// a Name attribute and the value as text. The values read are added to those present.
-		/// The element is consumed.
+		/// Sets the value read under its name.
 		/// </summary>
-		public bool ReadFromXml(XmlReader reader)
+		protected override void ReadItem(string name, string text)
 		{
-			if(reader.IsEmptyElement)
-			{
-				reader.Read();
-				return true;
-			}
-			reader.Read();
-			while(!reader.EOF)
-			{
-				reader.MoveToContent();
-				if(reader.IsStartElement())
-				{
-					if(reader.Name == "Value")
-					{
-						string name = reader.GetAttribute("Name");
-						if(name == null) return false;
-						this[name] = reader.ReadElementString();
-						continue;
-					}
-					reader.Skip();
-				}
-				else
-				{
-					reader.Read();
-					break;
-				}
-			}
-			return true;
+			this[name] = text;
 		}
 
 		/// <summary>
-		/// Writes the values as an element of the given name; nothing is written when empty.
+		/// The value as invariant text.
 		/// </summary>
-		public void WriteToXml(XmlWriter writer, string elementName)
+		protected override string FormatItem(object value)
 		{
-			if(_values.Count == 0) return;
-			writer.WriteStartElement(elementName);
-			foreach(DictionaryEntry entry in _values)
-			{
-				writer.WriteStartElement("Value");
-				writer.WriteAttributeString("Name", (string)entry.Key);
-				writer.WriteString(Convert.ToString(entry.Value, System.Globalization.CultureInfo.InvariantCulture));
-				writer.WriteEndElement();
-			}
-			writer.WriteEndElement();
+			return Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
 		}
+#endregion
 	}
 }

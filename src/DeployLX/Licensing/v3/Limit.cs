@@ -475,34 +475,20 @@ namespace DeployLX.Licensing.v3
 		protected bool ReadLimits(XmlReader reader)
 		{
 			bool onList = reader.Name == "Limits";
-			if(reader.IsEmptyElement)
+			if(!XmlChildReader.Enter(reader)) return true;
+			while(XmlChildReader.MoveToNextChild(reader))
 			{
-				reader.Read();
-				return true;
-			}
-			reader.Read();
-			while(!reader.EOF)
-			{
-				reader.MoveToContent();
-				if(reader.IsStartElement())
+				if(reader.Name == LimitElementName)
 				{
-					if(reader.Name == LimitElementName)
-					{
-						if(!ReadExtendedSettings(reader)) return false;
-						continue;
-					}
-					if(!onList && reader.Name == "Limits")
-					{
-						if(!ReadLimits(reader)) return false;
-						continue;
-					}
-					reader.Skip();
+					if(!ReadExtendedSettings(reader)) return false;
+					continue;
 				}
-				else
+				if(!onList && reader.Name == "Limits")
 				{
-					reader.Read();
-					break;
+					if(!ReadLimits(reader)) return false;
+					continue;
 				}
+				reader.Skip();
 			}
 			return true;
 		}

@@ -474,79 +474,51 @@ namespace DeployLX.Licensing.v3
 			_purposes.Clear();
 			_values.Clear();
 			_resources.Clear();
-			if(reader.IsEmptyElement)
+			if(!XmlChildReader.Enter(reader)) return;
+			while(XmlChildReader.MoveToNextChild(reader))
 			{
-				reader.Read();
-				return;
-			}
-			reader.Read();
-			while(!reader.EOF)
-			{
-				reader.MoveToContent();
-				if(reader.IsStartElement())
+				switch(reader.Name)
 				{
-					switch(reader.Name)
-					{
-						case "Agreement":
-							_licenseAgreement = reader.ReadElementString();
-							continue;
-						case "Purposes":
-							if(!_purposes.ReadFromXml(reader, null, "Purposes", "Purpose", false)) throw new SecureLicenseException("The purposes of license {0} could not be read.", new object[] { _licenseId });
-							continue;
-						case "SerialNumberInfo":
-							if(!_serialNumberInfo.LoadFromXml(reader)) throw new SecureLicenseException("The serial number of license {0} could not be read.", new object[] { _licenseId });
-							continue;
-						case "Values":
-							_values.ReadFromXml(reader);
-							continue;
-						case "Resources":
-							_resources.ReadFromXml(reader);
-							continue;
-						case "Limits":
-							if(!ReadLimits(reader)) throw new SecureLicenseException("The limits of license {0} could not be read.", new object[] { _licenseId });
-							continue;
-						case "SealedLimits":
-							_sealedLimits = Convert.FromBase64String(reader.ReadElementString());
-							continue;
-					}
-					reader.Skip();
+					case "Agreement":
+						_licenseAgreement = reader.ReadElementString();
+						continue;
+					case "Purposes":
+						if(!_purposes.ReadFromXml(reader, null, "Purposes", "Purpose", false)) throw new SecureLicenseException("The purposes of license {0} could not be read.", new object[] { _licenseId });
+						continue;
+					case "SerialNumberInfo":
+						if(!_serialNumberInfo.LoadFromXml(reader)) throw new SecureLicenseException("The serial number of license {0} could not be read.", new object[] { _licenseId });
+						continue;
+					case "Values":
+						_values.ReadFromXml(reader);
+						continue;
+					case "Resources":
+						_resources.ReadFromXml(reader);
+						continue;
+					case "Limits":
+						if(!ReadLimits(reader)) throw new SecureLicenseException("The limits of license {0} could not be read.", new object[] { _licenseId });
+						continue;
+					case "SealedLimits":
+						_sealedLimits = Convert.FromBase64String(reader.ReadElementString());
+						continue;
 				}
-				else
-				{
-					reader.Read();
-					break;
-				}
+				reader.Skip();
 			}
 			if(key != null && _sealedLimits != null) Unseal(key);
 		}
 
 		private bool ReadLimits(XmlReader reader)
 		{
-			if(reader.IsEmptyElement)
+			if(!XmlChildReader.Enter(reader)) return true;
+			while(XmlChildReader.MoveToNextChild(reader))
 			{
-				reader.Read();
-				return true;
-			}
-			reader.Read();
-			while(!reader.EOF)
-			{
-				reader.MoveToContent();
-				if(reader.IsStartElement())
+				if(reader.Name == Limit.LimitElementName)
 				{
-					if(reader.Name == Limit.LimitElementName)
-					{
-						Limit limit = Limit.ReadLimit(reader, this);
-						if(limit == null) return false;
-						_limits.AddLimit(limit);
-						continue;
-					}
-					reader.Skip();
+					Limit limit = Limit.ReadLimit(reader, this);
+					if(limit == null) return false;
+					_limits.AddLimit(limit);
+					continue;
 				}
-				else
-				{
-					reader.Read();
-					break;
-				}
+				reader.Skip();
 			}
 			return true;
 		}

@@ -109,32 +109,18 @@ namespace DeployLX.Licensing.v3
 			SecurityChecks.ThrowIfNull(xr, "xr");
 			if (xr.Name != "ButtonSkin")
 				return false;
-			if (xr.IsEmptyElement)
-			{
-				xr.Read();
+			if (!XmlChildReader.Enter(xr))
 				return true;
-			}
 
-			xr.Read();
-			while (!xr.EOF)
+			while (XmlChildReader.MoveToNextChild(xr))
 			{
-				xr.MoveToContent();
-				if (xr.IsStartElement())
+				if (xr.Name == "skin")
 				{
-					if (xr.Name == "skin")
-					{
-						if (!ReadXml(xr))
-							return false;
-					}
-					else
-						xr.Skip();
+					if (!ReadXml(xr))
+						return false;
 				}
 				else
-				{
-					// The ButtonSkin end tag.
-					xr.Read();
-					break;
-				}
+					xr.Skip();
 			}
 			return true;
 		}

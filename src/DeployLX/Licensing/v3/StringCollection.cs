@@ -94,39 +94,25 @@ namespace DeployLX.Licensing.v3
 		{
 			if(reader.Name != listElement) return false;
 			if(!append) this.Clear();
-			if(reader.IsEmptyElement)
+			if(!XmlChildReader.Enter(reader)) return true;
+			while(XmlChildReader.MoveToNextChild(reader))
 			{
-				reader.Read();
-				return true;
-			}
-			reader.Read();
-			while(!reader.EOF)
-			{
-				reader.MoveToContent();
-				if(reader.IsStartElement())
+				if(reader.Name == itemElement)
 				{
-					if(reader.Name == itemElement)
+					if(valueAttribute != null)
 					{
-						if(valueAttribute != null)
-						{
-							string value = reader.GetAttribute(valueAttribute);
-							if(value == null) return false;
-							this.Add(value);
-							reader.Skip();
-						}
-						else
-						{
-							this.Add(reader.ReadElementString());
-						}
-						continue;
+						string value = reader.GetAttribute(valueAttribute);
+						if(value == null) return false;
+						this.Add(value);
+						reader.Skip();
 					}
-					reader.Skip();
+					else
+					{
+						this.Add(reader.ReadElementString());
+					}
+					continue;
 				}
-				else
-				{
-					reader.Read();
-					break;
-				}
+				reader.Skip();
 			}
 			return true;
 		}
