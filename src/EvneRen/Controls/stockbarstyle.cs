@@ -51,10 +51,30 @@ namespace EvneRen.Controls
 		{
 			// All three lines share dash cap, width 2, solid dash and bevel join, and differ only
 			// in color. The order fixes which entry is single, up and down.
+			// The assembly version fills the Item elements' assembly names; {0} is the content.
+			string version = typeof(StockBarStyle).Assembly.GetName().Version.ToString();
 			this.lines = new LineStyle[] {
-											 new LineStyle("<InitString><item Name='Color' Value='Black'></item><item Name='DashCap' Value='Flat'></item><item Name='Width' Value='2'></item><item Name='DashStyle' Value='Solid'></item><item Name='LineJoin' Value='Bevel'></item></InitString>"), 
-											 new LineStyle("<InitString><item Name='Color' Value='White'></item><item Name='DashCap' Value='Flat'></item><item Name='Width' Value='2'></item><item Name='DashStyle' Value='Solid'></item><item Name='LineJoin' Value='Bevel'></item></InitString>"), 
-											 new LineStyle("<InitString><item Name='Color' Value='Navy'></item><item Name='DashCap' Value='Flat'></item><item Name='Width' Value='2'></item><item Name='DashStyle' Value='Solid'></item><item Name='LineJoin' Value='Bevel'></item></InitString>") 
+											 new LineStyle(String.Format("<Items type=\"System.Collections.ArrayList\">{0}</Items>",
+												 String.Format("<Item type=\"EvneRen.Controls.LineStyle\" assembly=\"EvneRen.ChartControl, Version={1}, Culture=neutral, PublicKeyToken=67370b01db3a0e95\"><items type=\"System.Collections.Specialized.ListDictionary\">{0}</items></Item>",
+												 String.Format("<item key=\"Color\" type=\"System.Drawing.Color\"><items Name=\"Color\" Value=\"Black\"></items></item>{0}",
+												 String.Format("<item key=\"DashCap\" type=\"System.Drawing.Drawing2D.DashCap\"><items Name=\"Flat\" Value=\"0\"></items></item>{0}",
+												 String.Format("<item key=\"Width\" type=\"System.Int32\"><items Name=\"Width\" Value=\"2\"></items></item>{0}",
+												 String.Format("<item key=\"DashStyle\" type=\"System.Drawing.Drawing2D.DashStyle\"><items Name=\"Solid\" Value=\"0\"></items></item>{0}",
+												 String.Format("<item key=\"LineJoin\" type=\"System.Drawing.Drawing2D.LineJoin\"><items Name=\"Bevel\" Value=\"2\"></items></item>"))))), version))), 
+											 new LineStyle(String.Format("<Items type=\"System.Collections.ArrayList\">{0}</Items>",
+												 String.Format("<Item type=\"EvneRen.Controls.LineStyle\" assembly=\"EvneRen.ChartControl, Version={1}, Culture=neutral, PublicKeyToken=67370b01db3a0e95\"><items type=\"System.Collections.Specialized.ListDictionary\">{0}</items></Item>",
+												 String.Format("<item key=\"Color\" type=\"System.Drawing.Color\"><items Name=\"Color\" Value=\"White\"></items></item>{0}",
+												 String.Format("<item key=\"DashCap\" type=\"System.Drawing.Drawing2D.DashCap\"><items Name=\"Flat\" Value=\"0\"></items></item>{0}",
+												 String.Format("<item key=\"Width\" type=\"System.Int32\"><items Name=\"Width\" Value=\"2\"></items></item>{0}",
+												 String.Format("<item key=\"DashStyle\" type=\"System.Drawing.Drawing2D.DashStyle\"><items Name=\"Solid\" Value=\"0\"></items></item>{0}",
+												 String.Format("<item key=\"LineJoin\" type=\"System.Drawing.Drawing2D.LineJoin\"><items Name=\"Bevel\" Value=\"2\"></items></item>"))))), version))), 
+											 new LineStyle(String.Format("<Items type=\"System.Collections.ArrayList\">{0}</Items>",
+												 String.Format("<Item type=\"EvneRen.Controls.LineStyle\" assembly=\"EvneRen.ChartControl, Version={1}, Culture=neutral, PublicKeyToken=67370b01db3a0e95\"><items type=\"System.Collections.Specialized.ListDictionary\">{0}</items></Item>",
+												 String.Format("<item key=\"Color\" type=\"System.Drawing.Color\"><items Name=\"Color\" Value=\"Navy\"></items></item>{0}",
+												 String.Format("<item key=\"DashCap\" type=\"System.Drawing.Drawing2D.DashCap\"><items Name=\"Flat\" Value=\"0\"></items></item>{0}",
+												 String.Format("<item key=\"Width\" type=\"System.Int32\"><items Name=\"Width\" Value=\"2\"></items></item>{0}",
+												 String.Format("<item key=\"DashStyle\" type=\"System.Drawing.Drawing2D.DashStyle\"><items Name=\"Solid\" Value=\"0\"></items></item>{0}",
+												 String.Format("<item key=\"LineJoin\" type=\"System.Drawing.Drawing2D.LineJoin\"><items Name=\"Bevel\" Value=\"2\"></items></item>"))))), version))) 
 			};
 
 			// The shadow is built with type None, so nothing shows until the type is changed.
