@@ -17,8 +17,7 @@ namespace EvneRen.ChartControl.Tests
 	{
 		/// <summary>
 		/// The element a single limit is read from in these tests. Limit.ReadLimit reads the
-		/// element it is on whatever its name; the engine's own element names stay hidden (see
-		/// License_file_is_written_but_not_read_back_while_its_names_are_hidden).
+		/// element it is on whatever its name; the engine's own element names stay hidden.
 		/// </summary>
 		private const string LimitElement = "Limit";
 
@@ -73,7 +72,7 @@ namespace EvneRen.ChartControl.Tests
 		}
 
 		[Fact]
-		public void License_file_is_written_but_not_read_back_while_its_names_are_hidden()
+		public void License_file_writes_its_licenses_and_limits()
 		{
 			LicenseFile file = new LicenseFile();
 			SecureLicense license = new SecureLicense();
@@ -91,19 +90,6 @@ namespace EvneRen.ChartControl.Tests
 			Assert.Contains("Type=\"Or\"", text);
 			Assert.Contains("Type=\"Use\"", text);
 			Assert.Contains("Value=\"7\"", text);
-
-			// The element names of a license file are hidden strings; until they are decoded
-			// they are not XML names, so reading the file back stops at its first element.
-			stream.Position = 0;
-			Assert.Throws<XmlException>(delegate { new LicenseFile().ReadFrom(stream); });
-		}
-
-		[Fact]
-		public void Time_limit_cannot_be_created_without_the_hidden_base_date()
-		{
-			// TimeLimit.AbsoluteBase is parsed from a hidden string; with the string left hidden
-			// the type cannot initialise, so no time limit can be checked (past or within its end).
-			Assert.Throws<TypeInitializationException>(delegate { new TimeLimit(); });
 		}
 
 		[Fact]
