@@ -63,8 +63,9 @@ internal sealed partial class FloatingLicenseClient
     /// </summary>
     private bool Renew(NetworkMessage message)
     {
-        message.Values["LicenseId"] = _limit.License.LicenseId;
-        message.Values["LimitId"] = _limit.Id;
+        // The same (hidden) value names as the checkout in RequestCheckout.
+        message.Values[StringDecoder.a("ᒵᓒᓌᓎᓗᓜᓎᒲᓍ")] = _limit.License.LicenseId;
+        message.Values[StringDecoder.a("ᒵᓒᓖᓒᓝᒲᓍ")] = _limit.Id;
         NetworkMessage reply;
         return SendAndReceive(message, 5000, out reply) == aJ.Validated;
     }

@@ -198,6 +198,29 @@ namespace EvneRen.ChartControl.Tests
 		}
 
 		[Fact]
+		public void ActivationLimitShowsItsPanelAndItsCloseButtonCancels()
+		{
+			LicenseForm form = ShowForm();
+			try
+			{
+				SecureLicense license = new SecureLicense();
+				ActivationLimit limit = new ActivationLimit();
+				license.Limits.AddLimit(limit);
+				// The form is shown while the license is bound to the context.
+				LicenseContext context = (LicenseContext)GetField(typeof(LicenseForm), form, "context");
+				typeof(LicenseContext).GetField("license", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(context, license);
+				form.ShowPanelById(limit, "Main");
+				Assert.IsType<ActivationLimitPanel>(GetField(typeof(LicenseForm), form, "m_panel"));
+				((Button)form.CancelButton).PerformClick();
+				Assert.Equal(PanelCommand.Cancel, form.CurrentResult & ~PanelCommand.Closing);
+			}
+			finally
+			{
+				form.Dispose();
+			}
+		}
+
+		[Fact]
 		public void ClosingTheWindowGivesCancel()
 		{
 			LicenseForm form = ShowForm();

@@ -136,6 +136,22 @@ namespace EvneRen.ChartControl.Tests
 		}
 
 		[Fact]
+		public void Html_branded_limit_grants_its_children()
+		{
+			// Outside a web host the branded limit only grants its children: a use limit under it
+			// counts its use and refuses once spent.
+			SecureLicense license = NewLicense();
+			HtmlBrandedLimit branded = new HtmlBrandedLimit();
+			license.Limits.AddLimit(branded);
+			Limit use = ReadLimit(UseLimitXml(1, 0, false), null);
+			branded.ChildLimits.AddLimit(use);
+			Assert.Equal(ValidationResult.Valid, branded.Granted(NewContext()));
+			Assert.Equal(1, ((UseLimit)use).GetUsageTracker().GetUseCount());
+			Assert.Equal(ValidationResult.Invalid, branded.Granted(NewContext()));
+			use.SetPersistentValue("Uses", null, 3);
+		}
+
+		[Fact]
 		public void Version_limit_accepts_only_its_range()
 		{
 			// A version limit compares the licensed type's assembly version. A context gets its

@@ -219,13 +219,14 @@ namespace EvneRen.Controls
 				if(_caArrangementMode == value) 
 					return;
 
+                // CancelAxisSynchronization is driven by the mode that is set, so the links of the
+                // previous mode are cancelled before the mode changes.
+                CancelAxisSynchronization();
                 _caArrangementMode = value;
 
                 ArrangeAll();
 
-                // Axis sync is only set up for the master-slave modes; CancelAxisSynchronization
-                // is driven by the mode that is already set, so links from the previous mode are
-                // not cancelled here.
+                // Axis sync is only set up for the master-slave modes.
                 if (_caArrangementMode == ArrangementMode.MasterSlaveHorizontal || _caArrangementMode == ArrangementMode.MasterSlaveVertical)
                     SynchronizeAxes();
 			}
@@ -643,9 +644,9 @@ namespace EvneRen.Controls
                 if (_chartAreaCollection.Count > 1) //Synchronization works only for more than 1 element
                 {
                     // Horizontal master: the Cartesian area furthest down wins, because bottom
-                    // moves to each chosen area's Bottom. The start value is the control's own Top
-                    // in parent coordinates, while area bounds are in client coordinates.
-                    int bottom = this.Top;
+                    // moves to each chosen area's Bottom. The start value is the top of the client
+                    // area, in the same coordinates as the area bounds.
+                    int bottom = this.ClientRectangle.Top;
                     CartesianChartArea master = null;
 
                     for (int i = 0; i < _chartAreaCollection.Count; i++)

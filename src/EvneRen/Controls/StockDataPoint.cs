@@ -184,8 +184,8 @@ namespace EvneRen.Controls
 					foreach(Marker marker in m_Markers)
 					{
 						tw.WriteStartElement("Marker");
-						// Loading needs a non-empty "type" attribute on each Marker element. A
-						// marker without one is skipped.
+						// The marker writes its type name into this element as "TypeName", which
+						// loading reads back to recreate it. A marker without one is skipped.
 						marker.Serialize(tw, propsDictionary, serializeSelected, culture);
 						tw.WriteEndElement();
 					}
@@ -264,7 +264,7 @@ namespace EvneRen.Controls
 								{
 									try
 									{
-										string strType = tr.GetAttribute("type");
+										string strType = tr.GetAttribute("TypeName");
 										if(strType != null && strType.Length > 0)
 										{
 											// The saved name is not assembly-qualified, so

@@ -3684,7 +3684,7 @@ namespace EvneRen.Controls
 			base.Serialize(tw, propsDictionary, serializeSelected,culture);
 
 			// The base properties are written inside this same series element, after the stock
-			// properties. Deserialize hands a "basicSeries" child to the base class.
+			// properties, as the XYSeries element that Deserialize hands to the base class.
 			tw.WriteEndElement();
 
 		}
@@ -3796,7 +3796,7 @@ namespace EvneRen.Controls
 
 				{
 
-					if(tr.Name == "basicSeries")
+					if(tr.Name == "XYSeries")
 
 					{
 

@@ -137,6 +137,14 @@ namespace DeployLX.Licensing.v3
 		}
 
 		/// <summary>
+		/// The limit shows the activation form (ActivationLimitPanel).
+		/// </summary>
+		public override bool IsGui
+		{
+			get { return true; }
+		}
+
+		/// <summary>
 		/// Passes once activated, or while the activation can be postponed; otherwise refuses.
 		/// </summary>
 		public override ValidationResult Validate(LicenseContext context)
@@ -146,6 +154,33 @@ namespace DeployLX.Licensing.v3
 			if(_machineProfile != null || CanPostpone(context))
 				return base.Validate(context);
 			return context.ReportError(GetActivationFailureDescription(this, context), this, new object[0]);
+		}
+
+		/// <summary>
+		/// While the license is not activated (the postpone period), the activation form is shown
+		/// (display mode WhenInvalid) where the process can show one; a cancelled form refuses, as
+		/// in LimitSource.Granted. Then the child limits are granted.
+		/// </summary>
+		public override ValidationResult Granted(LicenseContext context)
+		{
+			if(_machineProfile == null && _shouldShowForm == FormDisplayMode.WhenInvalid && context.CanRun())
+			{
+				PanelCommand result = context.ShowLimitDialog(this, "Main");
+				if((result & PanelCommand.Cancel) == PanelCommand.Cancel && result != PanelCommand.Back)
+					return context.ReportError("The form of {0} was cancelled.", this, new object[] { this.Name });
+			}
+			return base.Granted(context);
+		}
+
+		/// <summary>
+		/// The built-in activation panel for the "Main" page when no custom form is set; any
+		/// other page, or a custom form, comes from the base class.
+		/// </summary>
+		protected internal override LicensePanelBase CreatePanel(string pageId, LicenseContext context)
+		{
+			if(CustomForm == null && pageId == "Main")
+				return new ActivationLimitPanel(this);
+			return base.CreatePanel(pageId, context);
 		}
 
 		/// <summary>

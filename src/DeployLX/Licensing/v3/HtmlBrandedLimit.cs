@@ -64,7 +64,8 @@ namespace DeployLX.Licensing.v3
                     return ValidationResult.Denied;
             }
 
-			return base.Validate(context);
+			// The child limits are granted (a use counted), not only validated.
+			return base.Granted(context);
 		}
 
 		protected bool RenderHtml(LicenseContext context)
