@@ -37,7 +37,10 @@ namespace EvneRen.ChartControl.Example
 			EvneRen.Controls.ChartControl chart = new EvneRen.Controls.ChartControl();
 			chart.Dock = DockStyle.Fill;
 
+			// The area is docked left and leaves the right of the chart for the legend.
 			CartesianChartArea area = new CartesianChartArea();
+			area.Bounds = new System.Drawing.Rectangle(0, 0, 460, 390);
+			area.DockStyle = DockStyle.Left;
 			chart.ChartAreas.Add(area);
 
 			LineSeries series = new LineSeries();
@@ -55,6 +58,8 @@ namespace EvneRen.ChartControl.Example
 			Legend legend = new Legend();
 			legend.ChartArea = area;
 			legend.LegendMode = LegendMode.DisplaySeries;
+			// Docked to the area's right side, top aligned (DockCorner.RightRightTop).
+			legend.DockToChartArea = true;
 			legend.Refresh();
 			chart.Legends.Add(legend);
 

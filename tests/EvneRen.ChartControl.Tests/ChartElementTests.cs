@@ -151,5 +151,29 @@ namespace EvneRen.ChartControl.Tests
 			Assert.Equal(-2, ((Element)list[0]).ZOrder);
 			Assert.Equal(7, ((Element)list[2]).ZOrder);
 		}
+
+		[Fact]
+		public void ZoomPercentChecksTheNewValue()
+		{
+			ZoomPanTool tool = new ZoomPanTool();
+			Assert.Throws<ArgumentException>(delegate { tool.ZoomPercent = 80; });
+			tool.ZoomPercent = 10;
+			Assert.Equal(10, tool.ZoomPercent);
+		}
+
+		[Fact]
+		public void ZoomPanToolSettingsSurviveTheInitStringAndClone()
+		{
+			ZoomPanTool tool = new ZoomPanTool("<InitString><item Name=\"PanActive\" Value=\"False\"></item><item Name=\"ZoomByWheel\" Value=\"False\"></item></InitString>");
+			Assert.False(tool.PanActive);
+			Assert.False(tool.ZoomByWheel);
+
+			tool.ZoomPercent = 20;
+			tool.MinimumAreaSize = new Size(20, 30);
+			ZoomPanTool copy = (ZoomPanTool)tool.Clone();
+			Assert.False(copy.PanActive);
+			Assert.Equal(20, copy.ZoomPercent);
+			Assert.Equal(new Size(20, 30), copy.MinimumAreaSize);
+		}
 	}
 }

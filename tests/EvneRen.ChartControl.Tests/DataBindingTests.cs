@@ -29,6 +29,11 @@ namespace EvneRen.ChartControl.Tests
 				validDataNames = new string[] { "XValue", "XDate", "YValue" };
 			}
 
+			public RecordingSeries(string[] names)
+			{
+				validDataNames = names;
+			}
+
 			public override void SetData(Array data, string seriesName, BitArray validElements, string localeString)
 			{
 				base.SetData(data, seriesName, validElements, localeString);
@@ -251,6 +256,28 @@ namespace EvneRen.ChartControl.Tests
 		}
 
 		[Fact]
+		public void EachSeriesDateAndValueKeysReachTheSort()
+		{
+			DataTable table = new DataTable();
+			table.Columns.Add("Day", typeof(DateTime));
+			table.Columns.Add("Close", typeof(double));
+			table.Rows.Add(new object[] { new DateTime(2024, 1, 2), 1.5 });
+
+			// The Point & Figure dates, and the stock value.
+			RecordingSeries pf = new RecordingSeries(new string[] { "OlhcSeries_Dates", "High", "Low", "Close" });
+			pf.Binder.DataSource = table;
+			pf.Binder.DataBindingFormat = "OlhcSeries_Dates = Day; Close = Close";
+			pf.Binder.DataBind();
+			RecordingSeries stock = new RecordingSeries(new string[] { "Date", "HighValue", "LowValue", "OpenValue", "CloseValue", "Value" });
+			stock.Binder.DataSource = table;
+			stock.Binder.DataBindingFormat = "Value = Close";
+			stock.Binder.DataBind();
+
+			Assert.True(pf.Sorted);
+			Assert.True(stock.Sorted);
+		}
+
+		[Fact]
 		public void GridShowsTheSeriesValues()
 		{
 			RecordingSeries series = new RecordingSeries();
@@ -263,6 +290,7 @@ namespace EvneRen.ChartControl.Tests
 				DataView view = (DataView)grid.DataSource;
 
 				Assert.Equal(2, view.Count);
+				Assert.Equal(2.0, (double)view[1]["XValue"]);
 				Assert.Equal(1.5, (double)view[0]["YValue"]);
 				Assert.Equal(2.5, (double)view[1]["YValue"]);
 				Assert.False(grid.ReadOnly);

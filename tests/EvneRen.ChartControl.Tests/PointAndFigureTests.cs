@@ -85,6 +85,27 @@ namespace EvneRen.ChartControl.Tests
 			Assert.Equal(7.0, PointFigureMath.ProjectPrice(3, 12, PfTrend.Up), 10);
 		}
 
+		private static double Top(BoxCollection boxes)
+		{
+			double top = double.MinValue;
+			foreach (PfBox box in boxes)
+				top = Math.Max(top, box.YBox);
+			return top;
+		}
+
+		[Fact]
+		public void AfterAFirstRiseOnlyAFullBoxAboveTheTopExtendsTheColumn()
+		{
+			// 12.7 lifts the column from 10 to 12; 11.0 and 11.5 neither extend nor reverse it.
+			double[] closes = new double[] { 10, 12.7, 11.0, 11.5 };
+			Assert.Equal(12.0, Top(PointAndFigureChart.ChartPointFigureByClose(closes, Days(4), 1f, 3)));
+			Assert.Equal(12.0, Top(PointAndFigureChart.ChartPointFigureByHiLow(closes, closes, Days(4), 1f, 3)));
+			// On the classic scale 33.5 lifts the column from 30 to 33, and 32.0 adds nothing.
+			double[] classic = new double[] { 30, 33.5, 32.0 };
+			Assert.Equal(33.0, Top(PointAndFigureChart.ChartPointFigureByCloseAndCalssicScale(classic, Days(3), 3)));
+			Assert.Equal(33.0, Top(PointAndFigureChart.ChartPointFigureByHiLowAndClassicScale(classic, classic, Days(3), 3)));
+		}
+
 		[Fact]
 		public void MismatchedArraysAreRejected()
 		{

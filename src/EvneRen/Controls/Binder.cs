@@ -258,13 +258,14 @@ namespace EvneRen.Controls
 			bool setByValue = false;
 			foreach (string formats in strArray)
 			{
-				// Case-sensitive substring test on the property name, which the series accepts
-				// as "XDate" and "YValue".
-				if (formats.IndexOf("XDate") != -1)
+				// Case-sensitive test on the property name: each series' date key holds "Date"
+				// (XDate, the stock Date, the P&F dates) and its value key is "YValue" or the
+				// stock "Value".
+				if (formats.IndexOf("Date") != -1)
 				{
 					setByDate = true;
 				}
-				if (formats.IndexOf("YValue") != -1)
+				if (formats.IndexOf("YValue") != -1 || formats == "Value")
 				{
 					setByValue = true;
 				}

@@ -359,7 +359,7 @@ namespace EvneRen.Controls
 
 				if(parent != null)
 				{
-					parent.Invalidate(parent.Bounds);
+					parent.Invalidate(parent.ClientRectangle);
 				}
 			}
 		}
@@ -390,7 +390,7 @@ namespace EvneRen.Controls
 
 				if(parent != null)
 				{
-					parent.Invalidate(parent.Bounds);
+					parent.Invalidate(parent.ClientRectangle);
 				}
 			}
 		}
@@ -421,7 +421,7 @@ namespace EvneRen.Controls
 
 				if(parent != null)
 				{
-					parent.Invalidate(parent.Bounds);
+					parent.Invalidate(parent.ClientRectangle);
 				}
 			}
 		}
@@ -441,7 +441,7 @@ namespace EvneRen.Controls
 				UpdateLayout();
 				if(parent != null)
 				{
-					parent.Invalidate(parent.Bounds);
+					parent.Invalidate(parent.ClientRectangle);
 				}
 			}
 		}
@@ -695,7 +695,7 @@ namespace EvneRen.Controls
 
 			// Each stack is popped down to its oldest entry. RestoreAxisState then pops and
 			// applies that entry, so after this the stack is empty and the axis is back at its
-			// first recorded range. A stack that holds only one entry is left untouched.
+			// first recorded range.
 			for(int i = 0; i < 4; i++)
 			{
 				while(m_axesStacks[i].Count > 1)
@@ -703,7 +703,7 @@ namespace EvneRen.Controls
 					a[i] = m_axesStacks[i].Pop();
 				}
 
-				if(a[i] != null && (axis[i].Scroll == null))
+				if(m_axesStacks[i].Count != 0 && (axis[i].Scroll == null))
 				{
 					RestoreAxisState(axis[i]);
 				}
@@ -2562,7 +2562,7 @@ namespace EvneRen.Controls
 			// Clearing refreshes the steps but does not refit the axes, so they keep their last
 			// ranges until a series is added.
 			UpdateScaleSteps();
-			if(parent != null) parent.Invalidate(parent.Bounds);
+			if(parent != null) parent.Invalidate(parent.ClientRectangle);
 		}
 		#endregion
 		

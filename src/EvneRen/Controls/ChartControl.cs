@@ -683,8 +683,8 @@ namespace EvneRen.Controls
                 if (_chartAreaCollection.Count > 1) //Synchronization works only for more than 1 element
                 {
                     // Vertical master: the leftmost Cartesian area wins, starting from the
-                    // control's Right in parent coordinates.
-                    int rightH = this.Right;
+                    // right of the client area, in the same coordinates as the area bounds.
+                    int rightH = this.ClientRectangle.Right;
                     CartesianChartArea master = null;
 
                     for (int i = 0; i < _chartAreaCollection.Count; i++)

@@ -215,10 +215,9 @@ namespace EvneRen.Controls
 				ArrayList tempA=new ArrayList();
 				Array a;
 				int count2=0;
-				// seriesIndex maps each table column to a source name index, and -1 means the slot
-				// was left empty. tempA uses the same block layout as above, count values per
-				// column.
-				for(int i=0;i<sourcedata.Length;i++)
+				// seriesIndex maps each table column to a source name index. tempA uses the same
+				// block layout as above, count values per column.
+				for(int i=0;i<table.Columns.Count;i++)
 				{
 					if(seriesIndex[i] != -1)
 					{
@@ -319,9 +318,9 @@ namespace EvneRen.Controls
 		}
 
 		/// <summary>
-		/// Table column 0 is the first match from the first name pair and column 1 from the second.
-		/// Other columns follow from index 2. dstIndex2src maps each column back to its index in
-		/// GetValidDataNames.
+		/// The first match from the first name pair comes first, then the first match from the
+		/// second, then the other names with data. dstIndex2src maps each column back to its index
+		/// in GetValidDataNames.
 		/// </summary>
 		private DataTable CreateEmptyDataTable(out int[] dstIndex2src)
 		{
@@ -361,7 +360,7 @@ namespace EvneRen.Controls
 					{
 						dataTable.Columns.Add(new DataColumn(sourcedata[i], typeof(DateTime)));
 						isAdded[i] = true;
-						dstIndex2src[1] = i;
+						dstIndex2src[dataTable.Columns.Count - 1] = i;
 						isFound = true;
 						break;
 					}
@@ -373,16 +372,12 @@ namespace EvneRen.Controls
 			else
 				isFound = false;
 
-			int dstcount = 0;
 			for(int i = 0; i < sourcedata.Length; i++)
 			{
-				// dstIndex2src[i] is checked here before all slots from i onward are written, so
-				// an unwritten slot reads as 0, not -1.
-				if(!isAdded[i] && dstIndex2src[i] != -1 && mSeries.GetData(sourcedata[i]) != null)
+				if(!isAdded[i] && mSeries.GetData(sourcedata[i]) != null)
 				{
 					dataTable.Columns.Add(new DataColumn(sourcedata[i], typeof(double)));
-					dstcount++;
-					dstIndex2src[1 + dstcount] = i;
+					dstIndex2src[dataTable.Columns.Count - 1] = i;
 				}
 			}
 

@@ -171,8 +171,9 @@ namespace EvneRen.Controls
             else
             {
                 // Up becomes None here, so the main loop treats a rising column through the None
-                // branch. The thresholds are left as they were set at the start, one box either
-                // side of the starting level.
+                // branch. One box up extends the column, reversalBoxNumber boxes down reverse it.
+                currentBoxUpPlus1 = currentBoxUpTopValue + 1 * boxSize;
+                currentBoxDownPlus1 = currentBoxUpTopValue - reversalBoxNumber * boxSize;
                 ch = PfTrend.None;
             }
 
@@ -592,6 +593,8 @@ namespace EvneRen.Controls
             else
             {
                 // Up becomes None, and rising columns are handled by the None branch below.
+                upPlus1 = PointFigureMath.ProjectPrice(boxFloor, 1, PfTrend.Up);
+                downPlus1 = PointFigureMath.ProjectPrice(boxFloor, reversalBoxNumber, PfTrend.Down);
                 ch = PfTrend.None;
 
             }
@@ -986,6 +989,8 @@ namespace EvneRen.Controls
             else
             {
                 // Up becomes None, and rising columns are handled in the None branch.
+                currentBoxUpPlus1 = currentBoxUpTopValue + 1 * boxSize;
+                currentBoxDownPlus1 = currentBoxUpTopValue - reversalBoxNumber * boxSize;
                 ch = PfTrend.None;
             }
 
@@ -1365,6 +1370,8 @@ namespace EvneRen.Controls
             else
             {
                 // Up becomes None, and rising columns are handled in the None branch.
+                upPlus1 = PointFigureMath.ProjectPrice(boxFloor, 1, PfTrend.Up);
+                downPlus1 = PointFigureMath.ProjectPrice(boxFloor, reversalBoxNumber, PfTrend.Down);
                 ch = PfTrend.None;
             }
 

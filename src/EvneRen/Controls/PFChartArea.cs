@@ -822,12 +822,11 @@ namespace EvneRen.Controls
 
 			PfBox lastBox = pfSeries.BoxCollection[pfSeries.BoxCollection.Count - 1];
 			int firstColumn = lastBox.XColumn + 1;
-			// The inner integer division gives pixels per column, and the outer one gives how many
+			// The inner division gives pixels per column, and the outer one gives how many
 			// such columns fit into the plot height. Example: x axis width 600, last box in column
 			// 29, so firstColumn is 30 and 600 / 30 = 20 px. A height of 400 then gives 20 columns
-			// in view. The x axis width must be at least firstColumn, otherwise the inner division
-			// yields 0.
-			int columsInView = this.primaryYAxis.Width / (this.xAxis.Width / firstColumn);
+			// in view.
+			int columsInView = (int)(this.primaryYAxis.Width / ((double)this.xAxis.Width / firstColumn));
 			double dAdd;
 
 			if (pfSeries.ScaleMode == PFScaleMode.CustomBoxSize)

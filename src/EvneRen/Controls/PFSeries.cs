@@ -540,7 +540,7 @@ namespace EvneRen.Controls
                             style = m_selectedStyle;
                         else
                         {
-                            if (box.Trend == PfTrend.Up)
+                            if (box.Trend != PfTrend.Down)
                                 style = m_upStyle;
                             else
                                 style = m_downStyle;

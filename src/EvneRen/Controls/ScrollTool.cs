@@ -414,9 +414,9 @@ namespace EvneRen.Controls
             // 12 give a track of 198 and a button step of 19.8.
             if (!axis.IsVertical)
             {
-                if (axis.IsSecondaryAxis)
+                if (!axis.IsSecondaryAxis)
                 {
-                    // Non-primary horizontal: the band starts at the axis Y and extends downward.
+                    // Primary horizontal: the band starts at the axis Y and extends downward.
                     scrollrect = new RectangleF(axis.TailPoint.X, (float)axis.TailPoint.Y, (float)axis.AxisLength, (float)height);
                     firstbutton.SetBounds(new RectangleF((axis.TailPoint), new SizeF(height, height)));
                     secondbutton.SetBounds(new RectangleF(scrollrect.Right - height, (float)scrollrect.Top, (float)height, (float)height));
@@ -425,7 +425,7 @@ namespace EvneRen.Controls
                 }
                 else
                 {
-                    // Primary horizontal: the band sits directly above the axis Y.
+                    // Secondary horizontal: the band sits directly above the axis Y.
                     scrollrect = new RectangleF(axis.TailPoint.X, (float)(axis.TailPoint.Y - height), (float)axis.AxisLength, height);
                     firstbutton.SetBounds(new RectangleF(axis.TailPoint.X, axis.TailPoint.Y - height, height, height));
                     secondbutton.SetBounds(new RectangleF(scrollrect.Right - height, scrollrect.Top, height, height));
@@ -435,9 +435,9 @@ namespace EvneRen.Controls
             }
             else
             {
-                if (axis.IsSecondaryAxis)
+                if (!axis.IsSecondaryAxis)
                 {
-                    // Non-primary vertical: the band lies left of the axis X. The first button is
+                    // Primary vertical: the band lies left of the axis X. The first button is
                     // at the bottom and the second at the top, so the track starts below the
                     // second button.
                     scrollrect = new RectangleF(axis.TailPoint.X - height, axis.TailPoint.Y - axis.AxisLength, height, axis.AxisLength);
@@ -448,7 +448,7 @@ namespace EvneRen.Controls
                 }
                 else
                 {
-                    // Primary vertical: same as above, but the band lies right of the axis X.
+                    // Secondary vertical: same as above, but the band lies right of the axis X.
                     scrollrect = new RectangleF(axis.TailPoint.X, axis.TailPoint.Y - axis.AxisLength, height, axis.AxisLength);
                     firstbutton.SetBounds(new RectangleF(scrollrect.Location.X, axis.TailPoint.Y - height, height, height));
                     secondbutton.SetBounds(new RectangleF(scrollrect.Location, new SizeF(height, height)));
@@ -572,8 +572,8 @@ namespace EvneRen.Controls
             if (axis == null)
 				return;
 			
-			// The primary axis never reacts to mouse moves here.
-			if(visible==false || !axis.IsSecondaryAxis)
+			// The secondary axis never reacts to mouse moves here.
+			if(visible==false || axis.IsSecondaryAxis)
 				return;
 
 			// While the thumb is pressed, moves outside the bar still drive it, so a drag is not

@@ -115,7 +115,7 @@ namespace EvneRen.Controls
             }
             set
             {
-                if (_zoomPercent > 0 && _zoomPercent < 50)
+                if (value > 0 && value < 50)
                 {
                     this._zoomPercent = value;
                     return;
@@ -632,7 +632,7 @@ namespace EvneRen.Controls
                 XmlAttribute val = atcoll["Value"];
                 if (name.Value == "PanActive")
                 {
-                    this._active = Convert.ToBoolean(val.Value.ToString());
+                    this._panActive = Convert.ToBoolean(val.Value.ToString());
                 }
                 else if (name.Value == "ZoomFillStyle")
                 {
@@ -646,7 +646,7 @@ namespace EvneRen.Controls
                 }
                 else if (name.Value == "ZoomByWheel")
                 {
-                    this._enabled = Convert.ToBoolean(val.Value.ToString());
+                    this._zoomByWheel = Convert.ToBoolean(val.Value.ToString());
                 }
             }
         }
@@ -837,6 +837,9 @@ namespace EvneRen.Controls
             zpt._active = this._active;
             zpt._zoomBySelecting = this._zoomBySelecting;
             zpt._zoomByWheel = this._zoomByWheel;
+            zpt._panActive = this._panActive;
+            zpt._minimumAreaSize = this._minimumAreaSize;
+            zpt._zoomPercent = this._zoomPercent;
             if (_zoomFillStyle != null)
             {
                 zpt._zoomFillStyle = (FillStyle)_zoomFillStyle.Clone();
