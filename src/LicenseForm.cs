@@ -800,7 +800,7 @@ internal sealed partial class LicenseForm : Form
 				child.Visible = value;
 		}
 
-		if (blur)
+		if (blur && oldFormPicture != null)
 		{
 			newFormPicture = CapturePanel();
 			transitionPicture.SetBackgroundImages(oldFormPicture, newFormPicture, 100);
@@ -818,6 +818,8 @@ internal sealed partial class LicenseForm : Form
 		using (ValueConverter.SetThreadPriorityScope(ThreadPriority.Highest))
 		{
 			Bitmap oldFormPicture = CapturePanel();
+			if (oldFormPicture == null)
+				return;
 			// The backdrop is a blurred copy of the form with the theme BorderColor laid over it
 			// at alpha 64 (about 25%).
 			Bitmap newFormPicture = ColorCodec.ConvolveBitmap(oldFormPicture, ColorCodec.GetKernel(6f));

@@ -627,12 +627,12 @@ internal sealed class ValueConverter
 
     /// <summary>
     /// Must run on the control's UI thread; other threads are marshalled through Invoke and block
-    /// until it returns. EnableControlDoubleBuffer must have succeeded first, since the style
+    /// until it returns. Returns null when EnableControlDoubleBuffer fails, since the style
     /// methods used below are looked up there.
     /// </summary>
     public static Bitmap CaptureControlBitmap(System.Windows.Forms.Control ctrl)
     {
-        if (ctrl == null) return null;
+        if (ctrl == null || !EnableControlDoubleBuffer()) return null;
         
         System.Windows.Forms.Form form = ctrl.FindForm();
 
@@ -701,8 +701,8 @@ internal sealed class ValueConverter
     }
 
     /// <summary>
-    /// Tri-state cache: 0 means not tried, 1 means done, and -1 means the reflection lookup or call
-    /// threw. A throwaway control proves that SetStyle can be invoked.
+    /// Tri-state cache: 0 means not tried, 1 means done, and -1 means the reflection lookup found
+    /// no method or the call threw. A throwaway control proves that SetStyle can be invoked.
     /// </summary>
     public static bool EnableControlDoubleBuffer()
     {
@@ -716,7 +716,7 @@ internal sealed class ValueConverter
                 if (s_MI_GetStyle != null && s_MI_SetStyle != null)
                     s_MI_SetStyle.Invoke(ctrl, new object[] { ControlStyles.DoubleBuffer, true });
 
-                s_doubleBufferState = 1;
+                s_doubleBufferState = s_MI_GetStyle != null && s_MI_SetStyle != null ? 1 : -1;
             }
             catch { s_doubleBufferState = -1; }
         }

@@ -169,6 +169,28 @@ namespace EvneRen.ChartControl.Tests
 		}
 
 		[Fact]
+		public void DefaultSettingsShowThePanelWithoutATransitionWhereNoCaptureIsMade()
+		{
+			LicenseForm form = new LicenseForm(new LicenseContext((SecureLicense)null, null));
+			try
+			{
+				Assert.True(form.Context.LicenseSettings.ShowTransitions);
+				form.Show();
+				LicenseValidationDialog dialog = new LicenseValidationDialog("Title", null, "Validation failed", new ValidationRecordCollection(), false);
+				form.ShowPanel(dialog);
+				Assert.Same(form, dialog.FindForm());
+				// Showing controls and the dialog backdrop leave no blank overlay over the panel.
+				form.SetControlsVisible(TriBool.True(true), dialog);
+				form.ShowBlurredBackdrop();
+				Assert.False(((Control)GetField(typeof(LicenseForm), form, "transitionPicture")).Visible);
+			}
+			finally
+			{
+				form.Dispose();
+			}
+		}
+
+		[Fact]
 		public void PanelCommandReturnsToThePreviousPanel()
 		{
 			LicenseForm form = ShowForm();
