@@ -5,23 +5,26 @@ using System.Windows.Forms;
 using DeployLX.Licensing.v3;
 
 /// <summary>
-/// Shows the licence agreement read from its address, with a Back button to the panel that
-/// opened it. An agreement that cannot be read shows its address instead.
+/// Shows the licence agreement given as text, or read from its address, with a Back button to
+/// the panel that opened it. An agreement that cannot be read shows its address instead.
 /// </summary>
 internal sealed class EulaPanel : LicensePanelBase
 {
 	private readonly string _url;
 	private readonly string _title;
+	private readonly string _text;
 	private TextBox agreementText;
 
 	/// <summary>
-	/// Creates the panel for the agreement at <paramref name="url"/>; <paramref name="title"/>
-	/// is shown in the form's banner, and null shows the default caption.
+	/// Creates the panel for the agreement <paramref name="text"/>, or when that is null for the
+	/// agreement at <paramref name="url"/>; <paramref name="title"/> is shown in the form's
+	/// banner, and null shows the default caption.
 	/// </summary>
-	public EulaPanel(string url, string title) : base(null)
+	public EulaPanel(string url, string title, string text) : base(null)
 	{
 		_url = url;
 		_title = title;
+		_text = text;
 		InitializeComponent();
 	}
 
@@ -54,7 +57,7 @@ internal sealed class EulaPanel : LicensePanelBase
 		{
 			ErrorReporter.Report(ex);
 		}
-		agreementText.Text = data == null ? _url : Encoding.UTF8.GetString(data);
+		agreementText.Text = _text != null ? _text : data == null ? _url : Encoding.UTF8.GetString(data);
 	}
 
 	protected internal override void InitializePanel()

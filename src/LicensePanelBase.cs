@@ -422,7 +422,9 @@ internal abstract partial class LicensePanelBase : UserControl
 
 	protected virtual void HandleEula()
 	{
-		LicensePanelBase info = new EulaPanel(ValueConverter.ResolveUri(this.GetLimit().License.AgreementUrl, SkinHost.Context).ToString(), null);
+		// The agreement carried as text is shown as it is; otherwise it is read from its address.
+		SecureLicense license = this.GetLimit().License;
+		LicensePanelBase info = license.LicenseAgreement != null ? new EulaPanel(null, null, license.LicenseAgreement) : new EulaPanel(ValueConverter.ResolveUri(license.AgreementUrl, SkinHost.Context).ToString(), null, null);
 		this.NavigateToPanel(info, null);
 	}
 

@@ -243,6 +243,30 @@ namespace EvneRen.ChartControl.Tests
 		}
 
 		[Fact]
+		public void AgreementCarriedAsTextIsShownByTheAgreementLink()
+		{
+			LicenseForm form = ShowForm();
+			try
+			{
+				SecureLicense license = new SecureLicense();
+				typeof(SecureLicense).GetField("_licenseAgreement", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(license, "The terms.");
+				ActivationLimit limit = new ActivationLimit();
+				license.Limits.AddLimit(limit);
+				LicenseContext context = (LicenseContext)GetField(typeof(LicenseForm), form, "context");
+				typeof(LicenseContext).GetField("license", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(context, license);
+				form.ShowPanelById(limit, "Main");
+				object panel = GetField(typeof(LicenseForm), form, "m_panel");
+				typeof(LicensePanelBase).GetMethod("HandleEula", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(panel, null);
+				EulaPanel eula = Assert.IsType<EulaPanel>(GetField(typeof(LicenseForm), form, "m_panel"));
+				Assert.Equal("The terms.", ((TextBox)GetField(typeof(EulaPanel), eula, "agreementText")).Text);
+			}
+			finally
+			{
+				form.Dispose();
+			}
+		}
+
+		[Fact]
 		public void ClosingTheWindowGivesCancel()
 		{
 			LicenseForm form = ShowForm();
