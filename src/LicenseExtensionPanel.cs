@@ -316,6 +316,8 @@ partial class LicenseExtensionPanel : SidebarLicensePanel
             this.SkinHost.CancelButton = b;
         }
         
+        // InitializePanel runs on every show, so the rows of an earlier show are removed first.
+        this.codesPanel.Controls.Clear();
         int y = 0;
         foreach (Limit genericLimit in this.limits)
         {

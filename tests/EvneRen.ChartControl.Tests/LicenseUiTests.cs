@@ -267,6 +267,31 @@ namespace EvneRen.ChartControl.Tests
 		}
 
 		[Fact]
+		public void ExtensionPanelShownAgainKeepsOneRowALimit()
+		{
+			LicenseForm form = ShowForm();
+			try
+			{
+				SecureLicense license = new SecureLicense();
+				UseLimit limit = new UseLimit();
+				license.Limits.AddLimit(limit);
+				LicenseContext context = (LicenseContext)GetField(typeof(LicenseForm), form, "context");
+				typeof(LicenseContext).GetField("license", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(context, license);
+				LicenseExtensionPanel panel = new LicenseExtensionPanel(false, limit);
+				Control codes = (Control)GetField(typeof(LicenseExtensionPanel), panel, "codesPanel");
+				form.ShowPanel(panel);
+				int count = codes.Controls.Count;
+				form.ShowPanel(new LicenseValidationDialog("Title", null, "Validation failed", new ValidationRecordCollection(), false));
+				form.ShowPanel(panel);
+				Assert.Equal(count, codes.Controls.Count);
+			}
+			finally
+			{
+				form.Dispose();
+			}
+		}
+
+		[Fact]
 		public void ClosingTheWindowGivesCancel()
 		{
 			LicenseForm form = ShowForm();
