@@ -91,6 +91,19 @@ internal partial class ChartDesigner : ControlDesigner
 	}
 
 	/// <summary>
+	/// A chart newly dropped on a form gets its first area.
+	/// </summary>
+	public override void InitializeNewComponent(IDictionary defaultValues)
+	{
+		base.InitializeNewComponent(defaultValues);
+
+		if (iChartControl == null || iDesignerHost == null)
+			return;
+
+		CreateDefaultArea();
+	}
+
+	/// <summary>
 	/// Returns true when the control itself should get the mouse instead of the designer. This
 	/// holds during right-button use, while an annotation is selected, or when the point is on or
 	/// near an element.
