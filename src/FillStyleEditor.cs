@@ -6,7 +6,7 @@ using EvneRen.Controls;
 
 /// <summary>
 /// Property-grid editor for a FillStyle. It opens FillStylePicker as a drop-down, where a click on
-/// one of the swatches sets the fill type of the style and closes the drop-down.
+/// one of the swatches sets the fill type of a copy of the style and closes the drop-down.
 /// </summary>
 internal class FillStyleEditor : UITypeEditor
 {
@@ -23,8 +23,8 @@ internal class FillStyleEditor : UITypeEditor
 	}
 
 	/// <summary>
-	/// Shows the picker on the edited style and returns that style, with the fill type picked in
-	/// the drop-down.
+	/// Shows the picker on a copy of the edited style and returns the copy, with the fill type
+	/// picked in the drop-down, so the property grid sees a new value.
 	/// </summary>
 	public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
 	{
@@ -38,7 +38,7 @@ internal class FillStyleEditor : UITypeEditor
 
 		using (FillStylePicker picker = new FillStylePicker(editorService))
 		{
-			picker.SetFillStyle(fillStyle);
+			picker.SetFillStyle((FillStyle)fillStyle.Clone());
 			editorService.DropDownControl(picker);
 			return picker.GetFillStyle();
 		}

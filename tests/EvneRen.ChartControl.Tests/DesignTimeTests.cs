@@ -190,9 +190,9 @@ namespace EvneRen.ChartControl.Tests
 			FillStyle style = new FillStyle();
 			DropDownService service = new DropDownService(new PickHandler(PickSwatch));
 			UITypeEditor editor = (UITypeEditor)TypeDescriptor.GetEditor(typeof(FillStyle), typeof(UITypeEditor));
-			object result = editor.EditValue(null, service, style);
-			Assert.Same(style, result);
-			Assert.Equal(expected, style.FillType);
+			FillStyle result = (FillStyle)editor.EditValue(null, service, style);
+			Assert.NotSame(style, result);
+			Assert.Equal(expected, result.FillType);
 			Assert.True(service.Closed);
 		}
 
