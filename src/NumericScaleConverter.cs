@@ -1,11 +1,14 @@
 using System;
 using System.ComponentModel;
+using System.ComponentModel.Design.Serialization;
 using System.Globalization;
+using System.Reflection;
 using EvneRen.Controls;
 
 /// <summary>
 /// Turns the text "min;max;step;minScrollLimit;maxScrollLimit" into a NumericScale and back, so a
-/// scale can be a DefaultValue and be typed in the property grid.
+/// scale can be a DefaultValue and be typed in the property grid; the designer writes a scale
+/// as a call of the constructor taking the five numbers.
 /// </summary>
 internal class NumericScaleConverter : TypeConverter
 {
@@ -20,7 +23,7 @@ internal class NumericScaleConverter : TypeConverter
 
 	public override bool CanConvertTo(ITypeDescriptorContext context, Type destinationType)
 	{
-		if (destinationType == typeof(string))
+		if (destinationType == typeof(string) || destinationType == typeof(InstanceDescriptor))
 		{
 			return true;
 		}
@@ -53,6 +56,12 @@ internal class NumericScaleConverter : TypeConverter
 		{
 			NumericScale scale = (NumericScale)value;
 			return string.Format(CultureInfo.InvariantCulture, "{0};{1};{2};{3};{4}", scale.MinValue, scale.MaxValue, scale.Step, scale.MinScrollLimit, scale.MaxScrollLimit);
+		}
+		if (value is NumericScale && destinationType == typeof(InstanceDescriptor))
+		{
+			NumericScale scale = (NumericScale)value;
+			ConstructorInfo ci = typeof(NumericScale).GetConstructor(new Type[] { typeof(double), typeof(double), typeof(double), typeof(double), typeof(double) });
+			return new InstanceDescriptor(ci, new object[] { scale.MinValue, scale.MaxValue, scale.Step, scale.MinScrollLimit, scale.MaxScrollLimit }, true);
 		}
 		return base.ConvertTo(context, culture, value, destinationType);
 	}

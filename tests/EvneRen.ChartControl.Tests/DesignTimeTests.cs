@@ -251,6 +251,11 @@ namespace EvneRen.ChartControl.Tests
 			Assert.Equal(10d, scale.MaxValue);
 			Assert.Equal(-5d, scale.MinScrollLimit);
 			Assert.Equal("0;10;1;-5;15", converter.ConvertToInvariantString(scale));
+
+			// The designer writes the scale as its five-number constructor.
+			System.ComponentModel.Design.Serialization.InstanceDescriptor descriptor = (System.ComponentModel.Design.Serialization.InstanceDescriptor)converter.ConvertTo(scale, typeof(System.ComponentModel.Design.Serialization.InstanceDescriptor));
+			Assert.True(descriptor.IsComplete);
+			Assert.Equal(-5d, ((NumericScale)descriptor.Invoke()).MinScrollLimit);
 		}
 
 		[Fact]
