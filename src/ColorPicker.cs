@@ -154,7 +154,7 @@ internal class ColorPicker : System.Windows.Forms.UserControl
 		this.label1.Name = "label1";
 		this.label1.Size = new System.Drawing.Size(16, 20);
 		this.label1.TabIndex = 0;
-		this.label1.Text = "R:";
+		this.label1.Text = "A:";
 		this.label1.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
 		// 
 		// intTextBox1
@@ -245,7 +245,7 @@ internal class ColorPicker : System.Windows.Forms.UserControl
 		this.label4.Name = "label4";
 		this.label4.Size = new System.Drawing.Size(16, 20);
 		this.label4.TabIndex = 3;
-		this.label4.Text = "A:";
+		this.label4.Text = "R:";
 		this.label4.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
 		// 
 		// trackBar3

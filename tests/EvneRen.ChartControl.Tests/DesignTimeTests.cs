@@ -163,6 +163,24 @@ namespace EvneRen.ChartControl.Tests
 		}
 
 		[Fact]
+		public void ColorPickerLabelsNameTheChannelOfTheSliderBesideThem()
+		{
+			using (ColorPicker picker = new ColorPicker())
+			{
+				picker.SelectedColor = customColor;
+				System.Collections.Hashtable values = new System.Collections.Hashtable();
+				foreach (Control label in picker.Controls)
+					foreach (Control bar in picker.Controls)
+						if (label is System.Windows.Forms.Label && bar is TrackBar && bar.Top == label.Top)
+							values[label.Text] = ((TrackBar)bar).Value;
+				Assert.Equal(128, (int)values["A:"]);
+				Assert.Equal(10, (int)values["R:"]);
+				Assert.Equal(20, (int)values["G:"]);
+				Assert.Equal(30, (int)values["B:"]);
+			}
+		}
+
+		[Fact]
 		public void WebPaletteListsTheNamedColoursTransparentFirst()
 		{
 			object[] colors = ColorCatalog.GetColors(ColorItem.Web);
