@@ -48,12 +48,12 @@ internal interface IWebBrowserEvents
 }
 
 /// <summary>
-/// Commands for WebBrowserHost.ExecCommand (the browser's OLECMDID values; only the one the host
-/// sends is named).
+/// Commands for WebBrowserHost.ExecCommand (the browser's OLECMDID values; only print is
+/// named).
 /// </summary>
 internal enum BrowserUrl
 {
-	/// <summary>Print (SetCommandOption's command 6).</summary>
+	/// <summary>Print.</summary>
 	Print = 6
 }
 

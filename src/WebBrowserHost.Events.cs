@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 
 /// <summary>
 /// The document event and command options of the embedded browser.
@@ -9,12 +10,12 @@ internal sealed partial class WebBrowserHost
 	private SecureLockHandler avj;
 
 	/// <summary>
-	/// Runs a browser command with the given option, e.g. SetCommandOption's command 6 (print)
-	/// with 1 (ask the user) or 2 (don't ask).
+	/// Sets the browser's Offline mode, the property SetCommandOption names (its OFFLINE, 6):
+	/// state 2 turns it on and 1 off.
 	/// </summary>
-	public void SetProperty(int command, int option)
+	public void SetProperty(int property, int state)
 	{
-		ExecCommand((BrowserUrl)command, (BrowserFlags)option);
+		ocxType.InvokeMember("Offline", BindingFlags.Instance | BindingFlags.Public | BindingFlags.SetProperty, null, ocx, new object[] { state == 2 });
 	}
 
 	/// <summary>

@@ -466,6 +466,9 @@ internal sealed partial class WebBrowserHost : AxHost, IWebBrowserEvents
 				Cancel = true;
 			}
 		}
+		// The top document starts loading; DocumentComplete ends it.
+		if (!Cancel && (pDisp == null || ReferenceEquals(pDisp, ocx)))
+			documentLoading = true;
 	}
 
 	void IWebBrowserEvents.SetSecureLockIcon(int secureLockIcon)
