@@ -163,6 +163,24 @@ namespace EvneRen.ChartControl.Tests
 		}
 
 		[Fact]
+		public void ColorPickerLabelsNameTheChannelOfTheSliderBesideThem()
+		{
+			using (ColorPicker picker = new ColorPicker())
+			{
+				picker.SelectedColor = customColor;
+				System.Collections.Hashtable values = new System.Collections.Hashtable();
+				foreach (Control label in picker.Controls)
+					foreach (Control bar in picker.Controls)
+						if (label is System.Windows.Forms.Label && bar is TrackBar && bar.Top == label.Top)
+							values[label.Text] = ((TrackBar)bar).Value;
+				Assert.Equal(128, (int)values["A:"]);
+				Assert.Equal(10, (int)values["R:"]);
+				Assert.Equal(20, (int)values["G:"]);
+				Assert.Equal(30, (int)values["B:"]);
+			}
+		}
+
+		[Fact]
 		public void WebPaletteListsTheNamedColoursTransparentFirst()
 		{
 			object[] colors = ColorCatalog.GetColors(ColorItem.Web);
@@ -190,9 +208,9 @@ namespace EvneRen.ChartControl.Tests
 			FillStyle style = new FillStyle();
 			DropDownService service = new DropDownService(new PickHandler(PickSwatch));
 			UITypeEditor editor = (UITypeEditor)TypeDescriptor.GetEditor(typeof(FillStyle), typeof(UITypeEditor));
-			object result = editor.EditValue(null, service, style);
-			Assert.Same(style, result);
-			Assert.Equal(expected, style.FillType);
+			FillStyle result = (FillStyle)editor.EditValue(null, service, style);
+			Assert.NotSame(style, result);
+			Assert.Equal(expected, result.FillType);
 			Assert.True(service.Closed);
 		}
 
@@ -251,6 +269,11 @@ namespace EvneRen.ChartControl.Tests
 			Assert.Equal(10d, scale.MaxValue);
 			Assert.Equal(-5d, scale.MinScrollLimit);
 			Assert.Equal("0;10;1;-5;15", converter.ConvertToInvariantString(scale));
+
+			// The designer writes the scale as its five-number constructor.
+			System.ComponentModel.Design.Serialization.InstanceDescriptor descriptor = (System.ComponentModel.Design.Serialization.InstanceDescriptor)converter.ConvertTo(scale, typeof(System.ComponentModel.Design.Serialization.InstanceDescriptor));
+			Assert.True(descriptor.IsComplete);
+			Assert.Equal(-5d, ((NumericScale)descriptor.Invoke()).MinScrollLimit);
 		}
 
 		[Fact]

@@ -169,6 +169,28 @@ namespace EvneRen.ChartControl.Tests
 		}
 
 		[Fact]
+		public void DefaultSettingsShowThePanelWithoutATransitionWhereNoCaptureIsMade()
+		{
+			LicenseForm form = new LicenseForm(new LicenseContext((SecureLicense)null, null));
+			try
+			{
+				Assert.True(form.Context.LicenseSettings.ShowTransitions);
+				form.Show();
+				LicenseValidationDialog dialog = new LicenseValidationDialog("Title", null, "Validation failed", new ValidationRecordCollection(), false);
+				form.ShowPanel(dialog);
+				Assert.Same(form, dialog.FindForm());
+				// Showing controls and the dialog backdrop leave no blank overlay over the panel.
+				form.SetControlsVisible(TriBool.True(true), dialog);
+				form.ShowBlurredBackdrop();
+				Assert.False(((Control)GetField(typeof(LicenseForm), form, "transitionPicture")).Visible);
+			}
+			finally
+			{
+				form.Dispose();
+			}
+		}
+
+		[Fact]
 		public void PanelCommandReturnsToThePreviousPanel()
 		{
 			LicenseForm form = ShowForm();
@@ -213,6 +235,55 @@ namespace EvneRen.ChartControl.Tests
 				Assert.IsType<ActivationLimitPanel>(GetField(typeof(LicenseForm), form, "m_panel"));
 				((Button)form.CancelButton).PerformClick();
 				Assert.Equal(PanelCommand.Cancel, form.CurrentResult & ~PanelCommand.Closing);
+			}
+			finally
+			{
+				form.Dispose();
+			}
+		}
+
+		[Fact]
+		public void AgreementCarriedAsTextIsShownByTheAgreementLink()
+		{
+			LicenseForm form = ShowForm();
+			try
+			{
+				SecureLicense license = new SecureLicense();
+				typeof(SecureLicense).GetField("_licenseAgreement", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(license, "The terms.");
+				ActivationLimit limit = new ActivationLimit();
+				license.Limits.AddLimit(limit);
+				LicenseContext context = (LicenseContext)GetField(typeof(LicenseForm), form, "context");
+				typeof(LicenseContext).GetField("license", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(context, license);
+				form.ShowPanelById(limit, "Main");
+				object panel = GetField(typeof(LicenseForm), form, "m_panel");
+				typeof(LicensePanelBase).GetMethod("HandleEula", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(panel, null);
+				EulaPanel eula = Assert.IsType<EulaPanel>(GetField(typeof(LicenseForm), form, "m_panel"));
+				Assert.Equal("The terms.", ((TextBox)GetField(typeof(EulaPanel), eula, "agreementText")).Text);
+			}
+			finally
+			{
+				form.Dispose();
+			}
+		}
+
+		[Fact]
+		public void ExtensionPanelShownAgainKeepsOneRowALimit()
+		{
+			LicenseForm form = ShowForm();
+			try
+			{
+				SecureLicense license = new SecureLicense();
+				UseLimit limit = new UseLimit();
+				license.Limits.AddLimit(limit);
+				LicenseContext context = (LicenseContext)GetField(typeof(LicenseForm), form, "context");
+				typeof(LicenseContext).GetField("license", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(context, license);
+				LicenseExtensionPanel panel = new LicenseExtensionPanel(false, limit);
+				Control codes = (Control)GetField(typeof(LicenseExtensionPanel), panel, "codesPanel");
+				form.ShowPanel(panel);
+				int count = codes.Controls.Count;
+				form.ShowPanel(new LicenseValidationDialog("Title", null, "Validation failed", new ValidationRecordCollection(), false));
+				form.ShowPanel(panel);
+				Assert.Equal(count, codes.Controls.Count);
 			}
 			finally
 			{
