@@ -14,7 +14,8 @@ internal sealed partial class ActionDispatcher
 	/// <summary>
 	/// Returns the first license of the set that validates (see IsLicenseValid). In the first
 	/// pass (secondPass false), licenses with a limit that shows a form are not validated but
-	/// put into deferred, so a license that needs no form wins; the second pass validates the
+	/// put into deferred (their limits unsealed first to be seen), so a license that needs no
+	/// form wins; the second pass validates the
 	/// deferred ones. Template and rejected licenses are skipped.
 	/// </summary>
 	private static SecureLicense FindValidLicense(LicenseContext context, ICollection licenses, bool secondPass, ArrayList deferred)
@@ -26,7 +27,7 @@ internal sealed partial class ActionDispatcher
 				context.ReportError("The license {0} was rejected.", license, null, ErrorSeverity.Normal, new object[] {license.LicenseId});
 				continue;
 			}
-			if (!secondPass && deferred != null && HasGuiLimit(license)) {
+			if (!secondPass && deferred != null && context.LoadLicenseData(license) && HasGuiLimit(license)) {
 				if (!deferred.Contains(license)) deferred.Add(license);
 				continue;
 			}

@@ -193,6 +193,7 @@ using DeployLX.Licensing.v3;
 		lock (SyncRoot) {
 			ArrayList licenseExceptionAttributes = new ArrayList();
 			LicenseContext previousContext = null, licenseContext = null;
+			NoLicenseException noLicense = null;
 			CultureInfo currentCulture = null;
 			try {
 				try {
@@ -331,6 +332,8 @@ using DeployLX.Licensing.v3;
 						}
 					}
 
+					// The exception takes the context's licenses before the release clears them.
+					if (license == null) noLicense = new NoLicenseException(licenseContext);
 					try {
 						licenseContext.ReleaseIfIdle();
 					}
@@ -351,7 +354,7 @@ using DeployLX.Licensing.v3;
 				// Whenever a context was created, a failed request always ends here with
 				// NoLicenseException, including the early null return taken when the context is
 				// busy. Callers therefore get either a license or an exception.
-				if (license == null && licenseContext != null) throw new NoLicenseException(licenseContext);
+				if (noLicense != null) throw noLicense;
 			}
 			return license;
 		}

@@ -5,9 +5,8 @@ using DeployLX.Licensing.v3;
 
 /// <summary>
 /// Manual activation: shows the activation key the user sends to the vendor, and takes the
-/// activation code received back. The licensing engine offers no check of an activation code
-/// for an ActivationLimit, so every code is refused with an error, and Back leads to the
-/// activation choices.
+/// activation code received back. A code that proves good for this license on this machine
+/// activates it; any other is refused with an error. Back leads to the activation choices.
 /// </summary>
 internal sealed class ActivateManuallyDialog : SidebarLicensePanel
 {
@@ -78,6 +77,11 @@ internal sealed class ActivateManuallyDialog : SidebarLicensePanel
 
 	private void OnActivateClick(object sender, EventArgs e)
 	{
+		if(codeInput.Text.Length > 0 && ((ActivationLimit)GetLimit()).ActivateByCode(SkinHost.Context, codeInput.Text))
+		{
+			RunCommand(PanelCommand.Success);
+			return;
+		}
 		string message = codeInput.Text.Length == 0 ? "Enter an activation code." : "The activation code is not valid.";
 		ShowMessage(message, "Activate Manually", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 	}

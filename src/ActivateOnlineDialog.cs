@@ -5,8 +5,8 @@ using DeployLX.Licensing.v3;
 
 /// <summary>
 /// Online activation: sends the activation key to the limit's activation servers, one after the
-/// other, on a worker thread, with a progress bar. The first server that accepts ends the panel
-/// with success; when all refuse, the error is shown with Retry and Back.
+/// other, on a worker thread, with a progress bar. The first server that accepts records the
+/// activation and ends the panel with success; when all refuse, the error is shown with Retry and Back.
 /// </summary>
 internal sealed class ActivateOnlineDialog : SidebarLicensePanel
 {
@@ -93,7 +93,10 @@ internal sealed class ActivateOnlineDialog : SidebarLicensePanel
 		{
 			ServerResult result = context.ValidationManager.Send("Activate", server, limit, limit.License, values, reportError);
 			if (result.Success && !result.Declined)
+			{
+				limit.RecordActivation();
 				return ValidationResult.Valid;
+			}
 			if (reportError)
 				context.ReportError("The activation server could not activate the license.", limit, result.Exception, ErrorSeverity.Normal, new object[] { server });
 		}

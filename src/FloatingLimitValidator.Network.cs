@@ -12,7 +12,8 @@ internal sealed partial class FloatingLicenseClient
 {
     /// <summary>
     /// Sends a message and waits up to timeout milliseconds (-1 for ever) for the reply. Returns
-    /// the answer the reply carries, or NotValidated when none came or its signature was wrong.
+    /// the answer the reply carries, or NotValidated when none came or it was unreadable or not
+    /// correctly signed.
     /// </summary>
     private aJ SendAndReceive(NetworkMessage request, int timeout, out NetworkMessage reply)
     {
@@ -41,10 +42,19 @@ internal sealed partial class FloatingLicenseClient
             {
                 return OnValidation(_server == null ? aK.NoMachinesFound : aK.ServerFound, aJ.NotValidated);
             }
-            reply = NetworkMessage.FromBytes(answer, answer.Length);
-            if(!VerifySignature(reply))
+            aJ type = aJ.NotValidated;
+            try
+            {
+                reply = NetworkMessage.FromBytes(answer, answer.Length);
+                if(!VerifySignature(reply)) reply = null;
+                else if(reply.Values["Result"] != null) type = (aJ)Enum.Parse(typeof(aJ), reply.Values["Result"].ToString(), true);
+            }
+            catch(Exception)
             {
                 reply = null;
+            }
+            if(reply == null)
+            {
                 return OnValidation(aK.InvalidReply, aJ.NotValidated);
             }
             if(_server == null)
@@ -52,8 +62,6 @@ internal sealed partial class FloatingLicenseClient
                 _server = remote;
                 _serverData = reply.Payload;
             }
-            object result = reply.Values["Result"];
-            aJ type = result == null ? aJ.NotValidated : (aJ)Enum.Parse(typeof(aJ), result.ToString(), true);
             return OnValidation(aK.ServerFound, type);
         }
     }

@@ -259,7 +259,7 @@ internal sealed partial class FloatingLicenseClient : IDisposable
 
             if (time.Expired)
             {
-                ActionDispatcher.RaiseValidated(null, new ValidationEventArgs(_limit.License, null, null));
+                ActionDispatcher.ReleaseLicense(_limit.License);
                 break;
             }
         }

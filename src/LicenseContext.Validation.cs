@@ -11,7 +11,7 @@ using DeployLX.Licensing.v3;
 /// <summary>
 /// The part of LicenseContext the limits and the forms call: the kind of host, the server
 /// client, the settings of reports and forms, the address factors, the decoding of extension
-/// codes and serial numbers, and the bodies of the page handler and the delayed-limit thread.
+/// codes, activation codes and serial numbers, and the bodies of the page handler and the delayed-limit thread.
 /// </summary>
 internal sealed partial class LicenseContext
 {
@@ -241,6 +241,33 @@ internal sealed partial class LicenseContext
 		long ticks = BitConverter.ToInt64(plain, 6);
 		if(ticks != 0) resetDate = new DateTime(ticks, DateTimeKind.Utc);
 		return this.ResetFailures();
+	}
+
+	/// <summary>
+	/// Checks an activation code for a limit (what the activation server sends back for the key
+	/// BuildActivationKey makes): base64, dashes and spaces aside, undone with the serialization
+	/// key (bytes reversed, XORed, decrypted) into a signature, whose first byte is its length,
+	/// followed by the signed line. The line must be the activation key of this license on this
+	/// machine, and its signature the product's.
+	/// </summary>
+	internal bool CheckActivationCode(string code, ActivationLimit limit)
+	{
+		if(code == null || limit == null || limit.License == null || this.serializationKey == null || this.sessionKey == null)
+			return false;
+		try
+		{
+			byte[] data = Convert.FromBase64String(code.Replace("-", string.Empty).Replace(" ", string.Empty));
+			data = this.DecryptWithSerializationKey(this.XorWithSerializationKey(this.ReverseBytes(data, this), this), this);
+			byte[] signature = new byte[data[0]];
+			Buffer.BlockCopy(data, 0, signature, 0, signature.Length);
+			string line = System.Text.Encoding.UTF8.GetString(data, signature.Length, data.Length - signature.Length);
+			this.VerifyLineSignature(line, signature);
+			return line == this.BuildActivationKey(limit);
+		}
+		catch(Exception)
+		{
+			return false;
+		}
 	}
 
 	/// <summary>

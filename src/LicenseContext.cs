@@ -64,6 +64,7 @@ internal sealed partial class LicenseContext : System.ComponentModel.LicenseCont
 	private IntPtr[] nativeHandles;
 	private LicenseForm form;
 	private Thread backgroundThread;
+	private string reportUrl;
 	private Hashtable delayedLimits;
 	private ArrayList observers;
 	private SecureLicenseCollection licenses;
@@ -856,9 +857,7 @@ internal sealed partial class LicenseContext : System.ComponentModel.LicenseCont
 			obj = ((Limit)record.Source).License;
 		if (obj == null)
 			return;
-		string assemblyName1 = obj.LicenseFile.Location;
-		if (obj.IsEmbedded)
-			assemblyName1 = this.licensedType.Assembly.GetName().Name;
+		string assemblyName1 = obj.IsEmbedded ? this.licensedType.Assembly.GetName().Name : obj.LicenseFile.Location;
 		string assemblyName2 = assemblyName1;
 		if (obj._isCached && !this.HasDelayedLimits())
 			this.contextRecord = new ValidationRecord("356-License originally retrieved to resolve conflicts", (object)obj, (Exception)null, ErrorSeverity.Low, new object[2]
@@ -902,10 +901,15 @@ internal sealed partial class LicenseContext : System.ComponentModel.LicenseCont
 
 	internal void StartBackgroundThread()
 	{
-		if (this.GetLicense().ReportUrl == null)
+		foreach (SecureLicense candidate in this.licenses)
+		{
+			if (candidate.ReportUrl == null)
+				continue;
+			this.reportUrl = candidate.ReportUrl;
+			this.backgroundThread = new Thread(new ThreadStart(this.RunBackgroundReport));
+			this.backgroundThread.Start();
 			return;
-		this.backgroundThread = new Thread(new ThreadStart(this.RunBackgroundReport));
-		this.backgroundThread.Start();
+		}
 	}
 
 	private void RunBackgroundReport()
@@ -916,7 +920,7 @@ internal sealed partial class LicenseContext : System.ComponentModel.LicenseCont
 			LicenseValuesDictionary valuesDictionary = new LicenseValuesDictionary();
 			valuesDictionary["Hash"] = (object)str;
 			valuesDictionary["Mode"] = (object)"0///0/";
-			this.ValidationManager.Send("Hash", this.GetLicense().ReportUrl, (Limit)null, (SecureLicense)null, valuesDictionary, true);
+			this.ValidationManager.Send("Hash", this.reportUrl, (Limit)null, (SecureLicense)null, valuesDictionary, true);
 		}
 		catch
 		{
@@ -1318,7 +1322,7 @@ internal sealed partial class LicenseContext : System.ComponentModel.LicenseCont
 		if (this.boundLicense != null)
 			this.licenses.Add(this.boundLicense);
 		this.licenseFile.MarkUsed(this, false);
-		return ValidationResult.Valid;
+		return ActionDispatcher.ValidateLicense(this) == null ? ValidationResult.Invalid : ValidationResult.Valid;
 	}
 
 	private byte[] ReverseBytes(byte[] data, LicenseContext context)

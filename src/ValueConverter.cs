@@ -396,8 +396,8 @@ internal sealed class ValueConverter
                     return finStream;
                 }
 
-                // try to find a resource that matches teh extension of the suplied name.
-                if (findResNameTemp.EndsWith(ext))
+                // try to find a resource that matches teh extension of the suplied name (if it has one).
+                if (ext.Length > 0 && findResNameTemp.EndsWith(ext))
                 {
                     altStream = type.Assembly.GetManifestResourceStream(pRes);
                     finStream = altStream;

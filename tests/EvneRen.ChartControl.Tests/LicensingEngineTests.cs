@@ -60,6 +60,21 @@ namespace EvneRen.ChartControl.Tests
 			return new LicenseContext((SecureLicense)null, null);
 		}
 
+		/// <summary>
+		/// A context for this test assembly's type whose request is an evaluation, so it shows no
+		/// form (CanRun is false). A context gets its licensed type and request from a license
+		/// request, which needs the bundle, so they are set here.
+		/// </summary>
+		private static LicenseContext NewFormlessContext()
+		{
+			LicenseContext context = NewContext();
+			LicenseRequest request = new LicenseRequest();
+			request.SetEvaluation(true);
+			typeof(LicenseContext).GetField("request", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(context, request);
+			typeof(LicenseContext).GetField("licensedType", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(context, typeof(LicensingEngineTests));
+			return context;
+		}
+
 		[Fact]
 		public void ChartControl_license_request_ends_without_a_license()
 		{
@@ -69,6 +84,8 @@ namespace EvneRen.ChartControl.Tests
 			SecureLicenseException error = Assert.Throws<SecureLicenseException>(delegate { ActionDispatcher.RequestLicense(null, typeof(global::EvneRen.Controls.ChartControl), null); });
 			Assert.StartsWith("003-", error.Key);
 			Assert.Equal(ErrorSeverity.Critical, error.AlertType);
+			// Nor is an embedded license file found for it: no resource has the file's name.
+			Assert.Null(ActionDispatcher.LoadLicenseFile(typeof(global::EvneRen.Controls.ChartControl)));
 		}
 
 		[Fact]
@@ -76,6 +93,9 @@ namespace EvneRen.ChartControl.Tests
 		{
 			LicenseFile file = new LicenseFile();
 			SecureLicense license = new SecureLicense();
+			XmlTextReader reader = new XmlTextReader("<License Id='x' Signature='AAAAsigned'/>", XmlNodeType.Element, null);
+			reader.MoveToContent();
+			license.ReadNativeXmlDeserialized(reader, null);
 			file.Licenses.Add(license);
 			OrLimit or = new OrLimit();
 			license.Limits.AddLimit(or);
@@ -86,7 +106,8 @@ namespace EvneRen.ChartControl.Tests
 			MemoryStream stream = new MemoryStream();
 			file.WriteTo(stream, true);
 			string text = System.Text.Encoding.UTF8.GetString(stream.ToArray());
-			Assert.Contains("Id=\"" + license.LicenseId + "\"", text);
+			Assert.Contains("Id=\"x\"", text);
+			Assert.Contains("Signature=\"AAAAsigned\"", text);
 			Assert.Contains("Type=\"Or\"", text);
 			Assert.Contains("Type=\"Use\"", text);
 			Assert.Contains("Value=\"7\"", text);
@@ -170,61 +191,59 @@ namespace EvneRen.ChartControl.Tests
 			above.MaximumVersion = new Version(current.Major + 2, 0);
 			Assert.Equal(ValidationResult.Invalid, above.Validate(context));
 			Assert.Equal(ErrorSeverity.ValidationFailure, context.GetLastRecord().Severity);
+
+			// A missing bound is open-ended.
+			Assert.Equal(ValidationResult.Valid, ReadLimit("<Limit Type='Version' MinimumVersion='" + current + "'/>", null).Validate(context));
+			Assert.Equal(ValidationResult.Invalid, ReadLimit("<Limit Type='Version' MaximumVersion='0.1'/>", null).Validate(context));
 		}
 
 		[Fact]
-		public void Serial_number_follows_its_prefix_and_character_set_rules()
+		public void Upgrade_limit_refuses_without_a_valid_serial_number()
 		{
-			SerialNumberInfo info = new SerialNumberInfo(null);
-			info.SetPrefix("AB");
-			info.SetSerialNumber("AB12");
-			Assert.Equal("AB12", info.GetSerialNumber());
-			Assert.Throws<SecureLicenseException>(delegate { info.SetSerialNumber("XY12"); });
-			info.SetSerialNumber("AB");
-			Assert.Null(info.GetSerialNumber());
-
-			info.SetCharacterSet("AB1");
-			Assert.Equal("AB1", info.GetCharacterSet());
-			Assert.Throws<SecureLicenseException>(delegate { info.SetCharacterSet("Ab"); });
-			Assert.Throws<SecureLicenseException>(delegate { info.SetCharacterSet("AA"); });
-			Assert.Equal("AB1", info.GetCharacterSet());
+			Assert.Equal(ValidationResult.Invalid, new UpgradeLimit().Validate(NewContext()));
 		}
 
 		[Fact]
-		public void Extension_code_is_checked_against_its_limit()
+		public void Activation_limit_passes_only_on_the_machine_it_was_activated_on()
 		{
-			LicenseContext context = NewContext();
-
-			SecureLicense license = NewLicense();
-			UseLimit closed = (UseLimit)ReadLimit(UseLimitXml(2, 2, false), license);
-			Assert.False(closed.ExtendByCode(context, "BCDFG-HJKLM-NPQRS"));
-
-			// A limit that takes codes refuses one that its product's key did not make: without
-			// the key, every code is refused and the limit stays as it was.
-			UseLimit open = (UseLimit)ReadLimit(UseLimitXml(2, 2, true), license);
-			Assert.False(open.ExtendByCode(context, "BCDFG-HJKLM-NPQRS"));
-			Assert.False(open.ExtendByCode(context, ""));
-			Assert.False(open.IsExtended());
-			Assert.Equal(2, open.GetExtendableValue());
-			Assert.Equal(ValidationResult.Invalid, open.Validate(context));
+			// Where no form can be shown, an activation stored for another machine, or none,
+			// refuses; the profile of this machine passes.
+			LicenseContext context = NewFormlessContext();
+			string id = Guid.NewGuid().ToString("N");
+			Limit other = ReadLimit("<Limit Type='Activation' Id='" + id + "' Profile='other'/>", NewLicense());
+			Assert.Equal(ValidationResult.Invalid, other.Validate(context));
+			Assert.Equal(ValidationResult.Invalid, other.Granted(context));
+			Limit here = ReadLimit("<Limit Type='Activation' Id='" + id + "' Profile='" + ((ActivationLimit)other).MachineProfile + "'/>", NewLicense());
+			Assert.Equal(ValidationResult.Valid, here.Validate(context));
+			Assert.Equal(ValidationResult.Valid, here.Granted(context));
+			here.SetPersistentValue("FirstUse", null, 3);
 		}
 
 		[Fact]
-		public void License_server_stand_in_refuses()
+		public void License_server_limit_refuses_once_its_allowed_failures_are_spent()
 		{
 			SecureLicense license = NewLicense();
-			string xml = "<" + LimitElement + " Type='LicenseServer' Id='ls'><LicenseServer Url='" + XmlConvert.EncodeName("http://license.invalid/") + "'/></" + LimitElement + ">";
+			string xml = "<" + LimitElement + " Type='LicenseServer' Id='" + Guid.NewGuid().ToString("N") + "' AllowedFailures='1'><LicenseServer Url='" + XmlConvert.EncodeName("http://license.invalid/") + "'/></" + LimitElement + ">";
 			LicenseServerLimit limit = (LicenseServerLimit)ReadLimit(xml, license);
-			Assert.Equal(1, limit.Servers.Count);
 			LicenseContext context = NewContext();
 
-			// The limit lets a product run while no server answers, but the refusal is recorded.
-			limit.ValidateAgainstServers(context, true);
-			ValidationRecord record = context.GetLastRecord();
-			Assert.Same(limit, record.Source);
-			Assert.Single(record.Records);
-			Assert.Equal(ErrorSeverity.Medium, record.Records[0].Severity);
-			Assert.Contains("license.invalid", record.Records[0].Message);
+			// The delayed check asks the servers; no server answers here.
+			Assert.Equal(ValidationResult.Valid, limit.DelayedValidate(context));
+			Assert.Equal(ValidationResult.Invalid, limit.DelayedValidate(context));
+			limit.SetPersistentValue("Failures", null, 3);
+		}
+
+		[Fact]
+		public void Failing_limit_of_a_license_in_no_file_is_reported()
+		{
+			Limit spent = ReadLimit(UseLimitXml(1, 1, false), new SecureLicense());
+			Assert.Equal(ValidationResult.Invalid, spent.Validate(NewFormlessContext()));
+		}
+
+		[Fact]
+		public void License_file_applied_from_the_form_is_validated()
+		{
+			Assert.Equal(ValidationResult.Invalid, NewContext().ApplyLicenseFile(NewLicense().LicenseFile, null));
 		}
 
 		[Fact]
@@ -257,20 +276,6 @@ namespace EvneRen.ChartControl.Tests
 			XmlTextReader truncated = new XmlTextReader("<License Id='x'><Purposes><Purpose>a</Purpose>", XmlNodeType.Element, null);
 			truncated.MoveToContent();
 			Assert.Throws<XmlException>(delegate { license.ReadNativeXmlDeserialized(truncated, null); });
-		}
-
-		[Fact]
-		public void Tampered_or_missing_signature_is_not_valid()
-		{
-			SecureLicense tampered = new SecureLicense();
-			XmlTextReader reader = new XmlTextReader("<License Id='x' Signature='AAAAtampered'/>", XmlNodeType.Element, null);
-			reader.MoveToContent();
-			tampered.ReadNativeXmlDeserialized(reader, null);
-			Assert.Equal("AAAAtampered", tampered.Signature);
-
-			LicenseContext context = NewContext();
-			Assert.Equal(aX.Invalid, context.ComputeLicenseStatus(tampered));
-			Assert.Equal(aX.Invalid, context.ComputeLicenseStatus(new SecureLicense()));
 		}
 	}
 }

@@ -114,12 +114,12 @@ namespace DeployLX.Licensing.v3
 		}
 
 		/// <summary>
-		/// The profile of the machine the license was activated for, or null before activation.
-		/// It is hashed into the activation key.
+		/// The profile of this machine (its machine code). It is hashed into the activation key;
+		/// the license is activated when the profile stored with the limit is this one.
 		/// </summary>
 		public string MachineProfile
 		{
-			get { return _machineProfile; }
+			get { return LicenseInfoProvider.GetCurrent().GetDescription(); }
 		}
 #endregion
 
@@ -145,31 +145,55 @@ namespace DeployLX.Licensing.v3
 		}
 
 		/// <summary>
-		/// Passes once activated, or while the activation can be postponed; otherwise refuses.
+		/// Passes once activated on this machine, while the activation can be postponed, or when
+		/// Granted can show the activation form; otherwise refuses.
 		/// </summary>
 		public override ValidationResult Validate(LicenseContext context)
 		{
 			if(GetPersistentValue("FirstUse", null, 3) == null)
 				SetPersistentValue("FirstUse", context.GetExpiryDate().ToFileTimeUtc(), 3);
-			if(_machineProfile != null || CanPostpone(context))
+			if(_machineProfile == MachineProfile || CanPostpone(context) || (_shouldShowForm == FormDisplayMode.WhenInvalid && context.CanRun()))
 				return base.Validate(context);
 			return context.ReportError(GetActivationFailureDescription(this, context), this, new object[0]);
 		}
 
 		/// <summary>
-		/// While the license is not activated (the postpone period), the activation form is shown
+		/// While the license is not activated on this machine, the activation form is shown
 		/// (display mode WhenInvalid) where the process can show one; a cancelled form refuses, as
-		/// in LimitSource.Granted. Then the child limits are granted.
+		/// in LimitSource.Granted, and so does a license still not activated that can no longer be
+		/// postponed. Then the child limits are granted.
 		/// </summary>
 		public override ValidationResult Granted(LicenseContext context)
 		{
-			if(_machineProfile == null && _shouldShowForm == FormDisplayMode.WhenInvalid && context.CanRun())
+			if(_machineProfile != MachineProfile && _shouldShowForm == FormDisplayMode.WhenInvalid && context.CanRun())
 			{
 				PanelCommand result = context.ShowLimitDialog(this, "Main");
 				if((result & PanelCommand.Cancel) == PanelCommand.Cancel && result != PanelCommand.Back)
 					return context.ReportError("The form of {0} was cancelled.", this, new object[] { this.Name });
 			}
+			if(_machineProfile != MachineProfile && !CanPostpone(context))
+				return context.ReportError(GetActivationFailureDescription(this, context), this, new object[0]);
 			return base.Granted(context);
+		}
+
+		/// <summary>
+		/// Checks an activation code against this license on this machine (see
+		/// LicenseContext.CheckActivationCode) and, when it is good, records the activation.
+		/// </summary>
+		public bool ActivateByCode(LicenseContext context, string code)
+		{
+			if(!context.CheckActivationCode(code, this)) return false;
+			RecordActivation();
+			return true;
+		}
+
+		/// <summary>
+		/// Records the activation of the license on this machine.
+		/// </summary>
+		internal void RecordActivation()
+		{
+			_machineProfile = MachineProfile;
+			FireChanged("MachineProfile");
 		}
 
 		/// <summary>

@@ -205,8 +205,9 @@ namespace DeployLX.Licensing.v3
 		}
 
 		/// <summary>
-		/// Asks the extension servers, on a worker thread, to extend the limit. done is called
-		/// when the worker ends, whatever the result.
+		/// Asks the extension servers, on a worker thread, to extend the limit to the value of
+		/// the signed copy of the license a server sends back. done is called when the worker
+		/// ends, whatever the result.
 		/// </summary>
 		public ValidationWorker ExtendAtServerAsync(LicenseContext context, bool reportError, EventHandler done)
 		{
@@ -221,8 +222,10 @@ namespace DeployLX.Licensing.v3
 			foreach(string server in _servers)
 			{
 				ServerResult result = context.ValidationManager.Send("Extend", server, this, this.License, values, reportError);
-				if(result.Success && !result.Declined)
+				ExtendableLimit2 copy = result.CopyLicense == null ? null : result.CopyLicense.Limits.FindLimitByName(this.Id) as ExtendableLimit2;
+				if(result.Success && !result.Declined && copy != null && copy.ExtendableValue > ExtendableValue && context.ComputeStatus(result.CopyLicense) == aX.Valid)
 				{
+					SetPersistentValue("ExtendedValue", copy.ExtendableValue, 3);
 					FireChanged("ExtendableValue");
 					return ValidationResult.Valid;
 				}

@@ -64,7 +64,7 @@ namespace DeployLX.Licensing.v3
 
 		/// <summary>
 		/// The document as XML text: the file's attributes, its licenses, values, resources, theme
-		/// and template license. Complete also writes the editor state and the signatures.
+		/// and template license. Complete also writes the editor state.
 		/// </summary>
 		public string ToString(LicenseSigner signing)
 		{

@@ -172,11 +172,21 @@ namespace DeployLX.Licensing.v3
 
 		/// <summary>
 		/// Runs on the worker thread after validation, whatever its outcome, so the date is saved
-		/// even when no server answered.
+		/// even when no server answered; a refused validation releases the license.
 		/// </summary>
 		private void ValidatedCallback(object sender, EventArgs e)
 		{
 			this.SetPersistentValue("ValidationDate", System.DateTime.Now.Ticks, 3);
+			if(!Limit.IsSuccess(((ValidationWorker)sender).GetResult())) ActionDispatcher.ReleaseLicense(this.License);
+		}
+
+		/// <summary>
+		/// The check that runs after the license request: the servers, then the child limits.
+		/// </summary>
+		protected internal override ValidationResult DelayedValidate(LicenseContext context)
+		{
+			ValidationResult result = this.InnerValidate(context, true, null);
+			return Limit.IsSuccess(result) ? base.DelayedValidate(context) : result;
 		}
 
 		public ValidationResult ValidateAgainstServers(LicenseContext context, bool reportError)
@@ -186,7 +196,8 @@ namespace DeployLX.Licensing.v3
 
 		/// <summary>
 		/// Tries servers in order and stops at the first that answers; an empty list counts as
-		/// valid rather than as a failure.
+		/// valid rather than as a failure. When no server answers, the failure is counted, and
+		/// once more failures than allowed are counted in a row the limit refuses.
 		/// </summary>
 		private ValidationResult InnerValidate(LicenseContext context, bool reportError, object[] args)
 		{
@@ -205,6 +216,7 @@ namespace DeployLX.Licensing.v3
 						ServerResult serverResult = context.ValidationManager.Send(Messages.FINDLICENSE, serverUrl, this, null, null, false);
 						if(serverResult.Success)
 						{
+							this.SetPersistentValue("Failures", null, 3);
 							// A server's decline is final; later servers are not asked.
 							if(serverResult.Declined) return ValidationResult.Declined;
 							if(serverResult.InnerState == null) return ValidationResult.Granted;
@@ -240,9 +252,13 @@ namespace DeployLX.Licensing.v3
 						}
 					}
 
-					// Reached only when every server failed; errors are reported and Valid is
-					// still returned below.
+					// Reached only when every server failed; errors are reported and the failure
+					// is counted.
 					if (reportError) context.ValidationManager.Report(record);
+					object failures = this.GetPersistentValue("Failures", null, 3);
+					int count = failures == null ? 1 : (int)failures + 1;
+					this.SetPersistentValue("Failures", count, 3);
+					if(count > _allowedFailures) return ValidationResult.Invalid;
 				}
 				catch(System.Threading.ThreadAbortException ex)
 				{

@@ -400,6 +400,12 @@ namespace DeployLX.Licensing.v3
             return ValidationResult.Valid;
         }
 
+        public override ValidationResult Validate(LicenseContext context)
+        {
+            ValidationResult result = this._GetError(context, this.GetSerialNumber());
+            return Limit.IsSuccess(result) ? base.Validate(context) : result;
+        }
+
         protected override bool ReadFromXml(XmlReader reader)
         {
             // Reset is called before anything is read, so the nested SerialNumberInfo does not carry
@@ -739,8 +745,8 @@ namespace DeployLX.Licensing.v3
         {
             SecurityChecks.ThrowIfNull(context, "context");
             this.GetUsageTracker();
-            // Unlike Validate, this does not check the count again after AttemptExtension returns true.
-            if (this._usageTracker.IsAmountReached(-1) && !this.AttemptExtension(context))
+            // As in Validate, the count is checked again after AttemptExtension returns true.
+            if (this._usageTracker.IsAmountReached(-1) && (!this.AttemptExtension(context) || this._usageTracker.IsAmountReached(-1)))
             {
                 return context.ReportError("Validation of {0} failed.", this, new object[0]);
             }
@@ -974,17 +980,20 @@ namespace DeployLX.Licensing.v3
             SecurityChecks.ThrowIfNull(context, "context");
             Version version;
             Version version2;
+            // A missing (null) bound is open-ended.
+            Version minimum = this._minimum == null ? new Version() : this._minimum;
+            Version maximum = this._maximum == null ? new Version(int.MaxValue, int.MaxValue) : this._maximum;
             // The bounds are swapped when stored in reverse, so minimum 2.0 with maximum 1.0 still
             // accepts every version from 1.0 to 2.0.
-            if (this._maximum < this._minimum)
+            if (maximum < minimum)
             {
-                version = this._maximum;
-                version2 = this._minimum;
+                version = maximum;
+                version2 = minimum;
             }
             else
             {
-                version = this._minimum;
-                version2 = this._maximum;
+                version = minimum;
+                version2 = maximum;
             }
             Version version3;
             if (this._checkFileVersion)

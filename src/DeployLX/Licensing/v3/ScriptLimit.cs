@@ -223,6 +223,41 @@ namespace DeployLX.Licensing.v3
 			}
 		}
 
+		public override ValidationResult Validate(LicenseContext context)
+		{
+			ValidationResult result = this.RunScript(context, this._validateScript, "ValidateScript");
+			return Limit.IsSuccess(result) ? base.Validate(context) : result;
+		}
+
+		public override ValidationResult Granted(LicenseContext context)
+		{
+			ValidationResult result = this.RunScript(context, this._grantedScript, "GrantedScript");
+			return Limit.IsSuccess(result) ? base.Granted(context) : result;
+		}
+
+		/// <summary>
+		/// Runs a script: the method an "Assembly" definition names, otherwise the compiled one.
+		/// No script passes; a script that refuses, or cannot be run, refuses.
+		/// </summary>
+		private ValidationResult RunScript(LicenseContext context, string script, string name)
+		{
+			if (script == null)
+			{
+				return ValidationResult.Valid;
+			}
+			try
+			{
+				this.AssertCompiledScript(false);
+				MethodInfo invoke = script.StartsWith("Assembly") ? GetInvokeMethod(script) : this._compiledScript.GetMethod(name);
+				ValidationResult result = (ValidationResult)invoke.Invoke(null, new object[] { context, this, this.License });
+				return Limit.IsSuccess(result) ? result : context.ReportError("The script of {0} refused.", this, new object[] { this.Name });
+			}
+			catch (Exception ex)
+			{
+				return context.ReportError("The script of {0} could not be run.", this, ex, ErrorSeverity.High, new object[] { this.Name });
+			}
+		}
+
 		private CodeDomProvider CreateUnit(CodeCompileUnit unit, string name)
 		{
 			CodeDomProvider provider = null;

@@ -536,7 +536,7 @@ namespace DeployLX.Licensing.v3
 
 		/// <summary>
 		/// Writes the license element. With the serialization key the limits are written sealed;
-		/// without it, as they are. Complete also writes the signature; the signed form (see
+		/// without it, as they are. The signature is written with them; the signed form (see
 		/// WriteSignedXml) leaves it out.
 		/// </summary>
 		internal void WriteToXml(XmlWriter writer, LicenseSigner signing, byte[] key)
@@ -547,7 +547,7 @@ namespace DeployLX.Licensing.v3
 			if(_agreementUrl != null) writer.WriteAttributeString("AgreementUrl", _agreementUrl);
 			if(_reportUrl != null) writer.WriteAttributeString("ReportUrl", _reportUrl);
 			if(_grantMode != GrantMode.DuringValidation) writer.WriteAttributeString("GrantMode", ((int)_grantMode).ToString(System.Globalization.CultureInfo.InvariantCulture));
-			if(signing == LicenseSigner.Complete && _signature != null) writer.WriteAttributeString("Signature", _signature);
+			if(_signature != null) writer.WriteAttributeString("Signature", _signature);
 			if(_licenseAgreement != null) writer.WriteElementString("Agreement", _licenseAgreement);
 			if(_purposes.Count > 0)
 			{
@@ -583,7 +583,10 @@ namespace DeployLX.Licensing.v3
 		public void WriteSignedXml(XmlWriter writer, int mode, byte[] key)
 		{
 			if(_sealedLimits != null && key != null) Unseal(key);
+			string signature = _signature;
+			_signature = null;
 			WriteToXml(writer, LicenseSigner.Default, null);
+			_signature = signature;
 		}
 
 		/// <summary>

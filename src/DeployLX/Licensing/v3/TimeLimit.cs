@@ -587,10 +587,10 @@ namespace DeployLX.Licensing.v3
 				{
 					try
 					{
-						int value = _limit.CheckTimeLimit();
+						_limit.CheckTimeLimit();
 
-						// Expired is raised once here, and then the thread ends.
-						if (value > _limit.GetRemaining())
+						// Expired is raised once nothing remains, and then the thread ends.
+						if (_limit.GetRemaining() == 0)
 						{
 							this.OnExpired (EventArgs.Empty);
 							break;
