@@ -1,6 +1,9 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
+using System.Threading;
 using System.Xml;
 using DeployLX.Licensing.v3;
 using Xunit;
@@ -231,6 +234,19 @@ namespace EvneRen.ChartControl.Tests
 			Assert.Equal(ValidationResult.Valid, limit.DelayedValidate(context));
 			Assert.Equal(ValidationResult.Invalid, limit.DelayedValidate(context));
 			limit.SetPersistentValue("Failures", null, 3);
+		}
+
+		[Fact]
+		public void Floating_client_counts_a_garbage_reply_as_invalid()
+		{
+			// A stand-in server on the loopback answers the client's query with a byte.
+			using(UdpClient server = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+			{
+				FloatingLicenseClient client = new FloatingLicenseClient(new FloatingLimit());
+				typeof(FloatingLicenseClient).GetField("_server", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(client, server.Client.LocalEndPoint);
+				ThreadPool.QueueUserWorkItem(delegate { IPEndPoint from = null; server.Receive(ref from); server.Send(new byte[] { 1 }, 1, from); });
+				Assert.Equal(aJ.NotValidated, client.Query(5000));
+			}
 		}
 
 		[Fact]

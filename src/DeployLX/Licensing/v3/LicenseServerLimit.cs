@@ -181,11 +181,12 @@ namespace DeployLX.Licensing.v3
 		}
 
 		/// <summary>
-		/// The check that runs after the license request: the servers, then the child limits.
+		/// The check that runs after the license request: the servers (a periodic limit asks them
+		/// from Granted, once a day), then the child limits.
 		/// </summary>
 		protected internal override ValidationResult DelayedValidate(LicenseContext context)
 		{
-			ValidationResult result = this.InnerValidate(context, true, null);
+			ValidationResult result = _isPeriodic ? ValidationResult.Valid : this.InnerValidate(context, true, null);
 			return Limit.IsSuccess(result) ? base.DelayedValidate(context) : result;
 		}
 
