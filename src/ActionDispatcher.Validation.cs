@@ -15,8 +15,8 @@ internal sealed partial class ActionDispatcher
 	/// Returns the first license of the set that validates (see IsLicenseValid). In the first
 	/// pass (secondPass false), licenses with a limit that shows a form are not validated but
 	/// put into deferred (their limits unsealed first to be seen), so a license that needs no
-	/// form wins; the second pass validates the
-	/// deferred ones. Template and rejected licenses are skipped.
+	/// form wins; the second pass validates the deferred ones. Template and rejected licenses
+	/// are skipped.
 	/// </summary>
 	private static SecureLicense FindValidLicense(LicenseContext context, ICollection licenses, bool secondPass, ArrayList deferred)
 	{

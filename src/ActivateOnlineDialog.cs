@@ -6,7 +6,8 @@ using DeployLX.Licensing.v3;
 /// <summary>
 /// Online activation: sends the activation key to the limit's activation servers, one after the
 /// other, on a worker thread, with a progress bar. The first server that accepts records the
-/// activation and ends the panel with success; when all refuse, the error is shown with Retry and Back.
+/// activation and ends the panel with success; when all refuse, the error is shown with Retry
+/// and Back.
 /// </summary>
 internal sealed class ActivateOnlineDialog : SidebarLicensePanel
 {

@@ -11,7 +11,8 @@ using DeployLX.Licensing.v3;
 /// <summary>
 /// The part of LicenseContext the limits and the forms call: the kind of host, the server
 /// client, the settings of reports and forms, the address factors, the decoding of extension
-/// codes, activation codes and serial numbers, and the bodies of the page handler and the delayed-limit thread.
+/// codes, activation codes and serial numbers, and the bodies of the page handler and the
+/// delayed-limit thread.
 /// </summary>
 internal sealed partial class LicenseContext
 {

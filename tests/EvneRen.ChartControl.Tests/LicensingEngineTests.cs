@@ -244,7 +244,7 @@ namespace EvneRen.ChartControl.Tests
 			{
 				FloatingLicenseClient client = new FloatingLicenseClient(new FloatingLimit());
 				typeof(FloatingLicenseClient).GetField("_server", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(client, server.Client.LocalEndPoint);
-				ThreadPool.QueueUserWorkItem(delegate { IPEndPoint from = null; server.Receive(ref from); server.Send(new byte[] { 1 }, 1, from); });
+				ThreadPool.QueueUserWorkItem(delegate { try { IPEndPoint from = null; server.Receive(ref from); server.Send(new byte[] { 1 }, 1, from); } catch(Exception) { } });
 				Assert.Equal(aJ.NotValidated, client.Query(5000));
 			}
 		}
