@@ -297,6 +297,24 @@ namespace EvneRen.ChartControl.Tests
 			}
 		}
 
+		[Fact]
+		public void GridShowsTheDatesOfAStockKeyedSeries()
+		{
+			RecordingSeries series = new RecordingSeries(new string[] { "Date", "HighValue", "LowValue", "OpenValue", "CloseValue", "Value" });
+			series.Data["Date"] = new DateTime[] { new DateTime(2024, 1, 2), new DateTime(2024, 1, 3) };
+			foreach (string name in new string[] { "HighValue", "LowValue", "OpenValue", "CloseValue", "Value" })
+				series.Data[name] = new double[] { 10, 12 };
+
+			using (ChartDataGrid grid = new ChartDataGrid())
+			{
+				grid.Series = series;
+				DataView view = (DataView)grid.DataSource;
+
+				Assert.Equal(new DateTime(2024, 1, 3), (DateTime)view[1]["Date"]);
+				Assert.Equal(12.0, (double)view[1]["CloseValue"]);
+			}
+		}
+
 		#endregion
 	}
 }

@@ -374,9 +374,11 @@ namespace EvneRen.Controls
 
 			for(int i = 0; i < sourcedata.Length; i++)
 			{
-				if(!isAdded[i] && mSeries.GetData(sourcedata[i]) != null)
+				Array data = mSeries.GetData(sourcedata[i]);
+				if(!isAdded[i] && data != null)
 				{
-					dataTable.Columns.Add(new DataColumn(sourcedata[i], typeof(double)));
+					// A column holding dates is typed DateTime, so its values can be stored.
+					dataTable.Columns.Add(new DataColumn(sourcedata[i], data is DateTime[] ? typeof(DateTime) : typeof(double)));
 					dstIndex2src[dataTable.Columns.Count - 1] = i;
 				}
 			}
