@@ -374,8 +374,8 @@ namespace EvneRen.Controls
 
 			for(int i = 0; i < sourcedata.Length; i++)
 			{
-				Array data = mSeries.GetData(sourcedata[i]);
-				if(!isAdded[i] && data != null)
+				Array data = isAdded[i] ? null : mSeries.GetData(sourcedata[i]);
+				if(data != null)
 				{
 					// A column holding dates is typed DateTime, so its values can be stored.
 					dataTable.Columns.Add(new DataColumn(sourcedata[i], data is DateTime[] ? typeof(DateTime) : typeof(double)));
