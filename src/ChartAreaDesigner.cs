@@ -203,7 +203,7 @@ internal class ChartAreaDesigner : ComponentDesigner
 		if ( pfSeries != null )
 		{
 			PFChartArea pfChart = this.chart as PFChartArea;
-			if ( pfChart != null )
+			if ( pfChart != null && pfChart.PFSeries == pfSeries )
 				pfChart.PFSeries = null;
 		}
 		// PF areas keep their series in PFSeries, not in Series, so they are handled in the block
