@@ -631,7 +631,7 @@ namespace DeployLX.Licensing.v3
 				} else if (_mask != null && this.GetPasswordChar() == '\0') {
 					// HideMaskOnLeave hides the placeholders only while focus is elsewhere.
 					if (_textBox.Focused || !_hideMaskOnleave) {
-						if (text.Length < _mask.Length) {
+						if (text.Length < _displayMask.Length) {
 							IntPtr font = this.Font.ToHfont();
 							IntPtr hDC = dummy_g.GetHdc();
 							if(font != new IntPtr(-1) && hDC != new IntPtr(-1)) {
@@ -1417,9 +1417,8 @@ namespace DeployLX.Licensing.v3
 						int testPos;
 						_maskedEdit._output.Length = 0;
 						_maskedEdit._output.Append(this.Text);
-						// The end is passed as start + length, one past the selection, unlike
-						// HandleKeyPress.
-						if(!_maskedEdit.Check(_maskedEdit._output, value, currentStart, currentStart + currentLength, out testPos))
+						// The end is passed as the last selected position, as in HandleKeyPress.
+						if(!_maskedEdit.Check(_maskedEdit._output, value, currentStart, currentLength > 0 ? (currentStart + currentLength - 1) : currentStart, out testPos))
 							return false;
 						this.OverwriteState(_maskedEdit._output.ToString(), false);
 						this.Text = _maskedEdit._output.ToString();
