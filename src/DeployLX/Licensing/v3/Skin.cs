@@ -99,6 +99,12 @@ namespace DeployLX.Licensing.v3
 			_edgeScalingRight = skin._edgeScalingRight;
 			_edgeScalingTop = skin._edgeScalingTop;
 			_edgeTopHeight = skin._edgeTopHeight;
+			_textColor = skin._textColor;
+			_textOffsetX = skin._textOffsetX;
+			_textOffsetY = skin._textOffsetY;
+			_flatImage = skin._flatImage;
+			_imageEncoding = skin._imageEncoding;
+			_imageUrl = skin._imageUrl;
 			// The Bitmap instance is shared with the source skin, not duplicated. Disposing it
 			// through one skin affects the other.
 			_image = skin._image;
@@ -602,9 +608,9 @@ namespace DeployLX.Licensing.v3
 								xr.Read();
 								_imageEncoding = xr.ReadString();
 								xr.Read();
-								using (MemoryStream ms = new MemoryStream(Convert.FromBase64String(_imageEncoding)))
-									_image = System.Drawing.Image.FromStream(ms) as Bitmap;
-								xr.Read();
+								// The stream stays open for the lifetime of the image, as GDI+ requires.
+								MemoryStream ms = new MemoryStream(Convert.FromBase64String(_imageEncoding));
+								_image = System.Drawing.Image.FromStream(ms) as Bitmap;
 							}
 							break;
 						case "dropShadow":
