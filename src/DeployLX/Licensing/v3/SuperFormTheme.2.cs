@@ -623,8 +623,9 @@ namespace DeployLX.Licensing.v3
 							reader.Read();
 
 							using (MemoryStream stream = new MemoryStream(imageData))
+							using (Image loaded = Image.FromStream(stream))
 							{
-								Image image = Image.FromStream(stream);
+								Image image = new Bitmap(loaded);
 								this.GetItems().Add(key, image);
 							}
 							break;
