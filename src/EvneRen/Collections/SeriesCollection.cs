@@ -216,13 +216,24 @@ namespace EvneRen.Collections
     protected override void OnInsert(int index, object value)
     {
       // CollectionBase calls OnInsert for Add and insert only, so this scale check gates new
-      // items; the indexer setter goes through OnSet and OnValidate, which test only the type, so
-      // a replaced series is never checked against the scale.
+      // items; the indexer setter goes through OnSet, which runs the same scale check for a
+      // replaced series.
       if (value == null || !(value is Series) || !_Container.CanStoreSeries(value as Series))
       {
         throw new System.ArgumentException(
           "Неверное значение для коллекции поэлементов! Вы пытаетесь добавить серию данных со значениями, не совпадающими со значениями координатной шкалы.");
       }
+    }
+
+    /// <summary>
+    /// Called when replacing an item.
+    /// </summary>
+    /// <param name="index">Item index.</param>
+    /// <param name="oldValue">Item being replaced.</param>
+    /// <param name="newValue">New item.</param>
+    protected override void OnSet(int index, object oldValue, object newValue)
+    {
+      OnInsert(index, newValue);
     }
 
     /// <summary>
