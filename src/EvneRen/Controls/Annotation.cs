@@ -582,7 +582,6 @@ namespace EvneRen.Controls
 					// A pivot inside the body gives a plain rectangle with no pointer.
 					if(annotationBounds.Contains(pivot) == false)
 					{
-						backplane.AddRectangle(annotationBounds);	
 						arends = FindArendsPointsRectC(annotationBounds, arrowPercent, pivot);
 						// Equal first and last arends mean FindIntersectionsRectC returned its
 						// (-1,-1) marker for both bases, so no pointer is drawn.
@@ -1355,7 +1354,7 @@ namespace EvneRen.Controls
 					}
 					// The insert order follows the direction the outline runs at that vertex so
 					// the pointer does not cross itself.
-					if (i == count && bord[i].X < bord[i + 1].X)
+					if (bord[i].X < bord[(i + 1) % count].X)
 					{
 						xybord[i + 1] = arrowBases[0];
 						xybord[i + 2] = arrowBases[1];
@@ -1870,10 +1869,13 @@ namespace EvneRen.Controls
             if (tr.GetAttribute("AnnotationType") != null)
                 this.annotationType = (AnnotationType)Enum.Parse(typeof(AnnotationType), tr.GetAttribute("AnnotationType"));
 
-            // An empty element has no nested styles; the shape was last rebuilt only by the Bounds
-            // setter, if that attribute was present.
+            // An empty element has no nested styles; the shape is rebuilt from the attributes read
+            // so far.
             if (tr.IsEmptyElement)
+            {
+                GenerateAnnotation();
                 return;
+            }
 
             // Reads forward until the closing Annotation tag, handing each known child element to
             // the matching style.
