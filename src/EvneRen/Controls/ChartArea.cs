@@ -144,8 +144,8 @@ namespace EvneRen.Controls
 			this.series.ItemInserted += new SeriesCollection.CollectionChangeHandler( this.Series_ItemInserted );
 			this.series.ItemRemoved += new SeriesCollection.CollectionChangeHandler( this.Series_ItemRemoved );
 			
-			// The backplane subscription and the Series setter re-subscriptions depend on
-			// DetectDebugMode, whereas the constructor's series handlers are always attached.
+			// The backplane subscription depends on DetectDebugMode, whereas the series handlers
+			// are always attached.
 			if( ChartControl.DetectDebugMode() )
 			{
 				this.backplaneStyle.PropertyChanged	+=new EventHandler(this.OnPropertyChanged);
@@ -201,9 +201,9 @@ namespace EvneRen.Controls
 					}
 				}
 			}
-			// The flag is set to true whatever the argument, and without a parent no other area is
+			// The flag takes the argument, and without a parent no other area is
 			// cleared.
-			inSetSelected = true;
+			inSetSelected = selected;
 		}
 
 		#endregion
@@ -279,28 +279,22 @@ namespace EvneRen.Controls
 			set
 			{
 				// Remove event handlers
-				if( ChartControl.DetectDebugMode() )
+				// Old handlers are detached before the field is replaced so the previous
+				// collection no longer calls into this area.
+				if( this.series != null )
 				{
-					// Old handlers are detached before the field is replaced so the previous
-					// collection no longer calls into this area.
-					if( this.series != null )
-					{
-						this.series.ItemInserted	-= new SeriesCollection.CollectionChangeHandler( this.Series_ItemInserted );
-						this.series.ItemRemoved		-= new SeriesCollection.CollectionChangeHandler( this.Series_ItemRemoved );
-					}
+					this.series.ItemInserted	-= new SeriesCollection.CollectionChangeHandler( this.Series_ItemInserted );
+					this.series.ItemRemoved		-= new SeriesCollection.CollectionChangeHandler( this.Series_ItemRemoved );
 				}
 
 				// Set new value
 				this.series = value;
 
 				// Add event handlers
-				if( ChartControl.DetectDebugMode() )
+				if( this.series != null )
 				{
-					if( this.series != null )
-					{
-						this.series.ItemInserted	+= new SeriesCollection.CollectionChangeHandler( this.Series_ItemInserted );
-						this.series.ItemRemoved		+= new SeriesCollection.CollectionChangeHandler( this.Series_ItemRemoved );
-					}
+					this.series.ItemInserted	+= new SeriesCollection.CollectionChangeHandler( this.Series_ItemInserted );
+					this.series.ItemRemoved		+= new SeriesCollection.CollectionChangeHandler( this.Series_ItemRemoved );
 				}
 			}
 		}
@@ -864,22 +858,6 @@ namespace EvneRen.Controls
 			string itemName;
 
 
-			#region Serialize BackplaneStyle
-
-			itemName = BackplaneStyle.strBackplane;
-			// Each property is written when there is no filter, when everything is selected, when
-			// it is listed and selected mode is on, or when it is not listed and selected mode is
-			// off; in non-selected mode the filter works as an exclusion list.
-			if( propsDictionary == null || filter == null || serializeAll ||
-				serializeSelected && filter.Contains( itemName ) ||
-				!serializeSelected && !filter.Contains( itemName ) )
-			{
-				tw.WriteStartElement( itemName );
-				backplaneStyle.Serialize( tw, propsDictionary, serializeSelected, culture );
-				tw.WriteEndElement();
-			}
-
-			#endregion
 			#region Serialize Bounds
 			
 			itemName = "Bounds";
@@ -887,10 +865,8 @@ namespace EvneRen.Controls
 				serializeSelected && filter.Contains( itemName ) ||
 				!serializeSelected && !filter.Contains( itemName ) )
 			{
-				// Attributes are written after the Backplane child element has been opened and
-				// closed; XmlTextWriter rejects attributes once content has been written, so this
-				// order only works because Bounds and the other attributes are written while the
-				// writer still accepts them on this element only if no child has been emitted.
+				// Attributes are written before any child element, since XmlTextWriter rejects
+				// attributes once content has been written.
 				tw.WriteAttributeString( itemName, (string)rectangleConverter.ConvertTo( null, culture, bounds, typeof( string ) ) );
 			}
 
@@ -939,6 +915,33 @@ namespace EvneRen.Controls
 			}
 
 			#endregion
+			#region Serialize Z-Order
+			
+			itemName = ChartControl.strZOrder;
+			if( propsDictionary == null || filter == null || serializeAll ||
+				serializeSelected && filter.Contains( itemName ) ||
+				!serializeSelected && !filter.Contains( itemName ) )
+			{
+				tw.WriteAttributeString( itemName, this.zOrder.ToString() );
+			}
+
+			#endregion
+			#region Serialize BackplaneStyle
+
+			itemName = BackplaneStyle.strBackplane;
+			// Each property is written when there is no filter, when everything is selected, when
+			// it is listed and selected mode is on, or when it is not listed and selected mode is
+			// off; in non-selected mode the filter works as an exclusion list.
+			if( propsDictionary == null || filter == null || serializeAll ||
+				serializeSelected && filter.Contains( itemName ) ||
+				!serializeSelected && !filter.Contains( itemName ) )
+			{
+				tw.WriteStartElement( itemName );
+				backplaneStyle.Serialize( tw, propsDictionary, serializeSelected, culture );
+				tw.WriteEndElement();
+			}
+
+			#endregion
 			#region Serialize Series
 
 			itemName = ChartArea.strSeries;
@@ -956,18 +959,6 @@ namespace EvneRen.Controls
 			}
 
 			#endregion
-			#region Serialize Z-Order
-			
-			itemName = ChartControl.strZOrder;
-			if( propsDictionary == null || filter == null || serializeAll ||
-				serializeSelected && filter.Contains( itemName ) ||
-				!serializeSelected && !filter.Contains( itemName ) )
-			{
-				tw.WriteAttributeString( itemName, this.zOrder.ToString() );
-			}
-
-			#endregion
-
 			// Finish serialization
 			tw.WriteEndElement();
 		}
@@ -1058,7 +1049,7 @@ namespace EvneRen.Controls
 					{
 						this.backplaneStyle.Deserialize( tr, culture );
 					}
-					else if (tr.Name == ChartArea.strSeries) 
+					else if (tr.Name == ChartArea.strSeries && !tr.IsEmptyElement) 
 					{
 						itemName = ChartArea.strSeries;
 						do
