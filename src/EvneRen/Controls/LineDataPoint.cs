@@ -230,7 +230,7 @@ namespace EvneRen.Controls
 			if(s!=null)
 			{
 				// This runs before the marker is read, and the marker's change events then set the
-				// flag to false. A saved value of true can therefore end up false once the marker
+				// flag to false. The saved value is therefore applied again once the marker
 				// element has been read.
 				_isDefaultMarker = System.Convert.ToBoolean(s,culture);
 			}
@@ -252,6 +252,9 @@ namespace EvneRen.Controls
 				}
 			}
 			while(tr.NodeType != XmlNodeType.EndElement || tr.Name != StringDecoder.Decode("ᒵᓒᓗᓎᒭᓊᓝᓊᒹᓘᓒᓗᓝ"));
+
+			if(s!=null)
+				_isDefaultMarker = System.Convert.ToBoolean(s,culture);
 		}
 
 		private void _OnPropertyChanged(object sender, EventArgs e)
