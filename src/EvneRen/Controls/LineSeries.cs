@@ -57,8 +57,8 @@ namespace EvneRen.Controls
 			// always forwards.
 			if (ChartControl.DetectDebugMode())
 				marker.PropertyChanged += new EventHandler(DefaultMarker_PropertyChanged);
-			// The collection handlers are attached here unconditionally. The DataPoints setter
-			// moves only the insert and remove handlers, and only when DetectDebugMode is true.
+			// The collection handlers are attached here unconditionally, and the DataPoints setter
+			// moves them to the new collection.
 			dataPoints.ItemInserted += new LineDataPointCollection.CollectionChangeHandler(DataPoints_ItemInserted);
 			dataPoints.ItemRemoved += new LineDataPointCollection.CollectionChangeHandler(DataPoints_ItemRemoved);
 			dataPoints.collectionCleared += new LineDataPointCollection.CollectionClearHandler(DataPoints_CollectionCleared);
@@ -134,16 +134,18 @@ namespace EvneRen.Controls
 			get { return dataPoints; }
 			set
 			{
-				if (ChartControl.DetectDebugMode() && dataPoints != null)
+				if (dataPoints != null)
 				{
 					dataPoints.ItemInserted -= new LineDataPointCollection.CollectionChangeHandler(DataPoints_ItemInserted);
 					dataPoints.ItemRemoved -= new LineDataPointCollection.CollectionChangeHandler(DataPoints_ItemRemoved);
+					dataPoints.collectionCleared -= new LineDataPointCollection.CollectionClearHandler(DataPoints_CollectionCleared);
 				}
 				dataPoints = value;
-				if (ChartControl.DetectDebugMode() && dataPoints != null)
+				if (dataPoints != null)
 				{
 					dataPoints.ItemInserted += new LineDataPointCollection.CollectionChangeHandler(DataPoints_ItemInserted);
 					dataPoints.ItemRemoved += new LineDataPointCollection.CollectionChangeHandler(DataPoints_ItemRemoved);
+					dataPoints.collectionCleared += new LineDataPointCollection.CollectionClearHandler(DataPoints_CollectionCleared);
 				}
 			}
 		}
@@ -326,6 +328,8 @@ namespace EvneRen.Controls
 			// removes delegate to disable call of CollectionChangeHandler
 			// for increasing of operation performance
 			dataPoints.ItemInserted -= new LineDataPointCollection.CollectionChangeHandler(DataPoints_ItemInserted);
+			try
+			{
 			// Valid elements are written in order into points 0, 1, 2 and so on. Existing points
 			// are reused, and new ones are appended once the collection runs out. Example: four
 			// values with validElements true, false, true, true fill points 0 to 2. Points past
@@ -345,9 +349,12 @@ namespace EvneRen.Controls
 					SetSingleData(dataPoint, data.GetValue(index), seriesName, localeString);
 				}
 			}
-
-			// adds delegate
-			dataPoints.ItemInserted += new LineDataPointCollection.CollectionChangeHandler(DataPoints_ItemInserted);
+			}
+			finally
+			{
+				// adds delegate
+				dataPoints.ItemInserted += new LineDataPointCollection.CollectionChangeHandler(DataPoints_ItemInserted);
+			}
 			
 			// A single scale update stands in for the per-insert updates skipped while the handler
 			// was detached.
@@ -401,7 +408,11 @@ namespace EvneRen.Controls
 		{
 			if (selectedIndex != -1)
 			{
-				dataPoints[selectedIndex].SetSelected(false);
+				foreach (LineDataPoint p in dataPoints)
+				{
+					if (p.GetSelected())
+						p.SetSelected(false);
+				}
 				selectedIndex = -1;
 				if (!supressRedraw)
                     OnPropertyChanged();
@@ -505,7 +516,8 @@ namespace EvneRen.Controls
 			bool axisValueType = true;
 			Axis axis = GetNextIndex();
 			int elementIndex = -1;
-			axisValueType = axis.AxisScale == AxisScale.Numeric;
+			if (axis != null)
+				axisValueType = axis.AxisScale == AxisScale.Numeric;
 		
 			for (int i = 0, count = dataPoints.Count; i < count; i++)
 			{
