@@ -639,7 +639,7 @@ namespace EvneRen.Controls
 					}
 					else if (tr.Name == "Image" && !tr.IsEmptyElement)
 					{
-						m_image = TextValueConverters.ReadImageBase64(tr.ReadElementString());
+						m_image = TextValueConverters.ReadImageBase64(tr.ReadString());
 					}
 				}
 			}
