@@ -30,8 +30,8 @@ namespace EvneRen.Controls
 		{
 			//line styles
 			innerBorderStyle = (LineStyle) defaultInnerBorderStyle.Clone(); 
-			horizontalLineStyle = defaultHorizontalLineStyle;
-			verticalLineStyle = defaultVerticalLineStyle;
+			horizontalLineStyle = (LineStyle) defaultHorizontalLineStyle.Clone();
+			verticalLineStyle = (LineStyle) defaultVerticalLineStyle.Clone();
 
 			firstVerticalFillStyle = (FillStyle) defaultFirstVerticalFillStyle.Clone();
 			secondVerticalFillStyle = (FillStyle) defaultSecondVerticalFillStyle.Clone();
@@ -42,8 +42,8 @@ namespace EvneRen.Controls
 			zoomBySelect = true;
 			panActive = true;
 			zoomByWheel = true;
-			zoomFillStyle = defaultZoomFillStyle;
-			zoomLineStyle = defaultZoomLineStyle;
+			zoomFillStyle = (FillStyle) defaultZoomFillStyle.Clone();
+			zoomLineStyle = (LineStyle) defaultZoomLineStyle.Clone();
 
 			undoZoomPanList = new Stack();
 
@@ -614,9 +614,10 @@ namespace EvneRen.Controls
 			get { return primaryYAxis; }
 			set 
 			{
-				if (primaryYAxis != null && ChartControl.DetectDebugMode() == true)
+				if (primaryYAxis != null)
 				{
-					primaryYAxis.PropertyChanged -= new EventHandler(OnChartAreaPropertyChanged);//for design time attribute
+					if (ChartControl.DetectDebugMode() == true)
+						primaryYAxis.PropertyChanged -= new EventHandler(OnChartAreaPropertyChanged);//for design time attribute
 					primaryYAxis.ScaleChanged -= new YPFAxis.ScaleChangedEventHandler(primaryAxis_ScaleChanged);
 				}
 				primaryYAxis = value;
@@ -625,9 +626,10 @@ namespace EvneRen.Controls
 				this.UpdateAxesLayout();
 				this.RecalculateBoxLevels();
 				this.UpdateGridSpacing();
-				if (primaryYAxis != null && ChartControl.DetectDebugMode() == true)
+				if (primaryYAxis != null)
 				{
-					primaryYAxis.PropertyChanged += new EventHandler(OnChartAreaPropertyChanged);//for design time attribute
+					if (ChartControl.DetectDebugMode() == true)
+						primaryYAxis.PropertyChanged += new EventHandler(OnChartAreaPropertyChanged);//for design time attribute
 					primaryYAxis.ScaleChanged += new YPFAxis.ScaleChangedEventHandler(primaryAxis_ScaleChanged);
 				}
 
@@ -645,9 +647,10 @@ namespace EvneRen.Controls
 			get { return secondaryYAxis; }
 			set
 			{
-				if (secondaryYAxis != null && ChartControl.DetectDebugMode() == true)
+				if (secondaryYAxis != null)
 				{
-					secondaryYAxis.PropertyChanged -= new EventHandler(OnChartAreaPropertyChanged);
+					if (ChartControl.DetectDebugMode() == true)
+						secondaryYAxis.PropertyChanged -= new EventHandler(OnChartAreaPropertyChanged);
 					secondaryYAxis.ScaleChanged -= new YPFAxis.ScaleChangedEventHandler(secondaryAxis_ScaleChanged);
 				}
 				secondaryYAxis = value;
@@ -657,9 +660,10 @@ namespace EvneRen.Controls
 				this.RecalculateBoxLevels();
 				this.UpdateGridSpacing();
 				
-				if (secondaryYAxis != null && ChartControl.DetectDebugMode() == true)
+				if (secondaryYAxis != null)
 				{
-					secondaryYAxis.PropertyChanged += new EventHandler(OnChartAreaPropertyChanged);
+					if (ChartControl.DetectDebugMode() == true)
+						secondaryYAxis.PropertyChanged += new EventHandler(OnChartAreaPropertyChanged);
 					secondaryYAxis.ScaleChanged += new YPFAxis.ScaleChangedEventHandler(secondaryAxis_ScaleChanged);
 				}
 
