@@ -571,16 +571,18 @@ namespace EvneRen.Controls
         internal override void ClearSelection(bool supressRedraw)
         {
             // m_selectedBoxIndex2 holds positions in m_boxes from the last SelectDataPoints call.
-            // Every such box, plus the single selected box, is disabled.
+            // Every such box still in the collection, plus the single selected box, is disabled.
             if (m_boxes != null && m_boxes.Count != 0 && m_selectedBoxIndex2 != null)
             {
                 for (int i = 0; i < m_selectedBoxIndex2.Length; i++)
-                    m_boxes[m_selectedBoxIndex2[i]].SetEnabled(false);
+                    if (m_selectedBoxIndex2[i] < m_boxes.Count)
+                        m_boxes[m_selectedBoxIndex2[i]].SetEnabled(false);
             }
 
             if (m_selectedBoxIndex >= 0)
             {
-                m_boxes[m_selectedBoxIndex].SetEnabled(false);
+                if (m_boxes != null && m_selectedBoxIndex < m_boxes.Count)
+                    m_boxes[m_selectedBoxIndex].SetEnabled(false);
                 m_selectedBoxIndex = -1;
             }
 
