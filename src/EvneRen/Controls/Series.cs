@@ -358,7 +358,7 @@ namespace EvneRen.Controls
 				(serializeSelected && serProps.Contains(propName)) || 
 				(!serializeSelected && !serProps.Contains(propName)))
 			{
-				tw.WriteAttributeString(propName,SeriesName.ToString());
+				tw.WriteAttributeString(propName,SeriesName);
 			}
 
 			// Binder
