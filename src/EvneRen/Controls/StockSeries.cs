@@ -336,9 +336,9 @@ namespace EvneRen.Controls
 
 			{ 
 
-				// Detach from the old collection before replacing it, otherwise its insert and
-				// remove events would still reach this series.
-				if(ChartControl.DetectDebugMode() && this.series != null)
+				// Detach from the old collection before replacing it, otherwise its insert,
+				// remove and clear events would still reach this series.
+				if(this.series != null)
 
 				{
 
@@ -346,7 +346,7 @@ namespace EvneRen.Controls
 
 					this.series.ItemRemoved -= new StockDataPointCollection.CollectionChangeHandler(OnDataPointRemoved);
 
-
+					this.series.collectionCleared -= new StockDataPointCollection.CollectionClearHandler(OnCollectionCleared);
 
 				}
 
@@ -356,13 +356,15 @@ namespace EvneRen.Controls
 
 
 
-				if(ChartControl.DetectDebugMode() && this.series != null)
+				if(this.series != null)
 
 				{
 
 					this.series.ItemInserted += new StockDataPointCollection.CollectionChangeHandler(OnDataPointInserted);
 
 					this.series.ItemRemoved += new StockDataPointCollection.CollectionChangeHandler(OnDataPointRemoved);
+
+					this.series.collectionCleared += new StockDataPointCollection.CollectionClearHandler(OnCollectionCleared);
 
 				}
 
@@ -1579,7 +1581,10 @@ namespace EvneRen.Controls
 			{
 
 				// Only the point at the remembered index is unmarked.
-				series[selectedDataPointIndex].SetSelected(false);
+				if(selectedDataPointIndex < series.Count)
+				{
+					series[selectedDataPointIndex].SetSelected(false);
+				}
 
 				selectedDataPointIndex = -1;
 
@@ -1802,7 +1807,7 @@ namespace EvneRen.Controls
 
 
 
-			useValue = axis.AxisScale == AxisScale.Numeric;
+			useValue = axis == null || axis.AxisScale == AxisScale.Numeric;
 
 				
 
@@ -2813,6 +2818,9 @@ namespace EvneRen.Controls
 			// scales once per point. The scale is refreshed once after the loop.
 			this.series.ItemInserted -=new StockDataPointCollection.CollectionChangeHandler(OnDataPointInserted);
 
+			try
+			{
+
 
 
 			for(int i=0;i<data.Length;i++)
@@ -3067,7 +3075,11 @@ namespace EvneRen.Controls
 
 
 
-			this.series.ItemInserted +=new StockDataPointCollection.CollectionChangeHandler(OnDataPointInserted);
+			}
+			finally
+			{
+				this.series.ItemInserted +=new StockDataPointCollection.CollectionChangeHandler(OnDataPointInserted);
+			}
 
 
 
