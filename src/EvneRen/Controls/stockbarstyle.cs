@@ -244,23 +244,16 @@ namespace EvneRen.Controls
 			}
 			set
 			{
-				// The handler is moved only when DetectDebugMode returns true. Otherwise the new
-				// shadow's changes don't reach PropertyChanged, and the old shadow stays
-				// subscribed.
-				if (ChartControl.DetectDebugMode() )
-				{
-					if( this.stockBarShadow != null )
-						this.stockBarShadow.PropertyChanged -= new EventHandler(OnPropertyChanged);				
-				}
+				// The handler is moved from the old shadow to the new one, so the new shadow's
+				// changes reach PropertyChanged.
+				if( this.stockBarShadow != null )
+					this.stockBarShadow.PropertyChanged -= new EventHandler(OnPropertyChanged);				
 				
 				// This setter doesn't raise PropertyChanged itself.
 				this.stockBarShadow = value;
 				
-				if (ChartControl.DetectDebugMode() )
-				{
-					if( this.stockBarShadow != null )
-						this.stockBarShadow.PropertyChanged += new EventHandler(OnPropertyChanged);				
-				}
+				if( this.stockBarShadow != null )
+					this.stockBarShadow.PropertyChanged += new EventHandler(OnPropertyChanged);				
 			}
 		}
 
@@ -393,9 +386,9 @@ namespace EvneRen.Controls
 					else if (attrItemName.Value == "ChartType")
 						this.ChartType = (StockBarType)Enum.Parse(typeof(StockBarType), attrItemValue.Value.ToString());
 					else if (attrItemName.Value == "OpenLineLength")
-						this.OpenLineLength = Double.Parse(attrItemValue.Value.ToString(), NumberStyles.Float);
+						this.OpenLineLength = Double.Parse(attrItemValue.Value.ToString(), NumberStyles.Float, currentCulture);
 					else if (attrItemName.Value == "CloseLineLength")
-						this.CloseLineLength = Double.Parse(attrItemValue.Value.ToString(), NumberStyles.Float);
+						this.CloseLineLength = Double.Parse(attrItemValue.Value.ToString(), NumberStyles.Float, currentCulture);
                 }
             }
             catch (Exception ex)
@@ -619,11 +612,11 @@ namespace EvneRen.Controls
 
 			string propNameToSerialize = "OpenLineLength";
 			if( propsDictionary == null || propertyTagHi == null || essential || (serializeSelected == true && propertyTagHi.Contains(propNameToSerialize) || serializeSelected == false && !propertyTagHi.Contains(propNameToSerialize)))
-				tw.WriteAttributeString(propNameToSerialize, this.OpenLineLength.ToString());
+				tw.WriteAttributeString(propNameToSerialize, this.OpenLineLength.ToString(culture));
 
 			propNameToSerialize = "CloseLineLength";
 			if( propsDictionary == null || propertyTagHi == null || essential || (serializeSelected == true && propertyTagHi.Contains(propNameToSerialize) || serializeSelected == false && !propertyTagHi.Contains(propNameToSerialize)))
-				tw.WriteAttributeString(propNameToSerialize, this.CloseLineLength.ToString());
+				tw.WriteAttributeString(propNameToSerialize, this.CloseLineLength.ToString(culture));
 
 			//**Shadow
 			propNameToSerialize = "ShadowStyle";
