@@ -662,7 +662,7 @@ namespace EvneRen.Functions
         {
             k--;
             if (k < 0)
-                k ++;
+                return theArray[0];
             // Interpolates between the k-th and (k+1)-th smallest values, counting 1-based. For
             // example, k=2 and d=0.5 average theArray[1] and theArray[2].
             return (1 - d) * theArray[k] + d  * theArray[k + 1];
@@ -718,7 +718,7 @@ namespace EvneRen.Functions
             if (k < 0) return theArray[0];
             // This stops the k+1 index from going past the last element when the rank reaches the
             // end.
-            if (k >= theArray.Length - 1) k --;
+            if (k >= theArray.Length - 1) return theArray[theArray.Length - 1];
 
             return (1 - d) * theArray[k] + d  * theArray[k + 1];
         }
@@ -741,6 +741,7 @@ namespace EvneRen.Functions
         /// </summary>
         private static double PercentileComputationMethod6(double[] theArray, int k, double d)
         {
+            if (theArray.Length == 1) return theArray[0];
             k--;
             // Shifts k back to a 0-based index and interpolates between positions k and k+1 of the
             // original rank.
