@@ -241,6 +241,8 @@ internal sealed partial class LicenseForm : Form
 	/// </summary>
 	void OnThemeTimer(object state)
 	{
+		if (IsDisposed || Disposing)
+			return;
 		UpdateTheme();
 	}
 
@@ -271,6 +273,8 @@ internal sealed partial class LicenseForm : Form
 			m_titleFont.Dispose();
 		if (m_bannerTitleFont != null)
 			m_bannerTitleFont.Dispose();
+		if (_bannerTimer != null)
+			_bannerTimer.Dispose();
 		// The override below only clears m_visible, so the base handle teardown is invoked
 		// explicitly here.
 		base.DestroyHandle();
