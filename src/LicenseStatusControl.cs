@@ -144,7 +144,7 @@ internal class LicenseStatusControl : Control
                 IntPtr dc = e.Graphics.GetHdc();
                 // Asks the browser host to print its non-client area, client area and children,
                 // since it does not draw through this Graphics.
-                NativeMethods.SendMessage(this.trasPanel.Handle, (uint)WM_PRINT, IntPtr.Zero, (IntPtr)( PRF_NONCLIENT | PRF_CLIENT | PRF_CHILDREN ));
+                NativeMethods.SendMessage(this.trasPanel.Handle, (uint)WM_PRINT, dc, (IntPtr)( PRF_NONCLIENT | PRF_CLIENT | PRF_CHILDREN ));
                 e.Graphics.ReleaseHdc( dc );
             }
             requiresRedraw = false;
