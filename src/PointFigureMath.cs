@@ -185,7 +185,7 @@ internal class PointFigureMath
                 while (target > bound)
                 {
                     next = NextBoxLevel(bound);
-                    if (target <= next)
+                    if (target <= next || next <= bound)
                     {
                         boxSize = BoxSize(bound);
                         count += Convert.ToInt32(Truncate(Math.Abs((bound - target) / boxSize)));
@@ -217,7 +217,7 @@ internal class PointFigureMath
                 while (level > bound)
                 {
                     next = NextBoxLevel(bound);
-                    if (level <= next)
+                    if (level <= next || next <= bound)
                     {
                         boxSize = BoxSize(bound);
                         count += Convert.ToInt32(Truncate(Math.Abs((bound - level) / boxSize)));
