@@ -56,8 +56,8 @@ internal sealed class ValueConverter
         s_isNonInteractive = -1;
         s_isAspNetHosted = -1;
         s_isWinCE = -1;
-        // OptimizedDoubleBuffer exists only from runtime 2.0 on. The combined mask lets GetStyle
-        // and SetStyle cover whichever flag a control uses.
+        // OptimizedDoubleBuffer exists only from runtime 2.0 on. The combined mask lets SetStyle
+        // cover whichever flag a control uses.
         s_doubleBufferStyles = Environment.Version.Major >= 2
             ? ControlStyles.DoubleBuffer | ControlStyles.OptimizedDoubleBuffer
             : ControlStyles.DoubleBuffer;
@@ -166,7 +166,7 @@ internal sealed class ValueConverter
                 {
                     // On a CE platform, a nonzero result from this system metric decides the
                     // answer.
-                    if ((Environment.OSVersion.Platform & (PlatformID.WinCE)) != 0)
+                    if (Environment.OSVersion.Platform == PlatformID.WinCE)
                         s_isWinCE = NativeMethods.GetSystemMetrics(4096) != 0 ? 1 : 0;
                     else
                         s_isWinCE = 0;
@@ -585,7 +585,7 @@ internal sealed class ValueConverter
             byte[] b = null;
 
             // Length throws on streams that cannot seek. Those are read in 1024-byte chunks
-            // instead, and the loop stops at the first short read.
+            // instead, until the stream reports its end.
             try
             {
                 b = new byte[iis.Length];
@@ -601,7 +601,6 @@ internal sealed class ValueConverter
                     while (read > 0)
                     {
                         ms.Write(fin, 0, read);
-                        if (read < fin.Length) break;
                         read = iis.Read(fin, 0, fin.Length);
                     }
 
@@ -685,7 +684,8 @@ internal sealed class ValueConverter
         if (bufferedControls.Contains(ctrl))
             return;
 
-        if ((bool)s_MI_GetStyle.Invoke(ctrl, new object[]{s_doubleBufferStyles}))
+        if ((bool)s_MI_GetStyle.Invoke(ctrl, new object[]{ControlStyles.DoubleBuffer}) ||
+            (s_doubleBufferStyles != ControlStyles.DoubleBuffer && (bool)s_MI_GetStyle.Invoke(ctrl, new object[]{ControlStyles.OptimizedDoubleBuffer})))
         {
             bufferedControls.Add(ctrl);
             s_MI_SetStyle.Invoke(ctrl, new object[] { s_doubleBufferStyles, false });
@@ -814,7 +814,7 @@ internal sealed class ValueConverter
             }
             else if (path.StartsWith(StringDecoder.Decode("ᓛᓎᓐᒣᒣᒱᒴᒮᓂᓈᒵᒸᒬᒪᒵᓈᒶᒪᒬᒱᒲᒷᒮ")))
             {
-                path = StringDecoder.Decode("ᒶᒪᒬᒱᒲᒷᒮ") + path.Substring(24);
+                path = StringDecoder.Decode("ᒶᒪᒬᒱᒲᒷᒮ") + path.Substring(23);
             }
             else if (path.StartsWith(StringDecoder.Decode("ᓛᓎᓐᒣᒣᒱᒴᒵᒶ")))
             {
@@ -822,7 +822,7 @@ internal sealed class ValueConverter
             }
             else if (path.StartsWith(StringDecoder.Decode("ᓛᓎᓐᒣᒣᒱᒴᒮᓂᓈᒬᒵᒪᒼᒼᒮᒼᓈᒻᒸᒸᒽ")))
             {
-                path = path.Substring(9);
+                path = path.Substring(10);
             }
             else if (path.StartsWith(StringDecoder.Decode("ᓛᓎᓐᒣᒣᒱᒴᒬᒻ")))
             {
