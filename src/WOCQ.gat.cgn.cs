@@ -71,7 +71,7 @@ using System.Text;
 			{
 				assemblyName.CultureInfo = new CultureInfo( this.Culture);
 			}
-			if( this.PublicKeyToken != null)
+			if( this.PublicKeyToken != null && !string.Equals( this.PublicKeyToken, "null", StringComparison.OrdinalIgnoreCase))
 			{
 				// Expects at most 16 hex digits; each pair fills one byte, e.g. "0a1b" gives 0x0A,
 				// 0x1B followed by zeros.
