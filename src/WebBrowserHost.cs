@@ -194,6 +194,7 @@ internal sealed partial class WebBrowserHost : AxHost, IWebBrowserEvents
 		if (pendingUrl != null)
 		{
 			Navigate(pendingUrl);
+			pendingUrl = null;
 		}
 	}
 
@@ -297,8 +298,6 @@ internal sealed partial class WebBrowserHost : AxHost, IWebBrowserEvents
 			BindingFlags.InvokeMethod, null, doc, new object[] { html });
 		docType.InvokeMember("close", BindingFlags.Instance | BindingFlags.Public |
 			BindingFlags.InvokeMethod, null, doc, new Object[0]);
-
-		GoBack();
 
 		if (hasFocus)
 		{
