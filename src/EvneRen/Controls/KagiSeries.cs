@@ -281,7 +281,8 @@ namespace EvneRen.Controls
 			// m_dataPoints.
 			if(m_selectedDataPoint != -1)
 			{
-				m_dataPoints[m_selectedDataPoint].SetSelected(false);
+				if(m_selectedDataPoint < m_dataPoints.Count)
+					m_dataPoints[m_selectedDataPoint].SetSelected(false);
 				m_selectedDataPoint = -1;
 				if(!supressRedraw)
 					OnPropertyChanged();
