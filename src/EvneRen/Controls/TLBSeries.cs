@@ -379,7 +379,8 @@ namespace EvneRen.Controls
             // -1 means no block is selected. Any other value indexes points.
             if ( selectedPointIndex != -1 )
             {
-                this.points[selectedPointIndex].isSelected = false ;
+                if ( selectedPointIndex < this.points.Count )
+                    this.points[selectedPointIndex].isSelected = false ;
                 selectedPointIndex = -1 ;
                 if ( !supressRedraw )
                     OnPropertyChanged() ;
