@@ -127,6 +127,13 @@ namespace EvneRen.ChartControl.Tests
 				// Typing at an assigned position moves the typed digits right, across the literal.
 				Type(box, 0, '9');
 				Assert.Equal("91-23", box.Text);
+
+				// A paste replaces the selection only, and the digit after it stays.
+				TextBox inner = (TextBox)GetField(typeof(PromptMaskedEdit), box, "_textBox");
+				inner.SelectionStart = 1;
+				inner.SelectionLength = 3;
+				inner.GetType().GetMethod("TryPasteText", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(inner, new object[] { "5" });
+				Assert.Equal("95-3", box.Text);
 			}
 		}
 
@@ -316,6 +323,7 @@ namespace EvneRen.ChartControl.Tests
 			skin.EdgeScalingCenter = EdgeScaleMode.Tile;
 			skin.Shadow.Enabled = false;
 			skin.Shadow.OffsetX = 3;
+			skin.Image = new Bitmap(1, 1);
 			theme.SetButtonSkin(skin);
 
 			System.IO.StringWriter text = new System.IO.StringWriter();

@@ -83,6 +83,9 @@ namespace EvneRen.ChartControl.Tests
 			// Start 3, target 7: 8 boxes of 0.25 up to 5, then 4 of 0.5.
 			Assert.Equal(12, PointFigureMath.CountBoxesTo(3, 7));
 			Assert.Equal(7.0, PointFigureMath.ProjectPrice(3, 12, PfTrend.Up), 10);
+			// Past 99999 the top band's boxes of 2 are counted on: 49924 up to it, 50000 beyond.
+			Assert.Equal(99924, PointFigureMath.CountBoxesTo(150, 200000));
+			Assert.Equal(99924, PointFigureMath.CountBoxesTo(200000, 150));
 		}
 
 		private static double Top(BoxCollection boxes)

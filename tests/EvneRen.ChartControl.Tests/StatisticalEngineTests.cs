@@ -29,6 +29,11 @@ namespace EvneRen.ChartControl.Tests
 			Assert.Equal(3.0, StatisticalEngine.Percentile50(data), 10);
 			Assert.Equal(2.0, StatisticalEngine.InterQuartileRange(data, PercentileComputingMethod.LikeExcel), 10);
 			Assert.Throws<ArgumentException>(delegate { StatisticalEngine.Percentile(data, 0, PercentileComputingMethod.LikeExcel); });
+
+			// A rank past the last value gives the largest, and one value is each of its percentiles.
+			Assert.Equal(5.0, StatisticalEngine.Percentile(data, 90, PercentileComputingMethod.WeightedAveragePlusOne), 10);
+			Assert.Equal(4.0, StatisticalEngine.Percentile(new double[] { 4 }, 50, PercentileComputingMethod.WeightedAverage), 10);
+			Assert.Equal(4.0, StatisticalEngine.Percentile(new double[] { 4 }, 50, PercentileComputingMethod.LikeExcel), 10);
 		}
 
 		[Fact]
