@@ -253,7 +253,7 @@ internal sealed partial class WebBrowserHost : AxHost, IWebBrowserEvents
 
 		if (urlString == GetUrl())
 		{
-			GoBack();
+			Reload();
 		}
 		else
 		{
@@ -285,7 +285,7 @@ internal sealed partial class WebBrowserHost : AxHost, IWebBrowserEvents
 		}
 
 		Navigate("about:blank");
-		GoBack();
+		Reload();
 
 		// get the DOM
 		object doc = ocxType.InvokeMember("Document",
@@ -308,7 +308,7 @@ internal sealed partial class WebBrowserHost : AxHost, IWebBrowserEvents
 	/// <summary>
 	/// Reloads the current page.
 	/// </summary>
-	public void GoBack()
+	public void Reload()
 	{
 		try
 		{
@@ -321,7 +321,7 @@ internal sealed partial class WebBrowserHost : AxHost, IWebBrowserEvents
 	/// <summary>
 	/// Navigates to the previous item in the history.
 	/// </summary>
-	public void GoForward()
+	public void GoBack()
 	{
 		try
 		{
@@ -336,7 +336,7 @@ internal sealed partial class WebBrowserHost : AxHost, IWebBrowserEvents
 	/// <summary>
 	/// Navigates to the next item in the history.
 	/// </summary>
-	public void GoHome()
+	public void GoForward()
 	{
 		try
 		{
