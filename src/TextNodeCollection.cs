@@ -14,12 +14,12 @@ internal sealed class TextNodeCollection : DeployLX.Licensing.v3.WithEventsColle
 	{
 		get
 		{
-			return this.s()[index] as TextNode;
+			return this.InnerList[index] as TextNode;
 		}
 
 		set
 		{
-			this.s()[index] = value;
+			this.InnerList[index] = value;
 		}
 	}
 
@@ -28,7 +28,7 @@ internal sealed class TextNodeCollection : DeployLX.Licensing.v3.WithEventsColle
 	/// </summary>
 	public int Add2(TextNode item)
 	{
-		return this.s().Add(item);
+		return this.InnerList.Add(item);
 	}
 
 	public void AddRange(TextNode[] items)
@@ -51,26 +51,26 @@ internal sealed class TextNodeCollection : DeployLX.Licensing.v3.WithEventsColle
 
 	public void Insert2(int index, TextNode item)
 	{
-		this.s().Insert(index, item);
+		this.InnerList.Insert(index, item);
 	}
 
 	public void Remove2(TextNode item)
 	{
-		this.s().Remove(item);
+		this.InnerList.Remove(item);
 	}
 
 	public void CopyTo2(TextNode[] array, int index)
 	{
-		this.s().CopyTo(array, index);
+		this.InnerList.CopyTo(array, index);
 	}
 
 	public int IndexOf2(TextNode item)
 	{
-		return this.s().IndexOf(item);
+		return this.InnerList.IndexOf(item);
 	}
 
 	public bool Contains2(TextNode item)
 	{
-		return this.s().Contains(item);
+		return this.InnerList.Contains(item);
 	}
 }

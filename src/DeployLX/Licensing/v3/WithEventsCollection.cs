@@ -98,14 +98,6 @@ namespace DeployLX.Licensing.v3
 		}
 
 		/// <summary>
-		/// The list itself, under the name TextNodeCollection uses.
-		/// </summary>
-		internal IList s()
-		{
-			return _list;
-		}
-
-		/// <summary>
 		/// Adds a CollectionChanged handler, under the name TextNode uses.
 		/// </summary>
 		internal void k(ChangeHandler handler)
