@@ -25,7 +25,7 @@ internal sealed class RecordPanel : ScrollableControl
 		SetStyle(ControlStyles.OptimizedDoubleBuffer | ControlStyles.AllPaintingInWmPaint | ControlStyles.UserPaint | ControlStyles.ResizeRedraw, true);
 		AutoScroll = true;
 		_content = new TextNodeCollection();
-		_content.k(new ChangeHandler(OnContentChanged));
+		_content.CollectionChanged += new ChangeHandler(OnContentChanged);
 	}
 
 	/// <summary>

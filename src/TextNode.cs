@@ -10,7 +10,7 @@ internal sealed class TextNode
 		this.Bounds = System.Drawing.Rectangle.Empty;
 
 		this.myRows = new TextNodeCollection();
-		this.myRows.k(new ChangeHandler(this.__rows_CollectionChanged));
+		this.myRows.CollectionChanged += new ChangeHandler(this.__rows_CollectionChanged);
 	}
 
 	public TextNode(string text)

@@ -97,14 +97,6 @@ namespace DeployLX.Licensing.v3
 			if(handler != null) handler(this, e);
 		}
 
-		/// <summary>
-		/// Adds a CollectionChanged handler, under the name TextNode uses.
-		/// </summary>
-		internal void k(ChangeHandler handler)
-		{
-			this.CollectionChanged += handler;
-		}
-
 #region ICollection
 		/// <summary>
 		/// Enumerates the items.
