@@ -437,7 +437,7 @@ internal class LicenseValidationDialog : SidebarLicensePanel
 			// Only top-level records start expanded, and Low severity ones stay collapsed even
 			// there; the recursion below passes false for every nested level.
 			content.Enabled = expanded && ( record.Severity != DeployLX.Licensing.v3.ErrorSeverity.Low );
-			provider.Add2(content);	
+			provider.Add(content);	
 	
 			switch (record.Severity)
 			{

@@ -26,7 +26,7 @@ internal sealed class TextNodeCollection : DeployLX.Licensing.v3.WithEventsColle
 	/// <summary>
 	/// Returns the index reported by the underlying list's Add.
 	/// </summary>
-	public int Add2(TextNode item)
+	public int Add(TextNode item)
 	{
 		return this.InnerList.Add(item);
 	}
@@ -37,7 +37,7 @@ internal sealed class TextNodeCollection : DeployLX.Licensing.v3.WithEventsColle
 		if (items == null)
 			return;
 		foreach (TextNode item in items)
-			this.Add2(item);
+			this.Add(item);
 	}
 
 	public void AddRange(TextNodeCollection items)
@@ -46,30 +46,30 @@ internal sealed class TextNodeCollection : DeployLX.Licensing.v3.WithEventsColle
 		if (items == null)
 			return;
 		foreach (TextNode item in (System.Collections.IEnumerable) items)
-			this.Add2(item);
+			this.Add(item);
 	}
 
-	public void Insert2(int index, TextNode item)
+	public void Insert(int index, TextNode item)
 	{
 		this.InnerList.Insert(index, item);
 	}
 
-	public void Remove2(TextNode item)
+	public void Remove(TextNode item)
 	{
 		this.InnerList.Remove(item);
 	}
 
-	public void CopyTo2(TextNode[] array, int index)
+	public void CopyTo(TextNode[] array, int index)
 	{
 		this.InnerList.CopyTo(array, index);
 	}
 
-	public int IndexOf2(TextNode item)
+	public int IndexOf(TextNode item)
 	{
 		return this.InnerList.IndexOf(item);
 	}
 
-	public bool Contains2(TextNode item)
+	public bool Contains(TextNode item)
 	{
 		return this.InnerList.Contains(item);
 	}
