@@ -265,14 +265,6 @@ internal static class BrowserLauncher
 	}
 
 	/// <summary>
-	/// Puts text on the clipboard (SetClipboardData, under the name the validation dialog uses).
-	/// </summary>
-	public static void SetData(string format, string text)
-	{
-		SetClipboardData(format, text);
-	}
-
-	/// <summary>
 	/// The clipboard's data in the given format, or null.
 	/// </summary>
 	public static object GetClipboardData(string format)

@@ -520,7 +520,7 @@ internal class LicenseValidationDialog : SidebarLicensePanel
 
 		try
 		{
-			BrowserLauncher.SetData(DataFormats.Text, details);
+			BrowserLauncher.SetClipboardData(DataFormats.Text, details);
 			this.ShowMessage("Validation Record Copied", "License error record has been added to the clipboard.", MessageBoxButtons.OK, MessageBoxIcon.Information);
 		}
 		catch (Exception error)
