@@ -199,7 +199,7 @@ partial class ExtendOnlinePanel : LicensePanelBase
     }
     void ShowFailed()
     {
-        this.cancelButton.Text = LocalizedText.a(StringDecoder.a("ᒾᒲᓈᒬᓊᓗᓌᓎᓕ"));
+        this.cancelButton.Text = LocalizedText.Format(StringDecoder.a("ᒾᒲᓈᒬᓊᓗᓌᓎᓕ"));
         
         TriBool triBool = TriBool.m(1);
         
@@ -274,7 +274,7 @@ partial class ExtendOnlinePanel : LicensePanelBase
     }
     private void OnRetryClick(object sender, EventArgs e)
     {
-        this.cancelButton.Text = LocalizedText.a(StringDecoder.a("ᒾᒲᓈᒼᓝᓘᓙ"));
+        this.cancelButton.Text = LocalizedText.Format(StringDecoder.a("ᒾᒲᓈᒼᓝᓘᓙ"));
         
         TriBool triBool = TriBool.m(0);
         
@@ -295,7 +295,7 @@ partial class ExtendOnlinePanel : LicensePanelBase
             this.GetSkinHost().Context.GetLastRecord()
         });
         
-        this.NavigateToPanel(new LicenseValidationDialog(null, null, LocalizedText.a(StringDecoder.a("ᒾᒲᓈᒮᓛᓛᓘᓛᓜᒬᓘᓗᓗᓎᓌᓝᓒᓗᓐᒽᓘᒼᓎᓛᓟᓎᓛ")), records, true), null);
+        this.NavigateToPanel(new LicenseValidationDialog(null, null, LocalizedText.Format(StringDecoder.a("ᒾᒲᓈᒮᓛᓛᓘᓛᓜᒬᓘᓗᓗᓎᓌᓝᓒᓗᓐᒽᓘᒼᓎᓛᓟᓎᓛ")), records, true), null);
     }
     protected internal override void PanelShown(bool safeToChange)
     {

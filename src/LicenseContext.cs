@@ -916,7 +916,7 @@ internal sealed partial class LicenseContext : System.ComponentModel.LicenseCont
 	{
 		try
 		{
-			string str = ValueConverter.BuildSupportReport(LocalizedText.a("6W8ŠZ2\u031516ő\u0376źyŹk2ÉŹ\u034E,6\u0354Ă\u0378\u036E,3\u0356đu%\u0378Ôű\u0378â#", new object[0]), this.records, this);
+			string str = ValueConverter.BuildSupportReport(LocalizedText.Format("6W8ŠZ2\u031516ő\u0376źyŹk2ÉŹ\u034E,6\u0354Ă\u0378\u036E,3\u0356đu%\u0378Ôű\u0378â#", new object[0]), this.records, this);
 			LicenseValuesDictionary valuesDictionary = new LicenseValuesDictionary();
 			valuesDictionary["Hash"] = (object)str;
 			valuesDictionary["Mode"] = (object)"0///0/";

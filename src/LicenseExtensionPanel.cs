@@ -262,34 +262,34 @@ partial class LicenseExtensionPanel : SidebarLicensePanel
         
         if (isSubscription)
         {
-            this.titleLabel.Text = LocalizedText.a(StringDecoder.a("ᒾᒲᓈᒼᓞᓋᓜᓌᓛᓒᓙᓝᓒᓘᓗᒽᓒᓝᓕᓎ"));
-            expiredLabel.Text = LocalizedText.a(StringDecoder.a("ᒾᒲᓈᒼᓞᓋᓜᓌᓛᓒᓙᓝᓒᓘᓗᒮᓡᓙᓒᓛᓎᓍ"), (object)this.SkinHost.Context.License.ProductName);
+            this.titleLabel.Text = LocalizedText.Format(StringDecoder.a("ᒾᒲᓈᒼᓞᓋᓜᓌᓛᓒᓙᓝᓒᓘᓗᒽᓒᓝᓕᓎ"));
+            expiredLabel.Text = LocalizedText.Format(StringDecoder.a("ᒾᒲᓈᒼᓞᓋᓜᓌᓛᓒᓙᓝᓒᓘᓗᒮᓡᓙᓒᓛᓎᓍ"), (object)this.SkinHost.Context.License.ProductName);
             if (online && codeInputAllowed)
-                this.instructionsLabel.Text = LocalizedText.a(StringDecoder.a("ᒾᒲᓈᒼᓞᓋᓜᓌᓛᓒᓙᓝᓒᓘᓗᒹᓛᓘᓖᓙᓝ"));
+                this.instructionsLabel.Text = LocalizedText.Format(StringDecoder.a("ᒾᒲᓈᒼᓞᓋᓜᓌᓛᓒᓙᓝᓒᓘᓗᒹᓛᓘᓖᓙᓝ"));
             else if (online)
-                this.instructionsLabel.Text = LocalizedText.a(StringDecoder.a("ᒾᒲᓈᒼᓞᓋᓜᓌᓛᓒᓙᓝᓒᓘᓗᒹᓛᓘᓖᓙᓝᒸᓗᓕᓒᓗᓎᒸᓗᓕᓢ"));
+                this.instructionsLabel.Text = LocalizedText.Format(StringDecoder.a("ᒾᒲᓈᒼᓞᓋᓜᓌᓛᓒᓙᓝᓒᓘᓗᒹᓛᓘᓖᓙᓝᒸᓗᓕᓒᓗᓎᒸᓗᓕᓢ"));
             else
-                this.instructionsLabel.Text = LocalizedText.a(StringDecoder.a("ᒾᒲᓈᒼᓞᓋᓜᓌᓛᓒᓙᓝᓒᓘᓗᒹᓛᓘᓖᓙᓝᒬᓘᓍᓎᒸᓗᓕᓢ"));
+                this.instructionsLabel.Text = LocalizedText.Format(StringDecoder.a("ᒾᒲᓈᒼᓞᓋᓜᓌᓛᓒᓙᓝᓒᓘᓗᒹᓛᓘᓖᓙᓝᒬᓘᓍᓎᒸᓗᓕᓢ"));
         }
         else
         {
-            this.titleLabel.Text = LocalizedText.a(StringDecoder.a("ᒾᒲᓈᒮᓡᓝᓎᓗᓍᒽᓒᓝᓕᓎ"));
-            expiredLabel.Text = LocalizedText.a(StringDecoder.a("ᒾᒲᓈᒮᓡᓝᓎᓗᓜᓒᓘᓗᒮᓡᓙᓒᓛᓎᓍ"), (object)this.SkinHost.Context.License.ProductName);
+            this.titleLabel.Text = LocalizedText.Format(StringDecoder.a("ᒾᒲᓈᒮᓡᓝᓎᓗᓍᒽᓒᓝᓕᓎ"));
+            expiredLabel.Text = LocalizedText.Format(StringDecoder.a("ᒾᒲᓈᒮᓡᓝᓎᓗᓜᓒᓘᓗᒮᓡᓙᓒᓛᓎᓍ"), (object)this.SkinHost.Context.License.ProductName);
             if (online && codeInputAllowed)
-                this.instructionsLabel.Text = LocalizedText.a(StringDecoder.a("ᒾᒲᓈᒮᓡᓝᓎᓗᓜᓒᓘᓗᒹᓛᓘᓖᓙᓝ"));
+                this.instructionsLabel.Text = LocalizedText.Format(StringDecoder.a("ᒾᒲᓈᒮᓡᓝᓎᓗᓜᓒᓘᓗᒹᓛᓘᓖᓙᓝ"));
             else if (online)
-                this.instructionsLabel.Text = LocalizedText.a(StringDecoder.a("ᒾᒲᓈᒮᓡᓝᓎᓗᓜᓒᓘᓗᒹᓛᓘᓖᓙᓝᒸᓗᓕᓒᓗᓎᒸᓗᓕᓢ"));
+                this.instructionsLabel.Text = LocalizedText.Format(StringDecoder.a("ᒾᒲᓈᒮᓡᓝᓎᓗᓜᓒᓘᓗᒹᓛᓘᓖᓙᓝᒸᓗᓕᓒᓗᓎᒸᓗᓕᓢ"));
             else
-                this.instructionsLabel.Text = LocalizedText.a(StringDecoder.a("ᒾᒲᓈᒮᓡᓝᓎᓗᓜᓒᓘᓗᒹᓛᓘᓖᓙᓝᒬᓘᓍᓎᒸᓗᓕᓢ"));
+                this.instructionsLabel.Text = LocalizedText.Format(StringDecoder.a("ᒾᒲᓈᒮᓡᓝᓎᓗᓜᓒᓘᓗᒹᓛᓘᓖᓙᓝᒬᓘᓍᓎᒸᓗᓕᓢ"));
         }
         
 	    // The serial number is read from the first limit, so limits must not be empty.
-	    serialNumberLabel.Text = this.limits[0].License.V() == null ? LocalizedText.a(StringDecoder.a("ᒶᓈᒷᒪ")) : this.limits[0].License.V();
+	    serialNumberLabel.Text = this.limits[0].License.V() == null ? LocalizedText.Format(StringDecoder.a("ᒶᓈᒷᒪ")) : this.limits[0].License.V();
 
         if (purchaseUrl != null)
         {
             this.purchaseButton.Tag = purchaseUrl;
-            this.purchaseButton.Text = isSubscription ? LocalizedText.a(StringDecoder.a("ᒾᒲᓈᒼᓞᓋᓜᓌᓛᓒᓙᓝᓒᓘᓗᒹᓞᓛᓌᓑᓊᓜᓎ")) : LocalizedText.a(StringDecoder.a("ᒾᒲᓈᒫᓞᓢᒷᓘᓠ"));
+            this.purchaseButton.Text = isSubscription ? LocalizedText.Format(StringDecoder.a("ᒾᒲᓈᒼᓞᓋᓜᓌᓛᓒᓙᓝᓒᓘᓗᒹᓞᓛᓌᓑᓊᓜᓎ")) : LocalizedText.Format(StringDecoder.a("ᒾᒲᓈᒫᓞᓢᒷᓘᓠ"));
         }
         else
             this.purchaseButton.Visible = false;
@@ -335,14 +335,14 @@ partial class LicenseExtensionPanel : SidebarLicensePanel
             predescription.Anchor = System.Windows.Forms.AnchorStyles.Right | System.Windows.Forms.AnchorStyles.Top;
             
             ShadowLabel expires = new ShadowLabel();
-            expires.Text = LocalizedText.a(StringDecoder.a("ᒾᒲᓈᒵᓒᓖᓒᓝᒬᓘᓍᓎ"));
+            expires.Text = LocalizedText.Format(StringDecoder.a("ᒾᒲᓈᒵᓒᓖᓒᓝᒬᓘᓍᓎ"));
             expires.AutoSize = true;
             codesPanel.Controls.Add(expires);
             expires.Location = new Point(predescription.Left - expires.Width - 8, y + 3);
             predescription.Anchor = System.Windows.Forms.AnchorStyles.Right | System.Windows.Forms.AnchorStyles.Top;
 
             ShadowLabel predescriptionSpacer = new ShadowLabel();
-            predescriptionSpacer.Text = String.Format(StringDecoder.a("ᓤᒙᓦᒉᓤᒚᓦᒉᒑᓤᒛᓦᒒ"), isSubscription ? LocalizedText.a(StringDecoder.a("ᒾᒲᓈᒻᓎᓗᓎᓠᒵᓊᓋᓎᓕ")) : LocalizedText.a(StringDecoder.a("ᒾᒲᓈᒮᓡᓝᓎᓗᓍᒵᓊᓋᓎᓕ")), ((Limit)limit).Name, limit.GetUseDescription(this.SkinHost.Context));
+            predescriptionSpacer.Text = String.Format(StringDecoder.a("ᓤᒙᓦᒉᓤᒚᓦᒉᒑᓤᒛᓦᒒ"), isSubscription ? LocalizedText.Format(StringDecoder.a("ᒾᒲᓈᒻᓎᓗᓎᓠᒵᓊᓋᓎᓕ")) : LocalizedText.Format(StringDecoder.a("ᒾᒲᓈᒮᓡᓝᓎᓗᓍᒵᓊᓋᓎᓕ")), ((Limit)limit).Name, limit.GetUseDescription(this.SkinHost.Context));
             predescriptionSpacer.Location = new Point(0, y + 3);
             predescriptionSpacer.AutoSize = true;
             codesPanel.Controls.Add(predescriptionSpacer);

@@ -16,7 +16,7 @@ internal static class LocalizedText
 	/// <summary>
 	/// The text for key, formatted with args.
 	/// </summary>
-	public static string Format(string key, object[] args)
+	public static string Format(string key, params object[] args)
 	{
 		string text = GetString(key);
 		if(text == null || args == null || args.Length == 0) return text;
@@ -28,14 +28,6 @@ internal static class LocalizedText
 		{
 			return text;
 		}
-	}
-
-	/// <summary>
-	/// The text for key, formatted with args (the name the limits use).
-	/// </summary>
-	public static string a(string key, params object[] args)
-	{
-		return Format(key, args);
 	}
 
 	/// <summary>

@@ -238,7 +238,7 @@ internal sealed class ProxyConfigSectionHandler : IConfigurationSectionHandler
                     parentSettings.TimeoutMilliseconds = XmlConvert.ToInt32( att.Value.Trim() );
                     continue;
                 } catch( FormatException fe ) {
-                    throw new ConfigurationErrorsException( LocalizedText.a( StringDecoder.a( "ᒮᓈᒲᓗᓟᓊᓕᓒᓍᒬᓘᓗᓏᓒᓐᓞᓛᓊᓝᓒᓘᓗᒿᓊᓕᓞᓎ" ), new object[] { att.Value, StringDecoder.a( "ᓜᓎᓛᓟᓎᓛᒬᓘᓗᓗᓎᓌᓝᒽᓒᓖᓎᓘᓞᓝ" ), StringDecoder.a( "ᒽᓛᓞᓎᒕᒉᒯᓊᓕᓜᓎ" ) } ), fe, section );
+                    throw new ConfigurationErrorsException( LocalizedText.Format( StringDecoder.a( "ᒮᓈᒲᓗᓟᓊᓕᓒᓍᒬᓘᓗᓏᓒᓐᓞᓛᓊᓝᓒᓘᓗᒿᓊᓕᓞᓎ" ), new object[] { att.Value, StringDecoder.a( "ᓜᓎᓛᓟᓎᓛᒬᓘᓗᓗᓎᓌᓝᒽᓒᓖᓎᓘᓞᓝ" ), StringDecoder.a( "ᒽᓛᓞᓎᒕᒉᒯᓊᓕᓜᓎ" ) } ), fe, section );
                 }
             }
 
@@ -247,11 +247,11 @@ internal sealed class ProxyConfigSectionHandler : IConfigurationSectionHandler
                     parentSettings.Enabled = XmlConvert.ToBoolean( att.Value.Trim() );
                     continue;
                 } catch( FormatException fe ) {
-                    throw new ConfigurationErrorsException( LocalizedText.a( StringDecoder.a( "ᒮᓈᒲᓗᓟᓊᓕᓒᓍᒬᓘᓗᓏᓒᓐᓞᓛᓊᓝᓒᓘᓗᒿᓊᓕᓞᓎ" ), new object[] { att.Value, StringDecoder.a( "ᓍᓒᓜᓊᓋᓕᓎᒽᓛᓒᓊᓕᓜ" ), StringDecoder.a( "ᒽᓛᓞᓎᒕᒉᒯᓊᓕᓜᓎ" ) } ), fe, section );
+                    throw new ConfigurationErrorsException( LocalizedText.Format( StringDecoder.a( "ᒮᓈᒲᓗᓟᓊᓕᓒᓍᒬᓘᓗᓏᓒᓐᓞᓛᓊᓝᓒᓘᓗᒿᓊᓕᓞᓎ" ), new object[] { att.Value, StringDecoder.a( "ᓍᓒᓜᓊᓋᓕᓎᒽᓛᓒᓊᓕᓜ" ), StringDecoder.a( "ᒽᓛᓞᓎᒕᒉᒯᓊᓕᓜᓎ" ) } ), fe, section );
                 }
             }
 
-            throw new ConfigurationErrorsException( LocalizedText.a( StringDecoder.a( "ᒮᓈᒾᓗᓔᓗᓘᓠᓗᒬᓘᓗᓏᓒᓐᓞᓛᓊᓝᓒᓘᓗᒪᓝᓝᓛᓒᓋᓞᓝᓎ" ), new object[] { att.LocalName, StringDecoder.a( "ᓕᓒᓌᓎᓗᓜᓒᓗᓐ" ) } ), section );
+            throw new ConfigurationErrorsException( LocalizedText.Format( StringDecoder.a( "ᒮᓈᒾᓗᓔᓗᓘᓠᓗᒬᓘᓗᓏᓒᓐᓞᓛᓊᓝᓒᓘᓗᒪᓝᓝᓛᓒᓋᓞᓝᓎ" ), new object[] { att.LocalName, StringDecoder.a( "ᓕᓒᓌᓎᓗᓜᓒᓗᓐ" ) } ), section );
         }
 
         // Non-element children such as comments and whitespace are ignored; any unknown element
@@ -291,7 +291,7 @@ internal sealed class ProxyConfigSectionHandler : IConfigurationSectionHandler
                             continue;
                         }
 
-                        throw new ConfigurationErrorsException( LocalizedText.a( StringDecoder.a( "ᒮᓈᒾᓗᓔᓗᓘᓠᓗᒬᓘᓗᓏᓒᓐᓞᓛᓊᓝᓒᓘᓗᒪᓝᓝᓛᓒᓋᓞᓝᓎ" ), new object[] { att.LocalName, StringDecoder.a( "ᓙᓛᓘᓡᓢ" ) } ), section );
+                        throw new ConfigurationErrorsException( LocalizedText.Format( StringDecoder.a( "ᒮᓈᒾᓗᓔᓗᓘᓠᓗᒬᓘᓗᓏᓒᓐᓞᓛᓊᓝᓒᓘᓗᒪᓝᓝᓛᓒᓋᓞᓝᓎ" ), new object[] { att.LocalName, StringDecoder.a( "ᓙᓛᓘᓡᓢ" ) } ), section );
                     }
 
                     // The proxy address is parsed from the mode string only when none is given
@@ -317,7 +317,7 @@ internal sealed class ProxyConfigSectionHandler : IConfigurationSectionHandler
                             // The two attributes exclude each other, and the check fires in
                             // whichever order they appear.
                             if( keyName != null )
-                                throw new ConfigurationErrorsException( LocalizedText.a( StringDecoder.a( "ᒮᓈᒬᓘᓗᓏᓒᓐᓞᓛᓊᓝᓒᓘᓗᒬᓊᓗᓗᓘᓝᒾᓜᓎᒪᓗᓍ" ), new object[] { att.LocalName, StringDecoder.a( "ᓛᓎᓐᓒᓜᓝᓛᓢ" ), StringDecoder.a( "ᓜᓎᓛᓒᓊᓕᒷᓞᓖᓋᓎᓛ" ) } ), section );
+                                throw new ConfigurationErrorsException( LocalizedText.Format( StringDecoder.a( "ᒮᓈᒬᓘᓗᓏᓒᓐᓞᓛᓊᓝᓒᓘᓗᒬᓊᓗᓗᓘᓝᒾᓜᓎᒪᓗᓍ" ), new object[] { att.LocalName, StringDecoder.a( "ᓛᓎᓐᓒᓜᓝᓛᓢ" ), StringDecoder.a( "ᓜᓎᓛᓒᓊᓕᒷᓞᓖᓋᓎᓛ" ) } ), section );
 
                             value = att.Value;
                             continue;
@@ -325,22 +325,22 @@ internal sealed class ProxyConfigSectionHandler : IConfigurationSectionHandler
 
                         if( att.LocalName == StringDecoder.a( "ᓛᓎᓐᓒᓜᓝᓛᓢ" ) ) {
                             if( value != null )
-                                throw new ConfigurationErrorsException( LocalizedText.a( StringDecoder.a( "ᒮᓈᒬᓘᓗᓏᓒᓐᓞᓛᓊᓝᓒᓘᓗᒬᓊᓗᓗᓘᓝᒾᓜᓎᒪᓗᓍ" ), new object[] { att.LocalName, StringDecoder.a( "ᓟᓊᓕᓞᓎ" ), StringDecoder.a( "ᓜᓎᓛᓒᓊᓕᒷᓞᓖᓋᓎᓛ" ) } ), section );
+                                throw new ConfigurationErrorsException( LocalizedText.Format( StringDecoder.a( "ᒮᓈᒬᓘᓗᓏᓒᓐᓞᓛᓊᓝᓒᓘᓗᒬᓊᓗᓗᓘᓝᒾᓜᓎᒪᓗᓍ" ), new object[] { att.LocalName, StringDecoder.a( "ᓟᓊᓕᓞᓎ" ), StringDecoder.a( "ᓜᓎᓛᓒᓊᓕᒷᓞᓖᓋᓎᓛ" ) } ), section );
 
                             keyName = att.Value;
                             continue;
                         }
 
-                        throw new ConfigurationErrorsException( LocalizedText.a( StringDecoder.a( "ᒮᓈᒾᓗᓔᓗᓘᓠᓗᒬᓘᓗᓏᓒᓐᓞᓛᓊᓝᓒᓘᓗᒪᓝᓝᓛᓒᓋᓞᓝᓎ" ), new object[] { att.LocalName, StringDecoder.a( "ᒼᓎᓛᓒᓊᓕᒷᓞᓖᓋᓎᓛ" ) } ), section );
+                        throw new ConfigurationErrorsException( LocalizedText.Format( StringDecoder.a( "ᒮᓈᒾᓗᓔᓗᓘᓠᓗᒬᓘᓗᓏᓒᓐᓞᓛᓊᓝᓒᓘᓗᒪᓝᓝᓛᓒᓋᓞᓝᓎ" ), new object[] { att.LocalName, StringDecoder.a( "ᒼᓎᓛᓒᓊᓕᒷᓞᓖᓋᓎᓛ" ) } ), section );
                     }
 
                     // At least one of the two attributes is required, and the literal-name form
                     // also needs a value or a registry key.
                     if( name == null && keyName == null )
-                        throw new ConfigurationErrorsException( LocalizedText.a( StringDecoder.a( "ᒮᓈᒶᓒᓜᓜᓒᓗᓐᒬᓘᓗᓏᓒᓐᓞᓛᓊᓝᓒᓘᓗᒪᓝᓝᓛᓒᓋᓞᓝᓎ" ), new object[] { StringDecoder.a( "ᓊᓙᓙᓕᓒᓌᓊᓝᓒᓘᓗ" ), StringDecoder.a( "ᓜᓎᓛᓒᓊᓕᒷᓞᓖᓋᓎᓛ" ) } ), section_node );
+                        throw new ConfigurationErrorsException( LocalizedText.Format( StringDecoder.a( "ᒮᓈᒶᓒᓜᓜᓒᓗᓐᒬᓘᓗᓏᓒᓐᓞᓛᓊᓝᓒᓘᓗᒪᓝᓝᓛᓒᓋᓞᓝᓎ" ), new object[] { StringDecoder.a( "ᓊᓙᓙᓕᓒᓌᓊᓝᓒᓘᓗ" ), StringDecoder.a( "ᓜᓎᓛᓒᓊᓕᒷᓞᓖᓋᓎᓛ" ) } ), section_node );
 
                     if( name != null && value == null && keyName == null )
-                        throw new ConfigurationErrorsException( LocalizedText.a( StringDecoder.a( "ᒮᓈᒶᓒᓜᓜᓒᓗᓐᒬᓘᓗᓏᓒᓐᓞᓛᓊᓝᓒᓘᓗᒪᓝᓝᓛᓒᓋᓞᓝᓎ" ), new object[] { StringDecoder.a( "ᓟᓊᓕᓞᓎ" ), StringDecoder.a( "ᓜᓎᓛᓒᓊᓕᒷᓞᓖᓋᓎᓛ" ) } ), section_node );
+                        throw new ConfigurationErrorsException( LocalizedText.Format( StringDecoder.a( "ᒮᓈᒶᓒᓜᓜᓒᓗᓐᒬᓘᓗᓏᓒᓐᓞᓛᓊᓝᓒᓘᓗᒪᓝᓝᓛᓒᓋᓞᓝᓎ" ), new object[] { StringDecoder.a( "ᓟᓊᓕᓞᓎ" ), StringDecoder.a( "ᓜᓎᓛᓒᓊᓕᒷᓞᓖᓋᓎᓛ" ) } ), section_node );
 
                     try {
                         if( keyName != null ) {
@@ -390,12 +390,12 @@ internal sealed class ProxyConfigSectionHandler : IConfigurationSectionHandler
                     } catch( ConfigurationException ) {
                         throw;
                     } catch( Exception ex ) {
-                        throw new ConfigurationErrorsException( LocalizedText.a( StringDecoder.a( "ᒮᓈᒬᓘᓗᓏᓒᓐᓞᓛᓊᓝᓒᓘᓗᒾᓗᓎᓡᓙᓎᓌᓝᓎᓍ" ), new object[0] ), ex, section );
+                        throw new ConfigurationErrorsException( LocalizedText.Format( StringDecoder.a( "ᒮᓈᒬᓘᓗᓏᓒᓐᓞᓛᓊᓝᓒᓘᓗᒾᓗᓎᓡᓙᓎᓌᓝᓎᓍ" ), new object[0] ), ex, section );
                     }
                     continue;
                 }
 
-                throw new ConfigurationErrorsException( LocalizedText.a( StringDecoder.a( "ᒮᓈᒲᓗᓟᓊᓕᓒᓍᒬᓘᓗᓏᓒᓐᓞᓛᓊᓝᓒᓘᓗᒽᓊᓐ" ), new object[] { section_node.Name } ), section_node );
+                throw new ConfigurationErrorsException( LocalizedText.Format( StringDecoder.a( "ᒮᓈᒲᓗᓟᓊᓕᓒᓍᒬᓘᓗᓏᓒᓐᓞᓛᓊᓝᓒᓘᓗᒽᓊᓐ" ), new object[] { section_node.Name } ), section_node );
             }
         }
 

@@ -39,7 +39,7 @@ namespace DeployLX.Licensing.v3
             }
         }
 
-        public override string Description { get { return LocalizedText.a(StringDecoder.a("ᒶᓈᒱᓝᓖᓕᒫᓛᓊᓗᓍᓎᓍᒵᓒᓖᓒᓝᒭᓎᓜᓌᓛᓒᓙᓝᓒᓘᓗ"), new object[0]); } }
+        public override string Description { get { return LocalizedText.Format(StringDecoder.a("ᒶᓈᒱᓝᓖᓕᒫᓛᓊᓗᓍᓎᓍᒵᓒᓖᓒᓝᒭᓎᓜᓌᓛᓒᓙᓝᓒᓘᓗ"), new object[0]); } }
         public override string Name { get { return StringDecoder.a("ᒱᒽᒶᒵᒉᒫᓛᓊᓗᓍᓎᓍ"); } }
 
 		#region Validation

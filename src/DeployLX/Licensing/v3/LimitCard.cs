@@ -188,7 +188,7 @@ namespace DeployLX.Licensing.v3
         {
             get
             {
-                return LocalizedText.a("A limit that allows for trial use of your software for a set period of time.", new object[0x0]);
+                return LocalizedText.Format("A limit that allows for trial use of your software for a set period of time.", new object[0x0]);
             }
         }
 
@@ -311,7 +311,7 @@ namespace DeployLX.Licensing.v3
         {
             get
             {
-                return LocalizedText.a("The upgrade limit allows for an evaluation use of the software until an upgrade is made by the customer.", new object[0x0]);
+                return LocalizedText.Format("The upgrade limit allows for an evaluation use of the software until an upgrade is made by the customer.", new object[0x0]);
             }
         }
 
@@ -497,7 +497,7 @@ namespace DeployLX.Licensing.v3
         {
             get
             {
-                return LocalizedText.a("The use limit allows you to limit the use of your product to a certain number of uses.", new object[0]);
+                return LocalizedText.Format("The use limit allows you to limit the use of your product to a certain number of uses.", new object[0]);
             }
         }
 
@@ -526,7 +526,7 @@ namespace DeployLX.Licensing.v3
             {
                 // The allowed number of uses must be at least 1; zero and negative values throw
                 // and leave the value unchanged.
-                throw new ArgumentOutOfRangeException("NumberOfAllowedUses", value, LocalizedText.a("{0} must be greater than zero.", new object[] { "NumberOfAllowedUses", 1 }));
+                throw new ArgumentOutOfRangeException("NumberOfAllowedUses", value, LocalizedText.Format("{0} must be greater than zero.", new object[] { "NumberOfAllowedUses", 1 }));
             }
             if (base.ExtendableValue != value)
             {
@@ -805,7 +805,7 @@ namespace DeployLX.Licensing.v3
             // Remaining uses never drop below zero. With ExtendableValue 10, MinExtendableValue 0
             // and 12 uses counted, the text is "0 uses remain of 10"; with 4 uses counted it is "6
             // uses remain of 10".
-            return LocalizedText.a("{0} uses remain of {1}.", new object[] { Math.Max(0, extendableValue - this.GetUsageTracker().GetUseCount()), extendableValue - minExtendableValue });
+            return LocalizedText.Format("{0} uses remain of {1}.", new object[] { Math.Max(0, extendableValue - this.GetUsageTracker().GetUseCount()), extendableValue - minExtendableValue });
         }
     }
 }
@@ -963,7 +963,7 @@ namespace DeployLX.Licensing.v3
         {
             get
             {
-                return LocalizedText.a("The version limit will enforce that the application is of a certain version.", new object[0]);
+                return LocalizedText.Format("The version limit will enforce that the application is of a certain version.", new object[0]);
             }
         }
 
