@@ -184,7 +184,7 @@ partial class ExtendOnlinePanel : LicensePanelBase
 
     private void ShowCompleted()
     {
-        TriBool triBool = TriBool.m(2);
+        TriBool triBool = TriBool.FromState(2);
         
         this.ApplyTriBool(triBool, new Control[] { this.resultLabel, this.progressBar, this.cancelButton, this.statusLabel });
         
@@ -201,7 +201,7 @@ partial class ExtendOnlinePanel : LicensePanelBase
     {
         this.cancelButton.Text = LocalizedText.Format(StringDecoder.a("ᒾᒲᓈᒬᓊᓗᓌᓎᓕ"));
         
-        TriBool triBool = TriBool.m(1);
+        TriBool triBool = TriBool.FromState(1);
         
         this.ApplyTriBool(triBool, new Control[] { this.errorPanel, this.retryButton, this.backButton });
         
@@ -276,7 +276,7 @@ partial class ExtendOnlinePanel : LicensePanelBase
     {
         this.cancelButton.Text = LocalizedText.Format(StringDecoder.a("ᒾᒲᓈᒼᓝᓘᓙ"));
         
-        TriBool triBool = TriBool.m(0);
+        TriBool triBool = TriBool.FromState(0);
         
         this.ApplyTriBool(triBool, new Control[] { this.errorPanel, this.retryButton, this.backButton });
         

@@ -1,7 +1,7 @@
 using System;
 
 /// <summary>
-/// A yes, no or not-set value. The numbers match TriBool.m: 0 is False, 1 is True and 2 is
+/// A yes, no or not-set value. The numbers match TriBool.FromState: 0 is False, 1 is True and 2 is
 /// Default (not set).
 /// </summary>
 internal enum TriState
@@ -54,7 +54,7 @@ internal struct TriBool : IFormattable
 	/// <summary>
 	/// The value for a state number: 0 False, 1 True, 2 not set.
 	/// </summary>
-	public static TriBool m(int state)
+	public static TriBool FromState(int state)
 	{
 		return new TriBool((TriState)state);
 	}
@@ -62,7 +62,7 @@ internal struct TriBool : IFormattable
 	/// <summary>
 	/// The value as a boolean; not set counts as false.
 	/// </summary>
-	public static bool i(TriBool value)
+	public static bool IsTrue(TriBool value)
 	{
 		return value._state == TriState.True;
 	}
@@ -70,7 +70,7 @@ internal struct TriBool : IFormattable
 	/// <summary>
 	/// The state.
 	/// </summary>
-	public TriState a()
+	public TriState GetState()
 	{
 		return _state;
 	}

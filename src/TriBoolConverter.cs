@@ -59,17 +59,17 @@ string text = value as string;
 			}
 			else if( destinationType == typeof(bool))
 			{
-				return TriBool.i((TriBool)value);
+				return TriBool.IsTrue((TriBool)value);
 			}
 			else if( destinationType == typeof(TriState))
 			{
-				return ((TriBool)value).a();
+				return ((TriBool)value).GetState();
 			}
 			else if( destinationType == typeof(System.ComponentModel.Design.Serialization.InstanceDescriptor))
 			{
 				TriBool source = (TriBool)value;
 				object[] arguments = new object[1];
-				arguments[0] = source.a();
+				arguments[0] = source.GetState();
 				Type[] argumentTypes = new Type[1];
 				argumentTypes[0] = typeof(TriState);
 				ConstructorInfo constructor = typeof(TriBool).GetConstructor(argumentTypes);
