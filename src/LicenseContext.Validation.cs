@@ -346,7 +346,7 @@ internal sealed partial class LicenseContext
 		}
 	}
 
-	private sealed partial class eh
+	private sealed partial class PageContentHandler
 	{
 		/// <summary>
 		/// The page's Init and Load handler: content placed at the top is added as the page's

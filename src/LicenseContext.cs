@@ -582,10 +582,10 @@ internal sealed partial class LicenseContext : System.ComponentModel.LicenseCont
 			this.pageHandlers = new Hashtable();
 		SecurityChecks.ThrowIfNull((object)content, "Content");
 		SecurityChecks.ThrowIfNull((object)contentType, "ContentType");
-		eh handler = this.pageHandlers[(object)contentType] as eh;
+		PageContentHandler handler = this.pageHandlers[(object)contentType] as PageContentHandler;
 		if (handler == null)
 		{
-			handler = new eh();
+			handler = new PageContentHandler();
 			this.pageHandlers[(object)contentType] = (object)handler;
 		}
 		handler.control = control;
@@ -1436,7 +1436,7 @@ internal sealed partial class LicenseContext : System.ComponentModel.LicenseCont
 		}
 	}
 
-	private sealed partial class eh
+	private sealed partial class PageContentHandler
 	{
 		public Control control;
 		public PanelPlacement status;
