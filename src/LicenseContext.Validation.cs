@@ -352,7 +352,7 @@ internal sealed partial class LicenseContext
 		/// The page's Init and Load handler: content placed at the top is added as the page's
 		/// first control once the page has its controls; other content is written at PreRender.
 		/// </summary>
-		public void b(object sender, EventArgs e)
+		public void OnPageInitOrLoad(object sender, EventArgs e)
 		{
 			if(this.written || this.status != PanelPlacement.Top) return;
 			Page page = sender as Page;

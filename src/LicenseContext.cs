@@ -603,8 +603,8 @@ internal sealed partial class LicenseContext : System.ComponentModel.LicenseCont
 			this.ReportError("352-License was not associated with any web page", (object)this, (Exception)null, ErrorSeverity.Low);
 			return false;
 		}
-		targetPage.Init += new EventHandler(handler.b);
-		targetPage.Load += new EventHandler(handler.b);
+		targetPage.Init += new EventHandler(handler.OnPageInitOrLoad);
+		targetPage.Load += new EventHandler(handler.OnPageInitOrLoad);
 		targetPage.PreRender += new EventHandler(handler.OnPageEvent);
 		return true;
 	}
