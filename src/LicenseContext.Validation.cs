@@ -354,7 +354,7 @@ internal sealed partial class LicenseContext
 		/// </summary>
 		public void OnPageInitOrLoad(object sender, EventArgs e)
 		{
-			if(this.written || this.status != PanelPlacement.Top) return;
+			if(this.written || this.placement != PanelPlacement.Top) return;
 			Page page = sender as Page;
 			if(page == null || page.Controls.IsReadOnly) return;
 			this.written = true;

@@ -576,7 +576,7 @@ internal sealed partial class LicenseContext : System.ComponentModel.LicenseCont
 		}
 	}
 
-	public bool RegisterPageHandlers(string content, string contentType, Control control, PanelPlacement status, bool showOnce)
+	public bool RegisterPageHandlers(string content, string contentType, Control control, PanelPlacement placement, bool showOnce)
 	{
 		if (this.pageHandlers == null)
 			this.pageHandlers = new Hashtable();
@@ -591,7 +591,7 @@ internal sealed partial class LicenseContext : System.ComponentModel.LicenseCont
 		handler.control = control;
 		handler.message = content;
 		handler.pageKey = contentType;
-		handler.status = status;
+		handler.placement = placement;
 		handler.owner = this;
 		handler.pageLicense = this.license;
 		handler.showOnce = showOnce;
@@ -1439,7 +1439,7 @@ internal sealed partial class LicenseContext : System.ComponentModel.LicenseCont
 	private sealed partial class PageContentHandler
 	{
 		public Control control;
-		public PanelPlacement status;
+		public PanelPlacement placement;
 		public string message;
 		public string pageKey;
 		public SecureLicense pageLicense;
