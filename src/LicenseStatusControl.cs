@@ -8,7 +8,7 @@ using System.Windows.Forms;
 /// </summary>
 internal class LicenseStatusControl : Control
 {
-    WebBrowserHost trasPanel = null;
+    WebBrowserHost browser = null;
     Label textLabel = null;
     bool _useTransparency = false;
     bool requiresRedraw = false;
@@ -24,12 +24,12 @@ internal class LicenseStatusControl : Control
     protected override void Dispose( bool disposing )
     {
         base.Dispose( disposing );
-        if( this.trasPanel != null )
+        if( this.browser != null )
         {
             try
             {
-                trasPanel.Dispose();
-                trasPanel = null;
+                browser.Dispose();
+                browser = null;
             }
             catch
             {
@@ -50,9 +50,9 @@ internal class LicenseStatusControl : Control
             {
                 return base.Text;
             }
-            else if (this._useTransparency && this.trasPanel != null)
+            else if (this._useTransparency && this.browser != null)
             {
-                return this.trasPanel.GetUrl();
+                return this.browser.GetUrl();
             }
 
             else if (this.textLabel != null)
@@ -77,17 +77,17 @@ internal class LicenseStatusControl : Control
                 {
                     // The browser host is created and added only once and reused on later masked
                     // values.
-                    if (!this._useTransparency && this.trasPanel == null)
+                    if (!this._useTransparency && this.browser == null)
                     {
-                        this.trasPanel = new WebBrowserHost();
-                        this.trasPanel.Dock = DockStyle.Fill;
-                        this.Controls.Add(this.trasPanel);
+                        this.browser = new WebBrowserHost();
+                        this.browser.Dock = DockStyle.Fill;
+                        this.Controls.Add(this.browser);
                     }
                     this._useTransparency = true;
-                    this.trasPanel.BringToFront();
+                    this.browser.BringToFront();
                     // The value is unmasked against the current LicenseContext, and the result is
                     // used as a navigation target.
-                    this.trasPanel.Navigate(ValueConverter.GetUnmaskedString(value, LicenseContext.GetCurrent()).ToString());
+                    this.browser.Navigate(ValueConverter.GetUnmaskedString(value, LicenseContext.GetCurrent()).ToString());
                 }
                 else
                 {
@@ -144,7 +144,7 @@ internal class LicenseStatusControl : Control
                 IntPtr dc = e.Graphics.GetHdc();
                 // Asks the browser host to print its non-client area, client area and children,
                 // since it does not draw through this Graphics.
-                NativeMethods.SendMessage(this.trasPanel.Handle, (uint)WM_PRINT, dc, (IntPtr)( PRF_NONCLIENT | PRF_CLIENT | PRF_CHILDREN ));
+                NativeMethods.SendMessage(this.browser.Handle, (uint)WM_PRINT, dc, (IntPtr)( PRF_NONCLIENT | PRF_CLIENT | PRF_CHILDREN ));
                 e.Graphics.ReleaseHdc( dc );
             }
             requiresRedraw = false;
