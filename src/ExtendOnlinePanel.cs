@@ -213,7 +213,7 @@ partial class ExtendOnlinePanel : LicensePanelBase
     }
     private void OnOkClick(object sender, EventArgs e)
     {
-        this.RunCommand((PanelCommand)0x80001);
+        this.RunCommand(PanelCommand.Success | PanelCommand.Closing);
     }
     private void OnCancelClick(object sender, EventArgs e)
     {
@@ -230,7 +230,7 @@ partial class ExtendOnlinePanel : LicensePanelBase
         
         if (flag)
         {
-            this.RunCommand((PanelCommand)0x80002);
+            this.RunCommand(PanelCommand.Cancel | PanelCommand.Closing);
         }
         else
         {
@@ -270,7 +270,7 @@ partial class ExtendOnlinePanel : LicensePanelBase
     }
     private void OnBackClick(object sender, EventArgs e)
     {
-        this.RunCommand((PanelCommand)3);
+        this.RunCommand(PanelCommand.Back);
     }
     private void OnRetryClick(object sender, EventArgs e)
     {

@@ -398,7 +398,7 @@ partial class LicenseExtensionPanel : SidebarLicensePanel
     
     private void OnCancelClick(object sender, EventArgs e)
     {
-        this.RunCommand((PanelCommand)3);
+        this.RunCommand(PanelCommand.Back);
     }
     
     protected internal override void UpdateFromTheme()
