@@ -263,7 +263,7 @@ partial class LicenseExtensionPanel : SidebarLicensePanel
         if (isSubscription)
         {
             this.titleLabel.Text = LocalizedText.Format(StringDecoder.a("ᒾᒲᓈᒼᓞᓋᓜᓌᓛᓒᓙᓝᓒᓘᓗᒽᓒᓝᓕᓎ"));
-            expiredLabel.Text = LocalizedText.Format(StringDecoder.a("ᒾᒲᓈᒼᓞᓋᓜᓌᓛᓒᓙᓝᓒᓘᓗᒮᓡᓙᓒᓛᓎᓍ"), (object)this.SkinHost.Context.License.ProductName);
+            expiredLabel.Text = LocalizedText.Format(StringDecoder.a("ᒾᒲᓈᒼᓞᓋᓜᓌᓛᓒᓙᓝᓒᓘᓗᒮᓡᓙᓒᓛᓎᓍ"), this.SkinHost.Context.License.ProductName);
             if (online && codeInputAllowed)
                 this.instructionsLabel.Text = LocalizedText.Format(StringDecoder.a("ᒾᒲᓈᒼᓞᓋᓜᓌᓛᓒᓙᓝᓒᓘᓗᒹᓛᓘᓖᓙᓝ"));
             else if (online)
@@ -274,7 +274,7 @@ partial class LicenseExtensionPanel : SidebarLicensePanel
         else
         {
             this.titleLabel.Text = LocalizedText.Format(StringDecoder.a("ᒾᒲᓈᒮᓡᓝᓎᓗᓍᒽᓒᓝᓕᓎ"));
-            expiredLabel.Text = LocalizedText.Format(StringDecoder.a("ᒾᒲᓈᒮᓡᓝᓎᓗᓜᓒᓘᓗᒮᓡᓙᓒᓛᓎᓍ"), (object)this.SkinHost.Context.License.ProductName);
+            expiredLabel.Text = LocalizedText.Format(StringDecoder.a("ᒾᒲᓈᒮᓡᓝᓎᓗᓜᓒᓘᓗᒮᓡᓙᓒᓛᓎᓍ"), this.SkinHost.Context.License.ProductName);
             if (online && codeInputAllowed)
                 this.instructionsLabel.Text = LocalizedText.Format(StringDecoder.a("ᒾᒲᓈᒮᓡᓝᓎᓗᓜᓒᓘᓗᒹᓛᓘᓖᓙᓝ"));
             else if (online)
