@@ -184,7 +184,7 @@ partial class ExtendOnlinePanel : LicensePanelBase
 
     private void ShowCompleted()
     {
-        TriBool triBool = TriBool.m(2);
+        TriBool triBool = TriBool.FromState(2);
         
         this.ApplyTriBool(triBool, new Control[] { this.resultLabel, this.progressBar, this.cancelButton, this.statusLabel });
         
@@ -199,9 +199,9 @@ partial class ExtendOnlinePanel : LicensePanelBase
     }
     void ShowFailed()
     {
-        this.cancelButton.Text = LocalizedText.a(StringDecoder.a("ᒾᒲᓈᒬᓊᓗᓌᓎᓕ"));
+        this.cancelButton.Text = LocalizedText.Format(StringDecoder.a("ᒾᒲᓈᒬᓊᓗᓌᓎᓕ"));
         
-        TriBool triBool = TriBool.m(1);
+        TriBool triBool = TriBool.FromState(1);
         
         this.ApplyTriBool(triBool, new Control[] { this.errorPanel, this.retryButton, this.backButton });
         
@@ -213,7 +213,7 @@ partial class ExtendOnlinePanel : LicensePanelBase
     }
     private void OnOkClick(object sender, EventArgs e)
     {
-        this.RunCommand((PanelCommand)0x80001);
+        this.RunCommand(PanelCommand.Success | PanelCommand.Closing);
     }
     private void OnCancelClick(object sender, EventArgs e)
     {
@@ -230,7 +230,7 @@ partial class ExtendOnlinePanel : LicensePanelBase
         
         if (flag)
         {
-            this.RunCommand((PanelCommand)0x80002);
+            this.RunCommand(PanelCommand.Cancel | PanelCommand.Closing);
         }
         else
         {
@@ -270,13 +270,13 @@ partial class ExtendOnlinePanel : LicensePanelBase
     }
     private void OnBackClick(object sender, EventArgs e)
     {
-        this.RunCommand((PanelCommand)3);
+        this.RunCommand(PanelCommand.Back);
     }
     private void OnRetryClick(object sender, EventArgs e)
     {
-        this.cancelButton.Text = LocalizedText.a(StringDecoder.a("ᒾᒲᓈᒼᓝᓘᓙ"));
+        this.cancelButton.Text = LocalizedText.Format(StringDecoder.a("ᒾᒲᓈᒼᓝᓘᓙ"));
         
-        TriBool triBool = TriBool.m(0);
+        TriBool triBool = TriBool.FromState(0);
         
         this.ApplyTriBool(triBool, new Control[] { this.errorPanel, this.retryButton, this.backButton });
         
@@ -295,7 +295,7 @@ partial class ExtendOnlinePanel : LicensePanelBase
             this.GetSkinHost().Context.GetLastRecord()
         });
         
-        this.NavigateToPanel(new LicenseValidationDialog(null, null, LocalizedText.a(StringDecoder.a("ᒾᒲᓈᒮᓛᓛᓘᓛᓜᒬᓘᓗᓗᓎᓌᓝᓒᓗᓐᒽᓘᒼᓎᓛᓟᓎᓛ")), records, true), null);
+        this.NavigateToPanel(new LicenseValidationDialog(null, null, LocalizedText.Format(StringDecoder.a("ᒾᒲᓈᒮᓛᓛᓘᓛᓜᒬᓘᓗᓗᓎᓌᓝᓒᓗᓐᒽᓘᒼᓎᓛᓟᓎᓛ")), records, true), null);
     }
     protected internal override void PanelShown(bool safeToChange)
     {

@@ -576,22 +576,22 @@ internal sealed partial class LicenseContext : System.ComponentModel.LicenseCont
 		}
 	}
 
-	public bool RegisterPageHandlers(string content, string contentType, Control control, PanelPlacement status, bool showOnce)
+	public bool RegisterPageHandlers(string content, string contentType, Control control, PanelPlacement placement, bool showOnce)
 	{
 		if (this.pageHandlers == null)
 			this.pageHandlers = new Hashtable();
 		SecurityChecks.ThrowIfNull((object)content, "Content");
 		SecurityChecks.ThrowIfNull((object)contentType, "ContentType");
-		eh handler = this.pageHandlers[(object)contentType] as eh;
+		PageContentHandler handler = this.pageHandlers[(object)contentType] as PageContentHandler;
 		if (handler == null)
 		{
-			handler = new eh();
+			handler = new PageContentHandler();
 			this.pageHandlers[(object)contentType] = (object)handler;
 		}
 		handler.control = control;
 		handler.message = content;
 		handler.pageKey = contentType;
-		handler.status = status;
+		handler.placement = placement;
 		handler.owner = this;
 		handler.pageLicense = this.license;
 		handler.showOnce = showOnce;
@@ -603,8 +603,8 @@ internal sealed partial class LicenseContext : System.ComponentModel.LicenseCont
 			this.ReportError("352-License was not associated with any web page", (object)this, (Exception)null, ErrorSeverity.Low);
 			return false;
 		}
-		targetPage.Init += new EventHandler(handler.b);
-		targetPage.Load += new EventHandler(handler.b);
+		targetPage.Init += new EventHandler(handler.OnPageInitOrLoad);
+		targetPage.Load += new EventHandler(handler.OnPageInitOrLoad);
 		targetPage.PreRender += new EventHandler(handler.OnPageEvent);
 		return true;
 	}
@@ -916,7 +916,7 @@ internal sealed partial class LicenseContext : System.ComponentModel.LicenseCont
 	{
 		try
 		{
-			string str = ValueConverter.BuildSupportReport(LocalizedText.a("6W8ŠZ2\u031516ő\u0376źyŹk2ÉŹ\u034E,6\u0354Ă\u0378\u036E,3\u0356đu%\u0378Ôű\u0378â#", new object[0]), this.records, this);
+			string str = ValueConverter.BuildSupportReport(LocalizedText.Format("6W8ŠZ2\u031516ő\u0376źyŹk2ÉŹ\u034E,6\u0354Ă\u0378\u036E,3\u0356đu%\u0378Ôű\u0378â#", new object[0]), this.records, this);
 			LicenseValuesDictionary valuesDictionary = new LicenseValuesDictionary();
 			valuesDictionary["Hash"] = (object)str;
 			valuesDictionary["Mode"] = (object)"0///0/";
@@ -1436,10 +1436,10 @@ internal sealed partial class LicenseContext : System.ComponentModel.LicenseCont
 		}
 	}
 
-	private sealed partial class eh
+	private sealed partial class PageContentHandler
 	{
 		public Control control;
-		public PanelPlacement status;
+		public PanelPlacement placement;
 		public string message;
 		public string pageKey;
 		public SecureLicense pageLicense;

@@ -437,7 +437,7 @@ internal class LicenseValidationDialog : SidebarLicensePanel
 			// Only top-level records start expanded, and Low severity ones stay collapsed even
 			// there; the recursion below passes false for every nested level.
 			content.Enabled = expanded && ( record.Severity != DeployLX.Licensing.v3.ErrorSeverity.Low );
-			provider.Add2(content);	
+			provider.Add(content);	
 	
 			switch (record.Severity)
 			{
@@ -520,7 +520,7 @@ internal class LicenseValidationDialog : SidebarLicensePanel
 
 		try
 		{
-			BrowserLauncher.SetData(DataFormats.Text, details);
+			BrowserLauncher.SetClipboardData(DataFormats.Text, details);
 			this.ShowMessage("Validation Record Copied", "License error record has been added to the clipboard.", MessageBoxButtons.OK, MessageBoxIcon.Information);
 		}
 		catch (Exception error)

@@ -14,21 +14,21 @@ internal sealed class TextNodeCollection : DeployLX.Licensing.v3.WithEventsColle
 	{
 		get
 		{
-			return this.s()[index] as TextNode;
+			return this.InnerList[index] as TextNode;
 		}
 
 		set
 		{
-			this.s()[index] = value;
+			this.InnerList[index] = value;
 		}
 	}
 
 	/// <summary>
 	/// Returns the index reported by the underlying list's Add.
 	/// </summary>
-	public int Add2(TextNode item)
+	public int Add(TextNode item)
 	{
-		return this.s().Add(item);
+		return this.InnerList.Add(item);
 	}
 
 	public void AddRange(TextNode[] items)
@@ -37,7 +37,7 @@ internal sealed class TextNodeCollection : DeployLX.Licensing.v3.WithEventsColle
 		if (items == null)
 			return;
 		foreach (TextNode item in items)
-			this.Add2(item);
+			this.Add(item);
 	}
 
 	public void AddRange(TextNodeCollection items)
@@ -46,31 +46,31 @@ internal sealed class TextNodeCollection : DeployLX.Licensing.v3.WithEventsColle
 		if (items == null)
 			return;
 		foreach (TextNode item in (System.Collections.IEnumerable) items)
-			this.Add2(item);
+			this.Add(item);
 	}
 
-	public void Insert2(int index, TextNode item)
+	public void Insert(int index, TextNode item)
 	{
-		this.s().Insert(index, item);
+		this.InnerList.Insert(index, item);
 	}
 
-	public void Remove2(TextNode item)
+	public void Remove(TextNode item)
 	{
-		this.s().Remove(item);
+		this.InnerList.Remove(item);
 	}
 
-	public void CopyTo2(TextNode[] array, int index)
+	public void CopyTo(TextNode[] array, int index)
 	{
-		this.s().CopyTo(array, index);
+		this.InnerList.CopyTo(array, index);
 	}
 
-	public int IndexOf2(TextNode item)
+	public int IndexOf(TextNode item)
 	{
-		return this.s().IndexOf(item);
+		return this.InnerList.IndexOf(item);
 	}
 
-	public bool Contains2(TextNode item)
+	public bool Contains(TextNode item)
 	{
-		return this.s().Contains(item);
+		return this.InnerList.Contains(item);
 	}
 }

@@ -97,22 +97,6 @@ namespace DeployLX.Licensing.v3
 			if(handler != null) handler(this, e);
 		}
 
-		/// <summary>
-		/// The list itself, under the name TextNodeCollection uses.
-		/// </summary>
-		internal IList s()
-		{
-			return _list;
-		}
-
-		/// <summary>
-		/// Adds a CollectionChanged handler, under the name TextNode uses.
-		/// </summary>
-		internal void k(ChangeHandler handler)
-		{
-			this.CollectionChanged += handler;
-		}
-
 #region ICollection
 		/// <summary>
 		/// Enumerates the items.
