@@ -658,11 +658,11 @@ namespace EvneRen.Controls
 				{
 					// An axis that is neither numeric nor date-time pushes nothing. An axis that
 					// is not one of the four leaves a null and would throw.
-					a.Push(new AxisRange2(axis.NumericScale.MinValue, axis.NumericScale.MaxValue, new DateTime(0), new DateTime(0)));
+					a.Push(new AxisScaleSnapshot(axis.NumericScale.MinValue, axis.NumericScale.MaxValue, new DateTime(0), new DateTime(0)));
 				}
 				else if(axis.AxisScale == AxisScale.DateTime)
 				{
-					a.Push(new AxisRange2(0, 0, axis.DateTimeScale.MinDate, axis.DateTimeScale.MaxDate));
+					a.Push(new AxisScaleSnapshot(0, 0, axis.DateTimeScale.MinDate, axis.DateTimeScale.MaxDate));
 				}
 			}
 		}
@@ -737,7 +737,7 @@ namespace EvneRen.Controls
 			
 			if(a.Count == 0) return;
 			
-			AxisRange2 si = (AxisRange2)a.Pop();
+			AxisScaleSnapshot si = (AxisScaleSnapshot)a.Pop();
 			
             if(axis.AxisScale == AxisScale.Numeric)
 			{

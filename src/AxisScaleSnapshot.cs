@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Forms;
 
-internal class AxisRange2
+internal class AxisScaleSnapshot
 {
 	public double MinValue;
 
@@ -14,7 +14,7 @@ internal class AxisRange2
 	/// <summary>
 	/// Stores values as given; min is not checked to be below max for either pair.
 	/// </summary>
-	public AxisRange2(double minValue, double maxValue, DateTime minDate, DateTime maxDate)
+	public AxisScaleSnapshot(double minValue, double maxValue, DateTime minDate, DateTime maxDate)
 	{
 		this.MinDate = minDate;
 		this.MaxDate = maxDate;
