@@ -14,7 +14,7 @@ namespace EvneRen.Controls
 	/// <summary>
 	/// Defines a structure to configure the scale of <see cref="ScaledChartAxis"/>.
 	/// </summary>
-	[TypeConverter(typeof(DateTimeScaleConverter2))]
+	[TypeConverter(typeof(DateTimeScaleConverter))]
 	public struct DateTimeScale : IXmlSerializable
 	{
 		private DateTime		m_MinDate;

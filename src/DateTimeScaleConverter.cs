@@ -9,9 +9,9 @@ using EvneRen.Controls;
 /// <summary>
 /// Expandable designer converter of the DateTimeScale structure.
 /// </summary>
-internal class DateTimeScaleConverter2 : ExpandableDesignConverter
+internal class DateTimeScaleConverter : ExpandableDesignConverter
 {
-	public DateTimeScaleConverter2() : base(typeof(DateTimeScale))
+	public DateTimeScaleConverter() : base(typeof(DateTimeScale))
 	{
 	}
 
