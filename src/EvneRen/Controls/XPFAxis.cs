@@ -12,7 +12,7 @@ namespace EvneRen.Controls
     /// Axis for the horizontal date scale; draws a tick and a date label per TimedPosition and adds
     /// a DateFormat attribute to the base axis XML.
     /// </summary>
-    [System.ComponentModel.TypeConverter(typeof(AxisConverter2))]
+    [System.ComponentModel.TypeConverter(typeof(PFAxisConverter))]
     public  class XPFAxis : PFAxis
     {
         /// <summary>

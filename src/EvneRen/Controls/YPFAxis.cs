@@ -10,7 +10,7 @@ using EvneRen.Common;
 
 namespace EvneRen.Controls {
 	
-	[TypeConverter(typeof(AxisConverter2))]
+	[TypeConverter(typeof(PFAxisConverter))]
 	public class YPFAxis : PFAxis {
 	
 		private string _numericFormat;

@@ -9,9 +9,9 @@ using System.Runtime;
 /// <summary>
 /// Type converter for the Point &amp; Figure axes (XPFAxis and YPFAxis).
 /// </summary>
-internal class AxisConverter2 : ExpandableObjectConverter 
+internal class PFAxisConverter : ExpandableObjectConverter 
 {
-	public AxisConverter2() 
+	public PFAxisConverter() 
 	{
 	}
 
