@@ -8,7 +8,7 @@ using EvneRen.Serialization;
 
 namespace EvneRen.Controls
 {
-    [TypeConverter(typeof(ZoomPanToolConverter2))]
+    [TypeConverter(typeof(ZoomPanToolDesignConverter))]
     public class ZoomPanTool : IChartDrawable, ICloneable, IXmlSerializable
     {
         private static FillStyle _defaultZoomFillStyle = new FillStyle("<FillStyle FillType='Color' BackColor='150,132,184,242' ForeColor='150,132,184,242' BeginColor='114,129,148' EndColor='114,129,148' GradientStyle='DiagonalUp' BlendFocus='0' ImagePosition='Tile' HatchStyle='LargeGrid' />");

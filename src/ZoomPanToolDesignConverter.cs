@@ -3,9 +3,9 @@ using EvneRen.Controls;
 /// <summary>
 /// Expandable designer converter of ZoomPanTool; ZoomPanToolConverter is the one that builds a tool from text.
 /// </summary>
-internal class ZoomPanToolConverter2 : ExpandableDesignConverter
+internal class ZoomPanToolDesignConverter : ExpandableDesignConverter
 {
-	public ZoomPanToolConverter2() : base(typeof(ZoomPanTool))
+	public ZoomPanToolDesignConverter() : base(typeof(ZoomPanTool))
 	{
 	}
 }
