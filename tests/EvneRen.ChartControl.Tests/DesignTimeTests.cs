@@ -279,7 +279,7 @@ namespace EvneRen.ChartControl.Tests
 		[Fact]
 		public void LineStyleConvertersTurnTextIntoALineStyleAndBack()
 		{
-			TypeConverter fromText = TypeDescriptor.GetConverter(typeof(LineStyleConverter));
+			TypeConverter fromText = TypeDescriptor.GetConverter(typeof(DefaultLineStyle));
 			LineStyle style = (LineStyle)fromText.ConvertFromInvariantString("<LineStyle Color='Red' Width='3' DashStyle='Dash' DashCap='Flat' LineJoin='Bevel'/>");
 			Assert.Equal(Color.Red.ToArgb(), style.Color.ToArgb());
 			Assert.Equal(3, style.Width);

@@ -303,7 +303,7 @@ namespace EvneRen.Controls {
 		/// <summary>
 		/// A property indicating the line style being used in drawing.
 		/// </summary>
-		[DefaultValue (typeof (LineStyleConverter), "<InitString><item Name='Color' Value='Black'></item><item Name='DashCap' Value='Flat'></item><item Name='Width' Value='1'></item><item Name='DashStyle' Value='Solid'></item><item Name='LineJoin' Value='Bevel'></item></InitString>"), Description ("Indicated the line style being used in drawing.")]
+		[DefaultValue (typeof (DefaultLineStyle), "<InitString><item Name='Color' Value='Black'></item><item Name='DashCap' Value='Flat'></item><item Name='Width' Value='1'></item><item Name='DashStyle' Value='Solid'></item><item Name='LineJoin' Value='Bevel'></item></InitString>"), Description ("Indicated the line style being used in drawing.")]
 		public LineStyle LineStyle {
 			get {
 				return lineStyle;
@@ -753,7 +753,7 @@ namespace EvneRen.Controls {
 		/// <summary>
 		/// A property indicating the line style that is used to draw the grid for major ticks.
 		/// </summary>
-		[DefaultValue (typeof (LineStyleConverter), "<InitString><item Name='Color' Value='90,142,218'></item><item Name='DashCap' Value='Flat'></item><item Name='Width' Value='1'></item><item Name='DashStyle' Value='Solid'></item><item Name='LineJoin' Value='Bevel'></item></InitString>"), Description ("Indicated the line style that is used to draw the grid for major ticks.")]
+		[DefaultValue (typeof (DefaultLineStyle), "<InitString><item Name='Color' Value='90,142,218'></item><item Name='DashCap' Value='Flat'></item><item Name='Width' Value='1'></item><item Name='DashStyle' Value='Solid'></item><item Name='LineJoin' Value='Bevel'></item></InitString>"), Description ("Indicated the line style that is used to draw the grid for major ticks.")]
 		public LineStyle MajorGridStyle {
 			get {
 				return majorGridLineStyle;
@@ -785,7 +785,7 @@ namespace EvneRen.Controls {
 		/// <summary>
 		/// A property indicating the line style that is used to draw the grid for minor ticks.
 		/// </summary>
-		[DefaultValue (typeof (LineStyleConverter), "<InitString><item Name='Color' Value='145,183,228 '></item><item Name='DashCap' Value='Flat'></item><item Name='Width' Value='1'></item><item Name='DashStyle' Value='Solid'></item><item Name='LineJoin' Value='Bevel'></item></InitString>"), Description ("Indicated the line style that is used to draw the grid for minor ticks.")]
+		[DefaultValue (typeof (DefaultLineStyle), "<InitString><item Name='Color' Value='145,183,228 '></item><item Name='DashCap' Value='Flat'></item><item Name='Width' Value='1'></item><item Name='DashStyle' Value='Solid'></item><item Name='LineJoin' Value='Bevel'></item></InitString>"), Description ("Indicated the line style that is used to draw the grid for minor ticks.")]
 		public LineStyle MinorGridStyle {
 			get {
 				return minorGridLineStyle;

@@ -118,7 +118,7 @@ namespace EvneRen.Controls
 		/// <summary>
 		/// Line style of the border of the axis cap.
 		/// </summary>
-		[DefaultValue(typeof(LineStyleConverter),"<InitString><item Name='Color' Value='Black'></item><item Name='DashCap' Value='Flat'></item><item Name='Width' Value='1'></item><item Name='DashStyle' Value='Solid'></item><item Name='LineJoin' Value='Bevel'></item></InitString>")]
+		[DefaultValue(typeof(DefaultLineStyle),"<InitString><item Name='Color' Value='Black'></item><item Name='DashCap' Value='Flat'></item><item Name='Width' Value='1'></item><item Name='DashStyle' Value='Solid'></item><item Name='LineJoin' Value='Bevel'></item></InitString>")]
 		[Description("Indicated the line style of the border of the axis cap.")]
 		public LineStyle LineStyle
 		{

@@ -168,7 +168,7 @@ namespace EvneRen.Controls
 			}
 		}
 
-		[DefaultValue(typeof(LineStyleConverter), "<InitString><item Name='Color' Value='Black'></item><item Name='DashCap' Value='Flat'></item><item Name='Width' Value='1'></item><item Name='DashStyle' Value='Solid'></item><item Name='LineJoin' Value='Bevel'></item></InitString>")]
+		[DefaultValue(typeof(DefaultLineStyle), "<InitString><item Name='Color' Value='Black'></item><item Name='DashCap' Value='Flat'></item><item Name='Width' Value='1'></item><item Name='DashStyle' Value='Solid'></item><item Name='LineJoin' Value='Bevel'></item></InitString>")]
 		[Description("Indicated the background border style.")]
 		public LineStyle BorderStyle
 		{

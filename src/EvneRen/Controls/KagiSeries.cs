@@ -102,7 +102,7 @@ namespace EvneRen.Controls
 		/// <summary>
 		/// Gets or sets the thick line style.
 		/// </summary>
-		[Category("Appearance"), DefaultValue(typeof(LineStyleConverter), s_init_string_thick_line_style), Description("Indicated the 'thick' line style.")]
+		[Category("Appearance"), DefaultValue(typeof(DefaultLineStyle), s_init_string_thick_line_style), Description("Indicated the 'thick' line style.")]
 		public LineStyle ThickLineStyle
 		{
 			get{return m_thickLineStyle;}
@@ -111,7 +111,7 @@ namespace EvneRen.Controls
 		/// <summary>
 		/// Gets or sets the thin line style.
 		/// </summary>
-		[Category("Appearance"), DefaultValue(typeof(LineStyleConverter), s_init_string_thin_line_style), Description("Indicated the 'thin' line style.")]
+		[Category("Appearance"), DefaultValue(typeof(DefaultLineStyle), s_init_string_thin_line_style), Description("Indicated the 'thin' line style.")]
 		public LineStyle ThinLineStyle
 		{
 			get{return m_thinLineStyle;}
@@ -131,7 +131,7 @@ namespace EvneRen.Controls
 		/// <summary>
 		/// Gets or sets the selected thin line style.
 		/// </summary>
-		[Category("Appearance"), DefaultValue(typeof(LineStyleConverter), s_init_string_selected_thin_line_style), Description("Indicated the selected thin line style.")]
+		[Category("Appearance"), DefaultValue(typeof(DefaultLineStyle), s_init_string_selected_thin_line_style), Description("Indicated the selected thin line style.")]
 		public LineStyle SelectedThinLineStyle
 		{
 			get{return m_selectedThinLineStyle;}
@@ -150,7 +150,7 @@ namespace EvneRen.Controls
 		/// <summary>
 		/// Gets or sets the selected thick line style.
 		/// </summary>
-		[Category("Appearance"), DefaultValue(typeof(LineStyleConverter), s_init_string_selected_thick_line_style), Description("Indicated the selected thick line style.")]
+		[Category("Appearance"), DefaultValue(typeof(DefaultLineStyle), s_init_string_selected_thick_line_style), Description("Indicated the selected thick line style.")]
 		public LineStyle SelectedThickLineStyle
 		{
 			get{return m_selectedThickLineStyle;}

@@ -588,7 +588,7 @@ namespace EvneRen.Controls
 		/// <para>Indicates the style of icon's border</para>
 		/// </summary>
 		[
-		DefaultValue(typeof(LineStyleConverter), "<InitString><item Name='Color' Value='114,129,148'></item><item Name='DashCap' Value='Flat'></item><item Name='Width' Value='1'></item><item Name='DashStyle' Value='Solid'></item><item Name='LineJoin' Value='Bevel'></item></InitString>"),
+		DefaultValue(typeof(DefaultLineStyle), "<InitString><item Name='Color' Value='114,129,148'></item><item Name='DashCap' Value='Flat'></item><item Name='Width' Value='1'></item><item Name='DashStyle' Value='Solid'></item><item Name='LineJoin' Value='Bevel'></item></InitString>"),
 		Category("Rows"),
 		Description("Indicated the style of icon's border.")
 		]
@@ -873,7 +873,7 @@ namespace EvneRen.Controls
 		/// <para>Indicates the style of the line separating header.</para>
 		/// </summary>
 		[
-		DefaultValue(typeof(LineStyleConverter), "<InitString><item Name='Color' Value='114,129,148'></item><item Name='DashCap' Value='Flat'></item><item Name='Width' Value='1'></item><item Name='DashStyle' Value='Solid'></item><item Name='LineJoin' Value='Bevel'></item></InitString>"),
+		DefaultValue(typeof(DefaultLineStyle), "<InitString><item Name='Color' Value='114,129,148'></item><item Name='DashCap' Value='Flat'></item><item Name='Width' Value='1'></item><item Name='DashStyle' Value='Solid'></item><item Name='LineJoin' Value='Bevel'></item></InitString>"),
 		Category("Header"),
 		Description("Indicated the style of the line separating the header.")
 		]
@@ -926,7 +926,7 @@ namespace EvneRen.Controls
 		/// <para>Indicates the line style that will separate the rows in legend</para>
 		/// </summary>
 		[
-		DefaultValue(typeof(LineStyleConverter), "<InitString><item Name='Color' Value='114,129,148'></item><item Name='DashCap' Value='Flat'></item><item Name='Width' Value='1'></item><item Name='DashStyle' Value='Solid'></item><item Name='LineJoin' Value='Bevel'></item></InitString>"),
+		DefaultValue(typeof(DefaultLineStyle), "<InitString><item Name='Color' Value='114,129,148'></item><item Name='DashCap' Value='Flat'></item><item Name='Width' Value='1'></item><item Name='DashStyle' Value='Solid'></item><item Name='LineJoin' Value='Bevel'></item></InitString>"),
 		Category("Rows"),
 		Description("Indicated the style of the lines separating each legend's row.")
 		]

@@ -71,7 +71,7 @@ namespace EvneRen.Controls
 		/// </summary>
 		[Category("Appearance"), 
         Description("Indicated the line style for the broken line."),
-        DefaultValue(typeof(LineStyleConverter), "<InitString><item Name='Color' Value='Black'></item><item Name='DashCap' Value='Flat'></item><item Name='Width' Value='1'></item><item Name='DashStyle' Value='Solid'></item><item Name='LineJoin' Value='Bevel'></item></InitString>")]
+        DefaultValue(typeof(DefaultLineStyle), "<InitString><item Name='Color' Value='Black'></item><item Name='DashCap' Value='Flat'></item><item Name='Width' Value='1'></item><item Name='DashStyle' Value='Solid'></item><item Name='LineJoin' Value='Bevel'></item></InitString>")]
         public LineStyle LineStyle
 		{
 			get { return lineStyle; }

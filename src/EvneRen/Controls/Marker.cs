@@ -200,7 +200,7 @@ namespace EvneRen.Controls
 		/// Indicated the line style of border of the figure representing marker.
 		/// </summary>
 		[Description("Indicated the line style of border of the figure representing marker.")]
-		[DefaultValue(typeof(LineStyleConverter), "<InitString><item Name='Color' Value='Black'></item><item Name='DashCap' Value='Flat'></item><item Name='Width' Value='1'></item><item Name='DashStyle' Value='Solid'></item><item Name='LineJoin' Value='Bevel'></item></InitString>")]
+		[DefaultValue(typeof(DefaultLineStyle), "<InitString><item Name='Color' Value='Black'></item><item Name='DashCap' Value='Flat'></item><item Name='Width' Value='1'></item><item Name='DashStyle' Value='Solid'></item><item Name='LineJoin' Value='Bevel'></item></InitString>")]
 		public LineStyle BorderStyle
 		{
 			get { return m_borderStyle;}

@@ -477,7 +477,7 @@ namespace EvneRen.Controls
 
 		[
 
-			DefaultValue(typeof(LineStyleConverter),"<InitString><item Name='Color' Value='Black'></item><item Name='DashCap' Value='Flat'></item><item Name='Width' Value='1'></item><item Name='DashStyle' Value='Solid'></item><item Name='LineJoin' Value='Bevel'></item></InitString>"),
+			DefaultValue(typeof(DefaultLineStyle),"<InitString><item Name='Color' Value='Black'></item><item Name='DashCap' Value='Flat'></item><item Name='Width' Value='1'></item><item Name='DashStyle' Value='Solid'></item><item Name='LineJoin' Value='Bevel'></item></InitString>"),
 
 			Category("Up tendency"),
 
@@ -589,7 +589,7 @@ namespace EvneRen.Controls
 
 		[
 
-			DefaultValue( typeof(LineStyleConverter),"<InitString><item Name='Color' Value='Black'></item><item Name='DashCap' Value='Flat'></item><item Name='Width' Value='1'></item><item Name='DashStyle' Value='Solid'></item><item Name='LineJoin' Value='Bevel'></item></InitString>"),
+			DefaultValue( typeof(DefaultLineStyle),"<InitString><item Name='Color' Value='Black'></item><item Name='DashCap' Value='Flat'></item><item Name='Width' Value='1'></item><item Name='DashStyle' Value='Solid'></item><item Name='LineJoin' Value='Bevel'></item></InitString>"),
 
 			Category("Down tendency"),
 
@@ -645,7 +645,7 @@ namespace EvneRen.Controls
 
 		[
 
-			DefaultValue(typeof(LineStyleConverter),"<InitString><item Name='Color' Value='Black'></item><item Name='DashCap' Value='Flat'></item><item Name='Width' Value='1'></item><item Name='DashStyle' Value='Solid'></item><item Name='LineJoin' Value='Bevel'></item></InitString>"),
+			DefaultValue(typeof(DefaultLineStyle),"<InitString><item Name='Color' Value='Black'></item><item Name='DashCap' Value='Flat'></item><item Name='Width' Value='1'></item><item Name='DashStyle' Value='Solid'></item><item Name='LineJoin' Value='Bevel'></item></InitString>"),
 
 			Category("Up tendency"),
 
@@ -673,7 +673,7 @@ namespace EvneRen.Controls
 
 		[
 
-			DefaultValue( typeof(LineStyleConverter),"<InitString><item Name='Color' Value='Black'></item><item Name='DashCap' Value='Flat'></item><item Name='Width' Value='1'></item><item Name='DashStyle' Value='Solid'></item><item Name='LineJoin' Value='Bevel'></item></InitString>"),
+			DefaultValue( typeof(DefaultLineStyle),"<InitString><item Name='Color' Value='Black'></item><item Name='DashCap' Value='Flat'></item><item Name='Width' Value='1'></item><item Name='DashStyle' Value='Solid'></item><item Name='LineJoin' Value='Bevel'></item></InitString>"),
 
 			Category("Down tendency"),
 
@@ -729,7 +729,7 @@ namespace EvneRen.Controls
 
 		[
 
-			DefaultValue( typeof(LineStyleConverter),"<InitString><item Name='Color' Value='Black'></item><item Name='DashCap' Value='Flat'></item><item Name='Width' Value='1'></item><item Name='DashStyle' Value='Solid'></item><item Name='LineJoin' Value='Bevel'></item></InitString>"),
+			DefaultValue( typeof(DefaultLineStyle),"<InitString><item Name='Color' Value='Black'></item><item Name='DashCap' Value='Flat'></item><item Name='Width' Value='1'></item><item Name='DashStyle' Value='Solid'></item><item Name='LineJoin' Value='Bevel'></item></InitString>"),
 
 			Category("Close"),
 
@@ -785,7 +785,7 @@ namespace EvneRen.Controls
 
 		[
 
-			DefaultValue( typeof(LineStyleConverter),"<InitString><item Name='Color' Value='Black'></item><item Name='DashCap' Value='Flat'></item><item Name='Width' Value='1'></item><item Name='DashStyle' Value='Solid'></item><item Name='LineJoin' Value='Bevel'></item></InitString>"),
+			DefaultValue( typeof(DefaultLineStyle),"<InitString><item Name='Color' Value='Black'></item><item Name='DashCap' Value='Flat'></item><item Name='Width' Value='1'></item><item Name='DashStyle' Value='Solid'></item><item Name='LineJoin' Value='Bevel'></item></InitString>"),
 
 			Category("Open"),
 
@@ -1007,7 +1007,7 @@ namespace EvneRen.Controls
 
 		[
 
-			DefaultValue( typeof(LineStyleConverter),"<InitString><item Name='Color' Value='Black'></item><item Name='DashCap' Value='Flat'></item><item Name='Width' Value='1'></item><item Name='DashStyle' Value='Solid'></item><item Name='LineJoin' Value='Bevel'></item></InitString>"),
+			DefaultValue( typeof(DefaultLineStyle),"<InitString><item Name='Color' Value='Black'></item><item Name='DashCap' Value='Flat'></item><item Name='Width' Value='1'></item><item Name='DashStyle' Value='Solid'></item><item Name='LineJoin' Value='Bevel'></item></InitString>"),
 
 			Category("Shape"),
 
@@ -1063,7 +1063,7 @@ namespace EvneRen.Controls
 
 		[
 
-			DefaultValue( typeof(LineStyleConverter),"<InitString><item Name='Color' Value='Green'></item><item Name='DashCap' Value='Flat'></item><item Name='Width' Value='1'></item><item Name='DashStyle' Value='Solid'></item><item Name='LineJoin' Value='Bevel'></item></InitString>"),
+			DefaultValue( typeof(DefaultLineStyle),"<InitString><item Name='Color' Value='Green'></item><item Name='DashCap' Value='Flat'></item><item Name='Width' Value='1'></item><item Name='DashStyle' Value='Solid'></item><item Name='LineJoin' Value='Bevel'></item></InitString>"),
 
 			Category("Shape"),
 

@@ -93,7 +93,7 @@ namespace EvneRen.Controls
         /// <summary>
         /// Gets or sets a value which indicated the line style of the stripe's border.
         /// </summary>
-        [DefaultValue(typeof(LineStyleConverter), "<InitString><item Name='Color' Value='Black'></item><item Name='DashCap' Value='Flat'></item><item Name='Width' Value='1'></item><item Name='DashStyle' Value='Solid'></item><item Name='LineJoin' Value='Bevel'></item></InitString>"), Category( "Appearance" ), Description( "Indicated the line style of the stripe's border." )]
+        [DefaultValue(typeof(DefaultLineStyle), "<InitString><item Name='Color' Value='Black'></item><item Name='DashCap' Value='Flat'></item><item Name='Width' Value='1'></item><item Name='DashStyle' Value='Solid'></item><item Name='LineJoin' Value='Bevel'></item></InitString>"), Category( "Appearance" ), Description( "Indicated the line style of the stripe's border." )]
         public LineStyle StripeBorderStyle
         {
             get
@@ -164,7 +164,7 @@ namespace EvneRen.Controls
         /// <summary>
         /// A line style that is used to draw a data point in the selected state.
         /// </summary>
-        [DefaultValue(typeof(LineStyleConverter), "<InitString><item Name='Color' Value='Red'></item><item Name='DashCap' Value='Flat'></item><item Name='Width' Value='1'></item><item Name='DashStyle' Value='Solid'></item><item Name='LineJoin' Value='Bevel'></item></InitString>"), Category( "Appearance" ), Description( "A line style that is used to draw a data point in the selected state." )]
+        [DefaultValue(typeof(DefaultLineStyle), "<InitString><item Name='Color' Value='Red'></item><item Name='DashCap' Value='Flat'></item><item Name='Width' Value='1'></item><item Name='DashStyle' Value='Solid'></item><item Name='LineJoin' Value='Bevel'></item></InitString>"), Category( "Appearance" ), Description( "A line style that is used to draw a data point in the selected state." )]
         public LineStyle SelectedBorderStyle
         {
             get

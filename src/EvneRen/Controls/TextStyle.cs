@@ -122,7 +122,7 @@ namespace EvneRen.Controls
 		/// Indicated the border style of the text.
 		/// </summary>
 		/// <value>A <see cref="LineStyle"/> object.</value>
-		[Description("Indicated the border style of the text."),DefaultValue(typeof(LineStyleConverter),"<InitString><item Name='Color' Value='Black'></item><item Name='DashCap' Value='Flat'></item><item Name='Width' Value='1'></item><item Name='DashStyle' Value='Solid'></item><item Name='LineJoin' Value='Bevel'></item></InitString>")]
+		[Description("Indicated the border style of the text."),DefaultValue(typeof(DefaultLineStyle),"<InitString><item Name='Color' Value='Black'></item><item Name='DashCap' Value='Flat'></item><item Name='Width' Value='1'></item><item Name='DashStyle' Value='Solid'></item><item Name='LineJoin' Value='Bevel'></item></InitString>")]
 		public LineStyle BorderStyle
 		{
 			get

@@ -78,7 +78,7 @@ namespace EvneRen.Controls
 		/// This string must stay equal to fDefaultLineStyle.
 		/// </summary>
 		[Description("Indicated the line style of the tick.")]
-		[DefaultValue(typeof(LineStyleConverter),"<InitString><item Name='Color' Value='Black'></item><item Name='DashCap' Value='Flat'></item><item Name='Width' Value='1'></item>"+
+		[DefaultValue(typeof(DefaultLineStyle),"<InitString><item Name='Color' Value='Black'></item><item Name='DashCap' Value='Flat'></item><item Name='Width' Value='1'></item>"+
 			 "<item Name='DashStyle' Value='Solid'></item><item Name='LineJoin' Value='Bevel'></item></InitString>")]
 		public LineStyle LineStyle
 		{

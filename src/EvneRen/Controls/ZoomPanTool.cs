@@ -163,7 +163,7 @@ namespace EvneRen.Controls
             }
         }
 
-        [DefaultValue(typeof(LineStyleConverter), "<InitString><item Name='Color' Value='114,129,148'></item><item Name='DashCap' Value='Flat'></item><item Name='Width' Value='1'></item><item Name='DashStyle' Value='Solid'></item><item Name='LineJoin' Value='Bevel'></item></InitString>")]
+        [DefaultValue(typeof(DefaultLineStyle), "<InitString><item Name='Color' Value='114,129,148'></item><item Name='DashCap' Value='Flat'></item><item Name='Width' Value='1'></item><item Name='DashStyle' Value='Solid'></item><item Name='LineJoin' Value='Bevel'></item></InitString>")]
         [Description("Indicated the line style for the border of the zoom frame.")]
         public LineStyle ZoomLineStyle
         {

@@ -8,9 +8,9 @@ namespace EvneRen.Controls
 	/// attributes can give a LineStyle default as an init string.
 	/// </summary>
 	[TypeConverter(typeof(LineStyleTypeConverter))]
-	internal sealed class LineStyleConverter : LineStyle
+	internal sealed class DefaultLineStyle : LineStyle
 	{
-		public LineStyleConverter()
+		public DefaultLineStyle()
 		{
 		}
 	}
