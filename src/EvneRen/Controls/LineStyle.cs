@@ -13,7 +13,7 @@ namespace EvneRen.Controls
 	/// This class defines the style of a line: its color, width, dash style, dash cap and line
 	/// join. The pen built from it is kept by the style and rebuilt after a change.
 	/// </summary>
-	[TypeConverter(typeof(LineStyleConverter2))]
+	[TypeConverter(typeof(LineStyleConverter))]
 	public class LineStyle : ICloneable, IXmlSerializable, IDisposable
 	{
 		private Color m_color;

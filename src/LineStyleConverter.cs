@@ -10,9 +10,9 @@ using System.Runtime;
 /// <summary>
 /// Type converter for LineStyle.
 /// </summary>
-internal class LineStyleConverter2 : ExpandableObjectConverter 
+internal class LineStyleConverter : ExpandableObjectConverter 
 {
-	public LineStyleConverter2() 
+	public LineStyleConverter() 
 	{
 	}
 
