@@ -345,7 +345,7 @@ namespace EvneRen.ChartControl.Tests
 		public void StyleConverter_WritesAnInitStringItReadsBack()
 		{
 			FillStyle style = new FillStyle("<FillStyle FillType='Gradient' ForeColor='10,20,30' BlendFocus='0.75' GradientStyle='Vertical'/>");
-			TypeConverter converter = TypeDescriptor.GetConverter(typeof(FillStyleConverter));
+			TypeConverter converter = TypeDescriptor.GetConverter(typeof(DefaultFillStyle));
 
 			string text = (string)converter.ConvertTo(style, typeof(string));
 			FillStyle back = (FillStyle)converter.ConvertFrom(text);

@@ -227,7 +227,7 @@ namespace EvneRen.Controls
 		/// <summary>
 		/// Indicates style of background fill.
 		/// </summary>
-		[DefaultValue(typeof(FillStyleConverter), "<InitString><item Name='BeginColor' Value='127,175,239'></item><item Name='EndColor' Value='211,226,249'></item><item Name='GradientStyle' Value='Horizontal'></item><item Name='BlendFocus' Value='0'></item><item Name='BackColor' Value='Black'></item><item Name='ForeColor' Value='LightGray'></item><item Name='HatchStyle' Value='LargeGrid'></item><item Name='ImagePosition' Value='Tile'></item><item Name='FillType' Value='Gradient'></item></InitString>"),
+		[DefaultValue(typeof(DefaultFillStyle), "<InitString><item Name='BeginColor' Value='127,175,239'></item><item Name='EndColor' Value='211,226,249'></item><item Name='GradientStyle' Value='Horizontal'></item><item Name='BlendFocus' Value='0'></item><item Name='BackColor' Value='Black'></item><item Name='ForeColor' Value='LightGray'></item><item Name='HatchStyle' Value='LargeGrid'></item><item Name='ImagePosition' Value='Tile'></item><item Name='FillType' Value='Gradient'></item></InitString>"),
 		Description("Indicated the style of background fill for the control."), Category("Appearance")]
 		public FillStyle FillStyle
 		{

@@ -817,7 +817,7 @@ namespace EvneRen.Controls {
 		/// <summary>
 		/// A property indicating the first of two fill styles that are used to fill the grid.
 		/// </summary>
-		[DefaultValue (typeof (FillStyleConverter), "<InitString><item Name='BeginColor' Value='Black'></item><item Name='EndColor' Value='White'></item><item Name='GradientStyle' Value='DiagonalUp'></item><item Name='BlendFocus' Value='0'></item><item Name='BackColor' Value='Black'></item><item Name='ForeColor' Value='White'></item><item Name='HatchStyle' Value='LargeGrid'></item><item Name='ImagePosition' Value='Tile'></item><item Name='FillType' Value='Color'></item></InitString>"), Description ("Indicated the first of two fill styles for the grid.")]
+		[DefaultValue (typeof (DefaultFillStyle), "<InitString><item Name='BeginColor' Value='Black'></item><item Name='EndColor' Value='White'></item><item Name='GradientStyle' Value='DiagonalUp'></item><item Name='BlendFocus' Value='0'></item><item Name='BackColor' Value='Black'></item><item Name='ForeColor' Value='White'></item><item Name='HatchStyle' Value='LargeGrid'></item><item Name='ImagePosition' Value='Tile'></item><item Name='FillType' Value='Color'></item></InitString>"), Description ("Indicated the first of two fill styles for the grid.")]
 		public FillStyle FirstFillStyle {
 			get {
 				return firstGridFillStyle;
@@ -834,7 +834,7 @@ namespace EvneRen.Controls {
 		/// <summary>
 		/// A property indicating the second of two alternating fill styles that are used to fill the grid.
 		/// </summary>
-		[DefaultValue (typeof (FillStyleConverter), "<InitString><item Name='BeginColor' Value='Black'></item><item Name='EndColor' Value='White'></item><item Name='GradientStyle' Value='DiagonalUp'></item><item Name='BlendFocus' Value='0'></item><item Name='BackColor' Value='Black'></item><item Name='ForeColor' Value='211, 226, 249'></item><item Name='HatchStyle' Value='LargeGrid'></item><item Name='ImagePosition' Value='Tile'></item><item Name='FillType' Value='Color'></item></InitString>"), Description ("Indicated the second of two alternating fill styles that are used to fill the grid.")]
+		[DefaultValue (typeof (DefaultFillStyle), "<InitString><item Name='BeginColor' Value='Black'></item><item Name='EndColor' Value='White'></item><item Name='GradientStyle' Value='DiagonalUp'></item><item Name='BlendFocus' Value='0'></item><item Name='BackColor' Value='Black'></item><item Name='ForeColor' Value='211, 226, 249'></item><item Name='HatchStyle' Value='LargeGrid'></item><item Name='ImagePosition' Value='Tile'></item><item Name='FillType' Value='Color'></item></InitString>"), Description ("Indicated the second of two alternating fill styles that are used to fill the grid.")]
 		public FillStyle SecondFillStyle {
 			get {
 				return secondGridFillStyle;

@@ -273,7 +273,7 @@ namespace EvneRen.Controls
 
 		[Category("Zoom/Pan")]
 		[Description("Adjust the fill of the area where the cells selected for zoom are highlighted.")]
-		[DefaultValue(typeof(FillStyleConverter), 
+		[DefaultValue(typeof(DefaultFillStyle), 
 			"<InitString>" +
 			"<item Name='BeginColor' Value='Black'></item>" +
 			"<item Name='EndColor' Value='White'></item>" +
@@ -324,7 +324,7 @@ namespace EvneRen.Controls
 		}
 		[Category("Appearance")]
 		[Description("Adjust the second fill style for horizontal lines of boxes grid.")]
-		[DefaultValue(typeof(FillStyleConverter), 
+		[DefaultValue(typeof(DefaultFillStyle), 
 			"<InitString>" +
 			"<item Name='BeginColor' Value='Black'></item>" +
 			"<item Name='EndColor' Value='White'></item>" +
@@ -355,7 +355,7 @@ namespace EvneRen.Controls
 		
 		[Category("Appearance")]
 		[Description("Adjust the second fill style for horizontal lines of boxes grid.")]
-		[DefaultValue(typeof(FillStyleConverter), 
+		[DefaultValue(typeof(DefaultFillStyle), 
 			"<InitString>" +
 			"<item Name='BeginColor' Value='Black'></item>" +
 			"<item Name='EndColor' Value='White'></item>" +
@@ -387,7 +387,7 @@ namespace EvneRen.Controls
 
 		[Category("Appearance")]
 		[Description("Adjust the second fill style for vertical lines of boxes grid.")]
-		[DefaultValue(typeof(FillStyleConverter), 
+		[DefaultValue(typeof(DefaultFillStyle), 
 			"<InitString>" +
 			"<item Name='BeginColor' Value='Black'></item>" +
 			"<item Name='EndColor' Value='White'></item>" +
@@ -418,7 +418,7 @@ namespace EvneRen.Controls
 		
 		[Category("Appearance")]
 		[Description("Adjust the first fill style for vertical lines of boxes grid.")]
-		[DefaultValue(typeof(FillStyleConverter), 
+		[DefaultValue(typeof(DefaultFillStyle), 
 			"<InitString>" +
 			"<item Name='BeginColor' Value='Black'></item>" +
 			"<item Name='EndColor' Value='White'></item>" +

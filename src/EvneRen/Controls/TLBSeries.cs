@@ -110,7 +110,7 @@ namespace EvneRen.Controls
         /// <summary>
         /// Gets or sets a value which indicated the the fill style of the stripe representing the price increase.
         /// </summary>
-        [DefaultValue(typeof(FillStyleConverter), "<InitString><item Name='BeginColor' Value='Black'></item><item Name='EndColor' Value='White'></item><item Name='GradientStyle' Value='DiagonalUp'></item><item Name='BlendFocus' Value='0'></item><item Name='BackColor' Value='Black'></item><item Name='ForeColor' Value='White'></item><item Name='HatchStyle' Value='LargeGrid'></item><item Name='ImagePosition' Value='Tile'></item><item Name='FillType' Value='Color'></item></InitString>"), Category( "Appearance" ), Description( "Indicated the the fill style of the stripe representing the price increase." )]
+        [DefaultValue(typeof(DefaultFillStyle), "<InitString><item Name='BeginColor' Value='Black'></item><item Name='EndColor' Value='White'></item><item Name='GradientStyle' Value='DiagonalUp'></item><item Name='BlendFocus' Value='0'></item><item Name='BackColor' Value='Black'></item><item Name='ForeColor' Value='White'></item><item Name='HatchStyle' Value='LargeGrid'></item><item Name='ImagePosition' Value='Tile'></item><item Name='FillType' Value='Color'></item></InitString>"), Category( "Appearance" ), Description( "Indicated the the fill style of the stripe representing the price increase." )]
         public FillStyle UpStripeFillStyle
         {
             get
@@ -135,7 +135,7 @@ namespace EvneRen.Controls
         /// <summary>
         /// Gets or sets a value which indicated the fill style of the stripe representing the price decrease.
         /// </summary>
-        [DefaultValue(typeof(FillStyleConverter), "<InitString><item Name='BeginColor' Value='White'></item><item Name='EndColor' Value='White'></item><item Name='GradientStyle' Value='DiagonalUp'></item><item Name='BlendFocus' Value='0'></item><item Name='BackColor' Value='Black'></item><item Name='ForeColor' Value='Black'></item><item Name='HatchStyle' Value='LargeGrid'></item><item Name='ImagePosition' Value='Tile'></item><item Name='FillType' Value='Color'></item></InitString>"), Category( "Appearance" ), Description( "Indicated the fill style of the stripe representing the price decrease." )]
+        [DefaultValue(typeof(DefaultFillStyle), "<InitString><item Name='BeginColor' Value='White'></item><item Name='EndColor' Value='White'></item><item Name='GradientStyle' Value='DiagonalUp'></item><item Name='BlendFocus' Value='0'></item><item Name='BackColor' Value='Black'></item><item Name='ForeColor' Value='Black'></item><item Name='HatchStyle' Value='LargeGrid'></item><item Name='ImagePosition' Value='Tile'></item><item Name='FillType' Value='Color'></item></InitString>"), Category( "Appearance" ), Description( "Indicated the fill style of the stripe representing the price decrease." )]
         public FillStyle DownStripeFillStyle
         {
             get
@@ -187,7 +187,7 @@ namespace EvneRen.Controls
         /// <summary>
         /// A fill style that is used to draw a data point in the selected state.
         /// </summary>
-        [DefaultValue(typeof(FillStyleConverter), "<InitString><item Name='BeginColor' Value='White'></item><item Name='EndColor' Value='White'></item><item Name='GradientStyle' Value='DiagonalUp'></item><item Name='BlendFocus' Value='0'></item><item Name='BackColor' Value='Black'></item><item Name='ForeColor' Value='Green'></item><item Name='HatchStyle' Value='LargeGrid'></item><item Name='ImagePosition' Value='Tile'></item><item Name='FillType' Value='Color'></item></InitString>"), Category( "Appearance" ), Description( "A fill style that is used to draw a data point in the selected state." )]
+        [DefaultValue(typeof(DefaultFillStyle), "<InitString><item Name='BeginColor' Value='White'></item><item Name='EndColor' Value='White'></item><item Name='GradientStyle' Value='DiagonalUp'></item><item Name='BlendFocus' Value='0'></item><item Name='BackColor' Value='Black'></item><item Name='ForeColor' Value='Green'></item><item Name='HatchStyle' Value='LargeGrid'></item><item Name='ImagePosition' Value='Tile'></item><item Name='FillType' Value='Color'></item></InitString>"), Category( "Appearance" ), Description( "A fill style that is used to draw a data point in the selected state." )]
         public FillStyle SelectedFillStyle
         {
             get

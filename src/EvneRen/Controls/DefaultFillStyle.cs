@@ -8,9 +8,9 @@ namespace EvneRen.Controls
 	/// attributes can give a FillStyle default as an init string.
 	/// </summary>
 	[TypeConverter(typeof(FillStyleTypeConverter))]
-	internal sealed class FillStyleConverter : FillStyle
+	internal sealed class DefaultFillStyle : FillStyle
 	{
-		public FillStyleConverter()
+		public DefaultFillStyle()
 		{
 		}
 	}
