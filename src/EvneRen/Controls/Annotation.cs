@@ -407,7 +407,7 @@ namespace EvneRen.Controls
 				if (widthPercent == value)
 					return;
 				// No range is checked here; the value scales the arrow head in
-				// FindArendsPointsArrow directly.
+				// FindArrowEndPointsArrow directly.
 				this.widthPercent = value;
 				GenerateAnnotation();
 				OnPropertyChanged();
@@ -571,7 +571,7 @@ namespace EvneRen.Controls
 			textBounds = new RectangleF(bounds.Left + margins.LeftMargin, bounds.Top + margins.TopMargin, bounds.Width - margins.LeftMargin - margins.RightMargin, bounds.Height - margins.TopMargin - margins.BottomMargin);
 
 			Rectangle annotationBounds = new Rectangle(location, size);
-			PointF[] arends;
+			PointF[] arrowEnds;
 			float[] vector;
 			BackplaneStyle backplaneStyle;
 			byte[] fillPathPoints;
@@ -582,17 +582,17 @@ namespace EvneRen.Controls
 					// A pivot inside the body gives a plain rectangle with no pointer.
 					if(annotationBounds.Contains(pivot) == false)
 					{
-						arends = FindArendsPointsRectC(annotationBounds, arrowPercent, pivot);
-						// Equal first and last arends mean FindIntersectionsRectC returned its
+						arrowEnds = FindArrowEndPointsRectC(annotationBounds, arrowPercent, pivot);
+						// Equal first and last arrow ends mean FindIntersectionsRectC returned its
 						// (-1,-1) marker for both bases, so no pointer is drawn.
-						if (arends[0].X == arends[2].X && arends[0].Y == arends[2].Y)
+						if (arrowEnds[0].X == arrowEnds[2].X && arrowEnds[0].Y == arrowEnds[2].Y)
 							backplane.AddRectangle(annotationBounds);	
 						else
 						{
 							backplane.AddRectangle(annotationBounds);	
 							// The three pointer points are spliced into the rectangle's outline,
 							// giving one closed figure.
-							annotation.AddLines(IntersectGraphicsPath(backplane, out fillPathPoints, arends));	
+							annotation.AddLines(IntersectGraphicsPath(backplane, out fillPathPoints, arrowEnds));	
 							annotation.CloseFigure();				
 						}
 					}
@@ -606,13 +606,13 @@ namespace EvneRen.Controls
 						backplane.AddEllipse(annotationBounds);				
 					else
 					{
-						arends = FindArendsPointsOvalC(annotationBounds, arrowPercent, pivot);
-						vector = GetEllipseSweepAngle(annotationBounds, arends);
+						arrowEnds = FindArrowEndPointsOvalC(annotationBounds, arrowPercent, pivot);
+						vector = GetEllipseSweepAngle(annotationBounds, arrowEnds);
 						// The arc leaves a gap between the two base points, and the pointer lines
 						// fill that gap; both are joined into the annotation by the fallback at
 						// the end.
 						backplane.AddArc(annotationBounds, vector[0], vector[1]);
-						arrow.AddLines(arends);
+						arrow.AddLines(arrowEnds);
 					}
 					break;
 				
@@ -625,12 +625,12 @@ namespace EvneRen.Controls
 					// The backplane path object is replaced by the one CreatePath returns.
 					backplane = backplaneStyle.CreatePath(annotationBounds);
 
-					arends = FindArendsPointsRound(backplane.PathPoints, arrowPercent, pivot);
+					arrowEnds = FindArrowEndPointsRound(backplane.PathPoints, arrowPercent, pivot);
 					// Only when both bases differ is the pointer merged; otherwise the backplane
 					// alone is used by the fallback below.
-					if (arends[0].X != arends[2].X || arends[0].Y != arends[2].Y)
+					if (arrowEnds[0].X != arrowEnds[2].X || arrowEnds[0].Y != arrowEnds[2].Y)
 					{
-						annotation.AddLines(IntersectGraphicsPath(backplane, out fillPathPoints, arends));	
+						annotation.AddLines(IntersectGraphicsPath(backplane, out fillPathPoints, arrowEnds));	
 						annotation.CloseFigure();				
 						// The backplane is cleared once merged so it is not added a second time.
 						backplane.Reset();
@@ -645,13 +645,13 @@ namespace EvneRen.Controls
 					backplaneStyle.LeftBottomCorner = new Corner(roundPercent, CornerStyle.Round);
 					backplane = backplaneStyle.CreatePath(annotationBounds);
 
-					arends = FindArendsPointsRound(backplane.PathPoints, arrowPercent, pivot);
-					if (arends[0].X != arends[2].X || arends[0].Y != arends[2].Y)
+					arrowEnds = FindArrowEndPointsRound(backplane.PathPoints, arrowPercent, pivot);
+					if (arrowEnds[0].X != arrowEnds[2].X || arrowEnds[0].Y != arrowEnds[2].Y)
 					{
 						// The rounded outline holds curve segments, so the path is rebuilt with
 						// both points and their type bytes; the old path is disposed first.
 						annotation.Dispose();
-						annotation = new GraphicsPath(IntersectGraphicsPath(backplane, out fillPathPoints, arends), fillPathPoints);
+						annotation = new GraphicsPath(IntersectGraphicsPath(backplane, out fillPathPoints, arrowEnds), fillPathPoints);
 						annotation.CloseFigure();
 						backplane.Reset();
 					}
@@ -660,8 +660,8 @@ namespace EvneRen.Controls
 				case AnnotationType.Arrow:
 					// Arrow type ignores the pivot's role as pointer target; its seven points come
 					// from the body and the width and height percents.
-					arends = FindArendsPointsArrow(annotationBounds, pivot);
-					annotation.AddLines(arends);
+					arrowEnds = FindArrowEndPointsArrow(annotationBounds, pivot);
+					annotation.AddLines(arrowEnds);
 					annotation.CloseFigure();
 					break;
 			}
@@ -677,13 +677,13 @@ namespace EvneRen.Controls
 		}
 
 		/// <summary>
-		/// Finds an arends of the arrow for Oval Callout.
+		/// Finds the arrow ends of the arrow for Oval Callout.
 		/// </summary>
-		/// <param name="backplane">An annotation to find an arends for.</param>
+		/// <param name="backplane">An annotation to find the arrow ends for.</param>
 		/// <param name="arrowPercent">A width of the arrows arend.</param>
-		/// <param name="pivot">A point where arends of the arrow should direct.</param>
-		/// <returns>An arends of an arrow attached to the specified annotation.</returns>
-		private PointF[] FindArendsPointsOvalC(RectangleF backplane, double arrowPercent, PointF pivot)
+		/// <param name="pivot">A point where the arrow ends of the arrow should direct.</param>
+		/// <returns>The arrow ends of an arrow attached to the specified annotation.</returns>
+		private PointF[] FindArrowEndPointsOvalC(RectangleF backplane, double arrowPercent, PointF pivot)
 		{
 			// Finds the two pointer base points on the ellipse edge, plus the pivot as the middle
 			// point; the result order is base, pivot, base.
@@ -702,7 +702,7 @@ namespace EvneRen.Controls
 			float d = 0;
 			float Dd = d;
 			float Ddd = d;
-			PointF[] arends = new PointF[3];
+			PointF[] arrowEnds = new PointF[3];
 			PointF[] ellipseInters = FindIntersectionsOvalC(backplane,arrowPercent, center, pivot);
 
 			float B = 0;
@@ -744,8 +744,8 @@ namespace EvneRen.Controls
 					// A vertical line has no slope, so the call is repeated with a pointer 2
 					// percent narrower to move the base point off the pivot's X; each retry
 					// narrows it further.
-					arends = FindArendsPointsOvalC(backplane, arrowPercent - 2, pivot);
-					return arends;
+					arrowEnds = FindArrowEndPointsOvalC(backplane, arrowPercent - 2, pivot);
+					return arrowEnds;
 				}
 				// For a mostly horizontal pivot the root nearer the pivot in X is kept; for a
 				// mostly vertical pivot the one nearer in Y.
@@ -755,27 +755,27 @@ namespace EvneRen.Controls
 					{
 						if(xs < Dd)
 							if (i > 0)
-								arends[i+1] = new PointF(xs, ys);
+								arrowEnds[i+1] = new PointF(xs, ys);
 							else 
-								arends[i] = new PointF(xs, ys);
+								arrowEnds[i] = new PointF(xs, ys);
 						else
 							if (i > 0)
-								arends[i+1] = new PointF(Dd, Ddd);
+								arrowEnds[i+1] = new PointF(Dd, Ddd);
 							else 
-								arends[i] = new PointF(Dd, Ddd);
+								arrowEnds[i] = new PointF(Dd, Ddd);
 					}
 					else
 					{
 						if(xs > Dd)
 							if (i > 0)
-								arends[i+1] = new PointF(xs, ys);
+								arrowEnds[i+1] = new PointF(xs, ys);
 							else 
-								arends[i] = new PointF(xs, ys);
+								arrowEnds[i] = new PointF(xs, ys);
 						else
 							if (i > 0)
-								arends[i+1] = new PointF(Dd, Ddd);
+								arrowEnds[i+1] = new PointF(Dd, Ddd);
 							else 
-								arends[i] = new PointF(Dd, Ddd);
+								arrowEnds[i] = new PointF(Dd, Ddd);
 					}
 				}
 				else
@@ -784,27 +784,27 @@ namespace EvneRen.Controls
 					{
 						if ( ys < Ddd)
 							if (i > 0)
-								arends[i+1] = new PointF(xs, ys);
+								arrowEnds[i+1] = new PointF(xs, ys);
 							else 
-								arends[i] = new PointF(xs, ys);
+								arrowEnds[i] = new PointF(xs, ys);
 						else
 							if (i > 0)
-								arends[i+1] = new PointF(Dd, Ddd);
+								arrowEnds[i+1] = new PointF(Dd, Ddd);
 							else 
-								arends[i] = new PointF(Dd, Ddd);
+								arrowEnds[i] = new PointF(Dd, Ddd);
 					}
 					else
 					{
 						if ( ys > Ddd)
 							if (i > 0)
-								arends[i+1] = new PointF(xs, ys);
+								arrowEnds[i+1] = new PointF(xs, ys);
 							else 
-								arends[i] = new PointF(xs, ys);
+								arrowEnds[i] = new PointF(xs, ys);
 						else
 							if (i > 0)
-								arends[i+1] = new PointF(Dd, Ddd);
+								arrowEnds[i+1] = new PointF(Dd, Ddd);
 							else 
-								arends[i] = new PointF(Dd, Ddd);
+								arrowEnds[i] = new PointF(Dd, Ddd);
 					}
 				}
 
@@ -814,23 +814,23 @@ namespace EvneRen.Controls
 			// screen orientation used by the caller.
 			pivot.X += Xsh;
 			pivot.Y += Ysh;
-            arends[1] = pivot;
-            arends[0].X += Xsh;
-            arends[0].Y += Ysh;
-			arends[2].X += Xsh;
-			arends[2].Y += Ysh;
+            arrowEnds[1] = pivot;
+            arrowEnds[0].X += Xsh;
+            arrowEnds[0].Y += Ysh;
+			arrowEnds[2].X += Xsh;
+			arrowEnds[2].Y += Ysh;
 
-			return arends;
+			return arrowEnds;
 		}
 
 		/// <summary>
-		/// Finds an arends of the arrow for Rectangular Callout annotation.
+		/// Finds the arrow ends of the arrow for Rectangular Callout annotation.
 		/// </summary>
-		/// <param name="backplane">An annotation to find an arends for.</param>
+		/// <param name="backplane">An annotation to find the arrow ends for.</param>
 		/// <param name="arrowPercent">A width of the arrows arend.</param>
-		/// <param name="pivot">A point where arends of the arrow should direct.</param>
-		/// <returns>An arends of an arrow attached to the specified annotation.</returns>
-		private PointF[] FindArendsPointsRectC(RectangleF backplane, double arrowPercent, PointF pivot)
+		/// <param name="pivot">A point where the arrow ends of the arrow should direct.</param>
+		/// <returns>The arrow ends of an arrow attached to the specified annotation.</returns>
+		private PointF[] FindArrowEndPointsRectC(RectangleF backplane, double arrowPercent, PointF pivot)
 		{
 			// Returns base, pivot, base; both bases are (-1,-1) when FindIntersectionsRectC finds
 			// no side facing the pivot.
@@ -847,15 +847,15 @@ namespace EvneRen.Controls
 		}
 
 		/// <summary>
-		/// Finds an arends of the arrow for Cutted Edge and RoundRect annotations.
+		/// Finds the arrow ends of the arrow for Cutted Edge and RoundRect annotations.
 		/// </summary>
-		/// <param name="bord">Points of an annotation to find an arends for.</param>
+		/// <param name="bord">Points of an annotation to find the arrow ends for.</param>
 		/// <param name="arrowPercent">A width of the arrows arend.</param>
-		/// <param name="pivot">A point where arends of the arrow should direct.</param>
-		/// <returns>An arends of an arrow attached to the specified annotation.</returns>
-		private PointF[] FindArendsPointsRound(PointF[] bord, double arrowPercent, PointF pivot)
+		/// <param name="pivot">A point where the arrow ends of the arrow should direct.</param>
+		/// <returns>The arrow ends of an arrow attached to the specified annotation.</returns>
+		private PointF[] FindArrowEndPointsRound(PointF[] bord, double arrowPercent, PointF pivot)
 		{
-			PointF[] arends = new PointF[3];
+			PointF[] arrowEnds = new PointF[3];
 			RectangleF backplane;
 			
 			// Cut corners are bounded with every outline point; rounded corners only with
@@ -874,78 +874,78 @@ namespace EvneRen.Controls
 			
 			PointF[] ellipseInters = FindIntersectionsRound(backplane,arrowPercent, center, pivot);
 
-			arends[0] = ellipseInters[0];	
-			arends[1] = pivot;	
-			arends[2] = ellipseInters[1];	
+			arrowEnds[0] = ellipseInters[0];	
+			arrowEnds[1] = pivot;	
+			arrowEnds[2] = ellipseInters[1];	
 
-			return arends;
+			return arrowEnds;
 		}
 
 		/// <summary>
-		/// Finds an arends of the arrow for Arrow annotation.
+		/// Finds the arrow ends of the arrow for Arrow annotation.
 		/// </summary>
-		/// <param name="backplane">An annotation to find an arends for.</param>
-		/// <param name="pivot">A point where arends of the arrow should direct.</param>
-		/// <returns>An arends of an arrow attached to the specified annotation.</returns>
-		private PointF[] FindArendsPointsArrow (RectangleF backplane, PointF pivot)
+		/// <param name="backplane">An annotation to find the arrow ends for.</param>
+		/// <param name="pivot">A point where the arrow ends of the arrow should direct.</param>
+		/// <returns>The arrow ends of an arrow attached to the specified annotation.</returns>
+		private PointF[] FindArrowEndPointsArrow (RectangleF backplane, PointF pivot)
 		{
 			// Seven points: four body corners followed by the head's base end, tip and other base
 			// end, traced as one closed outline.
-			PointF[] arends = new PointF[7];
+			PointF[] arrowEnds = new PointF[7];
 			if ( arrowOrintation == ArrowOrientationType.Right)
 			{
-				arends[0].X = backplane.Right;
-				arends[0].Y = backplane.Top;
-				arends[1].X = backplane.Left;
-				arends[1].Y = backplane.Top;
-				arends[2].X = backplane.Left;
-				arends[2].Y = backplane.Bottom;
-				arends[3].X = backplane.Right;
-				arends[3].Y = backplane.Bottom;
-				arends[4].X = arends[3].X;
+				arrowEnds[0].X = backplane.Right;
+				arrowEnds[0].Y = backplane.Top;
+				arrowEnds[1].X = backplane.Left;
+				arrowEnds[1].Y = backplane.Top;
+				arrowEnds[2].X = backplane.Left;
+				arrowEnds[2].Y = backplane.Bottom;
+				arrowEnds[3].X = backplane.Right;
+				arrowEnds[3].Y = backplane.Bottom;
+				arrowEnds[4].X = arrowEnds[3].X;
 				// The head reaches past the body by heightPercent of the body height on each side,
 				// e.g. height 50 and 50 percent adds 25 above and below.
-				arends[4].Y = arends[3].Y + backplane.Height*heightPercent / 100;
+				arrowEnds[4].Y = arrowEnds[3].Y + backplane.Height*heightPercent / 100;
 				// The tip sticks out widthPercent of the body width, e.g. width 250 at 20 percent
 				// puts it 50 beyond the right edge, level with the body's middle.
-				arends[5].X = arends[0].X + backplane.Width*widthPercent / 100;
-				arends[5].Y = arends[0].Y + backplane.Height / 2;
-				arends[6].X = arends[0].X;
-				arends[6].Y = backplane.Top - backplane.Height*heightPercent / 100;
+				arrowEnds[5].X = arrowEnds[0].X + backplane.Width*widthPercent / 100;
+				arrowEnds[5].Y = arrowEnds[0].Y + backplane.Height / 2;
+				arrowEnds[6].X = arrowEnds[0].X;
+				arrowEnds[6].Y = backplane.Top - backplane.Height*heightPercent / 100;
 			}
 			if (arrowOrintation == ArrowOrientationType.Left)
 			{
-				arends[0].X = backplane.Left;
-				arends[0].Y = backplane.Top;
-				arends[1].X = backplane.Right;
-				arends[1].Y = backplane.Top;
-				arends[2].X = backplane.Right;
-				arends[2].Y = backplane.Bottom;
-				arends[3].X = backplane.Left;
-				arends[3].Y = backplane.Bottom;
-				arends[4].X = arends[3].X;
-				arends[4].Y = arends[3].Y + backplane.Height*heightPercent / 100;
-				arends[5].X = arends[0].X - backplane.Width*widthPercent / 100;
-				arends[5].Y = arends[0].Y + backplane.Height / 2;
-				arends[6].X = arends[0].X;
-				arends[6].Y = backplane.Top - backplane.Height*heightPercent / 100;
+				arrowEnds[0].X = backplane.Left;
+				arrowEnds[0].Y = backplane.Top;
+				arrowEnds[1].X = backplane.Right;
+				arrowEnds[1].Y = backplane.Top;
+				arrowEnds[2].X = backplane.Right;
+				arrowEnds[2].Y = backplane.Bottom;
+				arrowEnds[3].X = backplane.Left;
+				arrowEnds[3].Y = backplane.Bottom;
+				arrowEnds[4].X = arrowEnds[3].X;
+				arrowEnds[4].Y = arrowEnds[3].Y + backplane.Height*heightPercent / 100;
+				arrowEnds[5].X = arrowEnds[0].X - backplane.Width*widthPercent / 100;
+				arrowEnds[5].Y = arrowEnds[0].Y + backplane.Height / 2;
+				arrowEnds[6].X = arrowEnds[0].X;
+				arrowEnds[6].Y = backplane.Top - backplane.Height*heightPercent / 100;
 			}
 			if (arrowOrintation == ArrowOrientationType.Bottom)
 			{
-				arends[0].X = backplane.Left;
-				arends[0].Y = backplane.Bottom;
-				arends[1].X = backplane.Left;
-				arends[1].Y = backplane.Top;
-				arends[2].X = backplane.Right;
-				arends[2].Y = backplane.Top;
-				arends[3].X = backplane.Right;
-				arends[3].Y = backplane.Bottom;
-				arends[4].X = arends[3].X + backplane.Width*widthPercent / 100;
-				arends[4].Y = arends[3].Y;
-				arends[5].X = arends[0].X + backplane.Width / 2;
-				arends[5].Y = arends[3].Y + backplane.Height*heightPercent / 100;
-				arends[6].X = arends[0].X - backplane.Width*widthPercent / 100;
-				arends[6].Y = arends[0].Y;
+				arrowEnds[0].X = backplane.Left;
+				arrowEnds[0].Y = backplane.Bottom;
+				arrowEnds[1].X = backplane.Left;
+				arrowEnds[1].Y = backplane.Top;
+				arrowEnds[2].X = backplane.Right;
+				arrowEnds[2].Y = backplane.Top;
+				arrowEnds[3].X = backplane.Right;
+				arrowEnds[3].Y = backplane.Bottom;
+				arrowEnds[4].X = arrowEnds[3].X + backplane.Width*widthPercent / 100;
+				arrowEnds[4].Y = arrowEnds[3].Y;
+				arrowEnds[5].X = arrowEnds[0].X + backplane.Width / 2;
+				arrowEnds[5].Y = arrowEnds[3].Y + backplane.Height*heightPercent / 100;
+				arrowEnds[6].X = arrowEnds[0].X - backplane.Width*widthPercent / 100;
+				arrowEnds[6].Y = arrowEnds[0].Y;
 
 				// Vertical arrows need rotated text; the text rectangle is placed with swapped
 				// width and height to match.
@@ -956,20 +956,20 @@ namespace EvneRen.Controls
 			}
 			if (arrowOrintation == ArrowOrientationType.Top)
 			{
-				arends[0].X = backplane.Right;
-				arends[0].Y = backplane.Top;
-				arends[1].X = backplane.Right;
-				arends[1].Y = backplane.Bottom;
-				arends[2].X = backplane.Left;
-				arends[2].Y = backplane.Bottom;
-				arends[3].X = backplane.Left;
-				arends[3].Y = backplane.Top;
-				arends[4].X = arends[3].X - backplane.Width*widthPercent / 100;
-				arends[4].Y = arends[3].Y;
-				arends[5].X = arends[0].X - backplane.Width / 2;
-				arends[5].Y = arends[3].Y - backplane.Height*heightPercent / 100;
-				arends[6].X = arends[0].X + backplane.Width*widthPercent / 100;
-				arends[6].Y = arends[0].Y;
+				arrowEnds[0].X = backplane.Right;
+				arrowEnds[0].Y = backplane.Top;
+				arrowEnds[1].X = backplane.Right;
+				arrowEnds[1].Y = backplane.Bottom;
+				arrowEnds[2].X = backplane.Left;
+				arrowEnds[2].Y = backplane.Bottom;
+				arrowEnds[3].X = backplane.Left;
+				arrowEnds[3].Y = backplane.Top;
+				arrowEnds[4].X = arrowEnds[3].X - backplane.Width*widthPercent / 100;
+				arrowEnds[4].Y = arrowEnds[3].Y;
+				arrowEnds[5].X = arrowEnds[0].X - backplane.Width / 2;
+				arrowEnds[5].Y = arrowEnds[3].Y - backplane.Height*heightPercent / 100;
+				arrowEnds[6].X = arrowEnds[0].X + backplane.Width*widthPercent / 100;
+				arrowEnds[6].Y = arrowEnds[0].Y;
 				
 				textStyle.Orientation = 270;
 				textBounds.Location = new PointF(bounds.Location.X + margins.TopMargin, bounds.Bottom - margins.LeftMargin);
@@ -977,7 +977,7 @@ namespace EvneRen.Controls
 				textBounds.Width = bounds.Height - margins.LeftMargin - margins.RightMargin;
 			}
 
-			return arends;
+			return arrowEnds;
 		}
 
 		/// <summary>
@@ -988,7 +988,7 @@ namespace EvneRen.Controls
 		/// <param name="backplane">An annotation to find an intersections points for.</param>
 		/// <param name="arrowPercent">A width of the arrows arend.</param>
 		/// <param name="center">A center of the specified annotation.</param>
-		/// <param name="pivot">A point where arends of the arrow should direct.</param>
+		/// <param name="pivot">A point where the arrow ends of the arrow should direct.</param>
 		/// <returns>An intesections of an arrow attached to the specified annotation.</returns>
 		private PointF[] FindIntersectionsOvalC(RectangleF backplane, double arrowPercent, PointF center, PointF pivot)
 		{
@@ -1025,7 +1025,7 @@ namespace EvneRen.Controls
 		/// <param name="backplane">An annotation to find an intersections points for.</param>
 		/// <param name="arrowPercent">A width of the arrows arend.</param>
 		/// <param name="center">A center of the specified annotation.</param>
-		/// <param name="pivot">A point where arends of the arrow should direct.</param>
+		/// <param name="pivot">A point where the arrow ends of the arrow should direct.</param>
 		/// <returns>An intesections of an arrow attached to the specified annotation.</returns>
 		private PointF[] FindIntersectionsRound(RectangleF backplane, double arrowPercent, PointF center, PointF pivot)
 		{
@@ -1135,7 +1135,7 @@ namespace EvneRen.Controls
 		/// <param name="backplane">An annotation to find an intersections points for.</param>
 		/// <param name="arrowPercent">A width of the arrows arend.</param>
 		/// <param name="center">A center of the specified annotation.</param>
-		/// <param name="pivot">A point where arends of the arrow should direct.</param>
+		/// <param name="pivot">A point where the arrow ends of the arrow should direct.</param>
 		/// <returns>An intesections of an arrow attached to the specified annotation.</returns>
 		private PointF[] FindIntersectionsRectC(RectangleF backplane, double arrowPercent, PointF center, PointF pivot)
 		{
@@ -1243,7 +1243,7 @@ namespace EvneRen.Controls
 
 		/// <summary>
 		/// Computes Sweep and Start angle of an ellipse starting from angle = 0, 
-		/// depending on the arrow arends, starting from a center of an ellipse.
+		/// depending on the arrow ends, starting from a center of an ellipse.
 		/// </summary>
 		/// <param name="backplane">An ellipse to draw sweep and start arc of.</param>
 		/// <param name="arrowBases">Points to use to compute arc of ellipse.</param>
