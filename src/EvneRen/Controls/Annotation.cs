@@ -849,11 +849,11 @@ namespace EvneRen.Controls
 		/// <summary>
 		/// Finds the arrow ends of the arrow for Cutted Edge and RoundRect annotations.
 		/// </summary>
-		/// <param name="bord">Points of an annotation to find the arrow ends for.</param>
+		/// <param name="borderPoints">Points of an annotation to find the arrow ends for.</param>
 		/// <param name="arrowPercent">A width of the arrows arend.</param>
 		/// <param name="pivot">A point where the arrow ends of the arrow should direct.</param>
 		/// <returns>The arrow ends of an arrow attached to the specified annotation.</returns>
-		private PointF[] FindArrowEndPointsRound(PointF[] bord, double arrowPercent, PointF pivot)
+		private PointF[] FindArrowEndPointsRound(PointF[] borderPoints, double arrowPercent, PointF pivot)
 		{
 			PointF[] arrowEnds = new PointF[3];
 			RectangleF backplane;
@@ -862,11 +862,11 @@ namespace EvneRen.Controls
 			// whole-number points so curve control points are left out.
 			if (annotationType == AnnotationType.CutEdgeCallout)
 			{
-				backplane = FindBordersRect(bord);
+				backplane = FindBordersRect(borderPoints);
 			}
 			else
 			{
-				backplane = FindBordersRoundRect(bord);
+				backplane = FindBordersRoundRect(borderPoints);
 			}
 
 			PointF center = new PointF(backplane.X + backplane.Width/2, backplane.Y + backplane.Height/2);
@@ -1317,15 +1317,15 @@ namespace EvneRen.Controls
 		{
 			// Splices the pointer's three points into the outline after a vertex that lies on the
 			// bases' edge and returns the points with their type bytes.
-			PointF[] bord = new PointF[graphicsPath.PointCount];
-			graphicsPath.PathPoints.CopyTo(bord, 0);
+			PointF[] borderPoints = new PointF[graphicsPath.PointCount];
+			graphicsPath.PathPoints.CopyTo(borderPoints, 0);
 
 			int count = 0;
 			// A closing point equal to the first is dropped so the outline is not counted twice.
-			if (bord[0].X == bord[bord.Length - 1].X && bord[0].Y == bord[bord.Length - 1].Y)
-				count = bord.Length - 1;
+			if (borderPoints[0].X == borderPoints[borderPoints.Length - 1].X && borderPoints[0].Y == borderPoints[borderPoints.Length - 1].Y)
+				count = borderPoints.Length - 1;
 			else
-				count = bord.Length;
+				count = borderPoints.Length;
 
 			PointF[] xybord = new PointF[count + arrowBases.Length];
 			pathPoints = new byte[count + arrowBases.Length];
@@ -1339,7 +1339,7 @@ namespace EvneRen.Controls
 				{
 					// A vertex at the first base's Y with a whole-number X marks a corner on the
 					// horizontal edge the pointer sits on.
-					if ((bord[i].Y == arrowBases[0].Y) && ((bord[i].X - (int)bord[i].X) == 0))
+					if ((borderPoints[i].Y == arrowBases[0].Y) && ((borderPoints[i].X - (int)borderPoints[i].X) == 0))
 					{
 						flag = false;
 						break;
@@ -1349,12 +1349,12 @@ namespace EvneRen.Controls
 				{
 					for (int j = 0; j <= i; j++)
 					{
-						xybord[j] = bord[j];
+						xybord[j] = borderPoints[j];
 						pathPoints[j] = graphicsPath.PathTypes[j];
 					}
 					// The insert order follows the direction the outline runs at that vertex so
 					// the pointer does not cross itself.
-					if (bord[i].X < bord[(i + 1) % count].X)
+					if (borderPoints[i].X < borderPoints[(i + 1) % count].X)
 					{
 						xybord[i + 1] = arrowBases[0];
 						xybord[i + 2] = arrowBases[1];
@@ -1373,7 +1373,7 @@ namespace EvneRen.Controls
 					for (int j = i + 1; j < count; j++)
 					{
 						// Remaining outline points shift by three to make room for the pointer.
-						xybord[j + 3] = bord[j];
+						xybord[j + 3] = borderPoints[j];
 						pathPoints[j + 3] = graphicsPath.PathTypes[j];
 					}
 				}
@@ -1384,16 +1384,16 @@ namespace EvneRen.Controls
 					i = 1;
 					for (; i < count; i++)
 					{
-						if ((bord[i].X == arrowBases[0].X) && ((bord[i].Y - (int)bord[i].Y) == 0))
+						if ((borderPoints[i].X == arrowBases[0].X) && ((borderPoints[i].Y - (int)borderPoints[i].Y) == 0))
 							break;
 					}
 
 					for (int j = 0; j <= i; j++)
 					{
-						xybord[j] = bord[j];
+						xybord[j] = borderPoints[j];
 						pathPoints[j] = graphicsPath.PathTypes[j];
 					}
-					if (i == count && bord[i].Y < bord[i + 1].Y)
+					if (i == count && borderPoints[i].Y < borderPoints[i + 1].Y)
 					{
 						xybord[i + 1] = arrowBases[0];
 						xybord[i + 2] = arrowBases[1];
@@ -1410,7 +1410,7 @@ namespace EvneRen.Controls
 					pathPoints[i + 3] = val;
 					for (int j = i + 1; j < count; j++)
 					{
-						xybord[j + 3] = bord[j];
+						xybord[j + 3] = borderPoints[j];
 						pathPoints[j + 3] = graphicsPath.PathTypes[j];
 					}
 				}
@@ -1423,42 +1423,42 @@ namespace EvneRen.Controls
 		}
 
 		/// <summary>
-		/// Finds borders of the smallest rectangle that can contain all the points in the "bord" array.
+		/// Finds borders of the smallest rectangle that can contain all the points in the "borderPoints" array.
 		/// </summary>
-		/// <param name="bord">The points to be bounded.</param>
+		/// <param name="borderPoints">The points to be bounded.</param>
 		/// <returns>The borders.</returns>
-		private RectangleF FindBordersRect(PointF[] bord)
+		private RectangleF FindBordersRect(PointF[] borderPoints)
 		{
 			// Plain bounding box over every point; the array must not be empty.
 			int count;
-			float topLeftCorX = bord[0].X;
-			float topLeftCorY = bord[0].Y;
-			float rightBottCorX = bord[0].X;
-			float rightBottCorY = bord[0].Y;
-			for (count = 0; count < bord.Length; count++)
+			float topLeftCorX = borderPoints[0].X;
+			float topLeftCorY = borderPoints[0].Y;
+			float rightBottCorX = borderPoints[0].X;
+			float rightBottCorY = borderPoints[0].Y;
+			for (count = 0; count < borderPoints.Length; count++)
 			{
-				if (topLeftCorX > bord[count].X)
-					topLeftCorX = bord[count].X;
+				if (topLeftCorX > borderPoints[count].X)
+					topLeftCorX = borderPoints[count].X;
 
-				if (topLeftCorY > bord[count].Y)
-					topLeftCorY = bord[count].Y;
+				if (topLeftCorY > borderPoints[count].Y)
+					topLeftCorY = borderPoints[count].Y;
 
-				if (rightBottCorX < bord[count].X)
-					rightBottCorX = bord[count].X;
+				if (rightBottCorX < borderPoints[count].X)
+					rightBottCorX = borderPoints[count].X;
 
-				if (rightBottCorY < bord[count].Y)
-					rightBottCorY = bord[count].Y;
+				if (rightBottCorY < borderPoints[count].Y)
+					rightBottCorY = borderPoints[count].Y;
 			}
 			RectangleF o = new RectangleF(topLeftCorX, topLeftCorY, rightBottCorX - topLeftCorX, rightBottCorY - topLeftCorY);
 			return o;
 		}
 
 		/// <summary>
-		/// Finds borders of the smallest rectangle that can contain all the points in the "bord" array. 
+		/// Finds borders of the smallest rectangle that can contain all the points in the "borderPoints" array. 
 		/// </summary>
-		/// <param name="bord">The points to be bounded.</param>
+		/// <param name="borderPoints">The points to be bounded.</param>
 		/// <returns>The borders.</returns>
-		private RectangleF FindBordersRoundRect(PointF[] bord)
+		private RectangleF FindBordersRoundRect(PointF[] borderPoints)
 		{
 			int count;
 			// ±100000 are starting sentinels, so points are expected inside that range.
@@ -1466,21 +1466,21 @@ namespace EvneRen.Controls
 			float topLeftCorY = +100000;
 			float rightBottCorX = -100000;
 			float rightBottCorY = -100000;
-			for (count = 0; count < bord.Length; count++)
+			for (count = 0; count < borderPoints.Length; count++)
 			{
 				// Only whole-number coordinates count, which keeps curve control points of the
 				// rounded corners out of the box.
-				if (topLeftCorX > bord[count].X && bord[count].X - (int)bord[count].X == 0.0)
-					topLeftCorX = bord[count].X;
+				if (topLeftCorX > borderPoints[count].X && borderPoints[count].X - (int)borderPoints[count].X == 0.0)
+					topLeftCorX = borderPoints[count].X;
 
-				if (topLeftCorY > bord[count].Y && bord[count].Y - (int)bord[count].Y == 0.0)
-					topLeftCorY = bord[count].Y;
+				if (topLeftCorY > borderPoints[count].Y && borderPoints[count].Y - (int)borderPoints[count].Y == 0.0)
+					topLeftCorY = borderPoints[count].Y;
 
-				if (rightBottCorX < bord[count].X && bord[count].X - (int)bord[count].X == 0.0)
-					rightBottCorX = bord[count].X;
+				if (rightBottCorX < borderPoints[count].X && borderPoints[count].X - (int)borderPoints[count].X == 0.0)
+					rightBottCorX = borderPoints[count].X;
 
-				if (rightBottCorY < bord[count].Y && bord[count].Y - (int)bord[count].Y == 0.0)
-					rightBottCorY = bord[count].Y;
+				if (rightBottCorY < borderPoints[count].Y && borderPoints[count].Y - (int)borderPoints[count].Y == 0.0)
+					rightBottCorY = borderPoints[count].Y;
 			}
 			RectangleF o = new RectangleF(topLeftCorX, topLeftCorY, rightBottCorX - topLeftCorX, rightBottCorY - topLeftCorY);
 			return o;
