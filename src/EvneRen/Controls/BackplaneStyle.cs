@@ -630,7 +630,7 @@ namespace EvneRen.Controls
 		public void Serialize(XmlTextWriter tw, IDictionary propsDictionary, bool serializeSelected, CultureInfo culture)
 		{
 			StringCollection stringCollection = new StringCollection();
-			bool flag = false;
+			bool isAllPropsSerializable = false;
 			
 			if (propsDictionary != null)
 			{
@@ -649,14 +649,14 @@ namespace EvneRen.Controls
 				return;
 			}
 
-			// flag marks that the whole object is selected, which bypasses the per-property checks
+			// isAllPropsSerializable marks that the whole object is selected, which bypasses the per-property checks
 			// below.
 			if (serializeSelected && stringCollection != null && stringCollection.Contains(StringDecoder.a("ᒫᓊᓌᓔᓙᓕᓊᓗᓎᒼᓝᓢᓕᓎ")))
 			{
-				flag = true;
+				isAllPropsSerializable = true;
 			}
 
-			if (propsDictionary == null || stringCollection == null || flag || 
+			if (propsDictionary == null || stringCollection == null || isAllPropsSerializable || 
 				(serializeSelected && stringCollection.Contains(StringDecoder.a("ᒿᓒᓜᓒᓋᓕᓎ")) || !serializeSelected && !stringCollection.Contains(StringDecoder.a("ᒿᓒᓜᓒᓋᓕᓎ"))))
 			{
 				// Visible is written as an attribute, so it must precede any child element on the
@@ -664,7 +664,7 @@ namespace EvneRen.Controls
 				tw.WriteAttributeString(StringDecoder.a("ᒿᓒᓜᓒᓋᓕᓎ"), this.visible.ToString());
 			}
 
-			if (propsDictionary == null || stringCollection == null || flag || 
+			if (propsDictionary == null || stringCollection == null || isAllPropsSerializable || 
 				(serializeSelected && stringCollection.Contains(StringDecoder.a("ᒼᓑᓊᓍᓘᓠᒼᓝᓢᓕᓎ")) || 
 				!serializeSelected && !stringCollection.Contains(StringDecoder.a("ᒼᓑᓊᓍᓘᓠᒼᓝᓢᓕᓎ"))))
 			{
@@ -675,7 +675,7 @@ namespace EvneRen.Controls
 				tw.WriteEndElement();
 			}
 
-			if (propsDictionary == null || stringCollection == null || flag || 
+			if (propsDictionary == null || stringCollection == null || isAllPropsSerializable || 
 				(serializeSelected && stringCollection.Contains(StringDecoder.a("ᒯᓒᓕᓕᒼᓝᓢᓕᓎ")) || 
 				!serializeSelected && !stringCollection.Contains(StringDecoder.a("ᒯᓒᓕᓕᒼᓝᓢᓕᓎ"))))
 			{
@@ -684,7 +684,7 @@ namespace EvneRen.Controls
 				tw.WriteEndElement();
 			}
 
-			if (propsDictionary == null || stringCollection == null || flag || 
+			if (propsDictionary == null || stringCollection == null || isAllPropsSerializable || 
 				(serializeSelected && stringCollection.Contains(StringDecoder.a("ᒫᓘᓛᓍᓎᓛᒼᓝᓢᓕᓎ")) || 
 				!serializeSelected && !stringCollection.Contains(StringDecoder.a("ᒫᓘᓛᓍᓎᓛᒼᓝᓢᓕᓎ"))))
 			{
@@ -693,7 +693,7 @@ namespace EvneRen.Controls
 				tw.WriteEndElement();
 			}
 
-			if (propsDictionary == null || stringCollection == null || flag || 
+			if (propsDictionary == null || stringCollection == null || isAllPropsSerializable || 
 				(serializeSelected && stringCollection.Contains(StringDecoder.a("ᒵᓎᓏᓝᒽᓘᓙᒬᓘᓛᓗᓎᓛ")) || 
 				!serializeSelected && !stringCollection.Contains(StringDecoder.a("ᒵᓎᓏᓝᒽᓘᓙᒬᓘᓛᓗᓎᓛ"))))
 			{
@@ -702,7 +702,7 @@ namespace EvneRen.Controls
 				tw.WriteEndElement();
 			}
 
-			if (propsDictionary == null || stringCollection == null || flag || 
+			if (propsDictionary == null || stringCollection == null || isAllPropsSerializable || 
 				(serializeSelected && stringCollection.Contains(StringDecoder.a("ᒻᓒᓐᓑᓝᒽᓘᓙᒬᓘᓛᓗᓎᓛ")) || 
 				!serializeSelected && !stringCollection.Contains(StringDecoder.a("ᒻᓒᓐᓑᓝᒽᓘᓙᒬᓘᓛᓗᓎᓛ"))))
 			{
@@ -711,7 +711,7 @@ namespace EvneRen.Controls
 				tw.WriteEndElement();
 			}
 
-			if (propsDictionary == null || stringCollection == null || flag || 
+			if (propsDictionary == null || stringCollection == null || isAllPropsSerializable || 
 				(serializeSelected && stringCollection.Contains(StringDecoder.a("ᒵᓎᓏᓝᒫᓘᓝᓝᓘᓖᒬᓘᓛᓗᓎᓛ")) || 
 				!serializeSelected && !stringCollection.Contains(StringDecoder.a("ᒵᓎᓏᓝᒫᓘᓝᓝᓘᓖᒬᓘᓛᓗᓎᓛ"))))
 			{
@@ -720,7 +720,7 @@ namespace EvneRen.Controls
 				tw.WriteEndElement();
 			}
 
-			if (propsDictionary == null || stringCollection == null || flag || 
+			if (propsDictionary == null || stringCollection == null || isAllPropsSerializable || 
 				(serializeSelected && stringCollection.Contains(StringDecoder.a("ᒻᓒᓐᓑᓝᒫᓘᓝᓝᓘᓖᒬᓘᓛᓗᓎᓛ")) || 
 				!serializeSelected && !stringCollection.Contains(StringDecoder.a("ᒻᓒᓐᓑᓝᒫᓘᓝᓝᓘᓖᒬᓘᓛᓗᓎᓛ"))))
 			{

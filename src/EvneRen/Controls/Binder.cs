@@ -644,7 +644,7 @@ namespace EvneRen.Controls
         public virtual void Serialize(XmlTextWriter tw, IDictionary propsDictionary, bool serializeSelected, CultureInfo culture)
         {
             StringCollection defaultValuePropertyList = null;
-            bool flag = false;
+            bool isAllPropsSerializable = false;
             if (propsDictionary != null)
             {
                 defaultValuePropertyList = (StringCollection) propsDictionary["DefaultValueAttribute"];
@@ -659,20 +659,20 @@ namespace EvneRen.Controls
             }
             if ((serializeSelected && (defaultValuePropertyList != null)) && defaultValuePropertyList.Contains("DefaultValueAttribute"))
             {
-                flag = true;
+                isAllPropsSerializable = true;
             }
             string propertyName = "DataBindingFormat";
-            if (((propsDictionary == null) || (defaultValuePropertyList == null)) || (flag || (serializeSelected && defaultValuePropertyList.Contains(propertyName)) || (!serializeSelected && !defaultValuePropertyList.Contains(propertyName))))
+            if (((propsDictionary == null) || (defaultValuePropertyList == null)) || (isAllPropsSerializable || (serializeSelected && defaultValuePropertyList.Contains(propertyName)) || (!serializeSelected && !defaultValuePropertyList.Contains(propertyName))))
             {
                 tw.WriteAttributeString(propertyName, this.DataBindingFormat);
             }
             propertyName = "FilePath";
-            if (((propsDictionary == null) || (defaultValuePropertyList == null)) || (flag || (serializeSelected && defaultValuePropertyList.Contains(propertyName)) || (!serializeSelected && !defaultValuePropertyList.Contains(propertyName))))
+            if (((propsDictionary == null) || (defaultValuePropertyList == null)) || (isAllPropsSerializable || (serializeSelected && defaultValuePropertyList.Contains(propertyName)) || (!serializeSelected && !defaultValuePropertyList.Contains(propertyName))))
             {
                 tw.WriteAttributeString(propertyName, this.FilePath);
             }
             propertyName = "CsvDelimeter";
-            if (((propsDictionary == null) || (defaultValuePropertyList == null)) || (flag || (serializeSelected && defaultValuePropertyList.Contains(propertyName)) || (!serializeSelected && !defaultValuePropertyList.Contains(propertyName))))
+            if (((propsDictionary == null) || (defaultValuePropertyList == null)) || (isAllPropsSerializable || (serializeSelected && defaultValuePropertyList.Contains(propertyName)) || (!serializeSelected && !defaultValuePropertyList.Contains(propertyName))))
             {
                 tw.WriteAttributeString(propertyName, this.CsvDelimeter.ToString());
             }

@@ -924,31 +924,31 @@ namespace EvneRen.Controls
 		public override void Serialize(System.Xml.XmlTextWriter tw, IDictionary propsDictionary, bool serializeSelected, CultureInfo culture) 
 		{
 			StringCollection strCol = null;
-			bool dssr = false;
+			bool isAllPropsSerializable = false;
 			if(propsDictionary != null)
 			{
 				strCol = (StringCollection)propsDictionary[GetType().ToString()];
 			}
 			// Without selection, a listed type name excludes the whole series. With selection, it
-			// includes every property (dssr). Otherwise each property is written only when its
+			// includes every property (isAllPropsSerializable). Otherwise each property is written only when its
 			// name is listed (selected) or not listed (unselected).
 			if(!serializeSelected && strCol != null && strCol.Contains(GetType().ToString()))
 				return;
 			if(serializeSelected && propsDictionary != null && strCol == null)
 				return;
 			if(serializeSelected && strCol != null && strCol.Contains(GetType().ToString()))
-				dssr = true;
+				isAllPropsSerializable = true;
 			tw.WriteStartElement(XML_SERIES);
 			tw.WriteAttributeString(XML_TYPE, this.GetType().ToString());
 			
-			if(propsDictionary == null || strCol == null || dssr || 
+			if(propsDictionary == null || strCol == null || isAllPropsSerializable || 
 				(serializeSelected && strCol.Contains(XMLPropDoubleReversalAmount)) ||
 				(!serializeSelected && !strCol.Contains(XMLPropDoubleReversalAmount)))
 			{
 				tw.WriteAttributeString(XMLPropDoubleReversalAmount, Convert.ToString(doubleReversalAmount, culture));
 			}
 
-			if(propsDictionary == null || strCol == null || dssr || 
+			if(propsDictionary == null || strCol == null || isAllPropsSerializable || 
 				(serializeSelected && strCol.Contains(XMLPropThickLineStyle)) ||
 				(!serializeSelected && !strCol.Contains(XMLPropThickLineStyle)))
 			{
@@ -957,7 +957,7 @@ namespace EvneRen.Controls
 				tw.WriteEndElement();
 			}
 
-			if(propsDictionary == null || strCol == null || dssr || 
+			if(propsDictionary == null || strCol == null || isAllPropsSerializable || 
 				(serializeSelected && strCol.Contains(XMLPropThinLineStyle)) ||
 				(!serializeSelected && !strCol.Contains(XMLPropThinLineStyle)))
 			{
@@ -966,7 +966,7 @@ namespace EvneRen.Controls
 				tw.WriteEndElement();
 			}
 
-			if(propsDictionary == null || strCol == null || dssr || 
+			if(propsDictionary == null || strCol == null || isAllPropsSerializable || 
 				(serializeSelected && strCol.Contains(XMLPropSelectedThinLineStyle)) ||
 				(!serializeSelected && !strCol.Contains(XMLPropSelectedThinLineStyle)))
 			{
@@ -975,7 +975,7 @@ namespace EvneRen.Controls
 				tw.WriteEndElement();
 			}
 
-			if(propsDictionary == null || strCol == null || dssr || 
+			if(propsDictionary == null || strCol == null || isAllPropsSerializable || 
 				(serializeSelected && strCol.Contains(XMLPropSelectedThickLineStyle)) ||
 				(!serializeSelected && !strCol.Contains(XMLPropSelectedThickLineStyle)))
 			{
