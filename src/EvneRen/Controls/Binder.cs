@@ -130,11 +130,11 @@ namespace EvneRen.Controls
             string tableName = "";
             string[] strArray;
             string[] strArray2;
-            string str2;
+            string formatTableName;
             bool testIfIEnumerable = false;
             // Throws ArgumentException on an empty DataBindingFormat before any data is touched,
             // so the series is not cleared in that case.
-            this.ParseBindingFormat(out strArray, out strArray2, out str2);
+            this.ParseBindingFormat(out strArray, out strArray2, out formatTableName);
 
             String extension;
 
@@ -156,7 +156,7 @@ namespace EvneRen.Controls
                 else if (this.dataSource is DataSet)
                 {
                     this.parent.Clear();
-                    this.GetDataSetData(strArray2, str2);
+                    this.GetDataSetData(strArray2, formatTableName);
                 }
                 else if (this.dataSource is IEnumerable)
                 {
@@ -346,17 +346,17 @@ namespace EvneRen.Controls
                     {
                         return;
                     }
-                    string str2 = strArray2[0].Trim();
+                    string propertyName = strArray2[0].Trim();
                     // Only the text between the first and second '=' is used; anything after a
                     // further '=' is dropped.
                     string item = strArray2[1].Trim();
-                    if (str2 == "Table")
+                    if (propertyName == "Table")
                     {
                         tableName = item;
                     }
                     else
                     {
-                        list.Add(str2);
+                        list.Add(propertyName);
                         list2.Add(item);
                     }
                 }
@@ -512,10 +512,10 @@ namespace EvneRen.Controls
             }
             this.points = new object[columns.Length][];
             ArrayList[] listArray = new ArrayList[columns.Length];
-            int num3;
-            for (num3 = 0; num3 < columns.Length; num3++)
+            int column;
+            for (column = 0; column < columns.Length; column++)
             {
-                listArray[num3] = new ArrayList();
+                listArray[column] = new ArrayList();
             }
 			bool hasHeader = false;
 			int num4;
