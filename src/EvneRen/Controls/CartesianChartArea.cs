@@ -635,34 +635,34 @@ namespace EvneRen.Controls
 				// area.
 				if(axis.Scroll != null) return;
 
-                Stack a = null;
+                Stack stack = null;
 
 				if (axis == m_primaryXAxis)
 				{
-					a = m_axesStacks[0];
+					stack = m_axesStacks[0];
 				}
 				else if (axis == m_secondaryXAxis)
 				{
-					a = m_axesStacks[1];
+					stack = m_axesStacks[1];
 				}
 				else if (axis == m_primaryYAxis)
 				{
-					a = m_axesStacks[2];
+					stack = m_axesStacks[2];
 				}
 				else if (axis == m_secondaryYAxis)
 				{
-					a = m_axesStacks[3];
+					stack = m_axesStacks[3];
 				}
 				
 				if(axis.AxisScale == AxisScale.Numeric)
 				{
 					// An axis that is neither numeric nor date-time pushes nothing. An axis that
 					// is not one of the four leaves a null and would throw.
-					a.Push(new AxisScaleSnapshot(axis.NumericScale.MinValue, axis.NumericScale.MaxValue, new DateTime(0), new DateTime(0)));
+					stack.Push(new AxisScaleSnapshot(axis.NumericScale.MinValue, axis.NumericScale.MaxValue, new DateTime(0), new DateTime(0)));
 				}
 				else if(axis.AxisScale == AxisScale.DateTime)
 				{
-					a.Push(new AxisScaleSnapshot(0, 0, axis.DateTimeScale.MinDate, axis.DateTimeScale.MaxDate));
+					stack.Push(new AxisScaleSnapshot(0, 0, axis.DateTimeScale.MinDate, axis.DateTimeScale.MaxDate));
 				}
 			}
 		}
@@ -680,9 +680,9 @@ namespace EvneRen.Controls
 
 		internal void ClearZoomHistory()
 		{
-			foreach(Stack a in m_axesStacks)
+			foreach(Stack stack in m_axesStacks)
 			{
-				a.Clear();
+				stack.Clear();
 			}
 		}
 		/// <summary>
@@ -716,39 +716,39 @@ namespace EvneRen.Controls
 		/// </summary>
 		internal void RestoreAxisState(Axis axis)
 		{
-			Stack a = null;
+			Stack stack = null;
 
 			if(axis == m_primaryXAxis)
 			{
-				a = m_axesStacks[0];
+				stack = m_axesStacks[0];
 			}
 			else if(axis == m_secondaryXAxis)
 			{
-				a = m_axesStacks[1];
+				stack = m_axesStacks[1];
 			}
 			else if(axis == m_primaryYAxis)
 			{
-				a = m_axesStacks[2];
+				stack = m_axesStacks[2];
 			}
 			else if(axis == m_secondaryYAxis)
 			{
-				a = m_axesStacks[3];
+				stack = m_axesStacks[3];
 			}
 			
-			if(a.Count == 0) return;
+			if(stack.Count == 0) return;
 			
-			AxisScaleSnapshot si = (AxisScaleSnapshot)a.Pop();
+			AxisScaleSnapshot snapshot = (AxisScaleSnapshot)stack.Pop();
 			
             if(axis.AxisScale == AxisScale.Numeric)
 			{
-				axis.NumericScale = new NumericScale(si.MinValue, si.MaxValue, axis.NumericScale.Step, 
+				axis.NumericScale = new NumericScale(snapshot.MinValue, snapshot.MaxValue, axis.NumericScale.Step, 
 					axis.NumericScale.MinScrollLimit, axis.NumericScale.MaxScrollLimit);
 			}
 			else
 			{
 				// A non-numeric axis is restored from the date fields of the snapshot, which were
 				// filled only if the axis was date-time when it was pushed.
-				axis.DateTimeScale = new DateTimeScale(si.MinDate, si.MaxDate, axis.DateTimeScale.Step, 
+				axis.DateTimeScale = new DateTimeScale(snapshot.MinDate, snapshot.MaxDate, axis.DateTimeScale.Step, 
 					axis.DateTimeScale.IntervalMode, axis.DateTimeScale.MinScrollLimit, axis.DateTimeScale.MaxScrollLimit);
 			}
 		}
@@ -834,9 +834,9 @@ namespace EvneRen.Controls
 
 		private void GenerateUniqueName(TitleBox titleBox)
 		{
-			string a = "Untitled";
+			string candidate = "Untitled";
 			int i = 1;
-			int c = 0;
+			int collisions = 0;
 
 			if(parent == null) return;
 
@@ -847,22 +847,22 @@ namespace EvneRen.Controls
 			{
 				for(int k = 0; k < parent.ChartAreas.Count; k++)
 				{
-					CartesianChartArea b = parent.ChartAreas[k] as CartesianChartArea;
-					if((b != null) && (b.TitleBox != null) && (b.TitleBox.LegendName == a))
+					CartesianChartArea area = parent.ChartAreas[k] as CartesianChartArea;
+					if((area != null) && (area.TitleBox != null) && (area.TitleBox.LegendName == candidate))
 					{
-						c++;
+						collisions++;
 						break;
 					}
 				}
-				if(c > 0)
+				if(collisions > 0)
 				{
 					i++;
-					a = "Untitled"+i.ToString();
-					c = 0;
+					candidate = "Untitled"+i.ToString();
+					collisions = 0;
 				}
 				else break;
 			}
-			titleBox.LegendName =  a;
+			titleBox.LegendName =  candidate;
 		}
 
 		/// <summary>
