@@ -2292,11 +2292,11 @@ namespace EvneRen.Controls
 								Type seriesType = Type.GetType(tr.GetAttribute(StringDecoder.Decode ("ᓝᓢᓙᓎ")));
 								if (seriesType == null || !typeof(PFSeries).IsAssignableFrom(seriesType))
 									throw new InvalidCastException();
-								PFSeries chsr = (PFSeries)Activator.CreateInstance(seriesType);
-								chsr.Deserialize(tr, culture); 
+								PFSeries series = (PFSeries)Activator.CreateInstance(seriesType);
+								series.Deserialize(tr, culture); 
 								// Assigning through the property sets the parent, fills in a
 								// missing name and rebuilds the box levels.
-								this.PFSeries = chsr;
+								this.PFSeries = series;
 							}
 						}
 						while(!(tr.NodeType == XmlNodeType.EndElement && tr.Name == StringDecoder.Decode ("ᒹᒯᒼᓎᓛᓒᓎᓜ")));
