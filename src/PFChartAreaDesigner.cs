@@ -8,7 +8,7 @@ internal class PFChartAreaDesigner : ComponentDesigner
 {
 	private ISelectionService selectionService;
 	private DesignerVerbCollection verbs;
-	private IDesignerHost dh;
+	private IDesignerHost designerHost;
 	private IComponentChangeService componentChangeService;
 	private PFChartArea pfchartarea;
 
@@ -43,7 +43,7 @@ internal class PFChartAreaDesigner : ComponentDesigner
 		pfchartarea = Component as PFChartArea;
 		selectionService = GetService(typeof(ISelectionService)) as ISelectionService;
 		componentChangeService = GetService(typeof(IComponentChangeService)) as IComponentChangeService;
-		dh = GetService(typeof(IDesignerHost)) as IDesignerHost;
+		designerHost = GetService(typeof(IDesignerHost)) as IDesignerHost;
 		if (componentChangeService!=null)
 		{
 			// Any component change in the designer repaints the area's parent, so edits show at
@@ -55,7 +55,7 @@ internal class PFChartAreaDesigner : ComponentDesigner
 
 	protected void HandleVerbClicked(object sender, EventArgs e)
 	{
-		if (pfchartarea == null || dh == null)
+		if (pfchartarea == null || designerHost == null)
 			return;
 
 		// A series is created only when none exists yet. Clicking again when one is already there
@@ -64,7 +64,7 @@ internal class PFChartAreaDesigner : ComponentDesigner
 		{
 			// Creating the series through the host makes it a sited component that the designer
 			// can serialize.
-			PFSeries series = dh.CreateComponent(typeof(PFSeries)) as PFSeries;
+			PFSeries series = designerHost.CreateComponent(typeof(PFSeries)) as PFSeries;
 			pfchartarea.PFSeries = series;
 
 			SelectComponent (series);
