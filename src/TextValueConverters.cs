@@ -25,7 +25,7 @@ internal class TextValueConverters
 			System.Drawing.FontConverter converter = new System.Drawing.FontConverter();
 			// A fixed culture is passed so that separators in the text do not depend on the user's
 			// regional settings.
-			result = (System.Drawing.Font)(converter.ConvertFrom(null, new System.Globalization.CultureInfo(StringDecoder.a("ᓎᓗᒖᒾᒼ")), (object)text));
+			result = (System.Drawing.Font)(converter.ConvertFrom(null, new System.Globalization.CultureInfo(StringDecoder.a("ᓎᓗᒖᒾᒼ")), text));
 		}
 		catch
 		{
@@ -40,7 +40,7 @@ internal class TextValueConverters
 		try
 		{
 			CornerConverter converter = new CornerConverter();
-			result = (EvneRen.Controls.Corner)(converter.ConvertFrom((object)text));
+			result = (EvneRen.Controls.Corner)(converter.ConvertFrom(text));
 		}
 		catch
 		{
@@ -56,7 +56,7 @@ internal class TextValueConverters
 		try
 		{
 			System.Drawing.SizeConverter converter = new System.Drawing.SizeConverter();
-			result = (System.Drawing.Size)(converter.ConvertFrom(null, new System.Globalization.CultureInfo(StringDecoder.a("ᓎᓗᒖᒾᒼ")), (object)text));
+			result = (System.Drawing.Size)(converter.ConvertFrom(null, new System.Globalization.CultureInfo(StringDecoder.a("ᓎᓗᒖᒾᒼ")), text));
 		}
 		catch
 		{
@@ -72,7 +72,7 @@ internal class TextValueConverters
 		try
 		{
 			System.Drawing.ColorConverter converter = new System.Drawing.ColorConverter();
-			result = (System.Drawing.Color)(converter.ConvertFrom(null, new System.Globalization.CultureInfo(StringDecoder.a("ᓎᓗᒖᒾᒼ")), (object)text));
+			result = (System.Drawing.Color)(converter.ConvertFrom(null, new System.Globalization.CultureInfo(StringDecoder.a("ᓎᓗᒖᒾᒼ")), text));
 		}
 		catch
 		{
@@ -85,7 +85,7 @@ internal class TextValueConverters
 		try
 		{
 			MarginsConverter converter = new MarginsConverter();
-			result = (EvneRen.Common.Margins)(converter.ConvertFrom((object)text));
+			result = (EvneRen.Common.Margins)(converter.ConvertFrom(text));
 		}
 		catch
 		{
@@ -98,7 +98,7 @@ internal class TextValueConverters
 		try
 		{
 			System.ComponentModel.DateTimeConverter converter = new System.ComponentModel.DateTimeConverter();
-			result = (System.DateTime)(converter.ConvertFrom(null, new System.Globalization.CultureInfo(StringDecoder.a("ᓎᓗᒖᒾᒼ")), (object)text));
+			result = (System.DateTime)(converter.ConvertFrom(null, new System.Globalization.CultureInfo(StringDecoder.a("ᓎᓗᒖᒾᒼ")), text));
 		}
 		catch
 		{
@@ -114,7 +114,7 @@ internal class TextValueConverters
 		try
 		{
 			System.ComponentModel.TimeSpanConverter converter = new System.ComponentModel.TimeSpanConverter();
-			result = (System.TimeSpan)(converter.ConvertFrom((object)text));
+			result = (System.TimeSpan)(converter.ConvertFrom(text));
 		}
 		catch
 		{
