@@ -303,7 +303,7 @@ namespace EvneRen.Controls {
 		/// <summary>
 		/// A property indicating the line style being used in drawing.
 		/// </summary>
-		[DefaultValue (typeof (LineStyleConverter), "<InitString><item Name='Color' Value='Black'></item><item Name='DashCap' Value='Flat'></item><item Name='Width' Value='1'></item><item Name='DashStyle' Value='Solid'></item><item Name='LineJoin' Value='Bevel'></item></InitString>"), Description ("Indicated the line style being used in drawing.")]
+		[DefaultValue (typeof (DefaultLineStyle), "<InitString><item Name='Color' Value='Black'></item><item Name='DashCap' Value='Flat'></item><item Name='Width' Value='1'></item><item Name='DashStyle' Value='Solid'></item><item Name='LineJoin' Value='Bevel'></item></InitString>"), Description ("Indicated the line style being used in drawing.")]
 		public LineStyle LineStyle {
 			get {
 				return lineStyle;
@@ -753,7 +753,7 @@ namespace EvneRen.Controls {
 		/// <summary>
 		/// A property indicating the line style that is used to draw the grid for major ticks.
 		/// </summary>
-		[DefaultValue (typeof (LineStyleConverter), "<InitString><item Name='Color' Value='90,142,218'></item><item Name='DashCap' Value='Flat'></item><item Name='Width' Value='1'></item><item Name='DashStyle' Value='Solid'></item><item Name='LineJoin' Value='Bevel'></item></InitString>"), Description ("Indicated the line style that is used to draw the grid for major ticks.")]
+		[DefaultValue (typeof (DefaultLineStyle), "<InitString><item Name='Color' Value='90,142,218'></item><item Name='DashCap' Value='Flat'></item><item Name='Width' Value='1'></item><item Name='DashStyle' Value='Solid'></item><item Name='LineJoin' Value='Bevel'></item></InitString>"), Description ("Indicated the line style that is used to draw the grid for major ticks.")]
 		public LineStyle MajorGridStyle {
 			get {
 				return majorGridLineStyle;
@@ -785,7 +785,7 @@ namespace EvneRen.Controls {
 		/// <summary>
 		/// A property indicating the line style that is used to draw the grid for minor ticks.
 		/// </summary>
-		[DefaultValue (typeof (LineStyleConverter), "<InitString><item Name='Color' Value='145,183,228 '></item><item Name='DashCap' Value='Flat'></item><item Name='Width' Value='1'></item><item Name='DashStyle' Value='Solid'></item><item Name='LineJoin' Value='Bevel'></item></InitString>"), Description ("Indicated the line style that is used to draw the grid for minor ticks.")]
+		[DefaultValue (typeof (DefaultLineStyle), "<InitString><item Name='Color' Value='145,183,228 '></item><item Name='DashCap' Value='Flat'></item><item Name='Width' Value='1'></item><item Name='DashStyle' Value='Solid'></item><item Name='LineJoin' Value='Bevel'></item></InitString>"), Description ("Indicated the line style that is used to draw the grid for minor ticks.")]
 		public LineStyle MinorGridStyle {
 			get {
 				return minorGridLineStyle;
@@ -817,7 +817,7 @@ namespace EvneRen.Controls {
 		/// <summary>
 		/// A property indicating the first of two fill styles that are used to fill the grid.
 		/// </summary>
-		[DefaultValue (typeof (FillStyleConverter), "<InitString><item Name='BeginColor' Value='Black'></item><item Name='EndColor' Value='White'></item><item Name='GradientStyle' Value='DiagonalUp'></item><item Name='BlendFocus' Value='0'></item><item Name='BackColor' Value='Black'></item><item Name='ForeColor' Value='White'></item><item Name='HatchStyle' Value='LargeGrid'></item><item Name='ImagePosition' Value='Tile'></item><item Name='FillType' Value='Color'></item></InitString>"), Description ("Indicated the first of two fill styles for the grid.")]
+		[DefaultValue (typeof (DefaultFillStyle), "<InitString><item Name='BeginColor' Value='Black'></item><item Name='EndColor' Value='White'></item><item Name='GradientStyle' Value='DiagonalUp'></item><item Name='BlendFocus' Value='0'></item><item Name='BackColor' Value='Black'></item><item Name='ForeColor' Value='White'></item><item Name='HatchStyle' Value='LargeGrid'></item><item Name='ImagePosition' Value='Tile'></item><item Name='FillType' Value='Color'></item></InitString>"), Description ("Indicated the first of two fill styles for the grid.")]
 		public FillStyle FirstFillStyle {
 			get {
 				return firstGridFillStyle;
@@ -834,7 +834,7 @@ namespace EvneRen.Controls {
 		/// <summary>
 		/// A property indicating the second of two alternating fill styles that are used to fill the grid.
 		/// </summary>
-		[DefaultValue (typeof (FillStyleConverter), "<InitString><item Name='BeginColor' Value='Black'></item><item Name='EndColor' Value='White'></item><item Name='GradientStyle' Value='DiagonalUp'></item><item Name='BlendFocus' Value='0'></item><item Name='BackColor' Value='Black'></item><item Name='ForeColor' Value='211, 226, 249'></item><item Name='HatchStyle' Value='LargeGrid'></item><item Name='ImagePosition' Value='Tile'></item><item Name='FillType' Value='Color'></item></InitString>"), Description ("Indicated the second of two alternating fill styles that are used to fill the grid.")]
+		[DefaultValue (typeof (DefaultFillStyle), "<InitString><item Name='BeginColor' Value='Black'></item><item Name='EndColor' Value='White'></item><item Name='GradientStyle' Value='DiagonalUp'></item><item Name='BlendFocus' Value='0'></item><item Name='BackColor' Value='Black'></item><item Name='ForeColor' Value='211, 226, 249'></item><item Name='HatchStyle' Value='LargeGrid'></item><item Name='ImagePosition' Value='Tile'></item><item Name='FillType' Value='Color'></item></InitString>"), Description ("Indicated the second of two alternating fill styles that are used to fill the grid.")]
 		public FillStyle SecondFillStyle {
 			get {
 				return secondGridFillStyle;

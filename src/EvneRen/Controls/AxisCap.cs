@@ -94,7 +94,7 @@ namespace EvneRen.Controls
 		/// <summary>
 		/// Fill style of the axis cap.
 		/// </summary>
-		[DefaultValue(typeof(FillStyleConverter),"<InitString><item Name='BeginColor' Value='Black'></item><item Name='EndColor' Value='White'></item><item Name='GradientStyle' Value='DiagonalUp'></item><item Name='BlendFocus' Value='0'></item><item Name='BackColor' Value='Black'></item><item Name='ForeColor' Value='Black'></item><item Name='HatchStyle' Value='LargeGrid'></item><item Name='ImagePosition' Value='Tile'></item><item Name='FillType' Value='Color'></item></InitString>")]
+		[DefaultValue(typeof(DefaultFillStyle),"<InitString><item Name='BeginColor' Value='Black'></item><item Name='EndColor' Value='White'></item><item Name='GradientStyle' Value='DiagonalUp'></item><item Name='BlendFocus' Value='0'></item><item Name='BackColor' Value='Black'></item><item Name='ForeColor' Value='Black'></item><item Name='HatchStyle' Value='LargeGrid'></item><item Name='ImagePosition' Value='Tile'></item><item Name='FillType' Value='Color'></item></InitString>")]
 		[Description("Indicated the fill style of the axis cap.")]
 		public FillStyle FillStyle
 		{
@@ -118,7 +118,7 @@ namespace EvneRen.Controls
 		/// <summary>
 		/// Line style of the border of the axis cap.
 		/// </summary>
-		[DefaultValue(typeof(LineStyleConverter),"<InitString><item Name='Color' Value='Black'></item><item Name='DashCap' Value='Flat'></item><item Name='Width' Value='1'></item><item Name='DashStyle' Value='Solid'></item><item Name='LineJoin' Value='Bevel'></item></InitString>")]
+		[DefaultValue(typeof(DefaultLineStyle),"<InitString><item Name='Color' Value='Black'></item><item Name='DashCap' Value='Flat'></item><item Name='Width' Value='1'></item><item Name='DashStyle' Value='Solid'></item><item Name='LineJoin' Value='Bevel'></item></InitString>")]
 		[Description("Indicated the line style of the border of the axis cap.")]
 		public LineStyle LineStyle
 		{

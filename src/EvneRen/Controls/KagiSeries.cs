@@ -102,7 +102,7 @@ namespace EvneRen.Controls
 		/// <summary>
 		/// Gets or sets the thick line style.
 		/// </summary>
-		[Category("Appearance"), DefaultValue(typeof(LineStyleConverter), s_init_string_thick_line_style), Description("Indicated the 'thick' line style.")]
+		[Category("Appearance"), DefaultValue(typeof(DefaultLineStyle), s_init_string_thick_line_style), Description("Indicated the 'thick' line style.")]
 		public LineStyle ThickLineStyle
 		{
 			get{return m_thickLineStyle;}
@@ -111,7 +111,7 @@ namespace EvneRen.Controls
 		/// <summary>
 		/// Gets or sets the thin line style.
 		/// </summary>
-		[Category("Appearance"), DefaultValue(typeof(LineStyleConverter), s_init_string_thin_line_style), Description("Indicated the 'thin' line style.")]
+		[Category("Appearance"), DefaultValue(typeof(DefaultLineStyle), s_init_string_thin_line_style), Description("Indicated the 'thin' line style.")]
 		public LineStyle ThinLineStyle
 		{
 			get{return m_thinLineStyle;}
@@ -131,7 +131,7 @@ namespace EvneRen.Controls
 		/// <summary>
 		/// Gets or sets the selected thin line style.
 		/// </summary>
-		[Category("Appearance"), DefaultValue(typeof(LineStyleConverter), s_init_string_selected_thin_line_style), Description("Indicated the selected thin line style.")]
+		[Category("Appearance"), DefaultValue(typeof(DefaultLineStyle), s_init_string_selected_thin_line_style), Description("Indicated the selected thin line style.")]
 		public LineStyle SelectedThinLineStyle
 		{
 			get{return m_selectedThinLineStyle;}
@@ -150,7 +150,7 @@ namespace EvneRen.Controls
 		/// <summary>
 		/// Gets or sets the selected thick line style.
 		/// </summary>
-		[Category("Appearance"), DefaultValue(typeof(LineStyleConverter), s_init_string_selected_thick_line_style), Description("Indicated the selected thick line style.")]
+		[Category("Appearance"), DefaultValue(typeof(DefaultLineStyle), s_init_string_selected_thick_line_style), Description("Indicated the selected thick line style.")]
 		public LineStyle SelectedThickLineStyle
 		{
 			get{return m_selectedThickLineStyle;}
@@ -924,31 +924,31 @@ namespace EvneRen.Controls
 		public override void Serialize(System.Xml.XmlTextWriter tw, IDictionary propsDictionary, bool serializeSelected, CultureInfo culture) 
 		{
 			StringCollection strCol = null;
-			bool dssr = false;
+			bool isAllPropsSerializable = false;
 			if(propsDictionary != null)
 			{
 				strCol = (StringCollection)propsDictionary[GetType().ToString()];
 			}
 			// Without selection, a listed type name excludes the whole series. With selection, it
-			// includes every property (dssr). Otherwise each property is written only when its
+			// includes every property (isAllPropsSerializable). Otherwise each property is written only when its
 			// name is listed (selected) or not listed (unselected).
 			if(!serializeSelected && strCol != null && strCol.Contains(GetType().ToString()))
 				return;
 			if(serializeSelected && propsDictionary != null && strCol == null)
 				return;
 			if(serializeSelected && strCol != null && strCol.Contains(GetType().ToString()))
-				dssr = true;
+				isAllPropsSerializable = true;
 			tw.WriteStartElement(XML_SERIES);
 			tw.WriteAttributeString(XML_TYPE, this.GetType().ToString());
 			
-			if(propsDictionary == null || strCol == null || dssr || 
+			if(propsDictionary == null || strCol == null || isAllPropsSerializable || 
 				(serializeSelected && strCol.Contains(XMLPropDoubleReversalAmount)) ||
 				(!serializeSelected && !strCol.Contains(XMLPropDoubleReversalAmount)))
 			{
 				tw.WriteAttributeString(XMLPropDoubleReversalAmount, Convert.ToString(doubleReversalAmount, culture));
 			}
 
-			if(propsDictionary == null || strCol == null || dssr || 
+			if(propsDictionary == null || strCol == null || isAllPropsSerializable || 
 				(serializeSelected && strCol.Contains(XMLPropThickLineStyle)) ||
 				(!serializeSelected && !strCol.Contains(XMLPropThickLineStyle)))
 			{
@@ -957,7 +957,7 @@ namespace EvneRen.Controls
 				tw.WriteEndElement();
 			}
 
-			if(propsDictionary == null || strCol == null || dssr || 
+			if(propsDictionary == null || strCol == null || isAllPropsSerializable || 
 				(serializeSelected && strCol.Contains(XMLPropThinLineStyle)) ||
 				(!serializeSelected && !strCol.Contains(XMLPropThinLineStyle)))
 			{
@@ -966,7 +966,7 @@ namespace EvneRen.Controls
 				tw.WriteEndElement();
 			}
 
-			if(propsDictionary == null || strCol == null || dssr || 
+			if(propsDictionary == null || strCol == null || isAllPropsSerializable || 
 				(serializeSelected && strCol.Contains(XMLPropSelectedThinLineStyle)) ||
 				(!serializeSelected && !strCol.Contains(XMLPropSelectedThinLineStyle)))
 			{
@@ -975,7 +975,7 @@ namespace EvneRen.Controls
 				tw.WriteEndElement();
 			}
 
-			if(propsDictionary == null || strCol == null || dssr || 
+			if(propsDictionary == null || strCol == null || isAllPropsSerializable || 
 				(serializeSelected && strCol.Contains(XMLPropSelectedThickLineStyle)) ||
 				(!serializeSelected && !strCol.Contains(XMLPropSelectedThickLineStyle)))
 			{

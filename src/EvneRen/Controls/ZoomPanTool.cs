@@ -8,7 +8,7 @@ using EvneRen.Serialization;
 
 namespace EvneRen.Controls
 {
-    [TypeConverter(typeof(ZoomPanToolConverter2))]
+    [TypeConverter(typeof(ZoomPanToolDesignConverter))]
     public class ZoomPanTool : IChartDrawable, ICloneable, IXmlSerializable
     {
         private static FillStyle _defaultZoomFillStyle = new FillStyle("<FillStyle FillType='Color' BackColor='150,132,184,242' ForeColor='150,132,184,242' BeginColor='114,129,148' EndColor='114,129,148' GradientStyle='DiagonalUp' BlendFocus='0' ImagePosition='Tile' HatchStyle='LargeGrid' />");
@@ -138,7 +138,7 @@ namespace EvneRen.Controls
             }
         }
 
-        [DefaultValue(typeof(FillStyleConverter), "<InitString><item Name='BeginColor' Value='Black'></item><item Name='EndColor' Value='White'></item><item Name='GradientStyle' Value='DiagonalUp'></item><item Name='BlendFocus' Value='0'></item><item Name='BackColor' Value='Black'></item><item Name='ForeColor' Value='150,132,184,242'></item><item Name='HatchStyle' Value='LargeGrid'></item><item Name='ImagePosition' Value='Tile'></item><item Name='FillType' Value='Color'></item></InitString>")]
+        [DefaultValue(typeof(DefaultFillStyle), "<InitString><item Name='BeginColor' Value='Black'></item><item Name='EndColor' Value='White'></item><item Name='GradientStyle' Value='DiagonalUp'></item><item Name='BlendFocus' Value='0'></item><item Name='BackColor' Value='Black'></item><item Name='ForeColor' Value='150,132,184,242'></item><item Name='HatchStyle' Value='LargeGrid'></item><item Name='ImagePosition' Value='Tile'></item><item Name='FillType' Value='Color'></item></InitString>")]
         [Description("Indicated the fill style for the zoom frame.")]
         public FillStyle ZoomFillStyle
         {
@@ -163,7 +163,7 @@ namespace EvneRen.Controls
             }
         }
 
-        [DefaultValue(typeof(LineStyleConverter), "<InitString><item Name='Color' Value='114,129,148'></item><item Name='DashCap' Value='Flat'></item><item Name='Width' Value='1'></item><item Name='DashStyle' Value='Solid'></item><item Name='LineJoin' Value='Bevel'></item></InitString>")]
+        [DefaultValue(typeof(DefaultLineStyle), "<InitString><item Name='Color' Value='114,129,148'></item><item Name='DashCap' Value='Flat'></item><item Name='Width' Value='1'></item><item Name='DashStyle' Value='Solid'></item><item Name='LineJoin' Value='Bevel'></item></InitString>")]
         [Description("Indicated the line style for the border of the zoom frame.")]
         public LineStyle ZoomLineStyle
         {

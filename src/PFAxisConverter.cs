@@ -4,15 +4,14 @@ using System.Reflection;
 using System.ComponentModel.Design.Serialization;
 using System.Globalization;
 using EvneRen.Controls;
-using EvneRen.Text;
 using System.Runtime;
 
 /// <summary>
-/// Type converter for LineStyle.
+/// Type converter for the Point &amp; Figure axes (XPFAxis and YPFAxis).
 /// </summary>
-internal class LineStyleConverter2 : ExpandableObjectConverter 
+internal class PFAxisConverter : ExpandableObjectConverter 
 {
-	public LineStyleConverter2() 
+	public PFAxisConverter() 
 	{
 	}
 
@@ -69,22 +68,40 @@ internal class LineStyleConverter2 : ExpandableObjectConverter
 	/// </returns>
 	public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType) 
 	{
-		if (value is LineStyle) 
+		// Only PFAxis values are handled here. Everything else goes to the base converter.
+		if (value is PFAxis) 
 		{
 			
 			if (destinationType == typeof(InstanceDescriptor)) 
 			{
-				// LineStyle is recreated with its parameterless constructor, and the false flag
-				// tells the serializer to write the properties separately.
-				ConstructorInfo ci = typeof(LineStyle).GetConstructor(Type.EmptyTypes);
-				return new InstanceDescriptor(ci, null, false);
+				PFAxis axis = (PFAxis)value;
+				// The order of these arguments has to match the (isVertical, drawInfoUnderAxis,
+				// isSecondaryAxis) constructor looked up below.
+				object[] pams = new object[]{axis.IsVertical, axis.DrawInfoUnderAxis, axis.IsSecondaryAxis};
+
+				Type[] paramTypes = new Type[]
+					{typeof(bool), typeof(bool), typeof(bool)
+					};
+
+				// Returns null if the axis type has no public constructor taking three bools, and the
+				// InstanceDescriptor is then built with a null member.
+				ConstructorInfo ci = value.GetType().GetConstructor(paramTypes);
+				// false marks this descriptor as incomplete, so the designer serializer also
+				// writes out the remaining properties.
+				return new InstanceDescriptor(ci, pams, false);
 			}
 			else if (destinationType == typeof(string))
 			{
-				LineStyle ls = (LineStyle)value;
-                // The display text is the width followed by the dash style, separated by a
-                // localized space resource, for example "1 Solid".
-                return ls.Width.ToString() + TextResource.Get("Space") + ls.DashStyle.ToString();
+                PFAxis axis = (PFAxis)value;
+				// The grid text is "None" when the axis is hidden and "Left" in every other case.
+				if (axis.Visible == false)
+				{
+					return "None";
+				}
+				else
+				{
+					return "Left";
+				}
 			}
 		}
 		return base.ConvertTo(context, culture, value, destinationType);
