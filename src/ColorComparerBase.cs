@@ -39,8 +39,9 @@ internal class HsbColorComparer : ColorComparerBase
 
         // Alpha is weighted most, then hue, saturation and brightness. Saturation and brightness
         // lie between 0 and 1, so after multiplying by 255 they often contribute little. The final
-        // cast truncates toward zero, so small differences compare as equal.
-        return (int)(((((alphaDelta * 360 + hueDelta) + saturationDelta) * 255) + brightnessDelta) * 255);
+        // cast truncates toward zero, so small differences compare as equal; a large alpha
+        // difference lies past the int range and is clamped to it, so it keeps its sign.
+        return (int)Math.Max(int.MinValue, Math.Min(int.MaxValue, (long)(((((alphaDelta * 360 + hueDelta) + saturationDelta) * 255) + brightnessDelta) * 255)));
 
     }
 }
