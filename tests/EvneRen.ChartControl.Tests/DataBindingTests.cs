@@ -145,12 +145,17 @@ namespace EvneRen.ChartControl.Tests
 
 			RecordingSeries fromGerman = Bind(german, ',');
 			RecordingSeries fromAmerican = Bind(american, ';');
+			// Three columns of a file with a header, mapped by their 1-based positions.
+			RecordingSeries byPosition = new RecordingSeries();
+			byPosition.Binder.FilePath = german;
+			byPosition.Binder.DataBindingFormat = "XDate=1;YValue=2;XValue=4";
+			byPosition.Binder.DataBind();
 
 			// The locale comes from the file name and goes to the series with the texts.
 			Assert.Equal("de-DE", fromGerman.Locales["YValue"]);
 			Assert.Equal("en-US", fromAmerican.Locales["YValue"]);
 			Assert.Equal(new object[] { "1,5", "2,25" }, (object[])fromGerman.Data["YValue"]);
-			foreach (RecordingSeries series in new RecordingSeries[] { fromGerman, fromAmerican })
+			foreach (RecordingSeries series in new RecordingSeries[] { fromGerman, fromAmerican, byPosition })
 			{
 				Assert.Equal(2, ((Array)series.Data["YValue"]).Length);
 				Assert.Equal(1.5, series.Number("YValue", 0));
@@ -159,6 +164,11 @@ namespace EvneRen.ChartControl.Tests
 				Assert.Equal(new DateTime(2024, 1, 3), series.Date("XDate", 1));
 				Assert.True(series.Sorted);
 			}
+
+			// Only the lowercase extensions load: an upper-case one leaves the series as it was.
+			RecordingSeries fromUpperCase = Bind(WriteFile("PRICES.CSV", "Date,Close,Volume\n1/2/2024,1.5,100\n"), ',');
+			Assert.Equal(0, fromUpperCase.Data.Count);
+			Assert.False(fromUpperCase.Sorted);
 		}
 
 		[Fact]
@@ -253,6 +263,19 @@ namespace EvneRen.ChartControl.Tests
 			Assert.Equal(new object[] { 1.5, 2.5 }, (object[])series.Data["YValue"]);
 			// The binder finds the XDate and YValue keys and sorts the series.
 			Assert.True(series.Sorted);
+
+			// Any IEnumerable source, an iterator too, goes to the series named by the format.
+			RecordingSeries fromIterator = new RecordingSeries();
+			fromIterator.Binder.DataSource = Closes(table);
+			fromIterator.Binder.DataBindingFormat = "YValue";
+			fromIterator.Binder.DataBind();
+			Assert.Equal(new object[] { 1.5, 2.5 }, (object[])fromIterator.Data["YValue"]);
+		}
+
+		private static IEnumerable Closes(DataTable table)
+		{
+			foreach (DataRow row in table.Rows)
+				yield return row["Close"];
 		}
 
 		[Fact]

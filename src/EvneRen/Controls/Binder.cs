@@ -135,6 +135,7 @@ namespace EvneRen.Controls
             // Throws ArgumentException on an empty DataBindingFormat before any data is touched,
             // so the series is not cleared in that case.
             this.ParseBindingFormat(out strArray, out strArray2, out formatTableName);
+            this.points = null;
 
             String extension;
 
@@ -167,7 +168,7 @@ namespace EvneRen.Controls
             else
             {
                 // Only the exact lowercase extensions ".xml" and ".csv" load anything; "DATA.CSV"
-                // or any other extension leaves the series and points unchanged.
+                // or any other extension leaves the series unchanged.
                 extension = Path.GetExtension(this.filePath);
 
                 try
@@ -201,6 +202,10 @@ namespace EvneRen.Controls
                 }
             }
 
+            // Nothing was loaded: an unsupported DataSource type or file extension.
+            if (!testIfIEnumerable && this.points == null)
+                return;
+
 			// Remember the chart area's flags so that SetData calls do not trigger rescaling for
 			// every column; they are restored below.
 			CartesianChartArea chartArea = this.parent.Parent as CartesianChartArea;
@@ -214,9 +219,9 @@ namespace EvneRen.Controls
 				chartArea.AutoScaleMode = false;
 			}
 
-            if (!testIfIEnumerable)
+            try
             {
-                try
+                if (!testIfIEnumerable)
                 {
                     // points[i] pairs with strArray[i]; both come from the same mapping entry, so
                     // their order must stay aligned.
@@ -225,27 +230,29 @@ namespace EvneRen.Controls
                         parent.SetData(points[i], strArray[i], null, tableName);
                     }
                 }
-                catch (DataFormatException ex)
-                {
-                    this.ReportInvalidDataFormatError(ex.Message);
-                }
             }
-
-			if (chartArea != null)
-			{
-				// Set both flags to true first, then clear them again if they were false before,
-				// so the final state equals the saved state.
-				chartArea.RecalculateMinimumZoomArea = true;
-				chartArea.AutoScaleMode = true;
-				if (!recalculateMinimumZoomArea)
+            catch (DataFormatException ex)
+            {
+                this.ReportInvalidDataFormatError(ex.Message);
+            }
+            finally
+            {
+				if (chartArea != null)
 				{
-					chartArea.RecalculateMinimumZoomArea = recalculateMinimumZoomArea;
+					// Set both flags to true first, then clear them again if they were false before,
+					// so the final state equals the saved state.
+					chartArea.RecalculateMinimumZoomArea = true;
+					chartArea.AutoScaleMode = true;
+					if (!recalculateMinimumZoomArea)
+					{
+						chartArea.RecalculateMinimumZoomArea = recalculateMinimumZoomArea;
+					}
+					if (!autoScaleMode)
+					{
+						chartArea.AutoScaleMode = autoScaleMode;
+					}
 				}
-				if (!autoScaleMode)
-				{
-					chartArea.AutoScaleMode = autoScaleMode;
-				}
-			}
+            }
 
             if (testIfIEnumerable)
                 return;
@@ -568,7 +575,7 @@ namespace EvneRen.Controls
 					}
 					else
 					{
-						recordFields = new string[5];
+						recordFields = new string[Math.Max(5, fieldCount)];
 						if (!isNumeric)
 						{
 							recordFields[0] = "Index";
@@ -579,11 +586,8 @@ namespace EvneRen.Controls
 						}
 						else
 						{
-							recordFields[int.Parse(columns[0]) - 1] = columns[0];
-							recordFields[int.Parse(columns[1]) - 1] = columns[1];
-							recordFields[int.Parse(columns[2]) - 1] = columns[2];
-							recordFields[int.Parse(columns[3]) - 1] = columns[3];
-							recordFields[int.Parse(columns[4]) - 1] = columns[4];
+							for (int k = 0; k < columns.Length; k++)
+								recordFields[int.Parse(columns[k]) - 1] = columns[k];
 						}
 					}
 				}
@@ -621,15 +625,14 @@ namespace EvneRen.Controls
         }
 
         /// <summary>
-        /// Reset may throw for enumerators that do not support it, such as iterator-block
-        /// enumerators.
+        /// Reads a fresh enumerator from the start, so iterator-block enumerators, which do not
+        /// support Reset, are read too.
         /// </summary>
         protected void GetIEnumerableData()
         {
             IEnumerable dataSource = this.dataSource as IEnumerable;
             IEnumerator enumerator = dataSource.GetEnumerator();
             ArrayList list = new ArrayList();
-            enumerator.Reset();
             while (enumerator.MoveNext())
             {
                 list.Add(enumerator.Current);
