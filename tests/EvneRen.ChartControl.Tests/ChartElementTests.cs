@@ -159,6 +159,8 @@ namespace EvneRen.ChartControl.Tests
 			Assert.Throws<ArgumentException>(delegate { tool.ZoomPercent = 80; });
 			tool.ZoomPercent = 10;
 			Assert.Equal(10, tool.ZoomPercent);
+			// A wheel step on a tool with no axes set zooms nothing.
+			tool.MouseWheel(120);
 		}
 
 		[Fact]
@@ -174,6 +176,12 @@ namespace EvneRen.ChartControl.Tests
 			Assert.False(copy.PanActive);
 			Assert.Equal(20, copy.ZoomPercent);
 			Assert.Equal(new Size(20, 30), copy.MinimumAreaSize);
+
+			XmlTextReader reader = new XmlTextReader(new StringReader("<ZoomPanTool Enabled=\"False\" />"));
+			reader.MoveToContent();
+			ZoomPanTool disabled = new ZoomPanTool();
+			disabled.Deserialize(reader, CultureInfo.InvariantCulture);
+			Assert.True(disabled.Clone().Equals(disabled));
 		}
 	}
 }

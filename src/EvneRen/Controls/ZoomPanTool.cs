@@ -484,7 +484,7 @@ namespace EvneRen.Controls
         /// </summary>
         private void ZoomOnAxis(Axis axis, int rolledBy)
         {
-            if (axis != null && axis.AxisForSyncScaling != null) return;
+            if (axis == null || axis.AxisForSyncScaling != null) return;
             double yVal = axis.NumericScale.MaxValue - axis.NumericScale.MinValue;
             yVal = yVal*_zoomPercent/100d;
 
@@ -838,6 +838,7 @@ namespace EvneRen.Controls
             zpt._zoomBySelecting = this._zoomBySelecting;
             zpt._zoomByWheel = this._zoomByWheel;
             zpt._panActive = this._panActive;
+            zpt._enabled = this._enabled;
             zpt._minimumAreaSize = this._minimumAreaSize;
             zpt._zoomPercent = this._zoomPercent;
             if (_zoomFillStyle != null)
