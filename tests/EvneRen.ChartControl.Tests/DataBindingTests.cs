@@ -4,6 +4,7 @@ using System.Data;
 using System.Globalization;
 using System.IO;
 using System.Text;
+using System.Windows.Forms;
 using EvneRen.Controls;
 using EvneRen.Csv;
 using Xunit;
@@ -23,6 +24,8 @@ namespace EvneRen.ChartControl.Tests
 			public Hashtable Data = new Hashtable();
 			public Hashtable Locales = new Hashtable();
 			public bool Sorted;
+			public bool KeepsSorted;
+			public Series.DataPointPair[] Changed;
 
 			public RecordingSeries()
 			{
@@ -83,6 +86,7 @@ namespace EvneRen.ChartControl.Tests
 
 			internal override void NotifyDataPointChanged(Series.DataPointPair[] oldData, Series.DataPointPair[] newData, int changedPropertyIndex)
 			{
+				Changed = newData;
 			}
 
 			internal override string GetDefaultName(int index)
@@ -93,7 +97,7 @@ namespace EvneRen.ChartControl.Tests
 			internal override bool GetSortingMode(out SortingMode sortingMode)
 			{
 				sortingMode = SortingMode.SortByValue;
-				return false;
+				return KeepsSorted;
 			}
 		}
 
@@ -317,6 +321,22 @@ namespace EvneRen.ChartControl.Tests
 				Assert.Equal(1.5, (double)view[0]["YValue"]);
 				Assert.Equal(2.5, (double)view[1]["YValue"]);
 				Assert.False(grid.ReadOnly);
+			}
+
+			// An edit re-sorts the view; the next edit at the grid's row reaches the point shown there.
+			series.KeepsSorted = true;
+			using (Form form = new Form())
+			using (ChartDataGrid grid = new ChartDataGrid())
+			{
+				form.Controls.Add(grid);
+				grid.Series = series;
+				DataView view = (DataView)grid.DataSource;
+				view[0].Row["XValue"] = 3.0;
+				Assert.Equal(2.0, (double)view[0]["XValue"]);
+				Assert.Equal(0, grid.CurrentCell.RowNumber);
+				view[0].Row["YValue"] = 9.0;
+				Assert.Equal(2.0, (double)series.Changed[0].Value);
+				Assert.Equal(9.0, (double)series.Changed[1].Value);
 			}
 		}
 

@@ -630,6 +630,7 @@ namespace EvneRen.Controls
             g.FillRectangle(Brushes.Transparent, this.ClientRectangle);
             this.PaintHandler(this, new PaintEventArgs(g, this.ClientRectangle));
             g.Dispose();
+            meta.Dispose();
         }
         
         /// <summary>

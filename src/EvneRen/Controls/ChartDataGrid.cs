@@ -79,7 +79,7 @@ namespace EvneRen.Controls
 				if(mXIndependentSeriesMode == value)
 					return;
 				mXIndependentSeriesMode = value;
-				if( (mSeries != null) && (mSeries is XIndependentSeries) )
+				if( (mSeries != null) && (mSeries is XIndependentSeries || mSeries is PFSeries) )
 				{
 					this.BindDataSource();
 				}
@@ -445,7 +445,7 @@ namespace EvneRen.Controls
 			mCopyBuffer=new object[count];
 			for(int i=0;i<count;i++)
 			{
-				mCopyBuffer[i]=mDataTable.Rows[index][i];
+				mCopyBuffer[i]=mDataTable.DefaultView[index].Row[i];
 			}
 		}
 
@@ -457,7 +457,7 @@ namespace EvneRen.Controls
 			object[] b=new object[count];
 			for(int i=0;i<count;i++)
 			{
-				b[i]=mDataTable.Rows[CurrentCell.RowNumber][i];
+				b[i]=mDataTable.DefaultView[CurrentCell.RowNumber].Row[i];
 			}
 			EvneRen.Controls.Series.DataPointPair[] drsOld=null;
 			if(mCopyBuffer!=null)
@@ -498,7 +498,7 @@ namespace EvneRen.Controls
 			for(int i=0;i<count;i++)
 			{
 				drs[i].Key=mDataTable.Columns[i].ColumnName;
-				drs[i].Value=mDataTable.Rows[CurrentCell.RowNumber][i];
+				drs[i].Value=mDataTable.DefaultView[CurrentCell.RowNumber].Row[i];
 			}
 			return drs;
 		}
