@@ -134,7 +134,10 @@ internal sealed class ProxySettings
                                     string autoConfigUrl = key.GetValue( StringDecoder.a( "ᒹᓛᓘᓡᓢᒹᓊᓜᓜᓠᓘᓛᓍ" ) ) as string;
                                     string ignoreAddrstr = key.GetValue( StringDecoder.a( "ᒹᓛᓘᓡᓢᒪᓍᓍᓛᓎᓜᓜ" ) ) as string;
 
-                                    ValueConverter.SplitCredentials( mode, out mode, out proxy );
+                                    // As in the configuration section, the mode string is split
+                                    // only when no proxy is given explicitly.
+                                    if( proxy == null && mode != null )
+                                        ValueConverter.SplitCredentials( mode, out mode, out proxy );
                                     // This path returns the registry-built proxy directly without
                                     // storing it in defaultWebProxy, so the registry is reread on
                                     // every call while the configuration has no proxy.
