@@ -362,27 +362,39 @@ internal class ColorPicker : System.Windows.Forms.UserControl
 
 	private void intTextBox1_TextChanged(object sender, System.EventArgs e)
 	{
-		// Int32.Parse throws on text that is not a number. TrackBar.Value throws outside 0..255,
-		// yet MaxLength 3 still allows typing 999.
-		trackBar1.Value = Int32.Parse(intTextBox1.IntText);
+		// Text that is not a number in the slider's range, such as an emptied box or 999, leaves
+		// the slider as it is.
+		int value;
+		if (!Int32.TryParse(intTextBox1.IntText, out value) || value < trackBar1.Minimum || value > trackBar1.Maximum)
+			return;
+		trackBar1.Value = value;
 		UpdateView();
 	}
 
 	private void intTextBox4_TextChanged(object sender, System.EventArgs e)
 	{
-		trackBar4.Value = Int32.Parse(intTextBox4.IntText);
+		int value;
+		if (!Int32.TryParse(intTextBox4.IntText, out value) || value < trackBar4.Minimum || value > trackBar4.Maximum)
+			return;
+		trackBar4.Value = value;
 		UpdateView();
 	}
 
 	private void intTextBox2_TextChanged(object sender, System.EventArgs e)
 	{
-		trackBar2.Value = Int32.Parse(intTextBox2.IntText);
+		int value;
+		if (!Int32.TryParse(intTextBox2.IntText, out value) || value < trackBar2.Minimum || value > trackBar2.Maximum)
+			return;
+		trackBar2.Value = value;
 		UpdateView();
 	}
 
 	private void intTextBox3_TextChanged(object sender, System.EventArgs e)
 	{
-		trackBar3.Value = Int32.Parse(intTextBox3.IntText);
+		int value;
+		if (!Int32.TryParse(intTextBox3.IntText, out value) || value < trackBar3.Minimum || value > trackBar3.Maximum)
+			return;
+		trackBar3.Value = value;
 		UpdateView();
 	}
 

@@ -177,6 +177,15 @@ namespace EvneRen.ChartControl.Tests
 				Assert.Equal(10, (int)values["R:"]);
 				Assert.Equal(20, (int)values["G:"]);
 				Assert.Equal(30, (int)values["B:"]);
+
+				// Emptying a channel's box, or typing past 255, leaves its slider as it was.
+				foreach (Control box in picker.Controls)
+					if (box is TextBox)
+						box.Text = "";
+				foreach (Control box in picker.Controls)
+					if (box is TextBox)
+						box.Text = "999";
+				Assert.Equal(customColor, picker.SelectedColor);
 			}
 		}
 
