@@ -24,6 +24,7 @@ namespace EvneRen.ChartControl.Tests
 			public Hashtable Data = new Hashtable();
 			public Hashtable Locales = new Hashtable();
 			public bool Sorted;
+			public SortingMode SortedBy;
 			public bool KeepsSorted;
 			public Series.DataPointPair[] Changed;
 
@@ -68,6 +69,7 @@ namespace EvneRen.ChartControl.Tests
 			public override bool Sort(SortingMode sortingMode)
 			{
 				Sorted = true;
+				SortedBy = sortingMode;
 				return true;
 			}
 
@@ -169,6 +171,13 @@ namespace EvneRen.ChartControl.Tests
 				Assert.True(series.Sorted);
 			}
 
+			// Two columns of a headerless file by position, the second past the sixth field.
+			RecordingSeries wide = new RecordingSeries();
+			wide.Binder.FilePath = WriteFile("wide.csv", "1/2/2024,1,2,3,4,5,1.5\n");
+			wide.Binder.DataBindingFormat = "XDate=1;YValue=7";
+			wide.Binder.DataBind();
+			Assert.Equal(new object[] { "1.5" }, (object[])wide.Data["YValue"]);
+
 			// Only the lowercase extensions load: an upper-case one leaves the series as it was.
 			RecordingSeries fromUpperCase = Bind(WriteFile("PRICES.CSV", "Date,Close,Volume\n1/2/2024,1.5,100\n"), ',');
 			Assert.Equal(0, fromUpperCase.Data.Count);
@@ -260,13 +269,13 @@ namespace EvneRen.ChartControl.Tests
 
 			RecordingSeries series = new RecordingSeries();
 			series.Binder.DataSource = table;
-			series.Binder.DataBindingFormat = "XDate = Day; YValue = Close";
+			series.Binder.DataBindingFormat = "XDate = Day; YValue = Close; ";
 			series.Binder.DataBind();
 
 			Assert.Equal(new object[] { new DateTime(2024, 1, 2), new DateTime(2024, 1, 3) }, (object[])series.Data["XDate"]);
 			Assert.Equal(new object[] { 1.5, 2.5 }, (object[])series.Data["YValue"]);
-			// The binder finds the XDate and YValue keys and sorts the series.
-			Assert.True(series.Sorted);
+			// SortByValue orders by XValue, which is not mapped, so the binder sorts by date.
+			Assert.Equal(SortingMode.SortByDate, series.SortedBy);
 
 			// Any IEnumerable source, an iterator too, goes to the series named by the format.
 			RecordingSeries fromIterator = new RecordingSeries();

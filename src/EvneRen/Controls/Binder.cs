@@ -198,6 +198,8 @@ namespace EvneRen.Controls
                     {
                         error = ex.Message;
                     }
+                    // A load that failed part way binds nothing, also when the error is only shown.
+                    this.points = null;
                     this.ReportInvalidDataFormatError("The invalid data format in " + this.filePath + " : " + error);
                 }
             }
@@ -257,8 +259,8 @@ namespace EvneRen.Controls
             if (testIfIEnumerable)
                 return;
 
-			// If the requested sort key is not mapped, fall back to YValue, then XDate. For
-			// example, SortByDate with only 'YValue=Close' mapped sorts by value.
+			// If the requested sort key is not mapped, fall back to XValue, then XDate. For
+			// example, SortByValue with 'XDate=Date;YValue=Close' mapped sorts by date.
 			SortingMode sortMode = this.sortingModeProp;
 			bool setMode = false;
 			bool setByDate = false;
@@ -266,13 +268,13 @@ namespace EvneRen.Controls
 			foreach (string formats in strArray)
 			{
 				// Case-sensitive test on the property name: each series' date key holds "Date"
-				// (XDate, the stock Date, the P&F dates) and its value key is "YValue" or the
-				// stock "Value".
+				// (XDate, the stock Date, the P&F dates) and its value key, the one SortByValue
+				// orders by, is "XValue" or the stock "Value".
 				if (formats.IndexOf("Date") != -1)
 				{
 					setByDate = true;
 				}
-				if (formats.IndexOf("YValue") != -1 || formats == "Value")
+				if (formats.IndexOf("XValue") != -1 || formats == "Value")
 				{
 					setByValue = true;
 				}
@@ -297,11 +299,11 @@ namespace EvneRen.Controls
 			}
 
 			// An XIndependentSeries is sorted even without a mapped key; any other series must map
-			// YValue or XDate.
+			// XValue or XDate.
 			if (setMode || this.parent is XIndependentSeries)
 				this.parent.Sort(sortMode);
 			else
-				throw new System.ApplicationException("To sort the data the YValue and/or XDate must be defined in Binder object (see 'DataBindingFormat' property).");
+				throw new System.ApplicationException("To sort the data the XValue and/or XDate must be defined in Binder object (see 'DataBindingFormat' property).");
         }
 
         /// <summary>
@@ -344,7 +346,7 @@ namespace EvneRen.Controls
             string[] strArray2 = null;
             foreach (string str in strArray)
             {
-                if (str != "")
+                if (str.Trim() != "")
                 {
                     strArray2 = str.Split(new char[] { '=' });
                     // A segment without '=' stops parsing and leaves both arrays null, which the
@@ -561,7 +563,7 @@ namespace EvneRen.Controls
 						// Numeric column names are mapped to slots by position, e.g. '2' goes to
 						// recordFields[1]; a number above the array size (6 or 5) throws
 						// IndexOutOfRangeException.
-						recordFields = new string[6];
+						recordFields = new string[Math.Max(6, fieldCount)];
 						if (!isNumeric)
 						{
 							recordFields[0] = "Index";
