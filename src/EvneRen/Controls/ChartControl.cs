@@ -447,6 +447,7 @@ namespace EvneRen.Controls
 		{
 			this.GetLayoutManager().GetElements().RemoveElement(area);
             ArrangeAll();
+            SynchronizeAxes();
             area.PropertyChanged -= new EventHandler(ObjectPropertyChangedHandler);
         }
 
@@ -939,6 +940,10 @@ namespace EvneRen.Controls
 
             if (tr.GetAttribute("Dock") != null)
                 this.Dock = (System.Windows.Forms.DockStyle)System.Enum.Parse(typeof(System.Windows.Forms.DockStyle), tr.GetAttribute("Dock"));
+
+            // A self-closing element has no children and no end tag to read up to.
+            if (tr.IsEmptyElement)
+                return;
 
             // Reads child nodes until the ChartControl end tag is reached. Child elements not
             // named here are stepped over node by node.

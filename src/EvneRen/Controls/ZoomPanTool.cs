@@ -234,7 +234,8 @@ namespace EvneRen.Controls
 
         /// <summary>
         /// Starts a selection only when selecting is enabled. Both points start at the press
-        /// position, so the first frame has zero size.
+        /// position, so the first frame has zero size. The previous selection is dropped, so a
+        /// click that paints no frame zooms at the click.
         /// </summary>
         public void MouseDown(PointF point)
         {
@@ -242,6 +243,7 @@ namespace EvneRen.Controls
             this._mouseDown = true;
             _mouseDownPoint = point;
             _mouseMovePoint = point;
+            _zoomRectangle = RectangleF.Empty;
         }
         
         /// <summary>
@@ -275,7 +277,8 @@ namespace EvneRen.Controls
                     // The pre-zoom state is saved only if at least one axis can still zoom.
                     if (IsZoomedOnAxis(_primaryXAxis) || IsZoomedOnAxis(_secondaryXAxis) || IsZoomedOnAxis(_primaryYAxis) || IsZoomedOnAxis(_secondaryYAxis)) caa.SaveDefaultZoomStates();
                 }
-                CalculateZoomOnVisibleAxes();
+                // A click on the plot's 2 px inner edge leaves nothing to zoom into.
+                if (!_zoomRectangle.IsEmpty) CalculateZoomOnVisibleAxes();
                 // The flag is cleared after the zoom so Draw stops painting the frame. The
                 // invalidate that follows repaints without it.
                 this._mouseDown = false;
