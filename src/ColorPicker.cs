@@ -362,39 +362,34 @@ internal class ColorPicker : System.Windows.Forms.UserControl
 
 	private void intTextBox1_TextChanged(object sender, System.EventArgs e)
 	{
-		// Text that is not a number in the slider's range, such as an emptied box or 999, leaves
-		// the slider as it is.
-		int value;
-		if (!Int32.TryParse(intTextBox1.IntText, out value) || value < trackBar1.Minimum || value > trackBar1.Maximum)
-			return;
-		trackBar1.Value = value;
-		UpdateView();
+		SetSliderFromBox(trackBar1, intTextBox1);
 	}
 
 	private void intTextBox4_TextChanged(object sender, System.EventArgs e)
 	{
-		int value;
-		if (!Int32.TryParse(intTextBox4.IntText, out value) || value < trackBar4.Minimum || value > trackBar4.Maximum)
-			return;
-		trackBar4.Value = value;
-		UpdateView();
+		SetSliderFromBox(trackBar4, intTextBox4);
 	}
 
 	private void intTextBox2_TextChanged(object sender, System.EventArgs e)
 	{
-		int value;
-		if (!Int32.TryParse(intTextBox2.IntText, out value) || value < trackBar2.Minimum || value > trackBar2.Maximum)
-			return;
-		trackBar2.Value = value;
-		UpdateView();
+		SetSliderFromBox(trackBar2, intTextBox2);
 	}
 
 	private void intTextBox3_TextChanged(object sender, System.EventArgs e)
 	{
+		SetSliderFromBox(trackBar3, intTextBox3);
+	}
+
+	/// <summary>
+	/// Moves the slider to the number in its box. Text that is not a number in the slider's range,
+	/// such as an emptied box or 999, leaves the slider as it is.
+	/// </summary>
+	private void SetSliderFromBox(TrackBar trackBar, ChannelTextBox textBox)
+	{
 		int value;
-		if (!Int32.TryParse(intTextBox3.IntText, out value) || value < trackBar3.Minimum || value > trackBar3.Maximum)
+		if (!Int32.TryParse(textBox.IntText, out value) || value < trackBar.Minimum || value > trackBar.Maximum)
 			return;
-		trackBar3.Value = value;
+		trackBar.Value = value;
 		UpdateView();
 	}
 
